@@ -1,0 +1,158 @@
+using SelneTro.Models;
+using SelneTro.Models.Model.ResourceUpdateModels;
+using SelneTro.Models.OperationFlow;
+using SelneTro.Translation;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace SelneTro.OperationFlow.Material.Animation
+{
+    public class AnimationController : MaterialController
+    {
+        /// <summary>
+        /// 通知事件
+        /// </summary>
+        private Action<MaterialEventEntity> _materialEvent;
+
+        /// <summary>
+        /// 动画作品基准数据
+        /// </summary>
+        private List<MaterialModel> _lstQueryBaseMaterial;
+        string _searchContent;
+
+        /// <summary>
+        /// 动画素材
+        /// </summary>
+        public AnimationController(Action<MaterialEventEntity> materialEvent)
+        {
+            _lstQueryBaseMaterial = new List<MaterialModel>();
+            _materialEvent = materialEvent;
+            ResourceType = ResourceTypes.Animation;
+            CategoryType = MaterialCategoryType.AnimationCategory;
+        }
+
+        /// <summary>
+        /// 加载素材资源
+        /// </summary>
+        private async Task LoadSysMaterial()
+        {
+            if (LstSysCategory != null)
+            {
+                return;
+            }
+            // Empty lists are assigned before the background load, so a second caller returns
+            // early at once and sees empty data until the load fills them.
+            LstSysCategory = new List<Models.Interfaces.ICategory>();
+            LstSysMaterial = new List<MaterialModel>();
+            _logger?.Log(LogFactory.LogType.Debug, $"start execute animation load data.");
+            await Task.Run(() =>
+            {
+                try
+                {
+                    var tuple = _elementsService.LoadMaterials(ResourceType);
+                    LstSysCategory = tuple.Item1;
+                    LstSysMaterial.AddRange(tuple.Item2);
+                    _lstQueryBaseMaterial.AddRange(LstSysMaterial);
+                    _logger?.Log(LogFactory.LogType.Debug, "execute animation load data complete.");
+                }
+                catch (Exception ex)
+                {
+                    // A load failure is only logged; the lists stay empty and no further load is
+                    // tried, because LstSysCategory is no longer null.
+                    _logger.Log(LogFactory.LogType.Debug, "execute animation load data :" + ex.Message + ".");
+                }
+            });
+        }
+
+        /// <summary>
+        /// 加载分类
+        /// </summary>
+        public override async Task LoadCategory()
+        {
+            await LoadSysMaterial();
+            NotifyCategory();
+        }
+
+        /// <summary>
+        /// 通知加载分类信息
+        /// </summary>
+        private void NotifyCategory()
+        {
+
+            MaterialEventEntity args = new MaterialEventEntity
+            {
+                Status = MaterialEventType.LoadCategory,
+                Categories = LstSysCategory,
+                Type = CategoryType
+            };
+            _materialEvent?.Invoke(args);
+        }
+
+        /// <summary>
+        /// 加载分类信息
+        /// </summary>
+        public override async void LoadCategoryItems(string categoryName)
+        {
+            await LoadSysMaterial();
+            sr = categoryName;
+            // Choosing a category clears any search, so the items shown are the whole category.
+            _searchContent = string.Empty;
+            FilterMaterial();
+            NotifyCategoryItems();
+        }
+
+        /// <summary>
+        /// 搜索素材
+        /// </summary>
+        public override async void Search(string searchContent)
+        {
+            RecodeSearch();
+            await LoadSysMaterial();
+            _searchContent = searchContent;
+            FilterMaterial();
+            NotifyCategoryItems();
+        }
+
+        /// <summary>
+        /// 通知搜索信息
+        /// </summary>
+        private void NotifyCategoryItems()
+        {
+            List<MaterialModel> lst = _lstQueryBaseMaterial;
+
+            if (!string.IsNullOrWhiteSpace(sr))
+            {
+                // This is a substring match on CategoryPathName, so a name also matches any path
+                // that contains it.
+                lst = _lstQueryBaseMaterial.FindAll(t => t.CategoryPathName.IndexOf(sr ?? "") >= 0);
+            }
+
+            MaterialEventEntity args = new MaterialEventEntity
+            {
+                Status = MaterialEventType.LoadCategoryItems,
+                CategoryName = sr,
+                Categories = LstSysCategory,
+                Materials = lst,
+                Type = CategoryType
+            };
+            _materialEvent?.Invoke(args);
+        }
+
+        /// <summary>
+        /// 过滤素材
+        /// </summary>
+        private void FilterMaterial()
+        {
+            _lstQueryBaseMaterial.Clear();
+            if (!string.IsNullOrEmpty(_searchContent))
+            {
+                IEnumerable<MaterialModel> selMaterial = LstSysMaterial.Where(t => SearchRule(t.DisplayName, _searchContent));
+                _lstQueryBaseMaterial.AddRange(selMaterial);
+                return;
+            }
+            _lstQueryBaseMaterial.AddRange(LstSysMaterial);
+        }
+    }
+}

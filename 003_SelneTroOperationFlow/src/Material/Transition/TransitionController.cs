@@ -1,0 +1,168 @@
+using SelneTro.LogFactory;
+using SelneTro.Models;
+using SelneTro.Models.Interfaces;
+using SelneTro.Models.Model.ResourceUpdateModels;
+using SelneTro.Models.OperationFlow;
+using SelneTro.Translation;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace SelneTro.OperationFlow.Material.Transition
+{
+    /// <summary>
+    /// Serves the transition effects. Categories and effects load once per instance, and every
+    /// result goes out through the callback given to the constructor.
+    /// </summary>
+    public class TransitionController : MaterialController
+    {
+        Action<MaterialEventEntity> _materialEvent;
+
+        public TransitionController(Action<MaterialEventEntity> materialEvent)
+        {
+            _materialEvent = materialEvent;
+
+            ResourceType = ResourceTypes.Transition;
+            CategoryType = MaterialCategoryType.Transition;
+        }
+
+        /// <summary>
+        /// The non-null category list marks the load as started. It is set before the await, so
+        /// later calls return at once, even while the first load is still running.
+        /// </summary>
+        private async Task LoadSysMaterial()
+        {
+            if (LstSysCategory != null)
+            {
+                return;
+            }
+
+            LstSysCategory = new List<ICategory>();
+            LstSysMaterial = new List<MaterialModel>();
+
+            _logger?.Log(LogType.Info, "start execute transition load data.");
+
+            // If loading throws, the error is only logged. The lists stay empty and are never
+            // loaded again for this instance.
+            await Task.Run(() =>
+            {
+                try
+                {
+                    var res = _elementsService.LoadMaterials(ResourceType);
+
+                    LstSysCategory = res.Item1;
+
+                    LstSysMaterial.AddRange(res.Item2);
+
+                    _lstQueryBaseMaterial.AddRange(LstSysMaterial);
+
+                    _logger?.Log(LogType.Info, "execute transition load data complete.");
+                }
+                catch (Exception ex)
+                {
+                    _logger?.Log(LogType.Info, "execute transition load data :" + ex.Message + ".");
+                }
+            });
+        }
+
+        public override async Task LoadCategory()
+        {
+            await LoadSysMaterial();
+
+            NotifyCategory();
+        }
+
+        private void NotifyCategory()
+        {
+            var eventEntity = new MaterialEventEntity
+            {
+                Status = MaterialEventType.LoadCategory,
+                Categories = LstSysCategory,
+                Type = CategoryType
+            };
+
+            _materialEvent?.Invoke(eventEntity);
+        }
+
+        /// <summary>
+        /// Being async void, this returns to the caller before loading finishes. Results arrive
+        /// only through the callback, and exceptions cannot be awaited.
+        /// </summary>
+        public override async void LoadCategoryItems(string categoryName)
+        {
+            await LoadSysMaterial();
+
+            sr = categoryName;
+
+            // Choosing a category clears any earlier search, so the list shows the whole category.
+            _searchContent = string.Empty;
+
+            FilterMaterial();
+
+            NotifyCategoryItems();
+        }
+
+        private void NotifyCategoryItems()
+        {
+            var lstMaterials = _lstQueryBaseMaterial;
+
+            if (!string.IsNullOrWhiteSpace(sr))
+            {
+                // The category match is a substring test on CategoryPathName with the current
+                // culture. For example, "Fade" also matches a path such as "Fade In".
+                lstMaterials = _lstQueryBaseMaterial.FindAll(t => t.CategoryPathName.IndexOf(sr ?? "") >= 0);
+            }
+
+            var eventEntity = new MaterialEventEntity
+            {
+                Status = MaterialEventType.LoadCategroyItem,
+                CategoryName = sr,
+                Categories = LstSysCategory,
+                Materials = lstMaterials,
+                Type = CategoryType
+            };
+
+            _materialEvent?.Invoke(eventEntity);
+        }
+
+
+        public override async void Search(string searchContent)
+        {
+            // RecodeSearch is called before the load is awaited, so it runs even if loading then
+            // fails.
+            RecodeSearch();
+
+            await LoadSysMaterial();
+
+            _searchContent = searchContent;
+
+            FilterMaterial();
+
+            NotifyCategoryItems();
+        }
+
+        private List<MaterialModel> _lstQueryBaseMaterial = new List<MaterialModel>();
+
+        private string _searchContent;
+
+        private void FilterMaterial()
+        {
+            // The filtered list is rebuilt from the full set on each call. A search never narrows
+            // the previous result.
+            _lstQueryBaseMaterial.Clear();
+
+            if (!String.IsNullOrEmpty(_searchContent))
+            {
+                var lstbjMaterial = LstSysMaterial.Where(t => SearchRule(t.DisplayName, _searchContent));
+
+                _lstQueryBaseMaterial.AddRange(lstbjMaterial);
+            }
+            else
+            {
+                _lstQueryBaseMaterial.AddRange(LstSysMaterial);
+            }
+
+        }
+    }
+}

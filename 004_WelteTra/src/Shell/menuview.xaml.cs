@@ -1,0 +1,39 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace WelteTra.Shell
+{
+    /// <summary>
+    /// MenuView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MenuView : UserControl
+    {
+        public static readonly DependencyProperty AddMenuButtonProperty = DependencyProperty.Register("AddMenuButton", typeof(RadioButton), typeof(MenuView), new FrameworkPropertyMetadata());
+        public MenuView()
+        {
+            InitializeComponent();
+        }
+
+        public RadioButton AddMenuButton
+        {
+            get
+            {
+                return (RadioButton)GetValue(AddMenuButtonProperty);
+            }
+            set
+            {
+                SetValue(AddMenuButtonProperty, value);
+                // Each set appends the new button to the panel. The old button is never removed,
+                // so setting the property twice shows both.
+                StackPanelAddBtn(AddMenuButton);
+            }
+        }
+
+        private void StackPanelAddBtn(RadioButton addBtn)
+        {
+            // Fails if the button already has another parent, or if this runs before
+            // InitializeComponent has created MenuPanel.
+            MenuPanel.Children.Add(addBtn);
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using SelneTro.Models.JsonModels;
+using SelneTro.StorageService.Helper;
+
+namespace SelneTro.StorageService.Services.ResourceRepair.SystemResource
+{
+    /// <summary>
+    /// 系统特效资源修正
+    /// 文件是否存在以及userId在工程迁移中会发生变化
+    /// </summary>
+    class SystemFilterResource
+    {
+        private AddFilterContent _clipContent;
+        public SystemFilterResource(AddFilterContent clipContent)
+        {
+            _clipContent = clipContent;
+        }
+        /// <summary>
+        /// For filters, only the raw model paths are repaired.
+        /// </summary>
+        public void Repair()
+        {
+            RepairFilterContent();
+            RepairRawModel();
+        }
+
+        private void RepairFilterContent()
+        {
+         
+        }
+
+        private void RepairRawModel()
+        {
+            // A filter without a raw model is left unchanged.
+            if (_clipContent.RawModel != null)
+            {
+                var rawModel = _clipContent.RawModel;
+                // The flag is set again by each call, so every path is decided separately.
+                var materialPath = ClipContentHelper.ReplaceSystemResourcePath(rawModel.MaterialPath, out var isRepair);
+                if (isRepair)
+                {
+                    rawModel.MaterialPath = materialPath;
+                }
+                var previewPath = ClipContentHelper.ReplaceSystemResourcePath(rawModel.PreviewPath, out isRepair);
+                if (isRepair)
+                {
+                    rawModel.PreviewPath = previewPath;
+                }
+                var sourceFileAddress = ClipContentHelper.ReplaceSystemResourcePath(rawModel.SourceFileAddress, out isRepair);
+                if (isRepair)
+                {
+                    rawModel.SourceFileAddress = sourceFileAddress;
+                }
+                var thumImagePath = ClipContentHelper.ReplaceSystemResourcePath(rawModel.ThumImagePath, out isRepair);
+                if (isRepair)
+                {
+                    rawModel.ThumImagePath = thumImagePath;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using SelneTro.StoryTimelinePT.Models.TrackItem;
+
+namespace SelneTro.StoryTimelinePT.Dtos.TrackItem.Video
+{
+    /// <summary>
+    /// Moves a clip on the main video track, with the same mapping as the other move requests.
+    /// </summary>
+    public class MainMoveVideoTrackItemDto
+    {
+        public string Id { get; set; }
+
+        public string SrcTrackId { get; set; }
+
+        public string DestTrackId { get; set; }
+
+        public int Time { get; set; }
+
+        /// <summary>
+        /// SrcTrackId becomes TrackId and DestTrackId becomes DesTrackId.
+        /// </summary>
+        public SelneTro.Models.OperationFlow.ClipMoveEntity ConvertToClipMoveEntity()
+        {
+            return new SelneTro.Models.OperationFlow.ClipMoveEntity()
+            {
+                ID = Id,
+                TrackId = SrcTrackId,
+                DesTrackId = DestTrackId,
+                Time = Time
+            };
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using SelneTro.Common.Base;
+using SelneTro.Controls.Dialog;
+using SelneTro.Controls.Toast;
+using SelneTro.Infrastructure.GlobalEvent;
+using SelneTro.Infrastructure.Helpers;
+using SelneTro.Models.Helpers;
+using SelneTro.Models.JsonModels;
+using SelneTro.Models.Model.ProfessionalTrack.Enum;
+using SelneTro.MVVM;
+using SelneTro.StoryTimelinePT.Dtos.TrackItem;
+using SelneTro.StoryTimelinePT.Service;
+using SelneTro.Translation;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace SelneTro.StoryTimelinePT.Models.TrackItem
+{
+    public class MotionModel: TranslationViewModel
+    {
+        private string _id;
+        private string _name;
+
+
+        public string Id
+        {
+            get => _id;
+            set => SetProperty(ref _id, value);
+        }
+
+        public string Name
+        {
+            get => _name;
+            set => SetProperty(ref _name, value);
+        }
+
+        /// <summary>
+        /// Builds a motion entry from the same AddFilterContent shape as filters: only ID and
+        /// display name are kept, and a null RawModel throws.
+        /// </summary>
+        public static MotionModel ConvertToMotionModel(AddFilterContent filterContent)
+        {
+            return new MotionModel
+            {
+                Id = filterContent.ID,
+                Name=filterContent.RawModel.DisplayName,
+            };
+        }
+	}
+}

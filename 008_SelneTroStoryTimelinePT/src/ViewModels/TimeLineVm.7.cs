@@ -1,0 +1,7 @@
+using SelneTro.Translation;
+using System;
+
+namespace SelneTro.StoryTimelinePT.ViewModels {
+    public partial class TimeLineVm : TranslationViewModel, IDisposable {
+    }
+}

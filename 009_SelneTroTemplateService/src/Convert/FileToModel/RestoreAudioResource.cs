@@ -1,0 +1,77 @@
+using SelneTro.LogFactory;
+using SelneTro.LogFactory.ITF;
+using SelneTro.Models;
+using SelneTro.Models.JsonModels;
+using SelneTro.Models.Model.ProfessionalTrack.Templates;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace SelneTro.TemplateService.Convert.FileToModel
+{
+    class RestoreAudioResource : RestoreResource
+    {
+        private string _audioPath;
+        private Dictionary<string, string> _dicAudio;
+        public RestoreAudioResource(string templatePath,TemplateModel templateModel, ILog logger) : base(templatePath,templateModel, logger)
+        {
+            _audioPath = Path.Combine(templatePath, AudioFolder);
+            InitReplaceAudios();
+        }
+
+        private void InitReplaceAudios()
+        {
+            string[] files = Directory.GetFiles(_audioPath);
+            _dicAudio = new Dictionary<string, string>();
+            foreach (var file in files)
+            {
+                _dicAudio[Path.GetFileName(file)] = file;
+            }
+        }
+
+        public override bool Restore()
+        {
+            foreach (var track in _templateModel.ProjectModel.AudioTracks)
+            {
+                foreach (var automicSegment in track.Segments.Where(t => t.Type == MaterialType.AudioRecord || t.Type == MaterialType.Music).Select(s => s.Content as AddClipContent))
+                {
+                    if (automicSegment == null)
+                    {
+                        _logger.Log(LogType.Error, "RestoreAudioResource error. Has null segment");
+                        return false;
+                    }
+                    ReplaceMaterialModel(automicSegment.RawModel);
+                    ReplaceClipContent(automicSegment);
+                }
+            }
+            return true;
+        }
+
+        protected override void ReplaceMaterialModel(MaterialModel material)
+        {
+            if (material != null)
+            {
+                var sa = material.SourceFileAddress;
+                var fileName = Path.GetFileName(sa);
+                if (_dicAudio.TryGetValue(fileName, out string path))
+                {
+                    sa = path;
+                }
+                material.PreviewPath = sa;
+                material.SourceFileAddress = sa;
+            }
+            base.ReplaceMaterialModel(material);
+        }
+
+        private void ReplaceClipContent(AddClipContent segment)
+        {
+            GetResourceHeader(segment.Resource, out string head, out string resource);
+            var name = Path.GetFileName(resource);
+            if (_dicAudio.TryGetValue(name, out string path))
+                resource = path;
+            resource = head + resource;
+            segment.Resource = ReplaceResourcePath(resource);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace SelneTro.TemplateModulePT.Service.PipCommunication
+{
+    public interface ICppCommunication
+    {
+        void StartService();
+        void StopService();
+    }
+}
