@@ -1,0 +1,23 @@
+using System.IO;
+using SelneTro.Translation;
+using Xunit;
+
+namespace SelneTro.Translation.Tests
+{
+    public class LanguageLoaderTests
+    {
+        [Fact]
+        public void LoadsLocaleAndTranslatesKeysFallingBackToTheKey()
+        {
+            var saved = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            File.WriteAllText(saved, "[config]\r\nlanguage=en\r\n");
+
+            var languages = LanguageLoader.Load(null, saved);
+
+            Assert.Contains(languages, l => l.Key == "english" && l.Alias == "en");
+            Assert.Equal("english", LanguageLoader.GetCurrentLanguage().Key);
+            Assert.Equal("Save As", "SaveAs"._T());
+            Assert.Equal("NoSuchKey", "NoSuchKey"._T());
+        }
+    }
+}
