@@ -1,3 +1,4 @@
+using SelneTro.LogFactory;
 using SelneTro.BusinessControls.ClipContentViews.LayoutConverter;
 using SelneTro.Controls;
 using System;

@@ -10,6 +10,7 @@ using System.Windows.Media.Animation;
 using SelneTro.Common;
 using SelneTro.Common.Message;
 using SelneTro.DependencyInjection;
+using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.RatioModel;

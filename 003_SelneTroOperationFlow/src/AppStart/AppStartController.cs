@@ -8,6 +8,7 @@ using SelneTro.ElementsManager.ITF;
 using SelneTro.GAService.ITF;
 using SelneTro.GAService.Models.App;
 using SelneTro.Infrastructure.Interfaces;
+using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.Model.CheckOnline;
 using SelneTro.Permission;

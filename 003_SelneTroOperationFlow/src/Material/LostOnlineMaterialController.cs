@@ -2,6 +2,7 @@ using SelneTro.Common.Utls;
 using SelneTro.Common.WebService;
 using SelneTro.DependencyInjection;
 using SelneTro.ElementsManager.ITF;
+using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.Model;

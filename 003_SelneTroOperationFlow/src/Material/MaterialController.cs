@@ -7,6 +7,7 @@ using SelneTro.ElementsManager.JsonModel;
 using SelneTro.GAService.ITF;
 using SelneTro.GAService.Models.Export;
 using SelneTro.GAService.Models.Material;
+using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.CustomerListBoxModel;

@@ -1,3 +1,4 @@
+using SelneTro.LogFactory;
 using SelneTro.Controls;
 using SelneTro.DependencyInjection;
 using System;

@@ -1,3 +1,4 @@
+using SelneTro.LogFactory;
 using SelneTro.Common.Utls;
 using SelneTro.Controls;
 using SelneTro.DependencyInjection;

@@ -1,3 +1,4 @@
+using SelneTro.LogFactory;
 using SelneTro.Models.Base;
 using SelneTro.Models.CustomerListBoxModel;
 using SelneTro.MVVM;

@@ -1,6 +1,7 @@
 using SelneTro.BusinessControls.ClipContentViews.LayoutConverter;
 using SelneTro.Controls;
 using SelneTro.DependencyInjection;
+using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using System;
 using System.Collections.Generic;

@@ -3,6 +3,7 @@ using SelneTro.Controls;
 using SelneTro.DependencyInjection;
 using SelneTro.FFmpeg.Models;
 using SelneTro.HtmlService;
+using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EditDataModel;

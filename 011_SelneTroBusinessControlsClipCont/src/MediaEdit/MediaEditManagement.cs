@@ -1,6 +1,7 @@
 using SelneTro.BusinessControls.ClipContentViews.MediaEdit;
 using SelneTro.Common.Utls;
 using SelneTro.Controls;
+using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;

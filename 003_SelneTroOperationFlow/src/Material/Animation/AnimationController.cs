@@ -1,3 +1,4 @@
+using SelneTro.LogFactory;
 using SelneTro.Models;
 using SelneTro.Models.Model.ResourceUpdateModels;
 using SelneTro.Models.OperationFlow;

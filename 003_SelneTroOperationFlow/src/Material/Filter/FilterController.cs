@@ -1,3 +1,4 @@
+using SelneTro.LogFactory;
 using SelneTro.Models;
 using SelneTro.Models.OperationFlow;
 using System;

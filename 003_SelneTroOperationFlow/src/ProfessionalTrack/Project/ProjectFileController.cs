@@ -13,6 +13,7 @@ using SelneTro.Communication.ITF;
 using SelneTro.GAService.ITF;
 using SelneTro.GAService.Models.Project;
 using SelneTro.Infrastructure.Interfaces;
+using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;

@@ -1,6 +1,7 @@
 using SelneTro.Bridge.Common;
 using SelneTro.Controls;
 using SelneTro.DependencyInjection;
+using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.RatioService;

@@ -4,6 +4,7 @@ using SelneTro.Common.Global;
 using SelneTro.Common.Utls;
 using SelneTro.Controls;
 using SelneTro.FFmpeg.Models;
+using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;

@@ -5,6 +5,7 @@ using System.Linq;
 using SelneTro.Communication;
 using SelneTro.Common.Utls;
 using SelneTro.Controls;
+using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.Ext;

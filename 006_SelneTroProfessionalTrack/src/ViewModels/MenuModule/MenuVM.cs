@@ -7,6 +7,7 @@ using SelneTro.Config.ITF;
 using SelneTro.GAService.Models;
 using SelneTro.GAService.Models.Help;
 using SelneTro.Infrastructure.Interfaces;
+using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.Base;

@@ -1,3 +1,4 @@
+using SelneTro.LogFactory;
 using SelneTro.Communication;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
