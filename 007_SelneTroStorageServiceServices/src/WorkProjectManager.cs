@@ -1,3 +1,5 @@
+using ITF = SelneTro.LogFactory.ITF;
+using SelneTro.Models;
 using SelneTro.DependencyInjection;
 using SelneTro.LogFactory;
 using SelneTro.Models.Model.ProjectManagementModel;

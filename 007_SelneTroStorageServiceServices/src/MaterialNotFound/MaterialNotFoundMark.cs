@@ -15,7 +15,7 @@ namespace SelneTro.StorageService.Services.MaterialNotFound
 
         public MaterialNotFoundMark()
         {
-            _logger= DependencyInjection.GetService<ILog>(Application.Current);
+            _logger= DependencyInjection.ApplicationServiceExtensions.GetService<ILog>(Application.Current);
         }
 
         public List< MaterialModel> Mark(ProjectManagementModel projectModel)

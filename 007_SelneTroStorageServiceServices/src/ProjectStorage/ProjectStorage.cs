@@ -4,20 +4,16 @@ using System.Diagnostics;
 using System.IO;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.Model.ProjectManagementModel;
-using SelneTro.Models.Command.AddBackground;
 using System.Windows.Documents;
 using SelneTro.Common.Utls;
 using DependencyInjection = SelneTro.DependencyInjection.ApplicationServiceExtensions;
 using System.Windows;
 using SelneTro.StorageService.Services.ResourceRepair;
-using SelneTro.Models.Model.DrawingCanvas;
 using SelneTro.Common.Base;
 using SelneTro.LogFactory;
 using SelneTro.Common.Factory;
-using SelneTro.Common.Interfaces;
 using SelneTro.Common.Model;
 using SelneTro.Communication.ITF;
-using SelneTro.Communication.ITF.CommandService;
 using SelneTro.Models.Model.RatioModel;
 using SelneTro.Models;
 
@@ -33,7 +29,7 @@ namespace SelneTro.StorageService.Services.ProjectStorage
 
         public ProjectStorage()
         {
-            _logger = DependencyInjection.GetService<ILog>(Application.Current);
+            _logger = DependencyInjection.ApplicationServiceExtensions.GetService<ILog>(Application.Current);
             _projectPersist = new ProjectPersist();
             _repairProjectResource = new ProjectResourceRepair();
             _projectVersionManage = new ProjectVersionManage();

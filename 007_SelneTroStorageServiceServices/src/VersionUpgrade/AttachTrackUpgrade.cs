@@ -1,3 +1,4 @@
+using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EnumType;

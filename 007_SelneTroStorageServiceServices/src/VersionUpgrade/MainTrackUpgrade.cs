@@ -1,3 +1,4 @@
+using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.Common.Utls;
 using SelneTro.DependencyInjection;
 using SelneTro.Infrastructure.Helpers;

@@ -1,3 +1,5 @@
+using SelneTro.Models.Model.ProjectManagementModel.ProfessionalTrack;
+using SelneTro.Models;
 using SelneTro.Models.Model.ProjectManagementModel;
 using System;
 

@@ -1,3 +1,5 @@
+using SelneTro.Models.Model.ProfessionalTrack.Enum;
+using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.ProjectManagementModel;

@@ -1,5 +1,4 @@
 using SelneTro.Models;
-using SelneTro.Models.Model.DrawingCanvas;
 
 namespace SelneTro.StorageService.Services.MaterialNotFound.ImportResource
 {

@@ -1,4 +1,3 @@
-using SelneTro.Bll.Services;
 using SelneTro.Common.Utls;
 using SelneTro.Infrastructure.Interfaces;
 using SelneTro.LogFactory;

@@ -1,6 +1,4 @@
-using SelneTro.Models.DataModels.Main;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Model.CreationEntity;
 using SelneTro.Models.Model.KeyFrameModel;
 using SelneTro.Models.Model.ProjectManagementModel.ProfessionalTrack;
 using SelneTro.Models.Model.PropertyEditModel;

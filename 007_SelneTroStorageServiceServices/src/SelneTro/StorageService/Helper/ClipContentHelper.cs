@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using SelneTro.Common.Helper;
 using SelneTro.Common.Utls;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;

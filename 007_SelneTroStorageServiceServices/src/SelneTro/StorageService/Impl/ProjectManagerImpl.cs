@@ -1,3 +1,4 @@
+using SelneTro.LogFactory;
 using SelneTro.Common.Base;
 using SelneTro.Infrastructure.Interfaces;
 using SelneTro.LogFactory.ITF;
@@ -25,7 +26,7 @@ namespace SelneTro.StorageService.Impl
     {
         private static object _lockObject = new object();
 
-        private ILog _logger => DependencyInjection.GetService<ILog>(Application.Current);
+        private ILog _logger => DependencyInjection.ApplicationServiceExtensions.GetService<ILog>(Application.Current);
         private RecentProjectManager _recentProjectManager;
         private readonly WorkProjectManager _workProjectManager;
         private readonly ProjectStorage _projectStorage;

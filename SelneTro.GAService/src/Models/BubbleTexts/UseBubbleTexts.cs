@@ -1,0 +1,10 @@
+namespace SelneTro.GAService.Models.BubbleTexts
+{
+    /// <summary>Analytics event UseBubbleTexts.</summary>
+    public class UseBubbleTexts
+    {
+        public UseBubbleTexts(string title) { Title = title; }
+
+        public string Title { get; }
+    }
+}

@@ -1,0 +1,5 @@
+namespace SelneTro.GAService.Models.Register
+{
+    /// <summary>Analytics event RegisterMenuHelpLicense.</summary>
+    public class RegisterMenuHelpLicense { }
+}

@@ -1,0 +1,60 @@
+using SelneTro.Config.theme;
+using System;
+using System.IO;
+
+namespace SelneTro.GuideService.Interfaces
+{
+    /// <summary>
+    /// Runs the guide's steps and remembers in the user config that it has been shown.
+    /// </summary>
+    public class GuideServiceStartup : IGuideService
+    {
+        #region fields
+        private const string ShownKey = "UserGuideShown";
+        /// <summary>Import, material, filter, play and export steps.</summary>
+        private const int StepCount = 5;
+        private readonly UserConfig _userConfig = new UserConfig();
+        /// <summary>Current step (1-based); 0 when the guide is not showing.</summary>
+        private int _step;
+        #endregion
+
+        public bool IsShowGuide()
+        {
+            return _step > 0;
+        }
+
+        public bool CheckIsGuide()
+        {
+            return !_userConfig.Get<bool>(ShownKey);
+        }
+
+        public void Start()
+        {
+            _step = 1;
+        }
+
+        public void Next()
+        {
+            if (_step == 0)
+            {
+                return;
+            }
+            if (++_step > StepCount)
+            {
+                Close();
+            }
+        }
+
+        public void Close()
+        {
+            _step = 0;
+            _userConfig.Set(ShownKey, true);
+        }
+
+        public object GetCache(string key)
+        {
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Images", "Guide", key + ".png");
+            return File.Exists(path) ? path : null;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace SelneTro.GuideService.Interfaces
+{
+    /// <summary>
+    /// The first-use guide: a few steps that point at the main buttons, shown once per user.
+    /// </summary>
+    public interface IGuideService
+    {
+        /// <summary>True while the guide is on screen.</summary>
+        bool IsShowGuide();
+
+        /// <summary>True when the user has not seen the guide yet.</summary>
+        bool CheckIsGuide();
+
+        void Start();
+
+        /// <summary>Goes to the next step; after the last one the guide ends.</summary>
+        void Next();
+
+        /// <summary>Ends the guide; it is not shown again.</summary>
+        void Close();
+
+        /// <summary>Cached guide resource (image path) by key, or null.</summary>
+        object GetCache(string key);
+    }
+}

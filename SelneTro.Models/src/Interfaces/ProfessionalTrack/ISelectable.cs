@@ -1,0 +1,10 @@
+namespace SelneTro.Models.Interfaces.ProfessionalTrack
+{
+    /// <summary>
+    /// A selectable item of the professional timeline.
+    /// </summary>
+    public interface ISelectable
+    {
+        bool IsSelected { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace SelneTro.Models.JsonModels
+{
+    /// <summary>
+    /// Range of the brightness/saturation/contrast sliders.
+    /// </summary>
+    public static class BscUtil
+    {
+        public static int BscMax { get; set; }
+        public static int BscMin { get; set; }
+    }
+}

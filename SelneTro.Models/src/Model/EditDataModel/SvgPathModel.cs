@@ -1,0 +1,10 @@
+namespace SelneTro.Models.Model.EditDataModel
+{
+    /// <summary>
+    /// A path element (path data).
+    /// </summary>
+    public class SvgPathModel : SvgItemBase
+    {
+        public string Data { get; set; }
+    }
+}

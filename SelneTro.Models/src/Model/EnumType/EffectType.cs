@@ -1,0 +1,10 @@
+namespace SelneTro.Models.Model.EnumType
+{
+    /// <summary>
+    /// Kinds of effect material.
+    /// </summary>
+    public enum EffectType
+    {
+        Image,
+    }
+}

@@ -1,0 +1,12 @@
+namespace SelneTro.Models.Model.EnumType
+{
+    /// <summary>
+    /// Help videos.
+    /// </summary>
+    public enum HelpVideoEnum
+    {
+        Speed,
+        SpeedPreview,
+        SpeedCurveVideo,
+    }
+}

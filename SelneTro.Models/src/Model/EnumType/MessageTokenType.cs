@@ -1,0 +1,85 @@
+namespace SelneTro.Models.Model.EnumType
+{
+    /// <summary>
+    /// Messenger tokens of the application.
+    /// </summary>
+    public static class MessageTokenType
+    {
+        public const string ProjectWindowToMainWindowOpenProject = "ProjectWindowToMainWindowOpenProject";
+        public const string HelpVideo = "HelpVideo";
+        public const string ShowHelpVideoToken = "ShowHelpVideoToken";
+        public const string AfterImportFiles = "AfterImportFiles";
+        public const string IngestMaterialSharedItemFinish = "IngestMaterialSharedItemFinish";
+        public const string MaterialDragTrack = "MaterialDragTrack";
+        public const string PlayMainShadow = "PlayMainShadow";
+        public const string PrepareElementAdd = "PrepareElementAdd";
+        public const string PrepareMediaAdd = "PrepareMediaAdd";
+        public const string PrepareTextAdd = "PrepareTextAdd";
+        public const string ProjectSave = "ProjectSave";
+        public const string RefreshMaterialDownloadState = "RefreshMaterialDownloadState";
+        public const string AddToTimeline = "AddToTimeline";
+        public const string AfterChangeAspectRatio = "AfterChangeAspectRatio";
+        public const string ApplyEffectToCurrentSource = "ApplyEffectToCurrentSource";
+        public const string ApplyFilterToAllSource = "ApplyFilterToAllSource";
+        public const string ApplyFilterToCurrentSource = "ApplyFilterToCurrentSource";
+        public const string ApplyFilterToSelectedSource = "ApplyFilterToSelectedSource";
+        public const string ApplyMotionToCurrentSource = "ApplyMotionToCurrentSource";
+        public const string ApplyTransitionToAllSource = "ApplyTransitionToAllSource";
+        public const string ApplyTransitionToCurrentSource = "ApplyTransitionToCurrentSource";
+        public const string ApplyTransitionToSelectedSource = "ApplyTransitionToSelectedSource";
+        public const string AutoUpdatePjtSave = "AutoUpdatePjtSave";
+        public const string CloseSelnetro = "CloseSelnetro";
+        public const string CommondCmdSaveProject = "CommondCmdSaveProject";
+        public const string CreateNewProject = "CreateNewProject";
+        public const string DrageStop = "DrageStop";
+        public const string Edit_ChangeSelectionByPlay = "Edit_ChangeSelectionByPlay";
+        public const string FileExit = "FileExit";
+        public const string FilterApplySelected = "FilterApplySelected";
+        public const string FilterApplyToAll = "FilterApplyToAll";
+        public const string HelpPreview = "HelpPreview";
+        public const string ImportFromPC = "ImportFromPC";
+        public const string ImportFromPCFram = "ImportFromPCFram";
+        public const string LimitFeatureUpgradeView = "LimitFeatureUpgradeView";
+        public const string MainWindowClosing = "MainWindowClosing";
+        public const string MaterialPreview = "MaterialPreview";
+        public const string NewProject = "NewProject";
+        public const string OnCheckingOnlineRendered = "OnCheckingOnlineRendered";
+        public const string OpenProjectMVVM = "OpenProjectMVVM";
+        public const string OpenWalkthroghImportFormPC = "OpenWalkthroghImportFormPC";
+        public const string PlayerEndResize = "PlayerEndResize";
+        public const string PlayWindowSelectKey = "PlayWindowSelectKey";
+        public const string PrepareEffectAdd = "PrepareEffectAdd";
+        public const string PrepareFilterAdd = "PrepareFilterAdd";
+        public const string PrepareMotionAdd = "PrepareMotionAdd";
+        public const string PrepareTransitionAdd = "PrepareTransitionAdd";
+        public const string PreviewHelp = "PreviewHelp";
+        public const string PreviewMaterial = "PreviewMaterial";
+        public const string PreviewPlayerTotalTime = "PreviewPlayerTotalTime";
+        public const string ProjectInfoKeyUp = "ProjectInfoKeyUp";
+        public const string ProjectLoad = "ProjectLoad";
+        public const string ProjectSaveAs = "ProjectSaveAs";
+        public const string ProjectWindowToMainWindownNewProject = "ProjectWindowToMainWindownNewProject";
+        public const string ProjectWindowToMainWindowOpenProjectFile = "ProjectWindowToMainWindowOpenProjectFile";
+        public const string ProjectWindowToProjectItems = "ProjectWindowToProjectItems";
+        public const string RegisterStateChanged = "RegisterStateChanged";
+        public const string RemoveProjectDelegate = "RemoveProjectDelegate";
+        public const string RequestCanelModalWindow = "RequestCanelModalWindow";
+        public const string RequestPerformSearchInProjectWindow = "RequestPerformSearchInProjectWindow";
+        public const string ResizeEnd = "ResizeEnd";
+        public const string ShowLicenseWindow = "ShowLicenseWindow";
+        public const string SkinChange = "SkinChange";
+        public const string TakeCrop = "TakeCrop";
+        public const string TransitionApplySelected = "TransitionApplySelected";
+        public const string TransitionApplyToAll = "TransitionApplyToAll";
+        public const string UpdateProperty = "UpdateProperty";
+        public const string UpdateRegisterInfo = "UpdateRegisterInfo";
+        public const string Application_Closing_Token = "Application_Closing_Token";
+        public const string IngestTimelineClipFinish = "IngestTimelineClipFinish";
+        public const string OnResizeEnd = "OnResizeEnd";
+        public const string RefreshLib = "RefreshLib";
+        public const string SaveMediaData_Token = "SaveMediaData_Token";
+        public const string SaveTextEdit = "SaveTextEdit";
+        public const string Send_KeyDown_Event = "Send_KeyDown_Event";
+        public const string Shell_CloseCommand = "Shell_CloseCommand";
+    }
+}

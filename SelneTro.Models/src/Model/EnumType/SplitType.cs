@@ -1,0 +1,10 @@
+namespace SelneTro.Models.Model.EnumType
+{
+    /// <summary>
+    /// Ways of splitting a clip.
+    /// </summary>
+    public enum SplitType
+    {
+        InOut,
+    }
+}

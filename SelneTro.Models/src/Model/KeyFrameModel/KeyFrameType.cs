@@ -1,0 +1,13 @@
+namespace SelneTro.Models.Model.KeyFrameModel
+{
+    /// <summary>
+    /// Kinds of key frame.
+    /// </summary>
+    public enum KeyFrameType
+    {
+        Sticker,
+        In,
+        BaseKeyFrame,
+        Normal,
+    }
+}

@@ -1,0 +1,23 @@
+using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;
+
+namespace SelneTro.Models.Model.ProfessionalTrack.Enum
+{
+    /// <summary>
+    /// Kinds of track (names as the parts use them).
+    /// </summary>
+    public enum TrackType
+    {
+        Audio,
+        Video,
+        Material,
+        Main,
+        Professional,
+        Auidio,
+        AudioTrack,
+        Helper,
+        None,
+        Unknown,
+        Custom,
+        SUBTITLE,
+    }
+}

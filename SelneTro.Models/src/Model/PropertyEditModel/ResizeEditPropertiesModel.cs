@@ -1,0 +1,17 @@
+namespace SelneTro.Models.Model.PropertyEditModel
+{
+    /// <summary>
+    /// Placement of an element: scale, position, rotation, flips and opacity.
+    /// </summary>
+    public class ResizeEditPropertiesModel : AbstractPropertiesModel
+    {
+        public double Scale_X { get; set; }
+        public double Scale_Y { get; set; }
+        public double Transform_X { get; set; }
+        public double Transform_Y { get; set; }
+        public double Rotate { get; set; }
+        public bool Flip_H { get; set; }
+        public bool Flip_V { get; set; }
+        public double Alpha { get; set; }
+    }
+}

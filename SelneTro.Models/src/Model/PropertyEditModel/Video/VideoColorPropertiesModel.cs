@@ -1,0 +1,33 @@
+using SelneTro.Models.JsonModels;
+
+namespace SelneTro.Models.Model.PropertyEditModel.Video
+{
+    /// <summary>
+    /// Colour properties of a video clip: brightness, contrast, saturation and LUT.
+    /// </summary>
+    public class VideoColorPropertiesModel : AbstractPropertiesModel
+    {
+        public float Brightness { get; set; }
+        public float Contrast { get; set; }
+        public float Saturation { get; set; }
+        public LabelledValue<string> LutItem { get; set; }
+        public bool IsApplyAll { get; set; }
+
+        /// <summary>
+        /// A snapshot of the clip's current colour properties.
+        /// </summary>
+        public static VideoColorPropertiesModel CreateVideoColorPropertiesModel(AddClipContent clipContent, bool isApplyAll = false)
+        {
+            var attribute = clipContent.AttributeInfo;
+            return new VideoColorPropertiesModel
+            {
+                Id = clipContent.ID,
+                Brightness = attribute?.Brightness ?? 0,
+                Contrast = attribute?.Contrast ?? 0,
+                Saturation = attribute?.Saturation ?? 0,
+                LutItem = new LabelledValue<string>(attribute?.LUT3D, attribute?.GetLUTByName()),
+                IsApplyAll = isApplyAll
+            };
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using SelneTro.Models.JsonModels;
+
+namespace SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste
+{
+    /// <summary>
+    /// A copied main-track media clip.
+    /// </summary>
+    public class CopyPasteMedia : CopyPasteContent
+    {
+        public static CopyPasteMedia ConvertFrom(AddClipContent content)
+        {
+            return ConvertFrom<CopyPasteMedia>(content);
+        }
+
+        public static AddClipContent ConvertTo(CopyPasteMedia copy)
+        {
+            return Paste<AddClipContent>(copy);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using SelneTro.Models.JsonModels;
+
+namespace SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste
+{
+    /// <summary>
+    /// A copied video clip.
+    /// </summary>
+    public class CopyPasteVideo : CopyPasteContent
+    {
+        public static CopyPasteVideo ConvertFrom(AddClipContent content)
+        {
+            return ConvertFrom<CopyPasteVideo>(content);
+        }
+
+        public static AddClipContent ConvertTo(CopyPasteVideo copy)
+        {
+            return Paste<AddClipContent>(copy);
+        }
+    }
+}

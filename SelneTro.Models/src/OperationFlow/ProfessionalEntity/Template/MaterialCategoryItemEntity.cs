@@ -1,0 +1,17 @@
+using SelneTro.Models;
+using System;
+using System.Collections.Generic;
+using SelneTro.Models.OperationFlow;
+
+namespace SelneTro.Models.OperationFlow.ProfessionalEntity.Template
+{
+    /// <summary>
+    /// Materials of a category.
+    /// </summary>
+    public class MaterialCategoryItemEntity
+    {
+        public MaterialCategoryType Type { get; set; }
+        public string CategoryName { get; set; }
+        public List<MaterialModel> Materials { get; } = new List<MaterialModel>();
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using SelneTro.Models.OperationFlow;
+
+namespace SelneTro.Models.OperationFlow.ProfessionalEntity.Template
+{
+    /// <summary>
+    /// Categories of a material kind.
+    /// </summary>
+    public class MaterialRootEntity
+    {
+        public List<MaterialCategoryEntity> Categories { get; set; }
+        public MaterialCategoryType Type { get; set; }
+    }
+}

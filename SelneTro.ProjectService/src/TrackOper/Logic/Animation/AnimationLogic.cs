@@ -1,0 +1,23 @@
+using SelneTro.Communication;
+using SelneTro.Models.JsonModels;
+using SelneTro.Models.Model.PropertyEditModel;
+using SelneTro.ProjectService.ProfessionalTrack.Logic;
+
+namespace SelneTro.ProjectService.TrackOper.Logic.Animation
+{
+    /// <summary>
+    /// Simple-track animation (sticker) clips.
+    /// </summary>
+    public class AnimationLogic : LegacyAttachLogicBase
+    {
+        /// <summary>
+        /// Position/scale of the clip on the canvas.
+        /// </summary>
+        public CommandModel EditProperty(AddClipContent clip, ResizeEditPropertiesModel src, ResizeEditPropertiesModel dest)
+        {
+            var filter = ClipFilters.GetOrAdd(clip, ClipFilters.Transform);
+            ClipFilters.SetProperties(filter, dest);
+            return Cmd(EngineAction.UpdateFilter, filter);
+        }
+    }
+}
