@@ -25,7 +25,7 @@ namespace SelneTro.Bridge
         #region Constructor
         private Entry()
         {
-            ApiRouter.Register(_routes);
+            new ApiRouter().Register(_routes);
         }
         #endregion
 

@@ -77,11 +77,11 @@ namespace SelneTro.Communication
     {
         /// <summary>
         /// Appends the actions of <paramref name="other"/>; skipped when it is null or
-        /// <paramref name="sendToCpp"/> is not true.
+        /// <paramref name="isContains"/> is not true.
         /// </summary>
-        public static void Combine(this CommandModel command, CommandModel other, bool? sendToCpp = true)
+        public static void Combine(this CommandModel command, CommandModel other, bool? isContains = true)
         {
-            if (command == null || other == null || sendToCpp != true || ReferenceEquals(command, other))
+            if (command == null || other == null || isContains != true || ReferenceEquals(command, other))
             {
                 return;
             }

@@ -14,6 +14,8 @@ namespace SelneTro.Models
         public ProjectManagementModel(AspectRatioModel aspectRatio)
         {
             AspectRatio = aspectRatio;
+            Id = Guid.NewGuid().ToString();
+            CreationTime = DateTime.Now;
         }
 
         public string Id { get; set; }

@@ -1,5 +1,3 @@
-using Features.Update.ITF;
-using SelneTro.Bll.Interfaces;
 using SelneTro.Common;
 using SelneTro.Communication;
 using SelneTro.Communication.ITF;
@@ -10,9 +8,7 @@ using SelneTro.GAService.Models.App;
 using SelneTro.Infrastructure.Interfaces;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
-using SelneTro.Models.Model.CheckOnline;
 using SelneTro.Permission;
-using SelneTro.ProjectService.Interface;
 using System;
 using System.Diagnostics;
 using System.Threading.Tasks;

@@ -1,14 +1,12 @@
 using SelneTro.AdvertService;
 using SelneTro.AutoTaskService;
 using SelneTro.AutoTaskService.Interfaces;
-using SelneTro.Bll.Interfaces;
 using SelneTro.Bll.Services;
 using SelneTro.Bll.UndoRedo;
 using SelneTro.Communication;
 using SelneTro.Communication.Impl;
 using SelneTro.Communication.ITF;
 using SelneTro.Config;
-using SelneTro.Config.Impl;
 using SelneTro.Config.ITF;
 using SelneTro.Config.theme;
 using SelneTro.Infrastructure.Interfaces;

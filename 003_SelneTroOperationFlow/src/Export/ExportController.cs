@@ -1,7 +1,6 @@
 using SelneTro.Communication;
 using SelneTro.ExportService;
 using SelneTro.Models;
-using SelneTro.Models.Model.Export;
 using SelneTro.Models.Model.RatioModel;
 using System;
 using System.Collections.Generic;

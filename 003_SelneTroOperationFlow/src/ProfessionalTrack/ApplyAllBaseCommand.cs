@@ -2,7 +2,6 @@ using SelneTro.Communication;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Attribute;
 using System;
 using System.Collections.Generic;
 using System.Linq;

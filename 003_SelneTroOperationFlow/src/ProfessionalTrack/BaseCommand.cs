@@ -10,6 +10,7 @@ using SelneTro.Models.Model.ProjectManagementModel;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
+using SelneTro.Models;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -183,7 +184,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack
         /// <summary>
         /// 切换封面和文本编辑区
         /// </summary>
-        protected async Task SwitchPlayEditView(bool showPlayEdit)
+        protected async Task SwitchPlayEditView(bool showPlayEdit = false)
         {
             await this.AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity() { EventType = ProfessionalTrackEventType.SwitchPlayAndEditView, EventData = showPlayEdit });
         }

@@ -1,4 +1,3 @@
-using SelneTro.Common.Constants;
 using SelneTro.Communication;
 using SelneTro.DependencyInjection;
 using SelneTro.LogFactory;

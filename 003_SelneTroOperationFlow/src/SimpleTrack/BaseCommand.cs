@@ -6,6 +6,7 @@ using SelneTro.Infrastructure.Interfaces;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.Model.ProjectManagementModel;
 using System.Windows;
+using SelneTro.Models;
 
 namespace SelneTro.OperationFlow.SimpleTrack
 {

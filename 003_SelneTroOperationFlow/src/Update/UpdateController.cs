@@ -105,7 +105,7 @@ namespace SelneTro.OperationFlow.Update
                 UpdateDescription = _UpdateLogic.UpdateDescription,
                 FullyDownLoadPath = _UpdateLogic.FullyDownLoadPath,
                 IsDownLoading = _UpdateLogic.IsDownLoading,
-                UpdateInfo = _UpdateLogic.UpdateInfo,
+                UpdateInfo = _UpdateLogic.UpdateInfo == null ? null : new UpdateInfo { LatestVersion = _UpdateLogic.UpdateInfo.LatestVersion },
                 UpgradeInfos = _UpdateLogic.UpgradeInfos
             };
         }

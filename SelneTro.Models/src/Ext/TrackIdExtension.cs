@@ -8,7 +8,7 @@ namespace SelneTro.Models.Ext
         private const string TrackPrefix = "Track";
 
         /// <summary>
-        /// Level of a track id ("Track3" is 3); 0 when the id carries no number.
+        /// Zero-based index of a track id ("Track1", the main track, is 0); 0 when the id carries no number.
         /// </summary>
         public static int GetTrackID(this string trackId)
         {
@@ -17,7 +17,7 @@ namespace SelneTro.Models.Ext
                 return 0;
             }
             var number = trackId.StartsWith(TrackPrefix) ? trackId.Substring(TrackPrefix.Length) : trackId;
-            return int.TryParse(number, out int level) ? level : 0;
+            return int.TryParse(number, out int level) ? level - 1 : 0;
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SelneTro.Models.Model.EnumType;
-using SelneTro.Models.Model.ProfessionalTrack.Enum;
 
 namespace SelneTro.Models.JsonModels
 {

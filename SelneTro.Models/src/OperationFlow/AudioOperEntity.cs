@@ -1,4 +1,3 @@
-using System;
 using SelneTro.Models.JsonModels;
 
 namespace SelneTro.Models.OperationFlow
@@ -9,7 +8,7 @@ namespace SelneTro.Models.OperationFlow
     public class AudioOperEntity
     {
         public AudioOperAction Action { get; set; }
-        public AudioClipContent ClipContent { get; set; }
+        public dynamic ClipContent { get; set; }
         public int Change { get; set; }
         public int BeginTime { get; set; }
         public int EndTime { get; set; }

@@ -1,6 +1,5 @@
 using SelneTro.Models.Model.RatioModel;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Model.ProjectManagementModel.ProfessionalTrack;
 
 namespace SelneTro.Models.OperationFlow
 {

@@ -13,10 +13,7 @@ namespace SelneTro.Models.OperationFlow
         public string UpdateVersionDisPlayStr { get; set; }
         public string UpdateDescription { get; set; }
         public List<string> UpgradeInfos { get; set; }
-        /// <summary>
-        /// The update server's version answer (UpdateService.ITF.UpdateInfo; LatestVersion ...).
-        /// </summary>
-        public dynamic UpdateInfo { get; set; }
+        public UpdateInfo UpdateInfo { get; set; }
         public Version CurrentVersion { get; set; }
         public bool IsDownLoading { get; set; }
     }

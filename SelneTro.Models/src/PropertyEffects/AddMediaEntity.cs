@@ -1,5 +1,3 @@
-using System;
-using SelneTro.Models;
 using System.Collections.Generic;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.KeyFrameModel;

@@ -1,12 +1,10 @@
 using SelneTro.Bll;
-using SelneTro.Common.Rule;
 using SelneTro.Common.Utls;
 using SelneTro.DependencyInjection;
 using SelneTro.ElementsManager.ITF;
 using SelneTro.Models;
 using SelneTro.Models.Model.ResourceUpdateModels;
 using SelneTro.Models.OperationFlow;
-using SelneTro.ProjectService.ITF;
 using SelneTro.Translation;
 using System;
 using System.Collections.Generic;
@@ -58,7 +56,7 @@ namespace SelneTro.OperationFlow.Material.Media
             _lstQueryBaseMaterial = new List<MaterialModel>();
             _lstImportMaterial = new List<MaterialModel>();
             _lstProjectImport = new List<MaterialModel>();
-            _mediaService = GetService<IMediaService>(Application.Current);
+            _mediaService = ApplicationServiceExtensions.GetService<IMediaService>(Application.Current);
             _materialEvent = materialEvent;
 
             ResourceType = ResourceTypes.Media;

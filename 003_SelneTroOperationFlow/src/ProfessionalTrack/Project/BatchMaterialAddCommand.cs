@@ -20,6 +20,7 @@ using System.Threading.Tasks;
 using SelneTro.Models;
 using SelneTro.DependencyInjection;
 using SelneTro.Models.Model;
+using EnumType = SelneTro.Models.Model.EnumType;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project
 {

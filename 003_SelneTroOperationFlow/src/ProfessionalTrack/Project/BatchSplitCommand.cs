@@ -18,6 +18,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
+using EnumType = SelneTro.Models.Model.EnumType;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project
 {

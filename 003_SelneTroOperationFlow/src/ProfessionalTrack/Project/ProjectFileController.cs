@@ -8,7 +8,6 @@ using SelneTro.Common.Utls;
 using SelneTro.DependencyInjection;
 using SelneTro.ElementsManager.ITF;
 using SelneTro.Communication;
-using SelneTro.Communication.EntityModel.Playback;
 using SelneTro.Communication.ITF;
 using SelneTro.GAService.ITF;
 using SelneTro.GAService.Models.Project;

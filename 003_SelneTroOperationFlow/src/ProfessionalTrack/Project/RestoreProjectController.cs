@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using System.Threading;
+using SelneTro.Models;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project
 {

@@ -18,7 +18,6 @@ using SelneTro.OperationFlow.ProfessionalTrack.Project.Text;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Transition;
 using SelneTro.ProjectService;
 using SelneTro.ProjectService.Helper;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Attach;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Audio;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Text;

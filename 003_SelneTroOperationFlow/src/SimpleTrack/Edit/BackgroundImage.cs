@@ -7,7 +7,6 @@ using System.Linq;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.JsonModels;
-using SelneTro.RatioService.ImageFilter;
 
 namespace SelneTro.OperationFlow.SimpleTrack.Edit
 {

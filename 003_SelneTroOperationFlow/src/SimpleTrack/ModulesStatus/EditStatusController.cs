@@ -25,7 +25,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.ModulesStatus
             {
                 SelectedContent = timeLineItems,
                 SelectionElementList = selectionElementList,
-                Status = ModulesStatus.EDIT
+                Status = Models.Model.EnumType.ModulesStatus.EDIT
             };
 
             _modulesStatusEvent?.Invoke(modulesStatusEntity);
@@ -39,7 +39,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.ModulesStatus
         {
             ModulesStatusEntity modulesStatusEntity = new ModulesStatusEntity()
             {
-                Status = ModulesStatus.EDIT
+                Status = Models.Model.EnumType.ModulesStatus.EDIT
             };
 
             _modulesStatusEvent?.Invoke(modulesStatusEntity);

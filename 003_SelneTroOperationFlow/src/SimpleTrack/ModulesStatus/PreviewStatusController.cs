@@ -25,7 +25,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.ModulesStatus
 
             var modulesStatusEntity = new ModulesStatusEntity()
             {
-                Status = ModulesStatus.PLAY
+                Status = Models.Model.EnumType.ModulesStatus.PLAY
             };
             _modulesStatusEvent?.Invoke(modulesStatusEntity);
         }
@@ -34,7 +34,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.ModulesStatus
         {
             ModulesStatusEntity modulesStatusEntity = new ModulesStatusEntity()
             {
-                Status = ModulesStatus.INIT
+                Status = Models.Model.EnumType.ModulesStatus.INIT
             };
 
             _modulesStatusEvent?.Invoke(modulesStatusEntity);

@@ -1,6 +1,4 @@
 using SelneTro.Bll.UndoRedo;
-using SelneTro.Bll.Utils;
-using SelneTro.Bll.Utils.ClearMemory;
 using SelneTro.Communication;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;

@@ -3,7 +3,6 @@ using SelneTro.GAService.Models.Material;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
-using SelneTro.Models.Project;
 using SelneTro.OperationFlow.SimpleTrack.Project.Animation;
 using SelneTro.OperationFlow.SimpleTrack.Project.Audio;
 using SelneTro.OperationFlow.SimpleTrack.Project.Media;

@@ -11,7 +11,6 @@ using SelneTro.Models;
 using SelneTro.Models.Model.ProjectManagementModel;
 using SelneTro.Models.Model.RatioModel;
 using SelneTro.Models.OperationFlow;
-using SelneTro.Models.Project;
 using SelneTro.ProjectService.TrackOper.Logic.Track;
 
 namespace SelneTro.OperationFlow.SimpleTrack.Project

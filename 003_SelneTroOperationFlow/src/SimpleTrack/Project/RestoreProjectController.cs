@@ -8,7 +8,6 @@ using SelneTro.OperationFlow.SimpleTrack.Project.PlaceholderMedia;
 using SelneTro.OperationFlow.SimpleTrack.Project.Text;
 using SelneTro.OperationFlow.SimpleTrack.Project.Track;
 using SelneTro.ProjectService.TrackOper.Logic.Track;
-using SelneTro.Translation.ResourceI18n;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -28,6 +27,7 @@ using SelneTro.Infrastructure.Helpers;
 using SelneTro.ProjectService.Helper;
 using Newtonsoft.Json;
 using SelneTro.LogFactory.ITF;
+using SelneTro.Models;
 
 namespace SelneTro.OperationFlow.SimpleTrack.Project
 {

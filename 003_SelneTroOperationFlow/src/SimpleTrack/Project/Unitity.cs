@@ -1,15 +1,10 @@
-using SelneTro.Common.Const;
-using SelneTro.Common.Helper;
 using SelneTro.DataCache;
 using SelneTro.DependencyInjection;
-using SelneTro.Infrastructure.Extensions;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.PropertyEditModel;
-using SelneTro.Models.Model.ResourceModel;
-using SelneTro.Models.Model.TimeLineModel;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.Helper;
 using SelneTro.ProjectService.TrackOper.Logic.Animation;

@@ -3,6 +3,9 @@ namespace SelneTro.GAService.Models.Material
     /// <summary>Analytics event BasicApplyToAllGaModel.</summary>
     public class BasicApplyToAllGaModel { }
 
+    /// <summary>Analytics event Effectapplytoall.</summary>
+    public class Effectapplytoall { }
+
     /// <summary>Analytics event MaterialFullTrimModel.</summary>
     public class MaterialFullTrimModel { }
 

@@ -6,6 +6,9 @@ namespace SelneTro.GAService.Models.Project
     /// <summary>Analytics event OpenprojectModel.</summary>
     public class OpenprojectModel { }
 
+    /// <summary>Analytics event SaveprojectModel.</summary>
+    public class SaveprojectModel { }
+
     /// <summary>Analytics event ProjectUseMediaModel.</summary>
     public class ProjectUseMediaModel
     {

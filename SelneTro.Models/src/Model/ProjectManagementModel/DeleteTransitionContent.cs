@@ -1,5 +1,3 @@
-using SelneTro.Models.Model.ProfessionalTrack.Enum;
-
 namespace SelneTro.Models.Model.ProjectManagementModel
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using System;
 using SelneTro.Models.OperationFlow;
 
 namespace SelneTro.Models.Model.PropertyEditModel

@@ -1,6 +1,3 @@
-using SelneTro.Models;
-using SelneTro.Models.Model;
-
 namespace SelneTro.Models.Model.PropertyEditModel
 {
     /// <summary>

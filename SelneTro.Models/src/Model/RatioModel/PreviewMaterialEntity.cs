@@ -1,5 +1,3 @@
-using SelneTro.Models;
-
 namespace SelneTro.Models.Model.RatioModel
 {
     /// <summary>

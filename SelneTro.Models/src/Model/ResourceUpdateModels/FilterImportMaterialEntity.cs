@@ -1,4 +1,3 @@
-using SelneTro.Models;
 using System.Collections.Generic;
 
 namespace SelneTro.Models.Model.ResourceUpdateModels

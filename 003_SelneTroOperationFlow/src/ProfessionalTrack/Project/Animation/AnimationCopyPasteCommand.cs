@@ -1,25 +1,18 @@
 using SelneTro.Communication;
 using SelneTro.Infrastructure.Helpers;
-using SelneTro.Models.EditPlatform;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;
 using SelneTro.Models.Ext;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.BottomData;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Effect;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Project;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Track;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Animation;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Speed;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.SpeedCurve;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.TransType;
-using SelneTro.OperationFlow.Common;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Animation
 {

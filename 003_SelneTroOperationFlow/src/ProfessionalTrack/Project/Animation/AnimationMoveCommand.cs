@@ -4,10 +4,8 @@ using SelneTro.Bll.UndoRedo;
 using SelneTro.Communication;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.Models;
-using SelneTro.Models.Enums;
 using SelneTro.Models.Ext;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Model.JsonModel;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Models.OperationFlow.ProfessionalEntity;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Track;
@@ -16,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using SelneTro.Permission;
-using SelneTro.ElementsManager.Interfaces;
 using SelneTro.DependencyInjection;
 using SelneTro.ProjectService;
 

@@ -1,6 +1,5 @@
 using SelneTro.Bll.UndoRedo;
 using SelneTro.Models;
-using SelneTro.Models.Enums;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.Models.OperationFlow;

@@ -1,5 +1,4 @@
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Animation;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Material;
 using SelneTro.Communication;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;

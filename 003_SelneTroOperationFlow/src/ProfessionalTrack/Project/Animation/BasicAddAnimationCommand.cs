@@ -1,10 +1,8 @@
 using SelneTro.Communication;
 using SelneTro.Models;
-using SelneTro.Models.EditPlatform;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Animation;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Project;
 using System;
 using System.Threading.Tasks;
 

@@ -2,7 +2,6 @@ using SelneTro.Communication;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Animation;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Project;
 using System;
 using System.Threading.Tasks;
 using SelneTro.Models.JsonModels;

@@ -1,19 +1,17 @@
 using SelneTro.Communication;
 using SelneTro.GAService.ITF;
-using SelneTro.GAService.Models.GaItemDefinition;
-using SelneTro.Infrastructure.Events;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.Models.OperationFlow;
-using SelneTro.ProjectXmlService.Models.Json;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using SelneTro.DependencyInjection;
+using SelneTro.Models;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Animation
 {

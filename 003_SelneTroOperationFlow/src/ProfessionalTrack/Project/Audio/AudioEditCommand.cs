@@ -3,7 +3,6 @@ using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.Models.OperationFlow;
-using SelneTro.OperationFlow.Utils;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -51,7 +50,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Audio
             _seekTime = _audioClipContent.BeginTime;
             if (!_firstExecute)
             {
-                PreviewSeek(_seekTime, useSelection: true);
+                PreviewSeek(_seekTime, true);
                 await SetSelection();
             }
             await UpdatePropertyEdit();

@@ -1,14 +1,11 @@
 using SelneTro.Communication;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.MaterialModel.ElementTrack;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Audio;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using SelneTro.Models;
-using SelneTro.Models.Model.UserControlModel.Track;
 using SelneTro.Infrastructure.Helpers;
-using SelneTro.OperationFlow.Utils;
 using System;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Audio

@@ -4,17 +4,14 @@ using System.Linq;
 using System.Threading.Tasks;
 using SelneTro.Communication;
 using SelneTro.GAService.Models.Material;
-using SelneTro.Infrastructure.GAService;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.Models;
 using SelneTro.Models.Ext;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model;
 using SelneTro.Models.OperationFlow;
-using SelneTro.Models.Service;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Track;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
-using SelneTro.ProjectService.Service;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Audio
 {

@@ -3,12 +3,10 @@ using System.IO;
 using System.Threading.Tasks;
 using SelneTro.Communication;
 using SelneTro.GAService.Models.Material;
-using SelneTro.Infrastructure.GAService;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.Helper;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Audio;
-using SelneTro.ProjectService.Service;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Audio
 {

@@ -5,9 +5,6 @@ using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Animation;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Audio;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Project;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Speed;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.SpeedCurve;
 using System;
 using System.Threading.Tasks;
 

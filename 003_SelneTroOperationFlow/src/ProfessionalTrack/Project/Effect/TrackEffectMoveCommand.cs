@@ -10,8 +10,6 @@ using SelneTro.ProjectService.Helper;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using SelneTro.OperationFlow.Utils;
-using SelneTro.Models.Config;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Effect;
 using SelneTro.Models.Model;
@@ -59,9 +57,9 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Effect
             // the selection follow GetCurrentClipContent rather than the original content.
             _seekTime = clipContent.BeginTime;
             NotifyText();
-            PreviewSeek(_seekTime, useSelection: true, limitAction: LimitUpgradeAction.OP_Move);
+            PreviewSeek(_seekTime, true, LimitUpgradeAction.OP_Move);
             await SetSelection(clipContent);
-            await UpdatePreviewEdit(_seekTime, clipContent.ID, useSelection: false);
+            await UpdatePreviewEdit(_seekTime, clipContent.ID, false);
             await UpdatePropertyEdit(clipContent);
         }
 

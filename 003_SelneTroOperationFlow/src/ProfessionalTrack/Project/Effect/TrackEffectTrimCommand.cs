@@ -41,12 +41,12 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Effect
             {
                 seekTime = _filterContent.EndTime;
             }
-            PreviewSeek(seekTime, useSelection: true, limitAction: LimitUpgradeAction.OP_Edit);
+            PreviewSeek(seekTime, true, LimitUpgradeAction.OP_Edit);
             // The editor view is left before the selection is set, which the following steps rely
             // on.
             await SwitchPlayEditView(false);
             await SetSelection();
-            await UpdatePreviewEdit(seekTime, _filterContent.ID, useSelection: false);
+            await UpdatePreviewEdit(seekTime, _filterContent.ID, false);
             List<PropertyEditEntity> entityList = new List<PropertyEditEntity>()
             {
                 new PropertyEditEntity(_filterContent)

@@ -1,10 +1,7 @@
 using SelneTro.Communication;
-using SelneTro.Logic;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Model.ModelBase;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Models.OperationFlow.ProfessionalEntity;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Clip;
 using System;
 using System.Linq;
 

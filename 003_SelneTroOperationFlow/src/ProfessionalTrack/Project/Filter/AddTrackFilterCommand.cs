@@ -8,7 +8,6 @@ using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Material;
 using SelneTro.Models.Ext;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter

@@ -4,7 +4,6 @@ using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Models.OperationFlow.ProfessionalEntity;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.Filter;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Material;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Material;
 using SelneTro.Models.Ext;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Filter;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using SelneTro.Communication;
-using SelneTro.Models.Enum;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.PropertyEditModel.Image;

@@ -1,4 +1,3 @@
-using SelneTro.Bll.Edit;
 using SelneTro.Communication;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.Models;

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using SelneTro.Communication;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.Models;
-using SelneTro.Models.Elements.Project.Text;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;

@@ -3,20 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SelneTro.Communication;
-using SelneTro.Communication.Effect;
-using SelneTro.Communication.Filter;
-using SelneTro.Communication.Media;
-using SelneTro.Communication.Motion;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Model.PropertyEditModel.Common;
 using SelneTro.Models.Model.PropertyEditModel.Image;
 using SelneTro.Models.OperationFlow;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Effect;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Filter;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Motion;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Project;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
 {

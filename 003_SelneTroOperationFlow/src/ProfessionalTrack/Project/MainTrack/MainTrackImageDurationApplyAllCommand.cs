@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SelneTro.Communication;
-using SelneTro.Communication.Common;
-using SelneTro.Communication.Media;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.PropertyEditModel.Image;
@@ -12,7 +10,6 @@ using SelneTro.Models.OperationFlow;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Common;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.ClipRelational;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Project;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack

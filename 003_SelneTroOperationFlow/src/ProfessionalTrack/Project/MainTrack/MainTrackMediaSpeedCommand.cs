@@ -7,7 +7,6 @@ using SelneTro.GAService.Models.Material;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.MediaData.API;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.Models.OperationFlow;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Common;

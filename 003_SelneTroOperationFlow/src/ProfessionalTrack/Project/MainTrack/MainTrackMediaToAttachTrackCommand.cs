@@ -8,7 +8,6 @@ using SelneTro.Communication;
 using SelneTro.Models.Ext;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.Models.OperationFlow;
-using SelneTro.Models.OperationFlow.ProfessionalEntity.Clip;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.TrackTransition;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Media;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Text;
@@ -17,6 +16,8 @@ using SelneTro.OperationFlow.ProfessionalTrack.Project.Transition;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Transition;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
+using SelneTro.Models;
+using SelneTro.OperationFlow.ProfessionalTrack.Project.Common;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
 {

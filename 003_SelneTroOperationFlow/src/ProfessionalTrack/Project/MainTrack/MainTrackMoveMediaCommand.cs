@@ -6,7 +6,6 @@ using SelneTro.OperationFlow.ProfessionalTrack.Project.Text;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Transition;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Transition;
-using SelneTro.ProjectService.ProfessionalTrack.Project;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
 using Size = System.Windows.Size;
 using SelneTro.Models;
@@ -119,7 +118,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
             // Seeks to the moved clip's begin time as it is held in _clipContent.
             PreviewSeek(_clipContent.BeginTime, true, LimitUpgradeAction.TimePositionAndContent);
             await SetSelection();
-            await UpdatePreviewEdit(_clipContent.BeginTime, _clipContent.ID, false, updateTimeline: true);
+            await UpdatePreviewEdit(_clipContent.BeginTime, _clipContent.ID, false, true);
             await UpdatePropertyEdit();
         }
 

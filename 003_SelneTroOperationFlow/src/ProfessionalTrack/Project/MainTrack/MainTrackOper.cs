@@ -66,8 +66,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
 
             // The clip's current speed and reverse state are captured as the before model, so the
             // check can compare the old state with the new one.
-            double leftSpeed = Helper.ClipHelper.GetSpeed(clipContent.Resource);
-            bool leftReverse = Helper.ClipHelper.GetIsReverse(clipContent.Resource);
+            double leftSpeed = ClipHelper.GetSpeed(clipContent.Resource);
+            bool leftReverse = ClipHelper.GetIsReverse(clipContent.Resource);
             var leftModel = new SpeedEditPropertiesModel(leftSpeed, leftReverse);
             var rightModel = new SpeedEditPropertiesModel(speed, reverse);
             if (!Unitity.MediaCheckCanSetSpeed(clipContent, leftModel, rightModel, speed, reverse))
@@ -89,8 +89,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
             {
                 return null;
             }
-            double leftSpeed = Helper.ClipHelper.GetSpeed(clipContent.Resource);
-            bool leftReverse = Helper.ClipHelper.GetIsReverse(clipContent.Resource);
+            double leftSpeed = ClipHelper.GetSpeed(clipContent.Resource);
+            bool leftReverse = ClipHelper.GetIsReverse(clipContent.Resource);
             var leftModel = new SpeedEditPropertiesModel(leftSpeed, leftReverse);
             // A speed-only change keeps the clip's current reverse state in the target model.
             var rightModel = new SpeedEditPropertiesModel(speed, leftReverse);
@@ -112,8 +112,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
             {
                 return null;
             }
-            double speed = Helper.ClipHelper.GetSpeed(clipContent.Resource);
-            bool  reverse = Helper.ClipHelper.GetIsReverse(clipContent.Resource);
+            double speed = ClipHelper.GetSpeed(clipContent.Resource);
+            bool  reverse = ClipHelper.GetIsReverse(clipContent.Resource);
             var leftModel = new SpeedEditPropertiesModel(speed, reverse);
             // Reversing keeps the current speed and flips the reverse flag.
             var rightModel = new SpeedEditPropertiesModel(speed, !reverse);

@@ -2,7 +2,6 @@ using SelneTro.Communication;
 using SelneTro.GAService.Models.Material;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Media;
 using SelneTro.Models.OperationFlow;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Common;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.ClipRelational;

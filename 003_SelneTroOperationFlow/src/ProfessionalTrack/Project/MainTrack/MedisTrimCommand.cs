@@ -40,7 +40,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
         public override void AfterExecuteCmd()
         {
             _medisAudioEditCommand?.AfterExecuteCmd();
-            NotifyUiBeginEndTime(_clipContent);
+            NotifyUiBeginEndTime(_clipContent, Models.Model.EnumType.TimeLineItemType.Clip);
         }
 
         public override void AfterCPPCmd(string msg)

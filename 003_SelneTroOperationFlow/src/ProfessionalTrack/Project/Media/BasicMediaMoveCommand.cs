@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.OperationFlow;
-using SelneTro.Models.SignalR;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media

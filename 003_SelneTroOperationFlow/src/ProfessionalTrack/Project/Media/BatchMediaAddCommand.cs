@@ -1,11 +1,8 @@
 using SelneTro.Communication;
 using SelneTro.Models;
-using SelneTro.Models.Data.Entity.ProfessionalTrack.Project;
-using SelneTro.Models.Data.ViewModel.ProfessionalTrack.Template;
 using SelneTro.Models.Ext;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Material;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Track;

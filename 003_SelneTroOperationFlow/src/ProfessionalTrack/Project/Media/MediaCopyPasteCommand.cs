@@ -10,15 +10,12 @@ using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Track;
-using SelneTro.ProjectService.CommonLogic.Project.MTProject;
 using SelneTro.ProjectService.Helper;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
 using SelneTro.Models.Ext;
 using SelneTro.ProjectService;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Motion;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Resource;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Timeline;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
 {

@@ -9,15 +9,12 @@ using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.KeyFrameModel;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.Models.OperationFlow;
-using SelneTro.Models.OperationFlow.ProfessionalEntity.Audio;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.TrackTransition;
-using SelneTro.Models.Request;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.TrackTransition;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Transition;
 using SelneTro.PreviewService;
 using SelneTro.ProjectService;
 using SelneTro.ProjectService.Helper;
-using SelneTro.ProjectService.ProfessionalTrack.Files;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Transition;
@@ -255,7 +252,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
 
         private void InitAfterClipCommand(List<TrackClipOperEntity> beginEndTimeUpdatedClips)
         {
-            beginEndTimeUpdatedClips.FindAll(t => t.ClipContent.RawModel._Type != MaterialType.Transition).ConvertTrackClipOperCommand(_subCommands, AfterExecCmd);
+            Unitity.ConvertTrackClipOperCommand(beginEndTimeUpdatedClips.FindAll(t => t.ClipContent.RawModel._Type != MaterialType.Transition), _subCommands, AfterExecCmd);
         }
 
         private void InitTransitionCommand(List<TrackClipOperEntity> beginEndTimeUpdatedClips)
@@ -264,7 +261,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
                 // an equal or faster speed deletes the transition on this clip instead.
                 if (_srcSpeed > _speed)
                 {
-                    beginEndTimeUpdatedClips.FindAll(t => t.ClipContent.RawModel._Type == MaterialType.Transition).ConvertTrackClipOperCommand(_lstUpdateTransitionCommand, AfterExecCmd);
+                    Unitity.ConvertTrackClipOperCommand(beginEndTimeUpdatedClips.FindAll(t => t.ClipContent.RawModel._Type == MaterialType.Transition), _lstUpdateTransitionCommand, AfterExecCmd);
                 }
                 else
                     _deleteTransitionCommand = HandleDeleteTransition(_clipContent.TrackID, _clipContent.ID, "");

@@ -31,12 +31,12 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
         /// <summary>
         /// 源属性
         /// </summary>
-        private CropStruct _srcRotation = null;
+        private CropStruct _srcRotation;
 
         /// <summary>
         /// 改变后属性
         /// </summary>
-        private CropStruct _changeRotation = null;
+        private CropStruct _changeRotation;
 
         /// <summary>
         /// 当前帧索引

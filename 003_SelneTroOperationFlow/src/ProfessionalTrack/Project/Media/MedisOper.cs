@@ -1,26 +1,20 @@
 using SelneTro.Bll.UndoRedo;
 using SelneTro.Communication;
-using SelneTro.DataCache.OperationFlow;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.Crop;
 using SelneTro.Models.Model.EnumType;
-using SelneTro.Models.Model.Project;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;
-using SelneTro.OperationFlow.ProfessionalTrack.Misc;
-using SelneTro.ProjectService.Enums;
 using SelneTro.ProjectService.Helper;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Effect;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Project;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using ElementType = SelneTro.Models.ElementType;
 using MediaType = SelneTro.Models.MediaType;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media

@@ -1,11 +1,9 @@
 using SelneTro.Communication;
 using SelneTro.Models;
-using SelneTro.Models.Data.Entity.ProfessionalTrack.Project;
 using SelneTro.Models.Ext;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.Helper;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Material;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Text;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;

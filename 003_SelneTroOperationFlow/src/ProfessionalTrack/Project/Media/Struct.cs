@@ -1,10 +1,6 @@
-using SelneTro.Bll.Events;
-using SelneTro.Bll.Interfaces;
 using SelneTro.DependencyInjection;
 using SelneTro.Infrastructure;
-using SelneTro.Infrastructure.Services;
 using SelneTro.Models;
-using SelneTro.Models.CppDto.MediaBinModel;
 using Newtonsoft.Json;
 using UtilsClass = SelneTro.Common.Utls;
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using SelneTro.Communication;
 using SelneTro.GAService.Models.Material;
 using SelneTro.Models;
-using SelneTro.Models.Elements.Project.Media;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.KeyFrameModel;
 using SelneTro.Models.OperationFlow;

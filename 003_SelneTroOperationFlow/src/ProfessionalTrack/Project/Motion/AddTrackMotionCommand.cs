@@ -6,16 +6,13 @@ using SelneTro.Models.OperationFlow;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Track;
 using SelneTro.ProjectService;
-using SelneTro.ProjectService.CommonLogic.Project.MTProject;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Motion;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Resource;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using SelneTro.Models.Ext;
-using SelneTro.ProjectService.ProfessionalTrack.Helper;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Motion
 {

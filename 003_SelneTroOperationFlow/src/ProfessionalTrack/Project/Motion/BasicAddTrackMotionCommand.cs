@@ -1,16 +1,11 @@
 using System;
 using System.Threading.Tasks;
-using SelneTro.Bll.ProfessionalTrackLogics.MediaLogics;
-using SelneTro.Bll.ProfessionalTrackLogics.MotionLogics;
 using SelneTro.Models;
-using SelneTro.Communication.CommandExts;
-using SelneTro.Communication.MainPreview;
 using SelneTro.Infrastructure;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Communication;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Motion;
-using SelneTro.Common.Helpers;
 using SelneTro.Models.JsonModels;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Motion {

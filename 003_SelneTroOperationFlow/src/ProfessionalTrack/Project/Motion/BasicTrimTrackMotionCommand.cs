@@ -1,12 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using SelneTro.Bll.ProfessionalTrackLogics.MotionLogics;
 using SelneTro.Communication;
-using SelneTro.Communication.CommandExts;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Motion;
-using SelneTro.Common.Helpers;
 using SelneTro.Models.JsonModels;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Motion {

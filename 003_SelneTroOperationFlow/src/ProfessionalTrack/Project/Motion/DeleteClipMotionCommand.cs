@@ -1,9 +1,5 @@
 using System;
-using SelneTro.Bll.ProfessionalTrackLogics.MediaLogics;
-using SelneTro.Bll.ProfessionalTrackLogics.MotionLogics;
 using SelneTro.Communication;
-using SelneTro.Communication.CommandExts;
-using SelneTro.Communication.MainPreview;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Motion;
@@ -11,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SelneTro.Models;
-using SelneTro.Common.Helpers;
 using SelneTro.Models.JsonModels;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Motion {

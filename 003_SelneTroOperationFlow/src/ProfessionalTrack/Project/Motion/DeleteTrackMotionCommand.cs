@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using SelneTro.Bll.ProfessionalTrackLogics.MotionLogics;
-using SelneTro.Communication.CommandExts;
-using SelneTro.Communication.MainPreview;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Communication;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Motion;
 using System.Threading.Tasks;
-using SelneTro.Common.Helpers;
 using SelneTro.Models.JsonModels;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Motion {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SelneTro.Bll.UndoRedo;
-using SelneTro.Bll.UndoRedo.CommandProxy;
 using SelneTro.Communication;
 using SelneTro.Models;
 using SelneTro.Models.Ext;

@@ -1,13 +1,10 @@
 using System;
 using System.Threading.Tasks;
-using SelneTro.Bll.ProfessionalTrackLogics.MotionLogics;
 using SelneTro.Infrastructure;
 using SelneTro.Infrastructure.Helpers;
-using SelneTro.Communication.CommandExts;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Communication;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Motion;
-using SelneTro.Common.Helpers;
 using SelneTro.Models.JsonModels;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Motion {

@@ -1,20 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using SelneTro.Bll.ProfessionalTrackLogics.MotionLogics;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Common;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Track;
 using SelneTro.Infrastructure;
 using SelneTro.Infrastructure.Helpers;
-using SelneTro.Communication.CommandExts;
-using SelneTro.Communication.MainPreview;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
-using SelneTro.ProjectService.Storage.Entity;
 using SelneTro.Communication;
 using SelneTro.Models.Ext;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Motion;
-using SelneTro.Common.Helpers;
 using SelneTro.Models.JsonModels;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Motion {
@@ -61,7 +56,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Motion {
             // follows the original content.
             _seekTime = clipContent.BeginTime;
             NotifyText();
-            PreviewSeek(_seekTime, isFromTimeLine: true, action: LimitUpgradeAction.TrackMotionMove);
+            PreviewSeek(_seekTime, true, LimitUpgradeAction.TrackMotionMove);
             await SetSelection(clipContent);
             await UpdatePreviewEdit(_seekTime, clipContent.ID);
             await UpdatePropertyEdit(clipContent);

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using SelneTro.Bll.ProfessionalTrackLogics.MotionLogics;
-using SelneTro.Communication.CommandExts;
-using SelneTro.Communication.MainPreview;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Communication;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Motion;
-using SelneTro.Common.Helpers;
 using SelneTro.Models.JsonModels;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Motion {
@@ -37,7 +33,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Motion {
             if (_rightChanged != 0) {
                 seekTime = _filterContent.EndTime;
             }
-            PreviewSeek(seekTime, isFromTimeLine: true, action: LimitUpgradeAction.TrackMotionTrim);
+            PreviewSeek(seekTime, true, LimitUpgradeAction.TrackMotionTrim);
             // Seeks first, then leaves play view before selection and edit panels are refreshed.
             await SwitchPlayEditView(false);
             await SetSelection();

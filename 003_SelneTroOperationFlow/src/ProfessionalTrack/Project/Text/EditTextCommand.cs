@@ -70,7 +70,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Text
 
             if (_firstExecute)
             {
-                await TakePlayViewScreenshot();
+                await TakePlayViewScreenshot(_currentFrameIndex);
             }
             else
             {

@@ -4,7 +4,6 @@ using System;
 using SelneTro.Models.JsonModels;
 using SelneTro.ProjectService;
 using SelneTro.Models.OperationFlow;
-using SelneTro.Models.JsonModels.Extensions;
 using SelneTro.Common.Utls;
 using System.Threading.Tasks;
 

@@ -24,5 +24,9 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
         public override void AfterExecuteCmd()
         {
         }
+
+        public override CommandModel Execute() => new CommandModel();
+
+        public override CommandModel UnExecute() => new CommandModel();
     }
 }

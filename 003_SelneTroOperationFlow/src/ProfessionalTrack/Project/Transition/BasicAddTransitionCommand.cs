@@ -1,5 +1,4 @@
 using SelneTro.Models.Model;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Technique;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Transition
 {

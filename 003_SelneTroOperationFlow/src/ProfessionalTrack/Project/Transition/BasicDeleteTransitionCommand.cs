@@ -8,7 +8,6 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Transition
     using SelneTro.Models.JsonModels;
     using SelneTro.ProjectService.ProfessionalTrack.Logic.Transition;
     using Models.Model.EnumType;
-    using SelneTro.Models.ProjectXml;
     using System;
     using System.Threading.Tasks;
 

@@ -8,7 +8,6 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Transition
     using SelneTro.Models.Model.EnumType;
     using SelneTro.Models.Model.PropertyEditModel;
     using SelneTro.Models.OperationFlow;
-    using SelneTro.ProjectService.ProfessionalTrack.Logic.Common;
     using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
     using SelneTro.ProjectService.ProfessionalTrack.Logic.Transition;
     using System;

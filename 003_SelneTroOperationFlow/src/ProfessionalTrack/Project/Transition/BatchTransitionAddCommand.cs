@@ -12,9 +12,7 @@ using SelneTro.Models.OperationFlow;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Undo;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Transition;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.View;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Transition
 {

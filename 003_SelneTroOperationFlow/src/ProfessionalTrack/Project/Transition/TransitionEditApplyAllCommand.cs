@@ -121,7 +121,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Transition
             
             // The property panel always shows the edited transition; the flag is false only on the
             // first run.
-            IList<PropertyEditEntity> propertyEdits = new List<PropertyEditEntity> { { new PropertyEditEntity(_transitionContent) } };
+            List<PropertyEditEntity> propertyEdits = new List<PropertyEditEntity> { { new PropertyEditEntity(_transitionContent) } };
             await UpdatePropertyEdit(propertyEdits, !_firstExecute);
 
             _firstExecute = false;

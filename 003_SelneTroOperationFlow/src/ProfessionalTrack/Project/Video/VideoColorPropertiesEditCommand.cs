@@ -10,7 +10,6 @@ using SelneTro.Models.OperationFlow;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Common;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Undo;
 using SelneTro.Models;
 using int32=System.Int32;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using SelneTro.Communication;
-using SelneTro.Models.MaterialDataBase;
 using SelneTro.Models.Model.PropertyEditModel.Video;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;

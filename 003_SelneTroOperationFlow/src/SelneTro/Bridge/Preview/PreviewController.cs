@@ -7,7 +7,6 @@ using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.PreviewService;
-using SelneTro.PreviewService.Models;
 using System;
 using System.Drawing;
 using System.Windows;

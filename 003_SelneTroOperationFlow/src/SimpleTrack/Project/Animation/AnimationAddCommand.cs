@@ -1,7 +1,5 @@
 using SelneTro.Bll.UndoRedo;
-using SelneTro.Common.Extension;
 using SelneTro.Communication;
-using SelneTro.Infrastructure.LogFactory;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.OperationFlow.SimpleTrack.Project.Text;

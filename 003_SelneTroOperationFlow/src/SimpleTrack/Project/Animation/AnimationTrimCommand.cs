@@ -1,12 +1,8 @@
-using SelneTro.Bll.ClipFlow;
-using SelneTro.Infrastructure.LogFactory;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
-using SelneTro.ProjectService.TrackOper.Logic.Clip;
 using System;
 using SelneTro.Communication;
-using SelneTro.Common.Extension;
 
 namespace SelneTro.OperationFlow.SimpleTrack.Project.Animation
 {

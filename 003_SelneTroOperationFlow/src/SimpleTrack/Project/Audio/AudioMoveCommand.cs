@@ -8,6 +8,7 @@ using SelneTro.ProjectService.TrackOper.Logic.Audio;
 using SelneTro.ProjectService.TrackOper.Logic.Track;
 using System;
 using System.Collections.Generic;
+using SelneTro.Communication;
 
 namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
 {
@@ -268,12 +269,12 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
                 {
                     _TextAnimationCommandList.Add(new UpdateTextAnimationBeginEndTimeCommand(entity.ClipContent, entity.BeginTime, entity.EndTime, _afterExecCmd) { IsBatchUpdate = true });
                 }
-                else if (entity.ClipContent.ClipData.RawModel._Type == MaterialType.combinationText
+                else if (entity.ClipContent.RawModel._Type == MaterialType.combinationText
                     && entity.Action == TextAnimationAction.Delete)
                 {
                     _TextAnimationCommandList.Add(new DeleteTextCommand(entity.ClipContent, _afterExecCmd) { IsBatchUpdate = true });
                 }
-                else if(entity.ClipContent.ClipData.RawModel._Type == MaterialType.Animation
+                else if(entity.ClipContent.RawModel._Type == MaterialType.Animation
                     && entity.Action == TextAnimationAction.Delete)
                 {
                     _TextAnimationCommandList.Add(new DeleteAnimationCommand(entity.ClipContent, _afterExecCmd) { IsBatchUpdate = true });

@@ -1,5 +1,3 @@
-using SelneTro.Bll.Events;
-using SelneTro.Bll.Interfaces;
 using SelneTro.Bll.Services;
 using SelneTro.Infrastructure;
 using SelneTro.Models;

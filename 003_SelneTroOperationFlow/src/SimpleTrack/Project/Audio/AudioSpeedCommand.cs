@@ -8,6 +8,8 @@ using SelneTro.ProjectService.TrackOper.Logic.Track;
 using SelneTro.OperationFlow.SimpleTrack.Project.PlaceholderMedia;
 using System;
 using System.Collections.Generic;
+using SelneTro.Models;
+using SelneTro.Communication;
 
 namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
 {
@@ -271,12 +273,12 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
                 {
                     _TextAnimationCommandList.Add(new UpdateTextAnimationBeginEndTimeCommand(entity.ClipContent, entity.BeginTime, entity.EndTime, _afterExecCmd) { IsBatchUpdate = true});
                 }
-                else if (entity.ClipContent.ClipData.RawModel._Type == MaterialType.combinationText
+                else if (entity.ClipContent.RawModel._Type == MaterialType.combinationText
                     && entity.Action == TextAnimationAction.Delete)
                 {
                     _TextAnimationCommandList.Add(new DeleteTextCommand(entity.ClipContent, _afterExecCmd){IsBatchUpdate = true });
                 }
-                else if (entity.ClipContent.ClipData.RawModel._Type == MaterialType.Animation
+                else if (entity.ClipContent.RawModel._Type == MaterialType.Animation
                     && entity.Action == TextAnimationAction.Delete)
                 {
                     _TextAnimationCommandList.Add(new DeleteAnimationCommand(entity.ClipContent, _afterExecCmd) { IsBatchUpdate = true });

@@ -1,6 +1,5 @@
 using SelneTro.Communication;
 using SelneTro.ProjectService.TrackOper.Logic.Audio;
-using SelneTro.Common.Log;
 using SelneTro.Models.Model.PropertyEditModel;
 using System;
 using SelneTro.Models.JsonModels;

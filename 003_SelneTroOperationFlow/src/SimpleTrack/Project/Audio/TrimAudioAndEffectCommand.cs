@@ -1,6 +1,5 @@
 using SelneTro.Bll.UndoRedo;
 using SelneTro.Communication;
-using SelneTro.Infrastructure.Log;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.TrackOper.Logic.Audio;

@@ -5,8 +5,6 @@ using SelneTro.Communication;
 using SelneTro.ProjectService.TrackOper.Logic.Track;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
 using SelneTro.ProjectService.TrackOper.Logic.Transition;
-using SelneTro.ProjectService.TrackOper.Logic.TextAnimation;
-using SelneTro.OperationFlow.SimpleTrack.Project.TextAnimation;
 using SelneTro.OperationFlow.SimpleTrack.Project.Animation;
 using SelneTro.Models;
 using SelneTro.Models.OperationFlow;

@@ -4,9 +4,6 @@ using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
 using System;
 using SelneTro.ProjectService.TrackOper.Logic.Transition;
-using SelneTro.FFmpeg.Utils;
-using SelneTro.ProjectService.Helpers;
-using SelneTro.ProjectService.ProjectOper;
 using SelneTro.Models.Model.EnumType;
 
 namespace SelneTro.OperationFlow.SimpleTrack.Project.Media

@@ -5,10 +5,8 @@ using SelneTro.Models.OperationFlow;
 using Newtonsoft.Json;
 using System;
 using SelneTro.ProjectService.TrackOper.Logic.Transition;
-using SelneTro.ProjectService.Helpers;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
 using SelneTro.Models.Model.EnumType;
-using SelneTro.FFmpeg.Utils;
 
 namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
 {

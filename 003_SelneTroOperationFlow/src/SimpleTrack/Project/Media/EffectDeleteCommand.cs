@@ -2,7 +2,6 @@ using SelneTro.Models;
 using SelneTro.Communication;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
-using SelneTro.ProjectService.ProjectOper;
 using System;
 using System.Linq;
 using SelneTro.ProjectService.TrackOper.Logic.Effect;

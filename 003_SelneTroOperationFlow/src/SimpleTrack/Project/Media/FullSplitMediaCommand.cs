@@ -1,6 +1,4 @@
 using SelneTro.Communication;
-using SelneTro.FFmpeg.Model.PropertyEdit;
-using SelneTro.FFmpeg.Model.TransitionEdit;
 using SelneTro.GAService.Models;
 using SelneTro.GAService.Models.Material;
 using SelneTro.Models;

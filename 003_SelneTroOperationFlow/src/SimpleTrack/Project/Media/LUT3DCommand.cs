@@ -1,14 +1,10 @@
 using SelneTro.Communication;
-using SelneTro.FFmpeg.ExportCommand;
-using SelneTro.Models.MediaProject;
-using SelneTro.Models.MediaProject.Tracks;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.TrackOper.Logic;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Infrastructure.Helpers;
-using SelneTro.ProjectService.ProjectOper;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
 
 namespace SelneTro.OperationFlow.SimpleTrack.Project.Media

@@ -1,18 +1,13 @@
 using System;
 using System.Collections.Generic;
 using SelneTro.Models.Model;
-using LogFactory;
 using SelneTro.Communication;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Models;
 using SelneTro.Models.PropertyEffects;
-using SelneTro.Effect;
 using SelneTro.GAService.Models.Material;
-using SelneTro.GAService.Models.Export;
 using SelneTro.GAService.Models;
-using SelneTro.Models.Enums;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Preview;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
 using System.Linq;
 

@@ -1,21 +1,14 @@
 using System;
 using SelneTro.Models.Model;
-using LogFactory;
 using SelneTro.Communication;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Models;
-using SelneTro.Models.Model.PropertyEffects;
-using SelneTro.Effect;
 using SelneTro.GAService.Models.Material;
-using SelneTro.GAService.Models.Export;
 using SelneTro.GAService.Models;
-using SelneTro.Models.Enums;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Preview;
 using Newtonsoft.Json;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
 using SelneTro.Models.Model.PropertyEditModel;
-using SelneTro.ProjectService.TrackOper.Logic.Project;
 
 namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
 {

@@ -1,4 +1,3 @@
-using SelneTro.Bll.Service.UndoRedo;
 using SelneTro.Bll.Services;
 using SelneTro.Common;
 using SelneTro.Communication;
@@ -9,7 +8,6 @@ using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.TrackOper.Logic;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
-using SelneTro.ProjectService.TrackOper.Logic.TimeEdit;
 using System;
 using System.Collections.Generic;
 

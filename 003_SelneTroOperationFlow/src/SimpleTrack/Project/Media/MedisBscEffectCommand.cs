@@ -1,6 +1,4 @@
-using SelneTro.Bll.Service.UndoRedo;
 using SelneTro.Bll.Services;
-using SelneTro.Bll.Services.SimpleTrack.Mdeia;
 using SelneTro.Common;
 using SelneTro.Communication;
 using SelneTro.Models;
@@ -10,7 +8,6 @@ using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.TrackOper.Logic;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
-using SelneTro.ProjectService.TrackOper.Logic.TimeEdit;
 using System;
 using System.Linq;
 

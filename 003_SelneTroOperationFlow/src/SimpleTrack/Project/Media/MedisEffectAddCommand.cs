@@ -1,4 +1,3 @@
-using SelneTro.Bll.Service.UndoRedo;
 using SelneTro.Communication;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;

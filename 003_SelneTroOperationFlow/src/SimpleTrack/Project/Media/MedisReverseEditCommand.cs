@@ -5,7 +5,6 @@ using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService;
 using SelneTro.ProjectService.Helper;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
-using SelneTro.ProjectService.Wrapper;
 using System;
 
 namespace SelneTro.OperationFlow.SimpleTrack.Project.Media

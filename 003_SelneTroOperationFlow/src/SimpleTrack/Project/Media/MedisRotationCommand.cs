@@ -5,9 +5,7 @@ using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService;
 using SelneTro.ProjectService.Helper;
-using SelneTro.ProjectService.Model;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
-using SelneTro.ProjectService.Wrapper;
 using System;
 
 namespace SelneTro.OperationFlow.SimpleTrack.Project.Media

@@ -1,4 +1,3 @@
-using Ninject;
 using System;
 
 using SelneTro.Communication;

@@ -1,21 +1,13 @@
-using Ninject;
-using Ninject.Parameters;
 using System;
 
-using SelneTro.Common.Common;
 using SelneTro.Communication;
 using SelneTro.LogFactory;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Model.ProjectEntity;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.Helper;
-using SelneTro.ProjectService.Instance;
 using SelneTro.ProjectService.TrackOper;
 using SelneTro.ProjectService.TrackOper.Logic.Interface;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
-using SelneTro.ProjectService.TrackOper.Logic.Tail;
-using SelneTro.ProjectService.TrackOper.Persist.Clip;
-using SelneTro.ProjectService.TrackOper.Persist.Resource;
 using SelneTro.Translation;
 
 namespace SelneTro.OperationFlow.SimpleTrack.Project.Media

@@ -1,18 +1,14 @@
-using Ninject;
 using System;
 using System.Linq;
 
-using SelneTro.Common.Common;
 using SelneTro.Communication;
 using SelneTro.LogFactory;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
 using SelneTro.ProjectService.Helper;
-using SelneTro.ProjectService.Instance;
 using SelneTro.ProjectService.TrackOper;
 using SelneTro.ProjectService.TrackOper.Logic.Interface;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
-using SelneTro.ProjectService.TrackOper.Logic.Tail;
 using SelneTro.Translation;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.ProjectService.TrackOper.Logic.Transition;

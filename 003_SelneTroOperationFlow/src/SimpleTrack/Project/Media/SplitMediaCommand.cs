@@ -1,6 +1,5 @@
 using SelneTro.Communication;
 using SelneTro.Models;
-using SelneTro.Models.Enums;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.EnumType;

@@ -1,8 +1,6 @@
-using SelneTro.Bll.Events;
 using SelneTro.Common.Utls;
 using SelneTro.DependencyInjection;
 using SelneTro.Infrastructure;
-using SelneTro.Infrastructure.Services;
 using SelneTro.Models;
 
 namespace SelneTro.OperationFlow.SimpleTrack.Project.Media

@@ -2,7 +2,6 @@ using SelneTro.Communication;
 using SelneTro.GAService;
 using SelneTro.GAService.Models;
 using SelneTro.Models;
-using SelneTro.Models.Enums;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.EnumType;

@@ -3,7 +3,6 @@ using SelneTro.GAService;
 using SelneTro.GAService.Models;
 using SelneTro.GAService.Models.Material;
 using SelneTro.Models;
-using SelneTro.Models.Enums;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.PropertyEditModel;

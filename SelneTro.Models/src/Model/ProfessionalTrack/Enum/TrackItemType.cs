@@ -1,6 +1,3 @@
-using SelneTro.Models.JsonModels;
-using SelneTro.Models.Model.EnumType;
-
 namespace SelneTro.Models.Model.ProfessionalTrack.Enum
 {
     /// <summary>

@@ -1,5 +1,3 @@
-using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;
-
 namespace SelneTro.Models.Model.ProfessionalTrack.Enum
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using SelneTro.Models;
 using System;
 using System.Threading;
 using System.Collections.Generic;

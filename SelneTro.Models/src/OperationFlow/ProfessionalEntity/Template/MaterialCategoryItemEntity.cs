@@ -1,7 +1,4 @@
-using SelneTro.Models;
-using System;
 using System.Collections.Generic;
-using SelneTro.Models.OperationFlow;
 
 namespace SelneTro.Models.OperationFlow.ProfessionalEntity.Template
 {

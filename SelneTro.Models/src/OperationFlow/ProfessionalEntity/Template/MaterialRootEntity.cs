@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using SelneTro.Models.OperationFlow;
 
 namespace SelneTro.Models.OperationFlow.ProfessionalEntity.Template
 {

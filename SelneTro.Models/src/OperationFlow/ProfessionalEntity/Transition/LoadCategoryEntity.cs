@@ -1,6 +1,3 @@
-using System;
-using SelneTro.Models.OperationFlow;
-
 namespace SelneTro.Models.OperationFlow.ProfessionalEntity.Transition
 {
     /// <summary>

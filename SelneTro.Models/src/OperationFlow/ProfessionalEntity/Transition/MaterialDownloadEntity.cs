@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using SelneTro.Models.CustomerListBoxModel;
 using SelneTro.Models.Model.ResourceUpdateModels;

@@ -1,4 +1,3 @@
-using SelneTro.Models.OperationFlow;
 using System;
 
 namespace SelneTro.Models.OperationFlow.ProfessionalEntity.Transition

@@ -1,5 +1,3 @@
-using SelneTro.Models;
-
 namespace SelneTro.Models.OperationFlow.ProfessionalEntity.Transition
 {
     /// <summary>

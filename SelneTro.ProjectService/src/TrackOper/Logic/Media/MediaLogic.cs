@@ -24,6 +24,11 @@ namespace SelneTro.ProjectService.TrackOper.Logic.Media
 
         private List<AddClipContent> Real => GetAllClip().Where(v => !v.PlaceholderMedia).ToList();
 
+        /// <summary>
+        /// Number of clips in the row, the placeholder not counted.
+        /// </summary>
+        public int Count() => Real.Count;
+
         public AddClipContent FindByIndex(int index) => Videos.FirstOrDefault(v => v.Index == index);
 
         public AddClipContent FindByClipID(string id) => Videos.FirstOrDefault(v => v.ID == id);

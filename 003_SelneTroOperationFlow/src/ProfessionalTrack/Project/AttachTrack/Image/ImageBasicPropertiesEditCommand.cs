@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using SelneTro.Communication;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Enum;
 using SelneTro.Models.Ext;
 using SelneTro.Models.Model;
 using SelneTro.Models.OperationFlow;

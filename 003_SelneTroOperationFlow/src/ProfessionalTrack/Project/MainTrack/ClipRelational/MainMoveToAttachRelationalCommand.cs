@@ -1,11 +1,9 @@
 using SelneTro.Communication;
 using SelneTro.Infrastructure.Helpers;
-using SelneTro.Infrastructure.Helpers.Extensions;
 using SelneTro.Models;
 using SelneTro.Models.Ext;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
-using SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.MainMoveToAttachPackage;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Track;
 using SelneTro.ProjectService.Helper;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;

@@ -1,11 +1,10 @@
 using SelneTro.Communication;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;
-using SelneTro.Models.OperationFlow.ProfessionalEntity.MaterialOperation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelneTro.Models.OperationFlow.ProfessionalTrackEventEntity;
+using ProfessionalTrackEventArgsModel = SelneTro.Models.OperationFlow.ProfessionalTrackEventEntity;
 using System.Threading.Tasks;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.ClipRelational

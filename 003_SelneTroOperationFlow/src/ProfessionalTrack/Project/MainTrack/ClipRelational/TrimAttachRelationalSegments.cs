@@ -1,9 +1,7 @@
-using SelneTro.ElementsManager.ElementManager.Utility;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
-using SelneTro.Utility;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,15 +1,11 @@
 using SelneTro.Communication;
 using SelneTro.Infrastructure.Helpers;
-using SelneTro.ElementsManager.ElementManager.Config;
-using SelneTro.ElementsManager.ElementManager.Utility;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Common;
-using SelneTro.OperationFlow.ProfessionalTrack.Project.Transition.Crud;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Transition;
-using SelneTro.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;

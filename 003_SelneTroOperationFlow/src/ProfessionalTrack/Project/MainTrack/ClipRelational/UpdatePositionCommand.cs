@@ -5,13 +5,11 @@ using SelneTro.Models.OperationFlow;
 using SelneTro.Models.OperationFlow.ProfessionalEntity;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Common;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Subtitle;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Transition;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using SelneTro.Infrastructure.Helpers;
-using SelneTro.Logic;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.ClipRelational
 {

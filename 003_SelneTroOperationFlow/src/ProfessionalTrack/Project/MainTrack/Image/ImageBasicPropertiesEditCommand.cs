@@ -1,8 +1,6 @@
 using SelneTro.Communication;
-using SelneTro.GAService.Models.PropertyEdit;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Media;
 using SelneTro.Models.Model.PropertyEditModel.Image;
 using SelneTro.Models.OperationFlow;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Common;
@@ -15,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using SelneTro.Models.Config;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.Image
 {
