@@ -5,6 +5,6 @@ namespace SelneTro.Models.Model.EnumType
     /// </summary>
     public enum ProjectReponseCodeType
     {
-        Success,
+        Success = 1,
     }
 }

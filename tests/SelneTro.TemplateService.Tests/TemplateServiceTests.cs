@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using SelneTro.LogFactory;
+using SelneTro.LogFactory.ITF;
+using SelneTro.Models;
+using SelneTro.Models.JsonModels;
+using SelneTro.Models.Model.ProfessionalTrack.Enum;
+using SelneTro.Models.Model.ProfessionalTrack.Templates;
+using SelneTro.Models.Model.ProjectManagementModel.ProfessionalTrack;
+using SelneTro.TemplateService.Impl;
+using Xunit;
+
+namespace SelneTro.TemplateService.Tests
+{
+    public class TemplateServiceTests : IDisposable
+    {
+        private readonly string _workDir = Path.Combine(Path.GetTempPath(), "TemplateServiceTests", Guid.NewGuid().ToString("N"));
+        private readonly RecordingLog _log = new RecordingLog();
+
+        public TemplateServiceTests()
+        {
+            Directory.CreateDirectory(_workDir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_workDir, true);
+        }
+
+        [Fact]
+        public void SavedTemplateOpensWithItsTracksClipsAndBundledResources()
+        {
+            var template = CreateTemplate(WriteFile("clip.mp4"), WriteFile("song.mp3"), WriteFile("title.html"));
+            var templateFile = Path.Combine(_workDir, "demo.tpl");
+            var service = new TemplateServiceImpl(_log);
+
+            Assert.True(service.SaveTemplate(templateFile, template));
+            var opened = service.OpenTemplate(templateFile);
+
+            Assert.NotNull(opened);
+            var track = Assert.Single(opened.ProjectModel.Tracks);
+            Assert.Equal("Track1", track.ID);
+            var video = (AddClipContent)track.Segments.Single(s => s.Type == MaterialType.Video).Content;
+            Assert.Equal("video1", video.ID);
+            Assert.Equal(24, video.EndTime);
+            Assert.Equal("clip.mp4", Path.GetFileName(video.RawModel.SourceFileAddress));
+            Assert.True(File.Exists(video.RawModel.SourceFileAddress));
+            Assert.StartsWith(Path.GetDirectoryName(video.RawModel.SourceFileAddress), Path.GetDirectoryName(video.Resource));
+            Assert.Equal("blur", Assert.Single(video.EffectIds).Title);
+            var text = (AddClipContent)track.Segments.Single(s => s.Type == MaterialType.Text).Content;
+            Assert.EndsWith("title.html", text.Resource);
+            var music = (AddClipContent)Assert.Single(opened.ProjectModel.AudioTracks).Segments.Single().Content;
+            Assert.True(File.Exists(music.RawModel.SourceFileAddress));
+            Assert.Equal(new[] { "video1", "music1" }, opened.VideoImageAudioMaterial.Select(m => m.ID).ToArray());
+        }
+
+        [Fact]
+        public void SaveFailsWhenAVideoSourceFileIsMissing()
+        {
+            var missing = Path.Combine(_workDir, "gone.mp4");
+            var template = CreateTemplate(missing, WriteFile("song.mp3"), WriteFile("title.html"));
+            var templateFile = Path.Combine(_workDir, "broken.tpl");
+
+            Assert.False(new TemplateServiceImpl(_log).SaveTemplate(templateFile, template));
+            Assert.False(File.Exists(templateFile));
+            Assert.Contains(_log.Errors, e => e.Contains(missing));
+        }
+
+        private string WriteFile(string name)
+        {
+            var path = Path.Combine(_workDir, name);
+            File.WriteAllText(path, name);
+            return path;
+        }
+
+        private static TemplateModel CreateTemplate(string videoFile, string musicFile, string htmlFile)
+        {
+            var video = new AddClipContent
+            {
+                ID = "video1",
+                TrackID = "Track1",
+                BeginTime = 0,
+                EndTime = 24,
+                Resource = videoFile,
+                RawModel = new MaterialModel { ID = "video1", _Type = MaterialType.Video, SourceFileAddress = videoFile },
+                EffectIds = new List<AddFilterContent> { new AddFilterContent { ID = "f1", Title = "blur", Property = new Dictionary<object, object> { { "mlt_service", "blur" } } } }
+            };
+            var text = new AddClipContent
+            {
+                ID = "text1",
+                TrackID = "Track1",
+                Resource = htmlFile,
+                RawModel = new MaterialModel { ID = "text1", _Type = MaterialType.Text }
+            };
+            var music = new AddClipContent
+            {
+                ID = "music1",
+                TrackID = "Track0",
+                Resource = musicFile,
+                RawModel = new MaterialModel { ID = "music1", _Type = MaterialType.Music, SourceFileAddress = musicFile }
+            };
+            var track = new TrackContent(TrackType.Video, "Track1", false);
+            track.Segments.Add(new Segment { Type = MaterialType.Video, Content = video });
+            track.Segments.Add(new Segment { Type = MaterialType.Text, Content = text });
+            var audioTrack = new TrackContent(TrackType.Audio, "Track0", false);
+            audioTrack.Segments.Add(new Segment { Type = MaterialType.Music, Content = music });
+            var project = new ProfessionalTrackModel();
+            project.Tracks.Add(track);
+            project.AudioTracks.Add(audioTrack);
+            return new TemplateModel { ProjectModel = project };
+        }
+
+        private class RecordingLog : ILog
+        {
+            public List<string> Errors { get; } = new List<string>();
+
+            public void Log(LogType type, string message, Exception ex = null)
+            {
+                Errors.Add(message);
+            }
+        }
+    }
+}
