@@ -5,21 +5,46 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Threading;
 
 namespace OutsideServer
 {
-    internal static class Program
+    public static class Program
     {
         private static void Main(string[] args)
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 18080;
+            Start(port);
+            Console.WriteLine($"outside services stand-in on http://127.0.0.1:{port}/");
+            Thread.Sleep(Timeout.Infinite);
+        }
+
+        /// <summary>
+        /// Starts answering on http://127.0.0.1:port/ on a background thread until the returned
+        /// listener is closed.
+        /// </summary>
+        public static HttpListener Start(int port)
+        {
             var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
-            Console.WriteLine($"outside services stand-in on http://127.0.0.1:{port}/");
+            new Thread(() => Serve(listener)) { IsBackground = true }.Start();
+            return listener;
+        }
+
+        private static void Serve(HttpListener listener)
+        {
             while (true)
             {
-                var context = listener.GetContext();
+                HttpListenerContext context;
+                try
+                {
+                    context = listener.GetContext();
+                }
+                catch (Exception) when (!listener.IsListening)
+                {
+                    return;
+                }
                 try
                 {
                     Handle(context);
