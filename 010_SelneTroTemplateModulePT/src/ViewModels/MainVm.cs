@@ -1,4 +1,3 @@
-using SelneTro.Base;
 using SelneTro.Common.Base;
 using SelneTro.MVVM;
 using SelneTro.Common.Utls;

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Input;
-using SelneTro.Base;
 using SelneTro.Common.Base;
 using SelneTro.Communication;
 using SelneTro.MVVM;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Input;
-using SelneTro.Base;
 using SelneTro.Common.Base;
 using SelneTro.DependencyInjection;
 using SelneTro.MVVM;

@@ -10,7 +10,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using static SelneTro.Models.Model.RatioModel;
+using SelneTro.Models.Model.RatioModel;
 
 namespace SelneTro.BusinessControls.ClipContentViews.ElementEdit
 {

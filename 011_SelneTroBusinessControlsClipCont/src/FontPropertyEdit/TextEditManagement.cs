@@ -1,7 +1,6 @@
 using SelneTro.Common.Utls;
 using SelneTro.Controls;
 using SelneTro.DependencyInjection;
-using SelneTro.FFmpeg.Models;
 using SelneTro.HtmlService;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
@@ -9,7 +8,6 @@ using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EditDataModel;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.PropertyEditModel;
-using SelneTro.Models.Model.PropertyEditModel.Text;
 using SelneTro.Models.Model.RatioModel;
 using SelneTro.UICommon.Helper;
 using System;

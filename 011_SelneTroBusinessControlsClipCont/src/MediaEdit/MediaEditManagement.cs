@@ -15,8 +15,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using SelneTro.UICommon.Unitity.Speed;
-using SelneTro.UICommon.Bll;
 
 namespace SelneTro.BusinessControls.ClipContentViews.MediaEdit
 {

@@ -72,7 +72,7 @@ namespace SelneTro.TemplateModulePT.Service.Template
         /// </summary>
         /// <param name="oldValue">属性编辑前的最开始值</param>
         /// <param name="newValue">属性编辑后的值</param>
-        void TextEdit(AddClipContent clipContent, Models.Model.PropertyEditModel.TextEditPropertiesModel oldValue, Models.Model.PropertyEditModel.TextEditPropertiesModel newValue);
+        void TextEdit(AddClipContent clipContent, SelneTro.Models.Model.PropertyEditModel.TextEditPropertiesModel oldValue, SelneTro.Models.Model.PropertyEditModel.TextEditPropertiesModel newValue);
 
         /// <summary>
         /// Refreshes the preview at the given frame. The clip id defaults to null, so callers may

@@ -7,7 +7,6 @@ using SelneTro.TemplateModulePT.Views.PropertyEdit;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.OperationFlow;
-using SelneTro.Base;
 using SelneTro.Common.Base;
 
 namespace SelneTro.TemplateModulePT.ViewModels.PropertyEdit

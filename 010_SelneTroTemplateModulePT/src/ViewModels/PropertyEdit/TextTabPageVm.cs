@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using SelneTro.LogFactory.ITF;
-using SelneTro.Base;
 using SelneTro.Common.Base;
 using SelneTro.TemplateModulePT.Models.PropertyEdit;
 using SelneTro.Common.Utls;

@@ -1,7 +1,5 @@
 using System.Windows.Input;
-using SelneTro.Base;
 using SelneTro.Common.Base;
-using SelneTro.Common.Constants;
 using SelneTro.Communication;
 using SelneTro.LogFactory.ITF;
 using SelneTro.MVVM;

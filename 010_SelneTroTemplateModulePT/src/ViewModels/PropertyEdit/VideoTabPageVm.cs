@@ -16,6 +16,7 @@ using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.Template;
+using SelneTro.TemplateModulePT.Models;
 using SelneTro.TemplateModulePT.Models.PropertyEdit;
 using SelneTro.TemplateModulePT.Service;
 using SelneTro.TemplateModulePT.Views.PropertyEdit;
@@ -141,7 +142,7 @@ namespace SelneTro.TemplateModulePT.ViewModels.PropertyEdit
                 return;
             }
 
-            SingletonBase<ServiceFactory>.Instance.TemplateService.ReplaceMedia(obj1.Id, newMaterial);
+            SingletonBase<ServiceFactory>.Instance.TemplateService.ReplaceMedia(obj1.Id, newMaterial, 0, 0);
         }
 
         /// <summary>
