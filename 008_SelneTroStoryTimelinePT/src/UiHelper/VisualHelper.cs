@@ -10,14 +10,14 @@ namespace SelneTro.StoryTimelinePT.UiHelper {
     /// Static helpers for walking the WPF visual and logical trees and for pumping the dispatcher
     /// queue on the calling thread.
     /// </summary>
-    public class VisualHelper {
+    public static class VisualHelper {
         /// <summary>
         /// Analyses the visual tree to find the specified parent.
         /// </summary>
         /// <typeparam name="T">The type of the parent being found.</typeparam>
         /// <param name="obj">The child object whose ancestors are being analysed.</param>
         /// <returns>The object of type T, otherwise null.</returns>
-        public static T FindVisualParent<T>(DependencyObject obj) where T : DependencyObject {
+        public static T FindVisualParent<T>(this DependencyObject obj) where T : DependencyObject {
             // The start object itself is tested first, so a match on obj returns obj. The walk
             // stops at the first non-Visual, such as a Run or FlowDocument, returning null even
             // when a matching ancestor exists above it.
@@ -35,12 +35,17 @@ namespace SelneTro.StoryTimelinePT.UiHelper {
         /// <typeparam name="T">The type of the child being found.</typeparam>
         /// <param name="obj">The parent object whose children are being analysed.</param>
         /// <returns>The object of type T, otherwise null.</returns>
-        public static IList<T> FindVisualChild<T>(DependencyObject obj) where T : UIElement {
+        public static IList<T> FindVisualChild<T>(this DependencyObject obj) where T : UIElement {
             // Returns an empty list, never null, when nothing matches.
             List<T> tTemp = new List<T>();
             FindVisualChild<T>(obj, tTemp);
             return tTemp;
         }
+
+        /// <summary>
+        /// The T children of obj, as FindVisualChild finds them.
+        /// </summary>
+        public static IList<T> GetChilds<T>(this DependencyObject obj) where T : UIElement => FindVisualChild<T>(obj);
 
         /// <summary>
         /// Depth-first and pre-order, so results come out in tree order. Recursion stops at a

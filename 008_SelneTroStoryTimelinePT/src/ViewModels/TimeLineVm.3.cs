@@ -9,50 +9,26 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Messaging;
 using SelneTro.Common.Base;
-using SelneTro.Controls.ExportSetting;
 using SelneTro.DependencyInjection;
-using SelneTro.FFmpeg.FFprobe;
 using SelneTro.GAService.ITF;
 using SelneTro.GAService.Models;
 using SelneTro.GAService.Models.Track;
-using SelneTro.LogFactory.ZLogger;
 using SelneTro.Models;
 using SelneTro.Models.Interfaces.ProfessionalTrack;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Messages.EditerWindow;
 using SelneTro.Models.Model.ProfessionalTrack;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
-using SelneTro.Models.Model.ProfessionalTrack.ProjConfig;
 using SelneTro.Models.Model.ProjectManagementModel.ProfessionalTrack;
 using SelneTro.Models.OperationFlow;
-using SelneTro.Models.Properties;
 using SelneTro.MVVM;
 using SelneTro.StoryTimelinePT.Cache.Audio;
-using SelneTro.StoryTimelinePT.Cache.ImageThumb;
-using SelneTro.StoryTimelinePT.Cache.RelativeFile;
-using SelneTro.StoryTimelinePT.Dtos.OperationFlow;
 using SelneTro.StoryTimelinePT.Dtos.TrackItem.Audio;
 using SelneTro.StoryTimelinePT.Dtos.TrackItem.Element;
-using SelneTro.StoryTimelinePT.FrameThumbnail;
-using SelneTro.StoryTimelinePT.Models.EditerWindow;
-using SelneTro.StoryTimelinePT.Models.Message;
 using SelneTro.StoryTimelinePT.Models.Track;
-using SelneTro.StoryTimelinePT.Models.Track.MaterialUseRecord;
 using SelneTro.StoryTimelinePT.Models.TrackItem;
 using SelneTro.StoryTimelinePT.Service;
-using SelneTro.StoryTimelinePT.Strategy.MaterialTrack;
-using SelneTro.StoryTimelinePT.Subtitle;
-using SelneTro.StoryTimelinePT.TimeLine.Wave;
 using SelneTro.Translation;
 using SelneTro.UICommon.Dialog;
-using SelneTro.UICommon.Models.Message;
-using SelneTro.UICommon.TransformModels;
-using SelneTro.UICommon.Unitity.MaterialDownload;
-using SelneTro.UICommon.Unitity.MaterialDownload.MaterialSourceManager;
-using SelneTro.UICommon.Unitity.Speed;
-using SelneTro.UICommon.Windows.VideoTranslate;
-using SelneTro.Utils;
-using SingletonServices;
 
 namespace SelneTro.StoryTimelinePT.ViewModels
 {
@@ -184,7 +160,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
                 // with a total of 100, a start of 10 and an end of 30 the item becomes 70 to 90.
                 // The original start and end are read first because each assignment needs the
                 // other's old value.
-                trackItem.IsReverse = SelneTro.UICommon.Unitity.Speed.SpeedUtil.GetIsReverse(clipContent.Resource);
+                trackItem.IsReverse = SpeedUtil.GetIsReverse(clipContent.Resource);
                 if (trackItem.IsReverse)
                 {
                     var total = trackItem.SourceTotalFrames;

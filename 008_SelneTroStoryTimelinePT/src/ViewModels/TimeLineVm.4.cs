@@ -17,7 +17,6 @@ using SelneTro.StoryTimelinePT.Models.TrackItem;
 using SelneTro.StoryTimelinePT.Service;
 using SelneTro.Translation;
 using SelneTro.UICommon.EnumType;
-using SelneTro.UICommon.Unitity.Speed;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

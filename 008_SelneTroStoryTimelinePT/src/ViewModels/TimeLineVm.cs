@@ -11,33 +11,23 @@ using SelneTro.GAService.ITF;
 using SelneTro.GAService.Models;
 using SelneTro.GAService.Models.Material;
 using SelneTro.GAService.Models.Track;
-using SelneTro.GuideService.Enums;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.Models.Interfaces;
 using SelneTro.MVVM;
 using SelneTro.Translation;
-using SelneTro.StoryTimelinePT.Dtos.Task;
 using SelneTro.StoryTimelinePT.Dtos.Track;
 using SelneTro.StoryTimelinePT.Dtos.TrackItem;
 using SelneTro.StoryTimelinePT.Dtos.TrackItem.Audio;
 using SelneTro.StoryTimelinePT.Dtos.TrackItem.Image;
 using SelneTro.StoryTimelinePT.Dtos.TrackItem.Text;
 using SelneTro.StoryTimelinePT.Dtos.TrackItem.Video;
-using SelneTro.StoryTimelinePT.Enums;
-using SelneTro.StoryTimelinePT.Events;
 using SelneTro.StoryTimelinePT.Models.Enum;
-using SelneTro.StoryTimelinePT.Models.Play;
 using SelneTro.StoryTimelinePT.Models.Track;
 using SelneTro.StoryTimelinePT.Models.TrackItem;
 using SelneTro.StoryTimelinePT.Service;
-using SelneTro.StoryTimelinePT.Service.Interface.Service;
-using SelneTro.StoryTimelinePT.Service.Interface.Service.TrackItem;
-using SelneTro.StoryTimelinePT.Common;
 using SelneTro.GuideService.Interfaces;
 using SelneTro.UICommon.ITF;
-using SelneTro.StoryTimelinePT.Base;
-using SelneTro.StoryTimelinePT.Helpers;
 
 namespace SelneTro.StoryTimelinePT.ViewModels
 {

@@ -304,6 +304,20 @@ namespace SelneTro.StoryTimelinePT.ViewModels
             }
         }
 
+        /// <summary>
+        /// The preview is redrawn for editing at the frame of the event (after a command, or on
+        /// undo/redo at the clip's start): the play line and the player's frame follow it.
+        /// </summary>
+        private void DoUpdatePreviewEdit(ProfessionalTrackEventEntity entity)
+        {
+            if (!(entity.EventData is PreviewEditEntity previewEdit))
+            {
+                return;
+            }
+            ServiceFactory.Instance.PlayerService.SetCurrentFrameIndex(previewEdit.Frame);
+            TrackTimeTickModel.PlayLineFrameIndex = previewEdit.Frame;
+        }
+
         private void DoUpdateTrackItemBeginEndTime(ProfessionalTrackEventEntity entity)
         {
             if (!(entity.EventData is UpdateBeginEndTimeEntity updateBeginEndTimeEntity))

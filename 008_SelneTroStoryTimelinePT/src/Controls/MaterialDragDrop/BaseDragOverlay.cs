@@ -18,7 +18,6 @@ using SelneTro.Translation;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.StoryTimelinePT.Models.TrackItem;
 using SelneTro.Models;
-using SelneTro.StoryTimelinePT.Views.Clip.ClipSort;
 
 namespace SelneTro.StoryTimelinePT.Controls.MaterialDragDrop
 {

@@ -1,28 +1,18 @@
-using SelneTro.Constants;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.Models;
 using SelneTro.StoryTimelinePT.Controls.Track;
-using SelneTro.StoryTimelinePT.Enum;
-using SelneTro.StoryTimelinePT.Events;
 using SelneTro.StoryTimelinePT.Models;
 using SelneTro.StoryTimelinePT.Models.Enum;
 using SelneTro.StoryTimelinePT.Models.Track;
 using SelneTro.StoryTimelinePT.Models.TrackItem;
 using SelneTro.StoryTimelinePT.Service;
-using SelneTro.StoryTimelinePT.Timeline;
-using SelneTro.StoryTimelinePT.UserControls.Timeline;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
-using SelneTro.StoryTimelinePT.Controls.Track.TrackItems;
-using SelneTro.StoryTimelinePT.Events.TrackTime;
-using SelneTro.StoryTimelinePT.UserControls.Common;
-using SelneTro.StoryTimelinePT.Utils;
 using SelneTro.StoryTimelinePT.ViewModels;
 using SelneTro.Translation;
-using SelneTro.UICommon.Controls;
 
 namespace SelneTro.StoryTimelinePT.Controls.MaterialDragDrop
 {

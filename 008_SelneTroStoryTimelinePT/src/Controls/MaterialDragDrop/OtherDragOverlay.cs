@@ -1,7 +1,6 @@
 using SelneTro.StoryTimelinePT.Controls.Track;
 using SelneTro.StoryTimelinePT.Models;
 using SelneTro.StoryTimelinePT.Models.Enum;
-using SelneTro.StoryTimelinePT.Utils;
 using SelneTro.StoryTimelinePT.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

@@ -19,7 +19,7 @@ using SelneTro.StoryTimelinePT.Models.Enum;
 using SelneTro.StoryTimelinePT.Models.Track;
 using SelneTro.StoryTimelinePT.Models.TrackItem;
 using SelneTro.StoryTimelinePT.Service;
-using SelneTro.UICommon.Helper;
+using SelneTro.StoryTimelinePT.UiHelper;
 
 namespace SelneTro.StoryTimelinePT.Controls.Resizeable
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using SelneTro.StoryTimelinePT.Controls.MaterialDragDrop;
-using SelneTro.StoryTimelinePT.Models.Material;
 
 namespace SelneTro.StoryTimelinePT.Controls.Track
 {

@@ -127,7 +127,7 @@ namespace SelneTro.StoryTimelinePT.Controls.Track
             };
 
             // Switches the preview to edit mode before the seek.
-            SingletonBase<ServiceFactory>.Instance.PreviewEditService.SwitchPreviewEdit();
+            SingletonBase<ServiceFactory>.Instance.PreviewEditService.SwitchPreviewEdit(true);
             SingletonBase<ServiceFactory>.Instance.PlayerService.Seek(seekPlayerDto);
 
             e.Handled = true;

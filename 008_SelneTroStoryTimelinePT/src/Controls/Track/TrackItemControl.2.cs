@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.StoryTimelinePT.Models.Track;
-using SelneTro.StoryTimelinePT.Utils;
 using SelneTro.StoryTimelinePT.ViewModels;
 
 namespace SelneTro.StoryTimelinePT.Controls.Track

@@ -2,13 +2,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using SelneTro.Common.Utils;
 using SelneTro.Models.Interfaces.ProfessionalTrack;
-using SelneTro.Models.Messages;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.StoryTimelinePT.Models.Track;
 using SelneTro.StoryTimelinePT.UiHelper;
-using SelneTro.StoryTimelinePT.Utils;
 using SelneTro.StoryTimelinePT.ViewModels;
 using SelneTro.StoryTimelinePT.Views;
 

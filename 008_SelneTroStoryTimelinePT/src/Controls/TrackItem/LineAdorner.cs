@@ -2,6 +2,7 @@ using SelneTro.Common.Base;
 using SelneTro.Controls;
 using SelneTro.StoryTimelinePT.Controls.Track;
 using SelneTro.StoryTimelinePT.Helper;
+using SelneTro.StoryTimelinePT.UiHelper;
 using SelneTro.StoryTimelinePT.Models.Track;
 using SelneTro.StoryTimelinePT.Models.TrackItem;
 using SelneTro.StoryTimelinePT.Service;

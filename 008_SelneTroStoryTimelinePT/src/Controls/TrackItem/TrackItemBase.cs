@@ -1,8 +1,8 @@
-using SelneTro.Common.Model.Interface;
 using SelneTro.Controls;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.StoryTimelinePT.Controls.Track;
 using SelneTro.StoryTimelinePT.Helper;
+using SelneTro.StoryTimelinePT.UiHelper;
 using SelneTro.StoryTimelinePT.Models.TrackItem;
 using SelneTro.StoryTimelinePT.ViewModels;
 using SelneTro.StoryTimelinePT.Views;

@@ -1,6 +1,5 @@
 using System;
 
-using SelneTro.StoryTimelinePT.Models.PreviewPlayer;
 
 using Newtonsoft.Json;
 

@@ -11,6 +11,10 @@ namespace SelneTro.StoryTimelinePT.Models.Track
     /// </summary>
     public class MaterialTrackModel : TrackBaseModel
     {
+        public MaterialTrackModel(string id) : base(id)
+        {
+        }
+
         /// <summary>
         /// Covers both the main track and ordinary visual and audio tracks. AllowTrackItemTypes is
         /// never assigned here, so it stays null.

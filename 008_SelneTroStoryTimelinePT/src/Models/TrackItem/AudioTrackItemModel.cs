@@ -9,7 +9,6 @@ using SelneTro.StoryTimelinePT.Cache.Audio;
 using SelneTro.StoryTimelinePT.Models.Track;
 using SelneTro.StoryTimelinePT.Service;
 using SelneTro.Translation;
-using SelneTro.UICommon.Unitity.Speed;
 
 namespace SelneTro.StoryTimelinePT.Models.TrackItem;
 

@@ -1,11 +1,6 @@
 using Microsoft.Win32;
 using SelneTro.Common.Base;
-using SelneTro.Common.Helpers;
-using SelneTro.Controls.Dialog;
-using SelneTro.Controls.Toast;
-using SelneTro.Infrastructure.GlobalEvent;
 using SelneTro.Infrastructure.Helpers;
-using SelneTro.Models.Helpers;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;

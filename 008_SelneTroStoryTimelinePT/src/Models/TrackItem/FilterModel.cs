@@ -1,9 +1,5 @@
 using SelneTro.Common.Base;
-using SelneTro.Controls.Dialog;
-using SelneTro.Controls.Toast;
-using SelneTro.Infrastructure.GlobalEvent;
 using SelneTro.Infrastructure.Helpers;
-using SelneTro.Models.Helpers;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.MVVM;

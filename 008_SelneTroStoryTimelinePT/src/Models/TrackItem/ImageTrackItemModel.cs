@@ -1,9 +1,7 @@
 using GalaSoft.MvvmLight.Messaging;
-using SelneTro.Common.Const;
 using SelneTro.MVVM;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Messger;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.PropertyEditModel.Image;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
@@ -20,6 +18,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using SelneTro.Common.Utls;
+using ImageSourceUtil = SelneTro.StoryTimelinePT.Helper.ImageSourceUtil;
 
 namespace SelneTro.StoryTimelinePT.Models.TrackItem;
 

@@ -1,4 +1,3 @@
-using SelneTro.Common.ViewModels;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;

@@ -1,5 +1,4 @@
 using SelneTro.Common.Utls;
-using SelneTro.Common.ViewModels;
 using SelneTro.DependencyInjection;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.Models.OperationFlow;

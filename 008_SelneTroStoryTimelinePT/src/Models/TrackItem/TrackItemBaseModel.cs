@@ -6,14 +6,9 @@ using System.Windows;
 using System.Windows.Input;
 using Microsoft.Win32;
 using SelneTro.Common.Base;
-using SelneTro.Common.Helpers;
 using SelneTro.Common.Utls;
-using SelneTro.Controls.Dialog;
-using SelneTro.Controls.Toast;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.Models;
-using SelneTro.Models.Extensions.Wrapper;
-using SelneTro.Models.Helpers;
 using SelneTro.Models.Interfaces.ProfessionalTrack;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
@@ -24,8 +19,6 @@ using SelneTro.StoryTimelinePT.Models.Track;
 using SelneTro.StoryTimelinePT.Service;
 using SelneTro.Translation;
 using SelneTro.UICommon.EnumType;
-using SelneTro.UICommon.Helpers;
-using SelneTro.UICommon.KeyboardInput;
 using MVVMLight.Messaging;
 
 namespace SelneTro.StoryTimelinePT.Models.TrackItem

@@ -1,18 +1,14 @@
-using SelneTro.ConvertToOtherFormats;
+using SelneTro.Models;
 using SelneTro.Models.Model.EnumType;
-using SelneTro.Models.Interface;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.JsonModels.Enum;
 using SelneTro.Models.Model.PropertyEditModel.Video;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;
 using SelneTro.MVVM;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.StoryTimelinePT.Cache.Video;
-using SelneTro.StoryTimelinePT.Controls.TrackItemControl.Helper;
 using SelneTro.StoryTimelinePT.Dtos.TrackItem.Video;
 using SelneTro.Common.Base;
 using SelneTro.StoryTimelinePT.Service;
-using SelneTro.MVVM.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -21,13 +17,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using SelneTro.Common.Utls;
+using ImageSourceUtil = SelneTro.StoryTimelinePT.Helper.ImageSourceUtil;
 using SelneTro.Translation;
-using SelneTro.Models.Model.PropertyEditModel.Audio;
 using SelneTro.StoryTimelinePT.Cache.Audio;
 using SelneTro.StoryTimelinePT.Models.Track;
 using SelneTro.StoryTimelinePT.Helper;
-using SelneTro.StoryTimelinePT.Models.Motion;
-using SelneTro.UICommon.Unitity.Speed;
 
 namespace SelneTro.StoryTimelinePT.Models.TrackItem;
 

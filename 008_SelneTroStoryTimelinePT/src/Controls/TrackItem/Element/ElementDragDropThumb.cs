@@ -41,7 +41,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Element
             string destTrackId;
             TrackBaseModel destTrack = this.GetDestMaterialTrack(e, out destTrackId);
             // A null destination passes this check, so only a known track can refuse the drop.
-            if (destTrack != null && (destTrack.TrackType != Models.Model.ProfessionalTrack.Enum.TrackType.Custom || destTrack.IsMain))
+            if (destTrack != null && (destTrack.TrackType != SelneTro.Models.Model.ProfessionalTrack.Enum.TrackType.Custom || destTrack.IsMain))
             {
                 return;
             }

@@ -6,7 +6,6 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Image
 
     using SelneTro.Common.Base;
     using SelneTro.StoryTimelinePT.Controls.Draggable;
-    using SelneTro.StoryTimelinePT.Dtos.TrackItem.ImageBase.Command;
     using SelneTro.StoryTimelinePT.Dtos.TrackItem.Image;
     using SelneTro.StoryTimelinePT.Models.Track;
     using SelneTro.StoryTimelinePT.Models.TrackItem;
@@ -42,7 +41,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Image
             string destTrackId;
             TrackBaseModel destTrack = this.GetDestMaterialTrack(e, out destTrackId);
             // A null destination passes this check, so only a known track can refuse the drop.
-            if (destTrack != null && destTrack.TrackType != Models.Model.ProfessionalTrack.Enum.TrackType.Custom)
+            if (destTrack != null && destTrack.TrackType != SelneTro.Models.Model.ProfessionalTrack.Enum.TrackType.Custom)
             {
                 return;
             }

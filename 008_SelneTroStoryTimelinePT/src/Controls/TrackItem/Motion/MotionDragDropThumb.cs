@@ -44,7 +44,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Motion
             string destTrackId;
             TrackBaseModel destTrackModel = this.GetDestMaterialTrack(e, out destTrackId);
             // A null destination passes this check, so only a known track can refuse the drop.
-            if (destTrackModel != null && (destTrackModel.TrackType != Models.Model.ProfessionalTrack.Enum.TrackType.Custom || destTrackModel.IsMain))
+            if (destTrackModel != null && (destTrackModel.TrackType != SelneTro.Models.Model.ProfessionalTrack.Enum.TrackType.Custom || destTrackModel.IsMain))
             {
                 return;
             }

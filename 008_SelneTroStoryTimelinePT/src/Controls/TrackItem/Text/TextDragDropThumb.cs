@@ -77,7 +77,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Text
                 DestTrackId = textTrackItemModel.TrackId,
             };
             // A null destination passes this check, so only a known track can refuse the drop.
-            if (destTrack != null && (destTrack.TrackType != Models.Model.ProfessionalTrack.Enum.TrackType.Custom || destTrack.IsMain))
+            if (destTrack != null && (destTrack.TrackType != SelneTro.Models.Model.ProfessionalTrack.Enum.TrackType.Custom || destTrack.IsMain))
             {
                 return;
             }
@@ -98,7 +98,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Text
                 SrcTrackId = textTrackItemModel.TrackId,
                 DestTrackId = textTrackItemModel.TrackId,
             };
-            if (destTrack != null && destTrack.TrackType != Models.Model.ProfessionalTrack.Enum.TrackType.Custom)
+            if (destTrack != null && destTrack.TrackType != SelneTro.Models.Model.ProfessionalTrack.Enum.TrackType.Custom)
             {
                 return;
             }

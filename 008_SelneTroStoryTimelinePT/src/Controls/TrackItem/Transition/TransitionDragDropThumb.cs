@@ -9,7 +9,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Transition
     using SelneTro.Common.Base;
     using SelneTro.StoryTimelinePT.Controls.Draggable;
     using SelneTro.StoryTimelinePT.Controls.Track;
-    using SelneTro.StoryTimelinePT.Dtos.TrackItem.ImageBase.Query;
+    using System.Windows.Media;
     using SelneTro.StoryTimelinePT.Dtos.TrackItem.Transition;
     using SelneTro.StoryTimelinePT.Models.Track;
     using SelneTro.StoryTimelinePT.Models.TrackItem;
@@ -99,7 +99,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Transition
             TrackBaseModel destTrack = this.GetDestTrackId(out destTimeLineVm);
             // A transition can only sit on a custom track, and it needs a known track, since its
             // id is used below.
-            if (destTrack == null || destTrack.TrackType != Models.Model.ProfessionalTrack.Enum.TrackType.Custom)
+            if (destTrack == null || destTrack.TrackType != SelneTro.Models.Model.ProfessionalTrack.Enum.TrackType.Custom)
             {
                 return;
             }
@@ -170,9 +170,9 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Transition
             {
                 var startTrackItemModel = materialTrackModel.TrackItems.FirstOrDefault(s =>
                     s.TrackEndFrameIndex == destTrackItemBaseModel.TrackStartFrameIndex - 1 &&
-                    (s.TrackItemType == Models.Model.ProfessionalTrack.Enum.TrackItemType.VideoType
-                    || s.TrackItemType == Models.Model.ProfessionalTrack.Enum.TrackItemType.ImageType
-                    || s.TrackItemType == Models.Model.ProfessionalTrack.Enum.TrackItemType.TextType));
+                    (s.TrackItemType == SelneTro.Models.Model.ProfessionalTrack.Enum.TrackItemType.VideoType
+                    || s.TrackItemType == SelneTro.Models.Model.ProfessionalTrack.Enum.TrackItemType.ImageType
+                    || s.TrackItemType == SelneTro.Models.Model.ProfessionalTrack.Enum.TrackItemType.TextType));
 
                 if (startTrackItemModel != null)
                 {
@@ -185,9 +185,9 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Transition
             {
                 var endTrackItemModel = materialTrackModel.TrackItems.FirstOrDefault(
                     s => s.TrackStartFrameIndex == destTrackItemBaseModel.TrackEndFrameIndex + 1 &&
-                    (s.TrackItemType == Models.Model.ProfessionalTrack.Enum.TrackItemType.VideoType
-                     || s.TrackItemType == Models.Model.ProfessionalTrack.Enum.TrackItemType.ImageType
-                     || s.TrackItemType == Models.Model.ProfessionalTrack.Enum.TrackItemType.TextType));
+                    (s.TrackItemType == SelneTro.Models.Model.ProfessionalTrack.Enum.TrackItemType.VideoType
+                     || s.TrackItemType == SelneTro.Models.Model.ProfessionalTrack.Enum.TrackItemType.ImageType
+                     || s.TrackItemType == SelneTro.Models.Model.ProfessionalTrack.Enum.TrackItemType.TextType));
 
                 if (endTrackItemModel != null)
                 {

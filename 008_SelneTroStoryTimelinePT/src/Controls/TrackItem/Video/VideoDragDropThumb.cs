@@ -3,7 +3,6 @@ using SelneTro.Controls;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.StoryTimelinePT.Controls.Draggable;
 using SelneTro.StoryTimelinePT.Dtos.TrackItem.Video;
-using SelneTro.StoryTimelinePT.ExtensionMethods;
 using SelneTro.StoryTimelinePT.Helper;
 using SelneTro.StoryTimelinePT.Models.Track;
 using SelneTro.StoryTimelinePT.Models.TrackItem;

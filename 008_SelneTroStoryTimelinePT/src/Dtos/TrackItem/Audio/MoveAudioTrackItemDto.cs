@@ -1,5 +1,4 @@
 using SelneTro.StoryTimelinePT.Models.TrackItem;
-using SelneTro.StoryTimelinePT.Models.TrackItem.Element;
 
 namespace SelneTro.StoryTimelinePT.Dtos.TrackItem.Audio
 {

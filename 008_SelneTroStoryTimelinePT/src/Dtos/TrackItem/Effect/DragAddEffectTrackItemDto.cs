@@ -1,6 +1,5 @@
 using SelneTro.Models;
 using SelneTro.StoryTimelinePT.Models.TrackItem;
-using SelneTro.StoryTimelinePT.Models.TrackItem.Effect;
 
 namespace SelneTro.StoryTimelinePT.Dtos.TrackItem.Effect
 {

@@ -1,6 +1,5 @@
 using SelneTro.Models;
 using SelneTro.StoryTimelinePT.Models.TrackItem;
-using SelneTro.StoryTimelinePT.Models.TrackItem.Filter;
 
 namespace SelneTro.StoryTimelinePT.Dtos.TrackItem.Filter
 {

@@ -5,7 +5,6 @@ using SelneTro.DependencyInjection;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.OperationFlow;
-using SelneTro.Models.Project;
 using SelneTro.StoryTimelinePT.Dtos.TrackItem.Common;
 using SelneTro.StoryTimelinePT.Models.TrackItem;
 using System;

@@ -6,7 +6,6 @@ using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.OperationFlow;
-using SelneTro.Models.OperationFlow.ProfessionalEntity.Element;
 using SelneTro.StoryTimelinePT.Dtos.TrackItem.Element;
 using SelneTro.StoryTimelinePT.Models.TrackItem;
 using System;

@@ -2,17 +2,9 @@ using SelneTro.Bridge;
 using SelneTro.DependencyInjection;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
-using SelneTro.MVVM.View.Controls.PreviewControl.Interface;
-using SelneTro.Services.PreviewControl.Impl;
 using SelneTro.StoryTimelinePT.Dtos.TrackItem.Text;
 using SelneTro.StoryTimelinePT.Models.TrackItem;
-using SelneTro.StoryTimelinePT.Service.BigTask;
-using SelneTro.StoryTimelinePT.Service.Material;
-using SelneTro.StoryTimelinePT.Service.SimilarMaterial;
 using SelneTro.StoryTimelinePT.Service.TrackItem;
-using SelneTro.StoryTimelinePT.Service.TrackItem.Interface;
-using SelneTro.StoryTimelinePT.Utlis;
-using SelneTro.ViewModels.Track;
 using Newtonsoft.Json;
 using System;
 using System.Windows;
@@ -44,7 +36,7 @@ namespace SelneTro.StoryTimelinePT.Service.TrackItem.Impl
                 RequestEntity requestEntity = new RequestEntity
                 {
                     Path = "PTProject.MaterialAddFromMaterial",
-                    Data = new Models.OperationFlow.MaterialsAddEntity
+                    Data = new SelneTro.Models.OperationFlow.MaterialsAddEntity
                     {
                         Text = batchAddTextTrackItemDto.ConvertToMaterialAddEntity()
                     }
@@ -73,7 +65,7 @@ namespace SelneTro.StoryTimelinePT.Service.TrackItem.Impl
                 RequestEntity requestEntity = new RequestEntity
                 {
                     Path = "PTProject.MaterialAddFromMaterial",
-                    Data = new Models.OperationFlow.MaterialsAddEntity
+                    Data = new SelneTro.Models.OperationFlow.MaterialsAddEntity
                     {
                         DragAdd = true,
                         Text = dragAddTextTrackItemDto.ConvertToMaterialAddEntity()

@@ -2,17 +2,9 @@ using SelneTro.Bridge;
 using SelneTro.DependencyInjection;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
-using SelneTro.MVVM.View.Controls.PreviewControl.Interface;
-using SelneTro.Services.PreviewControl.Impl;
 using SelneTro.StoryTimelinePT.Dtos.TrackItem.Transition;
 using SelneTro.StoryTimelinePT.Models.TrackItem;
-using SelneTro.StoryTimelinePT.Service.BigTask;
-using SelneTro.StoryTimelinePT.Service.Material;
-using SelneTro.StoryTimelinePT.Service.SimilarMaterial;
 using SelneTro.StoryTimelinePT.Service.TrackItem;
-using SelneTro.StoryTimelinePT.Service.TrackItem.Interface;
-using SelneTro.StoryTimelinePT.Utlis;
-using SelneTro.ViewModels.Track;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -36,7 +28,7 @@ namespace SelneTro.StoryTimelinePT.Service.TrackItem.Impl
         /// Sends the given material to the engine to be applied as the transition everywhere it
         /// applies. If the request throws, only the error log records it.
         /// </summary>
-        void ITransitionTrackItemService.ApplyToAll(Models.MaterialModel materialModel)
+        void ITransitionTrackItemService.ApplyToAll(SelneTro.Models.MaterialModel materialModel)
         {
             try
             {
@@ -50,7 +42,7 @@ namespace SelneTro.StoryTimelinePT.Service.TrackItem.Impl
                 RequestEntity requestEntity = new RequestEntity
                 {
                     Path = "PTProject.TransitionApplyToAll",
-                    Data = new Models.OperationFlow.ProfessionalEntity.Transition.TransitionApplyToAllEntity
+                    Data = new SelneTro.Models.OperationFlow.ProfessionalEntity.Transition.TransitionApplyToAllEntity
                     {
                         Material = materialModel
                     }
@@ -71,7 +63,7 @@ namespace SelneTro.StoryTimelinePT.Service.TrackItem.Impl
         /// Applies the material to the listed clips only. A null clipIdList throws at ToList and is
         /// caught, so nothing is sent. An empty list is still sent as-is.
         /// </summary>
-        void ITransitionTrackItemService.ApplyToSelected(IList<string> clipIdList, Models.MaterialModel materialModel)
+        void ITransitionTrackItemService.ApplyToSelected(IList<string> clipIdList, SelneTro.Models.MaterialModel materialModel)
         {
             try
             {
@@ -83,7 +75,7 @@ namespace SelneTro.StoryTimelinePT.Service.TrackItem.Impl
                 RequestEntity requestEntity = new RequestEntity
                 {
                     Path = "PTProject.TransitionApplyToSelected",
-                    Data = new Models.OperationFlow.ProfessionalEntity.Transition.TransitionApplyToSelectedEntity
+                    Data = new SelneTro.Models.OperationFlow.ProfessionalEntity.Transition.TransitionApplyToSelectedEntity
                     {
                         Material = materialModel,
                         ClipIds = clipIdList.ToList()
@@ -115,7 +107,7 @@ namespace SelneTro.StoryTimelinePT.Service.TrackItem.Impl
                 RequestEntity requestEntity = new RequestEntity
                 {
                     Path = "PTProject.MaterialAddFromMaterial",
-                    Data = new Models.OperationFlow.MaterialsAddEntity
+                    Data = new SelneTro.Models.OperationFlow.MaterialsAddEntity
                     {
                         Trans = batchAddTransitionTrackItemDto.ConvertToTransMaterialAddEntity()
                     }
@@ -144,7 +136,7 @@ namespace SelneTro.StoryTimelinePT.Service.TrackItem.Impl
                 RequestEntity requestEntity = new RequestEntity
                 {
                     Path = "PTProject.MaterialAddFromMaterial",
-                    Data = new Models.OperationFlow.MaterialsAddEntity
+                    Data = new SelneTro.Models.OperationFlow.MaterialsAddEntity
                     {
                         DragAdd = true,
                         Trans = dragAddTransitionTrackItemDto.ConvertToTransMaterialAddEntity()

@@ -2,17 +2,9 @@ using SelneTro.Bridge;
 using SelneTro.Common.Base;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
-using SelneTro.MVVM.View.Controls.PreviewControl.Interface;
-using SelneTro.Services.PreviewControl.Impl;
 using SelneTro.StoryTimelinePT.Dtos.TrackItem.Video;
 using SelneTro.StoryTimelinePT.Models.TrackItem;
-using SelneTro.StoryTimelinePT.Service.BigTask;
-using SelneTro.StoryTimelinePT.Service.Material;
-using SelneTro.StoryTimelinePT.Service.SimilarMaterial;
 using SelneTro.StoryTimelinePT.Service.TrackItem;
-using SelneTro.StoryTimelinePT.Service.TrackItem.Interface;
-using SelneTro.StoryTimelinePT.Utlis;
-using SelneTro.ViewModels.Track;
 using Newtonsoft.Json;
 using System;
 
@@ -43,7 +35,7 @@ namespace SelneTro.StoryTimelinePT.Service.TrackItem.Impl
                 RequestEntity requestEntity = new RequestEntity
                 {
                     Path = "PTProject.MaterialAddFromMaterial",
-                    Data = new Models.OperationFlow.MaterialsAddEntity
+                    Data = new SelneTro.Models.OperationFlow.MaterialsAddEntity
                     {
                         Media = batchAddVideoTrackItemDto.ConvertToMaterialAddEntity()
                     }
@@ -114,7 +106,7 @@ namespace SelneTro.StoryTimelinePT.Service.TrackItem.Impl
                 RequestEntity requestEntity = new RequestEntity
                 {
                     Path = "PTProject.MaterialAddFromMaterial",
-                    Data = new Models.OperationFlow.MaterialsAddEntity()
+                    Data = new SelneTro.Models.OperationFlow.MaterialsAddEntity()
                     {
                         DragAdd = true,
                         Media = dragAddVideoTrackItemDto.ConvertToMaterialAddEntity()
@@ -207,7 +199,7 @@ namespace SelneTro.StoryTimelinePT.Service.TrackItem.Impl
         /// Sends both the old and the new basic properties with the clip content. Only the new
         /// values are logged, plus the old ones; clipContent is not logged.
         /// </summary>
-        void IVideoTrackItemService.SetBasicProperties(Models.JsonModels.AddClipContent clipContent, Models.Model.PropertyEditModel.Video.VideoBasicPropertiesModel srcProperties, Models.Model.PropertyEditModel.Video.VideoBasicPropertiesModel destProperties)
+        void IVideoTrackItemService.SetBasicProperties(SelneTro.Models.JsonModels.AddClipContent clipContent, SelneTro.Models.Model.PropertyEditModel.Video.VideoBasicPropertiesModel srcProperties, SelneTro.Models.Model.PropertyEditModel.Video.VideoBasicPropertiesModel destProperties)
         {
             try
             {
@@ -217,7 +209,7 @@ namespace SelneTro.StoryTimelinePT.Service.TrackItem.Impl
                 RequestEntity requestEntity = new RequestEntity
                 {
                     Path = "PTProject.SetVideoBasicProperties",
-                    Data = new Models.OperationFlow.ProfessionalEntity.Video.EditVideoBasicPropertiesEntity
+                    Data = new SelneTro.Models.OperationFlow.ProfessionalEntity.Video.EditVideoBasicPropertiesEntity
                     {
                         ClipContent = clipContent,
                         SrcProperties = srcProperties,

@@ -1,0 +1,9 @@
+namespace SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste
+{
+    /// <summary>
+    /// Usage record: clips copied on the timeline.
+    /// </summary>
+    public class GaClipCopy
+    {
+    }
+}
