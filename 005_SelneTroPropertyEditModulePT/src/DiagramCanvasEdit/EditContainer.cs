@@ -3,12 +3,10 @@ using SelneTro.Common.Utls;
 using SelneTro.Controls;
 using SelneTro.DependencyInjection;
 using SelneTro.FFmpeg.ITF;
-using SelneTro.FFmpeg.Models;
 using SelneTro.GuideService.Interfaces;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.LogFactory;
 using SelneTro.Models;
-using SelneTro.Models.ConstField;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.MessengerModel.Timeline;
 using SelneTro.Models.Model.EnumType;
@@ -41,6 +39,7 @@ using System.Windows.Threading;
 using CefSharp;
 using CefSharp.Wpf;
 using SelneTro.PropertyEditModulePT.Views;
+using SelneTro.BusinessControls.ClipContentViews;
 
 namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit
 {

@@ -24,8 +24,8 @@ namespace SelneTro.PropertyEditModulePT.Service
         {
             VideoService = new VideoService();
             ImageService = new ImageService();
-            PreviewService = new PreviewService();
-            ProjectService = new ProjectService();
+            PreviewService = new Preview.Impl.PreviewService();
+            ProjectService = new Project.Impl.ProjectService();
         }
 
         public IVideoService VideoService { get; }

@@ -155,8 +155,8 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
         {
             TitleKey = "PropertyEdit_Elements_Property";
             _clipContent = clipContent;
-            FlipCommand = new Models.Base.CommandBase(DoFlip);
-            ResetCommand = new Models.Base.CommandBase(DoReset, CanReset);
+            FlipCommand = new SelneTro.Models.Base.CommandBase(DoFlip);
+            ResetCommand = new SelneTro.Models.Base.CommandBase(DoReset, CanReset);
             InitPropertyValue(_clipContent);
             ElementType = TimeLineItemType.MainVideo;
         }

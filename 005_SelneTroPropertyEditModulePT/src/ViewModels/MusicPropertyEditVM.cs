@@ -187,7 +187,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
             : base(logger, timeLineItem)
         {
             TitleKey = "PropertyEdit_Music_Property";
-            ResetCommand = new Models.Base.CommandBase(DoReset, CanReset);
+            ResetCommand = new SelneTro.Models.Base.CommandBase(DoReset, CanReset);
             InitialMusicProperty(timeLineItem);
             ElementType = TimeLineItemType.Music;
         }

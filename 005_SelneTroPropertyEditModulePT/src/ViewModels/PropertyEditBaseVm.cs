@@ -3,7 +3,6 @@ using SelneTro.LogFactory.ITF;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.MVVM;
 using SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels;
-using SelneTro.Third.Tool;
 using System.Windows.Input;
 
 namespace SelneTro.PropertyEditModulePT.ViewModels

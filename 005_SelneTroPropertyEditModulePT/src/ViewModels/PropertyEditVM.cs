@@ -6,7 +6,6 @@ using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.OperationFlow;
 using SelneTro.MVVM;
 using SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels;
-using SelneTro.Third.Tool;
 using SelneTro.Translation;
 using MVVMLight.Messaging;
 using Newtonsoft.Json.Linq;

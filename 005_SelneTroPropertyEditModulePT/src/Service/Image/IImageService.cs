@@ -1,7 +1,4 @@
-using GalaSoft.MvvmLight.Messaging;
-using SelneTro.Bridge.Common;
 using SelneTro.Models.Model.PropertyEditModel.Image;
-using SelneTro.Common.Message;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.PropertyEditModel.KeyFrameModel;

@@ -1,5 +1,4 @@
 using SelneTro.Models.Model.PropertyEditModel.Video;
-using SelneTro.Common.Message;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.PropertyEditModel.KeyFrameModel;
 

@@ -1,4 +1,3 @@
-using SelneTro.Bridge.Service;
 using SelneTro.Common.Base;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.LogFactory.ITF;
@@ -9,7 +8,6 @@ using SelneTro.PropertyEditModulePT.Service;
 using SelneTro.PropertyEditModulePT.ViewModels;
 using SelneTro.PropertyEditModulePT.Views.ComponentViewModels;
 using SelneTro.Translation;
-using SelneTro.UICommon.Unitity.Speed;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,18 +1,14 @@
 namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
 {
     using SelneTro.Common.Base;
-    using SelneTro.Common.Extensions;
     using SelneTro.Common.Utls;
     using SelneTro.DataCache.Interfaces;
-    using SelneTro.DataCache.Models;
     using SelneTro.DependencyInjection;
     using SelneTro.GAService;
     using SelneTro.Infrastructure;
-    using SelneTro.Infrastructure.Models.ApplicationModels;
     using SelneTro.LogFactory;
     using SelneTro.LogFactory.ITF;
     using SelneTro.Models;
-    using SelneTro.Models.ApplicationModels.Clip;
     using SelneTro.Models.Base;
     using SelneTro.Models.CustomerListBoxModel;
     using SelneTro.Models.JsonModels;
@@ -41,8 +37,6 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
     using System.Windows.Input;
     using System.Windows.Media;
     using SelneTro.PropertyEditModulePT.DiagramCanvasEdit;
-    using SelneTro.Models.Providers;
-    using SelneTro.Models.DataModel.StickerSegment;
     using HtmlEditContainer = SelneTro.PropertyEditModulePT.DiagramCanvasEdit.EditContainer;
 
     public class TextBasicEditVm : PropertyEditBase

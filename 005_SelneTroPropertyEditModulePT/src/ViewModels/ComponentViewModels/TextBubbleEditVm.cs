@@ -200,7 +200,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
         private void LoadTextBubble()
         {
             LoadingData = true;
-            ApiClient.LoadCategoryItems(MaterialCategoryType.Text_Bubble);
+            ApiClient.LoadCategoryItems(MaterialCategoryType.Text_Bubble, string.Empty);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using SelneTro.PropertyEditModulePT.Models;
 using SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels;
+using SelneTro.GAService.Models.BubbleTexts;
 using SelneTro.Themes;
 using System.Windows;
 using System.Windows.Controls;

@@ -8,7 +8,6 @@ using SelneTro.Models.Model.PropertyEditModel.KeyFrameModel;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.Common;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.Image;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.keyFrame;
-using SelneTro.PropertyEditModulePT.Log;
 using Newtonsoft.Json;
 using System;
 

@@ -4,7 +4,6 @@ using SelneTro.Communication;
 using SelneTro.LogFactory;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.OperationFlow;
-using SelneTro.PropertyEditModulePT.Log;
 using Newtonsoft.Json;
 
 namespace SelneTro.PropertyEditModulePT.Service.Preview.Impl

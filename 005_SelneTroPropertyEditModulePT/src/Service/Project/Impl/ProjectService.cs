@@ -2,7 +2,6 @@ using SelneTro.Bridge;
 using SelneTro.LogFactory;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.Project;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.Video;
-using SelneTro.PropertyEditModulePT.Log;
 using Newtonsoft.Json;
 
 namespace SelneTro.PropertyEditModulePT.Service.Project.Impl

@@ -7,7 +7,6 @@ using SelneTro.Models.Model.PropertyEditModel.Video;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.Common;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.keyFrame;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.Video;
-using SelneTro.PropertyEditModulePT.Log;
 using Newtonsoft.Json;
 using System;
 
