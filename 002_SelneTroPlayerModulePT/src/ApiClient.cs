@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using EPort = SelneTro.Communication.EPort;
+using ResponseCode = SelneTro.Bridge.ResponseCode;
 
 namespace SelneTro.PlayerModulePT
 {

@@ -8,6 +8,7 @@ using SelneTro.Bridge.Preview;
 using SelneTro.Common.Base;
 using SelneTro.Communication;
 using SelneTro.DependencyInjection;
+using SelneTro.ExportService;
 using SelneTro.Infrastructure.Interfaces;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
@@ -493,6 +494,22 @@ namespace SelneTro.Bridge
 
             routes["Export.StartConsumer"] = d => Export.StartConsumer((EPort)d);
             routes["Export.StopConsumer"] = d => Export.StopConsumer((EPort)d);
+            routes["Export.LoadExportConfig"] = d => Export.LoadExportConfig((AspectRatioModel)d);
+            routes["Export.CalcExportSize"] = d => { var e = (Dictionary<string, object>)d; return Export.CalcExportSize((TypeItem)e["platFormTypeItem"], (string)e["duration"]); };
+            routes["Export.SetExportEvent"] = d =>
+            {
+                var e = (Dictionary<string, object>)d;
+                Export.SetExportEvent((Action<bool>)e["exportComplete"], (Action<string>)e["exportErrorAction"], (Action<double>)e["exportPercentageAction"], (Action<string>)e["exportTakeTimeAction"]);
+                return null;
+            };
+            routes["Export.ExportAsync"] = d =>
+            {
+                var e = (Dictionary<string, object>)d;
+                return Export.ExportAsync((string)e["savePath"], (ExportConfigPlatformType)e["platformType"], (TypeItem)e["platFormTypeItem"], (ExportConfigAudioDecoder)e["audioDecoder"],
+                    (ExportConfigDecoderItem)e["videoDecoderItem"], (double)e["exportSize"], (string)e["exportDuration"], (bool)e["isTemplateExport"], (bool)e["isVideo"],
+                    (EPort)e["ePort"], (AspectRatioModel)e["aspectRatio"], (bool)e["isTrimAudio"]);
+            };
+            routes["Export.CancelExport"] = d => { Export.CancelExport(); return null; };
         }
 
         /// <summary>

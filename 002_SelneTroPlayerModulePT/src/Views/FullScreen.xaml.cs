@@ -8,16 +8,14 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using SelneTro.Common;
-using SelneTro.Common.Message;
 using SelneTro.DependencyInjection;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.RatioModel;
-using SelneTro.Models.Service.IService;
 using SelneTro.Themes;
 using SelneTro.Common.Utls;
-using static SelneTro.Models.Model.EnumType;
+using SelneTro.Models.Model.EnumType;
 using SelneTro.Translation;
 
 namespace SelneTro.PlayerModulePT.Views

@@ -1,5 +1,4 @@
 using SelneTro.Common;
-using SelneTro.Common.Steady;
 using SelneTro.Common.Utls;
 using SelneTro.GAService.ITF;
 using SelneTro.GAService.Models;
@@ -7,7 +6,6 @@ using SelneTro.GAService.Models.App;
 using SelneTro.Communication;
 using SelneTro.Controls;
 using SelneTro.DependencyInjection;
-using SelneTro.Globals;
 using SelneTro.GuideService.Controls;
 using SelneTro.GuideService.Interfaces;
 using SelneTro.HtmlService;
@@ -15,13 +13,11 @@ using SelneTro.LogFactory;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.EnumType;
-using SelneTro.Models.Model.ProjectInfo;
 using SelneTro.Models.Model.RatioModel;
 using SelneTro.Models.OperationFlow;
 using SelneTro.MVVM;
 using SelneTro.PlayerModulePT.ViewModels;
 using SelneTro.PropertyEditModulePT.DiagramCanvasEdit;
-using SelneTro.PropertyEditModulePT.WebServer;
 using SelneTro.Themes;
 using SelneTro.Translation;
 using SelneTro.UICommon.Helper;
@@ -522,7 +518,7 @@ namespace SelneTro.PlayerModulePT.Views
         ApiClient.SetPreviewAspectRatio(_viewModel.PlayerId, destSize, aspectRatio);
 
         // 下面代码用于处理面板变化较大的情况
-        _viewModel?.ResizePlayPanel((int)destSize.Width, (int)destSize.Height, updatePlayPtr: true);
+        _viewModel?.ResizePlayPanel((int)destSize.Width, (int)destSize.Height, forcRefresh: true);
         _viewModel?.UpdateSelectionEdit();
         _viewModel?.UpdateProjectInfo();
     }

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Forms.Integration;
-using SelneTro.Common.Selector;
 using SelneTro.MVVM;
 using SelneTro.Models;
 using SelneTro.Models.Model;

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using SelneTro.Common.Utls;
 using SelneTro.Communication;
-using SelneTro.Communication.Bridges;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EnumType;
