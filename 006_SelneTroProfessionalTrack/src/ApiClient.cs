@@ -11,7 +11,6 @@ using SelneTro.Models;
 using SelneTro.Models.Model.RatioModel;
 using SelneTro.Models.OperationFlow;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.Project;
-using SelneTro.UICommon.Utls;
 
 namespace SelneTro.ProfessionalTrack
 {

@@ -30,7 +30,15 @@ using SelneTro.Models.OperationFlow.ProfessionalEntity.Video;
 using SelneTro.OperationFlow.AppStart;
 using SelneTro.OperationFlow.Export;
 using SelneTro.OperationFlow.Material;
+using SelneTro.OperationFlow.Material.Animation;
+using SelneTro.OperationFlow.Material.Audio;
 using SelneTro.OperationFlow.Material.BubbleText;
+using SelneTro.OperationFlow.Material.Effect;
+using SelneTro.OperationFlow.Material.Filter;
+using SelneTro.OperationFlow.Material.Media;
+using SelneTro.OperationFlow.Material.Motion;
+using SelneTro.OperationFlow.Material.Text;
+using SelneTro.OperationFlow.Material.Transition;
 using SelneTro.OperationFlow.ProfessionalTrack;
 using SelneTro.OperationFlow.ProfessionalTrack.Project;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Animation;
@@ -79,6 +87,7 @@ namespace SelneTro.Bridge
         private AppStartController _appStart;
         private readonly Dictionary<string, PreviewController> _players = new Dictionary<string, PreviewController>();
         private readonly List<MaterialController> _materials = new List<MaterialController>();
+        private MediaController _media;
         private readonly List<IDisposable> _statusControllers = new List<IDisposable>();
         private readonly List<IDisposable> _controllers = new List<IDisposable>();
         private Func<ProfessionalTrackEventEntity, Task> _trackEvent;
@@ -267,6 +276,7 @@ namespace SelneTro.Bridge
                 }
                 restore.SetCurrentProject(project.Id);
                 restore.RestoreProject(project);
+                _media?.RestExtMaterial(project.MaterialModelList);
                 return new ResponseEntity { Code = (int)ProjectReponseCodeType.Success, Data = project.Id };
             });
         }
@@ -448,6 +458,17 @@ namespace SelneTro.Bridge
         #region Material, ModulesStatus, Register, Update, Export
         private void RegisterServices(Dictionary<string, Func<object, object>> routes)
         {
+            routes["Material.SetMaterialEvent"] = d =>
+            {
+                var materialEvent = ((SetMaterialEventEntity)d).MaterialEvent;
+                _media = new MediaController(materialEvent);
+                _materials.AddRange(new MaterialController[] { _media, new AudioController(materialEvent), new TextController(materialEvent), new AnimationController(materialEvent),
+                    new FilterController(materialEvent), new EffectController(materialEvent), new MotionController(materialEvent), new TransitionController(materialEvent) });
+                return _media.RestExtMaterial(ProjectMaterials);
+            };
+            routes["Material.ImportMaterial"] = d => _media.ImportMaterial((Models.MaterialModel)d);
+            routes["Material.DeleteMaterial"] = d => _media.DeleteMaterial((List<Models.MaterialModel>)d);
+            routes["Material.SaveMaterial"] = d => { _media.SaveMaterial(null); return null; };
             routes["Material.SetBubbleTextMaterialEvent"] = d => Add(_materials, new BubbleTextController(((SetMaterialEventEntity)d).MaterialEvent));
             routes["Material.LoadCategory"] = d => MaterialOf(m => m.CategoryType == ((LoadCategoryEntity)d).Type)?.LoadCategory();
             routes["Material.LoadCategoryItems"] = d =>
@@ -484,6 +505,7 @@ namespace SelneTro.Bridge
             };
 
             routes["Register.IsRegister"] = d => RegisterService.IsRegister();
+            routes["Register.OnlineRegister"] = d => { RegisterService.OnlineRegister((Permission.OnlineRegisterRequestEntity)d); return null; };
 
             routes["Update.Register"] = d => { UpdateService.Register((UpdateRequestEntity)d); return null; };
             routes["Update.Ungister"] = d => { UpdateService.Ungister(); return null; };

@@ -14,6 +14,7 @@ using MVVMLight.Messaging;
 using System;
 using System.IO;
 using System.Windows;
+using EnumType = SelneTro.Models.Model.EnumType;
 
 namespace SelneTro.ProfessionalTrack.DropCenter
 {

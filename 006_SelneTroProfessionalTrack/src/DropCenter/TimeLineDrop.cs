@@ -5,7 +5,6 @@ using SelneTro.Infrastructure.Interfaces;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
-using SelneTro.Models.ViewModels;
 using SelneTro.UICommon.Dialog;
 using MVVMLight.Messaging;
 using System;

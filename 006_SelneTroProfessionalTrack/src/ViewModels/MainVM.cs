@@ -3,11 +3,9 @@ using SelneTro.Common.Utls;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
-using SelneTro.Models.ERNCoreDefine;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.OperationFlow;
-using SelneTro.Models.Util;
 using SelneTro.MVVM;
 using SelneTro.Translation;
 using SelneTro.UICommon.EnumType;
@@ -201,7 +199,7 @@ namespace SelneTro.ProfessionalTrack.ViewModels
 
         private void SaveProjectCmdHandler()
         {
-            Messenger.Default.Send("", MessageTokenType.AutoUpdatePjtSave);
+            Messenger.Default.Send("", MessageTokenType.CommondCmdSaveProject);
         }
     }
 }

@@ -14,38 +14,31 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using SelneTro.Bll.Services;
 using SelneTro.Bridge;
-using SelneTro.Communication.BusinessClass;
 using SelneTro.Config;
 using SelneTro.Controls;
-using SelneTro.Controls.BrowserControl;
 using SelneTro.DependencyInjection;
-using SelneTro.Enums;
 using SelneTro.GuideService.Controls;
 using SelneTro.GuideService.Interfaces;
 using SelneTro.Infrastructure.Interfaces;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
-using SelneTro.Models.Attributes;
 using SelneTro.Models.CustomerListBoxModel;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.RatioModel;
 using SelneTro.Models.OperationFlow;
-using SelneTro.Models.Project;
-using SelneTro.SelneTro.ProfessionalTrack.Utils;
 using SelneTro.MVVM;
-using SelneTro.MVVM.ViewModels;
 using SelneTro.PlayerModulePT.Views;
+using SelneTro.Plugin;
 using SelneTro.ProfessionalTrack.DropCenter;
 using SelneTro.ProfessionalTrack.Utils;
 using SelneTro.ProfessionalTrack.ViewModels;
 using SelneTro.UICommon.Dialog;
 using SelneTro.UICommon.Helper;
 using SelneTro.UICommon.ITF;
-using SelneTro.Utils.CloneModuleInfoHelper;
-using SelneTro.Utils.Extension;
 using MVVMLight.Messaging;
 using Application = System.Windows.Application;
+using EnumType = SelneTro.Models.Model.EnumType;
 using FlowDirection = System.Windows.FlowDirection;
 using ListBox = System.Windows.Controls.ListBox;
 using MessageBox = System.Windows.MessageBox;
@@ -97,7 +90,9 @@ namespace SelneTro.ProfessionalTrack.Views
             {
                 Close();
             });
-            Messenger.Default.Register<AspectRatioModel>(this, EnumType.MessageTokenType.NewProject, NewProjectCmd);
+            Messenger.Default.Register<AspectRatioModel>(this, EnumType.MessageTokenType.ProjectWindowToMainWindownNewProject, NewProjectCmd);
+            Messenger.Default.Register<object>(this, EnumType.MessageTokenType.OpenWalkthroghImportFormPC, o => _guideService.Start());
+            Messenger.Default.Register<object>(this, EnumType.MessageTokenType.LimitFeatureUpgradeView, o => new LimitFeatureUpgradeView { Owner = this }.ShowDialog());
             EnableDrop();
             SetProjectOperEvent();
             PlayerView.Loaded += PlayerView_Loaded;
@@ -379,7 +374,7 @@ namespace SelneTro.ProfessionalTrack.Views
                 || e.Key == Key.Right 
                 || e.Key == Key.Return)
             {
-                Messenger.Default.Send(e, EnumType.MessageTokenType.Send_KeyDown_Event);
+                Messenger.Default.Send(e, EnumType.MessageTokenType.ProjectInfoKeyUp);
             }
         }
 

@@ -1,6 +1,5 @@
 using MVVMLight.Messaging;
 using SelneTro.Bridge;
-using SelneTro.ClipsBuilder;
 using SelneTro.Common.Utls;
 using SelneTro.Communication;
 using SelneTro.Config.ITF;
@@ -14,7 +13,6 @@ using SelneTro.Models.Base;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.RatioModel;
 using SelneTro.Models.OperationFlow;
-using SelneTro.ProfessionalTrack.Common;
 using SelneTro.ProfessionalTrack.Utils;
 using SelneTro.ProfessionalTrack.Services;
 using SelneTro.ProfessionalTrack.Views;
@@ -32,14 +30,13 @@ using System.Linq;
 using System.Windows;
 using SelneTro.GAService.Models.Project;
 using SelneTro.GAService.Models.Register;
-using SelneTro.ProfessionalTrack.Record;
 using SelneTro.Config.Model;
-using SelneTro.ProfessionalTrack.Config;
 using SelneTro.UICommon.ITF;
 using System.Configuration;
 using SelneTro.ProfessionalTrack.ViewModels;
 using SelneTro.GAService.ITF;
 using SelneTro.DependencyInjection;
+using App = System.Windows.Application;
 
 namespace SelneTro.ProfessionalTrack.ViewModels.MenuModule
 {
@@ -234,13 +231,13 @@ namespace SelneTro.ProfessionalTrack.ViewModels.MenuModule
 
             // Other views ask this menu to open a project with (path, isAutoSave), and a failure
             // there falls back to a new project.
-            Messenger.Default.Register<Tuple<string, bool>>(this, MessageTokenType.OpenProjectMVVM, (tup) =>
+            Messenger.Default.Register<Tuple<string, bool>>(this, MessageTokenType.ProjectWindowToMainWindowOpenProjectFile, (tup) =>
             {
                 var projectFile = tup.Item1;
                 var isAutoSave = tup.Item2;
                 OpenProject(projectFile, true, isAutoSave);
             });
-            Messenger.Default.Register<AspectRatioModel>(this, MessageTokenType.CreateNewProject, ratioModel =>
+            Messenger.Default.Register<AspectRatioModel>(this, MessageTokenType.ProjectWindowToMainWindownNewProject, ratioModel =>
             {
                 ApiClient.CreateProject(ratioModel);
             });
@@ -592,7 +589,7 @@ namespace SelneTro.ProfessionalTrack.ViewModels.MenuModule
         private void DoExitCommand(object obj)
         {
             _logger?.Log(LogType.Info, "MenuApplication_Closing selnetro.", null);
-            Messenger.Default.Send<string>(string.Empty, MessageTokenType.MainWindowClosing);
+            Messenger.Default.Send<string>(string.Empty, MessageTokenType.Shell_CloseCommand);
         }
 
 

@@ -14,7 +14,7 @@ using SelneTro.LogFactory.ITF;
 using SelneTro.MVVM;
 using SelneTro.UICommon.Dialog;
 
-namespace WelteTra.ViewModels
+namespace SelneTro.MaterialModule
 {
     /// <summary>
     /// 自定义列表框控件的viewModel基类
