@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Threading;
 using WelteTra.Services;
 using WelteTra.Views;
-using SelneTro.Bll.TemporaryFile;
 using SelneTro.Common.Base;
 using SelneTro.Common.Utls;
 using SelneTro.Communication.ITF;

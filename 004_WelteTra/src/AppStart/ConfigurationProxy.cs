@@ -1,5 +1,4 @@
 using System.Configuration;
-using WelteTra.Models;
 
 namespace WelteTra.AppStart
 {

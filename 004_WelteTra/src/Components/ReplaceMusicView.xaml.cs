@@ -1,4 +1,3 @@
-using WelteTra.Dependency;
 using SelneTro.Common;
 using SelneTro.Common.Utls;
 using SelneTro.DependencyInjection;

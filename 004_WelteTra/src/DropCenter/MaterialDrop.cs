@@ -3,21 +3,16 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using WelteTra.Dependency;
 using SelneTro.Bll.Services;
 using SelneTro.Common.Utls;
 using SelneTro.DependencyInjection;
 using SelneTro.Infrastructure.Interfaces;
-using SelneTro.Infrastructure.Utls;
 using SelneTro.MaterialModule;
 using SelneTro.MaterialModule.ViewModels;
 using SelneTro.Models;
-using SelneTro.Models.FuncInterfaces;
 using SelneTro.Models.Interfaces;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.EnumType;
-using SelneTro.MVVM.Command;
-using SelneTro.UICommon.Events;
 using MVVMLight.Messaging;
 
 namespace WelteTra.DropCenter

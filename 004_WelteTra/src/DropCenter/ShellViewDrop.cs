@@ -1,9 +1,7 @@
 using System;
 using System.Windows;
-using WelteTra.Dependency;
 using WelteTra.Modules.StoryModule;
 using WelteTra.Shell;
-using SelneTro.Common.Enum;
 using SelneTro.DependencyInjection;
 using SelneTro.Models.Interfaces;
 using SelneTro.LogFactory;

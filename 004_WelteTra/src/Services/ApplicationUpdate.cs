@@ -5,7 +5,6 @@ using System;
 using System.Windows;
 using MVVMLight.Messaging;
 using SelneTro.Common;
-using SelneTro.Common.Helper;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.UICommon;
 using SelneTro.Common.Utls;

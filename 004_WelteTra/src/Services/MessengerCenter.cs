@@ -1,10 +1,10 @@
 namespace WelteTra.Services
 {
     using SelneTro.Common;
-    using SelneTro.Common.Helper;
     using SelneTro.Models.Model.EnumType;
     using SelneTro.UICommon;
     using SelneTro.UICommon.Dialog;
+    using EnumType = SelneTro.UICommon.EnumType;
     using MVVMLight.Messaging;
     using System;
     using System.Windows;

@@ -3,7 +3,6 @@ using SelneTro.Bridge;
 using SelneTro.Common;
 using SelneTro.Models.CppDto;
 using SelneTro.Models.CppDto.System;
-using SelneTro.Models.RApi;
 using SelneTro.UICommon;
 using System.Windows;
 

@@ -9,6 +9,7 @@ using System.Windows;
 using System.IO;
 using SelneTro.Models.Model.EnumType;
 using MVVMLight.Messaging;
+using RelayCommand = SelneTro.MVVM.RelayCommand<object>;
 
 namespace WelteTra.SkinManger
 {

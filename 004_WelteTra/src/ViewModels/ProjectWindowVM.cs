@@ -1,4 +1,5 @@
 using WelteTra.Utils;
+using WelteTra.Views;
 using SelneTro.Bll.Services;
 using SelneTro.Bridge;
 using SelneTro.GAService.ITF;

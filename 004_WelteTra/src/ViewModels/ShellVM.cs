@@ -1,11 +1,9 @@
 using SelneTro.Bridge;
 using SelneTro.Common.Utls;
-using SelneTro.Controls.Controls.Models;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.MVVM;
 using SelneTro.Translation;
 using SelneTro.UICommon.EnumType;
-using SelneTro.UICommon.Tools.Windows;
 using MVVMLight.Messaging;
 using System.Diagnostics;
 using System.Reflection;

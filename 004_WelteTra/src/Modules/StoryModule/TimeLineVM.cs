@@ -1,6 +1,5 @@
 namespace WelteTra.Modules.StoryModule
 {
-    using SelneTro.Bll.Interfaces;
     using SelneTro.Bll.Services;
     using SelneTro.Common;
     using SelneTro.CropModule;
@@ -17,6 +16,7 @@ namespace WelteTra.Modules.StoryModule
     using SelneTro.StoryTimeline.TimeLine;
     using SelneTro.UICommon;
     using SelneTro.UICommon.ITF;
+    using EnumType = SelneTro.UICommon.EnumType;
     using System;
     using System.Collections.Generic;
     using System.Windows;

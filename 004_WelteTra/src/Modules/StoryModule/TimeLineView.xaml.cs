@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using WelteTra.Modules.StoryModule.ViewModels;
 using SelneTro.Common.Base;
 using SelneTro.DependencyInjection;
 using SelneTro.GAService.ITF;
@@ -19,7 +18,7 @@ namespace WelteTra.Modules.StoryModule
     /// <summary>
     /// Interaction logic for TimelineView.xaml
     /// </summary>
-    public partial class TimeLineView : View
+    public partial class TimeLineView : SelneTro.MVVM.View
     {
         #region 私有变量
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Controls;
-using WelteTra.Modules.MenuModule.ViewModels;
 
 namespace WelteTra.Modules.MenuModule.Behavior
 {

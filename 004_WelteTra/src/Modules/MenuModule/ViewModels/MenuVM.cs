@@ -1,12 +1,10 @@
 using WelteTra.AppStart;
 using WelteTra.Modules.MenuModule.Views;
-using WelteTra.Resource;
 using WelteTra.Services;
 using WelteTra.Utils;
 using SelneTro.Bll;
 using SelneTro.Common;
 using SelneTro.Common.Base;
-using SelneTro.Common.IO;
 using SelneTro.Common.Utls;
 using SelneTro.Communication.ITF;
 using SelneTro.Config;

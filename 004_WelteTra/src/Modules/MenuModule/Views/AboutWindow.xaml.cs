@@ -9,10 +9,7 @@ using Microsoft.Win32;
 using SelneTro.Bll;
 using SelneTro.Common.Utls;
 using SelneTro.Config.ITF;
-using SelneTro.Models.ModelUtil;
 using SelneTro.Themes;
-using SelneTro.Translation.ITF;
-using SelneTro.UICommon.EasyTrack;
 
 namespace WelteTra.Modules.MenuModule.Views
 {
