@@ -29,6 +29,14 @@ namespace SelneTro.Models
         public string DisplayName { get; set; }
         public string FileName { get; set; }
         public string SourceFileAddress { get; set; }
+        /// <summary>
+        /// Extension of the imported file, without the dot.
+        /// </summary>
+        public string FileFormat { get; set; }
+        /// <summary>
+        /// Size of the imported file in bytes.
+        /// </summary>
+        public long FileSize { get; set; }
         public string MaterialPath { get; set; }
         public string MaterialDownLoadUrl { get; set; }
         public string PreviewPath { get; set; }

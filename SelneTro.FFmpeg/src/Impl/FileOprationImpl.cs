@@ -129,6 +129,8 @@ namespace SelneTro.FFmpeg.Impl
                 DisplayName = Path.GetFileName(filePath),
                 FileName = Path.GetFileName(filePath),
                 SourceFileAddress = filePath,
+                FileFormat = Path.GetExtension(filePath).TrimStart('.'),
+                FileSize = new FileInfo(filePath).Length,
                 PreviewPath = filePath,
                 SortIndex = index
             };
