@@ -16,6 +16,7 @@ using SelneTro.GAService.Models.Track;
 using SelneTro.Models;
 using SelneTro.Models.Interfaces.ProfessionalTrack;
 using SelneTro.Models.JsonModels;
+using SelneTro.UICommon.Unitity.Speed;
 using SelneTro.Models.Model.ProfessionalTrack;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.Models.Model.ProjectManagementModel.ProfessionalTrack;
@@ -160,7 +161,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
                 // with a total of 100, a start of 10 and an end of 30 the item becomes 70 to 90.
                 // The original start and end are read first because each assignment needs the
                 // other's old value.
-                trackItem.IsReverse = SpeedUtil.GetIsReverse(clipContent.Resource);
+                trackItem.IsReverse = SelneTro.UICommon.Unitity.Speed.SpeedUtil.GetIsReverse(clipContent.Resource);
                 if (trackItem.IsReverse)
                 {
                     var total = trackItem.SourceTotalFrames;

@@ -4,6 +4,7 @@ using SelneTro.GuideService.Interfaces;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
+using SelneTro.UICommon.Unitity.Speed;
 using SelneTro.Models.MessengerModel.Timeline;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;

@@ -5,6 +5,7 @@ using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
+using SelneTro.UICommon.Unitity.Speed;
 using SelneTro.Models.Model.EditDataModel;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.PropertyEditModel;

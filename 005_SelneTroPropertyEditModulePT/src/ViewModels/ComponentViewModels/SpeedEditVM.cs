@@ -3,6 +3,7 @@ using SelneTro.Infrastructure.Helpers;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.Base;
 using SelneTro.Models.JsonModels;
+using SelneTro.UICommon.Unitity.Speed;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.PropertyEditModulePT.Service;
 using SelneTro.PropertyEditModulePT.ViewModels;

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using SelneTro.Common.Utls;
 using SelneTro.Models.JsonModels;
+using SelneTro.UICommon.Unitity.Speed;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.StoryTimelinePT.Cache.Audio;

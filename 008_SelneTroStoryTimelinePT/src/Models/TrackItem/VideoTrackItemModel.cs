@@ -1,6 +1,7 @@
 using SelneTro.Models;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.JsonModels;
+using SelneTro.UICommon.Unitity.Speed;
 using SelneTro.Models.Model.PropertyEditModel.Video;
 using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;
 using SelneTro.MVVM;

@@ -1,8 +1,9 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using SelneTro.Models.JsonModels;
 
-namespace SelneTro.Models.JsonModels
+namespace SelneTro.UICommon.Unitity.Speed
 {
     /// <summary>
     /// Reads a clip's speed, direction and muting: the speed and direction stand in front of its
@@ -22,6 +23,14 @@ namespace SelneTro.Models.JsonModels
                 return Math.Abs(speed);
             }
             return 1.0;
+        }
+
+        /// <summary>
+        /// The speed factor; 1 when the resource carries none.
+        /// </summary>
+        public static double GetSpeed(string resource)
+        {
+            return GetSpeedValue(resource);
         }
 
         /// <summary>
