@@ -1,119 +1,338 @@
+using SelneTro.DependencyInjection;
+using SelneTro.LogFactory;
+using SelneTro.LogFactory.ITF;
+
 using System;
 using System.Drawing;
 using System.IO;
+using System.Windows;
+using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 namespace SelneTro.Common.Utls
 {
     /// <summary>
-    /// Image loading, material thumbnails and GIF helpers for the parts below the timeline
-    /// (the timeline keeps its own copy in SelneTro.StoryTimelinePT.Helper).
+    /// Static helpers that load images into WPF sources, cache thumbnails on disk, render elements
+    /// to PNG and read GIF frames.
     /// </summary>
     public static class ImageSourceUtil
     {
-        #region Methods
+        public const int ThumbImageWidth = 90;
+        public const int ThumbImageHeight = 90;
+
+        #region method
+
+        private static byte[] GetImageBytes(string filePath)
+        {
+            try
+            {
+                return File.ReadAllBytes(filePath);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
         /// <summary>
-        /// Decodes the file fully into memory (no handle stays open); null when the file is missing.
+        /// Reads the file into memory so no file handle stays open, then decodes through WPF and
+        /// falls back to System.Drawing if WPF throws.
         /// </summary>
         public static ImageSource GetImageSource(string imgPath)
         {
-            return GetImageSource(imgPath, 0, 0);
+            var imagePath = imgPath;
+            byte[] imageBuffer = null;
+
+            // A null, empty or missing path leaves the buffer null, and both decoders then return
+            // an image with no content or null rather than throwing.
+            if (!string.IsNullOrEmpty(imagePath) && File.Exists(imagePath))
+            {
+                imageBuffer = GetImageBytes(imagePath);
+            }
+
+            BitmapSource imgSource;
+            try
+            {
+                imgSource = GetBitmapImage(imageBuffer);
+            }
+            catch (Exception)
+            {
+                imgSource = GetBitmapSource(imageBuffer);
+            }
+
+            imageBuffer = null;
+            return imgSource;
         }
 
         /// <summary>
-        /// As <see cref="GetImageSource(string)"/>, decoded at the given pixel size (0 = original).
+        /// Same as the single-argument overload, but asks the decoder to scale to the given pixel
+        /// size.
         /// </summary>
         public static ImageSource GetImageSource(string imgPath, int width, int height)
         {
-            if (string.IsNullOrEmpty(imgPath) || !File.Exists(imgPath))
+            var imagePath = imgPath;
+            byte[] imageBuffer = null;
+
+            if (!string.IsNullOrEmpty(imagePath) && File.Exists(imagePath))
             {
-                return null;
+                imageBuffer = GetImageBytes(imagePath);
             }
-            using (var ms = new MemoryStream(File.ReadAllBytes(imgPath)))
+
+            BitmapSource imgSource = null;
+            try
             {
-                var image = new BitmapImage();
-                image.BeginInit();
-                image.CacheOption = BitmapCacheOption.OnLoad;
-                image.StreamSource = ms;
-                if (width > 0)
-                    image.DecodePixelWidth = width;
-                if (height > 0)
-                    image.DecodePixelHeight = height;
-                image.EndInit();
-                image.Freeze();
-                return image;
+                imgSource = GetBitmapImage(imageBuffer, width, height);
             }
+            catch (Exception)
+            {
+                imgSource = GetBitmapSource(imageBuffer, width, height);
+            }
+
+            imageBuffer = null;
+            return imgSource;
         }
 
         /// <summary>
-        /// A 150 px high thumbnail of an image, cached under the MD5 of its path.
+        /// Thumbnails are cached by file name alone, so two sources with the same name in different
+        /// folders share one cached thumbnail.
+        /// </summary>
+        public static string GetMediaThumbImage(string imgPath)
+        {
+            if (!File.Exists(imgPath))
+            {
+                return string.Empty;
+            }
+            string imgFile = Path.GetFileName(imgPath);
+
+            var thumbDic = Path.Combine(PathUtils.TimeLineCachePath, "ProfessionalTrackMedia");
+            if (!Directory.Exists(thumbDic))
+            {
+                Directory.CreateDirectory(thumbDic);
+            }
+
+            var thumbFile = Path.Combine(thumbDic, imgFile);
+
+            // A cached file is returned as is, even when the source has changed since it was
+            // written.
+            if (File.Exists(thumbFile))
+            {
+                return thumbFile;
+            }
+
+            // On a decode or save failure the error is logged and the path is still returned, so
+            // the caller may get a path to a file that does not exist.
+            try
+            {
+                using (Bitmap bitmap = (Bitmap)Image.FromFile(imgPath))
+                {
+                    var thumb = bitmap.GetThumbnailImage(ThumbImageWidth, ThumbImageHeight, null, IntPtr.Zero);
+                    thumb.Save(thumbFile);
+                }
+            }
+            catch (Exception ex)
+            {
+                Application.Current.GetService<ILog>().Log(LogType.Error, $"get thumb({imgPath}) fail", ex);
+            }
+
+            return thumbFile;
+        }
+
+        /// <summary>
+        /// The thumbnail keeps the source aspect ratio at a fixed height of 150, and it is keyed by
+        /// the MD5 of the source path.
         /// </summary>
         public static string GetThumbImageOfMaterialView(string imgPath, string materialId)
         {
             if (!File.Exists(imgPath))
                 return string.Empty;
-            var thumbFile = GetThumbFile(imgPath);
+
+            var imgFile = Path.GetFileName(imgPath);
+            var extName = Path.GetExtension(imgPath);
+
+            var thumbDic = Path.Combine(PathUtils.ThumbCachePath, "MaterialThumb");
+            if (!Directory.Exists(thumbDic))
+            {
+                Directory.CreateDirectory(thumbDic);
+            }
+            // This overwrites the materialId argument, so the cache key depends only on imgPath.
+            materialId = MD5Utl.GetMD5String(imgPath);
+            var thumbFile = Path.Combine(thumbDic, $"{materialId}_150{extName}");
+
             if (!File.Exists(thumbFile))
             {
-                using (var bitmap = (Bitmap)Image.FromFile(imgPath))
+                using (Bitmap bitmap = (Bitmap)Image.FromFile(imgPath))
                 {
+                    var imgWidth = bitmap.Width;
+                    var imgHeight = bitmap.Height;
+                    // Worked example: a 1920x1080 image gives a ratio of about 1.777, which makes
+                    // the thumbnail 266x150.
+                    var imgRatio = imgWidth * 1.0 / imgHeight;
+
                     var thumbHeight = 150;
-                    var thumbWidth = (int)(thumbHeight * bitmap.Width * 1.0 / bitmap.Height);
-                    using (var thumb = bitmap.GetThumbnailImage(thumbWidth, thumbHeight, null, IntPtr.Zero))
-                    {
-                        thumb.Save(thumbFile);
-                    }
+                    var thumbWidth = (int)(thumbHeight * imgRatio);
+
+                    //保存缩略图
+                    var thumb = bitmap.GetThumbnailImage(thumbWidth, thumbHeight, null, IntPtr.Zero);
+                    thumb.Save(thumbFile);
                 }
             }
             return thumbFile;
         }
 
         /// <summary>
-        /// Deletes the cached thumbnail of <paramref name="imgPath"/>.
+        /// Rebuilds the same key as GetThumbImageOfMaterialView, so both methods must derive the
+        /// file name in the same way.
         /// </summary>
         public static void DeleteThumImagePathFile(string imgPath)
         {
-            var thumbFile = GetThumbFile(imgPath);
+            var extName = Path.GetExtension(imgPath);
+            var thumbDic = Path.Combine(PathUtils.ThumbCachePath, "MaterialThumb");
+            var materialId = MD5Utl.GetMD5String(imgPath);
+            var thumbFile = Path.Combine(thumbDic, $"{materialId}_150{extName}");
             if (File.Exists(thumbFile))
             {
                 try
                 {
                     File.Delete(thumbFile);
                 }
-                catch (IOException)
-                {
-                }
+                catch { }
             }
         }
 
         /// <summary>
-        /// Number of frames of a GIF; 0 when the file is missing.
+        /// OnLoad decodes the whole image inside the using block, so the MemoryStream can be
+        /// disposed afterwards; Freeze lets the image cross threads.
+        /// </summary>
+        private static BitmapSource GetBitmapImage(byte[] imgBuffer, int? width = null, int? height = null)
+        {
+            var imageSource = new BitmapImage();
+            try
+            {
+                var buffer = imgBuffer;
+
+                imageSource.BeginInit();
+
+                // With an empty buffer the BitmapImage is returned after BeginInit with no
+                // EndInit.
+                if (buffer != null && buffer.Length > 0)
+                {
+                    using (var ms = new MemoryStream(buffer))
+                    {
+                        imageSource.CacheOption = BitmapCacheOption.OnLoad;
+                        imageSource.StreamSource = ms;
+                        if (width.HasValue)
+                            imageSource.DecodePixelWidth = width.Value;
+                        if (height.HasValue)
+                            imageSource.DecodePixelHeight = height.Value;
+                        imageSource.EndInit();
+                        imageSource.Freeze();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                // EndInit is called here so the object leaves its init state before the exception
+                // is rethrown to the caller's fallback.
+                imageSource.EndInit();
+                throw ex;
+            }
+            return imageSource;
+        }
+
+        /// <summary>
+        /// Returns null for an empty buffer, and it scales only when both the width and the height
+        /// are given.
+        /// </summary>
+        private static BitmapSource GetBitmapSource(byte[] buffer, int? width = null, int? height = null)
+        {
+            BitmapSource imageSource = null;
+
+            if (buffer != null && buffer.Length > 0)
+            {
+                using (MemoryStream ms = new MemoryStream(buffer))
+                {
+                    using (Bitmap bitmap = new Bitmap(ms))
+                    {
+                        var sizeOptions = BitmapSizeOptions.FromEmptyOptions();
+                        if (width.HasValue && height.HasValue)
+                            sizeOptions = BitmapSizeOptions.FromWidthAndHeight(width.Value, height.Value);
+
+                        imageSource = Imaging.CreateBitmapSourceFromHBitmap(
+                            bitmap.GetHbitmap(),
+                            IntPtr.Zero,
+                            System.Windows.Int32Rect.Empty,
+                            sizeOptions);
+                    }
+                }
+            }
+            return imageSource;
+        }
+
+        /// <summary>
+        /// Scales the DPI so that the element's actual size fills exactly imgWidth by imgHeight
+        /// pixels.
+        /// </summary>
+        public static void SaveImageFromFrameworkElment(FrameworkElement element, int imgWidth, int imgHeight, string filePath)
+        {
+            ScreenUtil.GetSystemDPI(out var dpiX, out var dpiY);
+
+            using (FileStream fs = new FileStream(filePath, FileMode.Create))
+            {
+                var horizontalRatio = imgWidth / element.ActualWidth;
+                // A zero ActualWidth or ActualHeight makes the ratio infinite, so the element must
+                // be laid out before this is called.
+                var verticalRatio = imgHeight / element.ActualHeight;
+
+                RenderTargetBitmap bitmap = new RenderTargetBitmap(
+                    imgWidth,
+                    imgHeight,
+                    dpiX * horizontalRatio,
+                    dpiY * verticalRatio,
+                    PixelFormats.Pbgra32);
+
+                bitmap.Render(element);
+
+                PngBitmapEncoder encoder = new PngBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(bitmap));
+                encoder.Save(fs);
+            }
+        }
+
+        /// <summary>
+        /// Returns 0 when the file is missing.
         /// </summary>
         public static int GetFramesOfGif(string gifPath)
         {
-            if (!File.Exists(gifPath))
-                return 0;
-            using (var fs = new FileStream(gifPath, FileMode.Open, FileAccess.Read))
+            var totalFrames = 0;
+            if (File.Exists(gifPath))
             {
-                return new GifBitmapDecoder(fs, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames.Count;
+                using (FileStream fs = new FileStream(gifPath, FileMode.Open))
+                {
+                    var decoder = new GifBitmapDecoder(fs, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+                    totalFrames = decoder.Frames.Count;
+                }
             }
+            return totalFrames;
         }
 
         /// <summary>
-        /// Writes the first frame of a GIF as JPEG.
+        /// Only the first frame is written, and nothing is written when the GIF is missing.
         /// </summary>
         public static void ConvertGifToJpg(string gifPath, string jpgPath)
         {
-            if (!File.Exists(gifPath))
-                return;
-            using (var fs = new FileStream(gifPath, FileMode.Open, FileAccess.Read))
-            using (var output = new FileStream(jpgPath, FileMode.Create))
+            if (File.Exists(gifPath))
             {
-                var decoder = new GifBitmapDecoder(fs, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
-                var encoder = new JpegBitmapEncoder();
-                encoder.Frames.Add(decoder.Frames[0]);
-                encoder.Save(output);
+                using (FileStream fs = new FileStream(gifPath, FileMode.Open))
+                {
+                    var decoder = new GifBitmapDecoder(fs, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+                    var encoder = new JpegBitmapEncoder();
+                    encoder.Frames.Add(decoder.Frames[0]);
+                    using (FileStream fi = new FileStream(jpgPath, FileMode.Create))
+                    {
+                        encoder.Save(fi);
+                    }
+                }
             }
         }
 
@@ -129,12 +348,6 @@ namespace SelneTro.Common.Utls
             }
         }
 
-        private static string GetThumbFile(string imgPath)
-        {
-            var thumbDic = Path.Combine(PathUtils.ThumbCachePath, "MaterialThumb");
-            Directory.CreateDirectory(thumbDic);
-            return Path.Combine(thumbDic, $"{MD5Utl.GetMD5String(imgPath)}_150{Path.GetExtension(imgPath)}");
-        }
         #endregion
     }
 }

@@ -18,7 +18,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using SelneTro.Common.Utls;
-using ImageSourceUtil = SelneTro.StoryTimelinePT.Helper.ImageSourceUtil;
 
 namespace SelneTro.StoryTimelinePT.Models.TrackItem;
 

@@ -18,7 +18,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using SelneTro.Common.Utls;
-using ImageSourceUtil = SelneTro.StoryTimelinePT.Helper.ImageSourceUtil;
 using SelneTro.Translation;
 using SelneTro.StoryTimelinePT.Cache.Audio;
 using SelneTro.StoryTimelinePT.Models.Track;

@@ -8,7 +8,7 @@ namespace SelneTro.Controls
     /// <summary>
     /// Pictures of elements, e.g. a button shown again in a guide tip.
     /// </summary>
-    internal static class VisualImageExtensions
+    public static class VisualImageExtensions
     {
         /// <summary>
         /// A picture of <paramref name="element"/> as it is drawn now; null before it has a size.
