@@ -16,6 +16,7 @@ namespace WelteTra.Modules.StoryModule
     using SelneTro.StoryTimeline.TimeLine;
     using SelneTro.UICommon;
     using SelneTro.UICommon.ITF;
+    using SelneTro.UICommon.Unitity.Speed;
     using EnumType = SelneTro.UICommon.EnumType;
     using System;
     using System.Collections.Generic;

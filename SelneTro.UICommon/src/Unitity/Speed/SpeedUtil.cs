@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using SelneTro.Infrastructure.Helpers;
+using SelneTro.Models.Interfaces;
 using SelneTro.Models.JsonModels;
 
 namespace SelneTro.UICommon.Unitity.Speed
@@ -49,6 +51,27 @@ namespace SelneTro.UICommon.Unitity.Speed
             var volume = clipContent?.EffectIds?.FirstOrDefault(f => f.FilterType == "Volume");
             return volume?.Property != null && volume.Property.TryGetValue("gain", out var gain)
                 && double.TryParse(Convert.ToString(gain), NumberStyles.Float, CultureInfo.InvariantCulture, out var level) && level == 0;
+        }
+
+        /// <summary>
+        /// Whether the clip of a timeline item can take the speed the command passes: a speed other than
+        /// its current one that keeps the clip at least the minimum length. Without a speed there is nothing to check.
+        /// </summary>
+        public static bool CanExecutedSpeed(ITimeLineItem item, object parameter)
+        {
+            if (!double.TryParse(Convert.ToString(parameter, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out var speed))
+            {
+                return true;
+            }
+            var clip = item?.ContentData as AddClipContent ?? (item?.ContentData as AudioClipContent)?.ClipData;
+            var srcSpeed = GetSpeedValue(clip?.Resource);
+            if (clip == null || speed <= 0 || speed == srcSpeed)
+            {
+                return false;
+            }
+            int.TryParse(clip.In, out var inPoint);
+            int.TryParse(clip.Out, out var outPoint);
+            return (outPoint - inPoint) * srcSpeed / speed >= TimeConverter.GetMinFPS();
         }
         #endregion
     }
