@@ -134,8 +134,8 @@ namespace SelneTro.Bridge
 
             routes["AspectRatio.GetAspectRatioModelList"] = d => AspectRatio.GetAspectRatioModelList().ToList();
             routes["AspectRatio.GetAspectRatioModel"] = d => AspectRatio.GetAspectRatioModel((Size)d);
-            routes["AspectRatio.ConvertSize"] = d => { var sizes = (Tuple<Size, Size>)d; return AspectRatio.ConvertSize(sizes.Item1, sizes.Item2); };
-            routes["AspectRatio.ConvertResolution"] = d => { var sizes = (Tuple<Size, Size>)d; return AspectRatio.ConvertResolution(sizes.Item1, sizes.Item2); };
+            routes["AspectRatio.ConvertSize"] = d => { var e = (RatioResolutionRequestEntity)d; return AspectRatio.ConvertSize(new Size(e.SrcSize.Width, e.SrcSize.Height), new Size(e.RatioSize.Width, e.RatioSize.Height)); };
+            routes["AspectRatio.ConvertResolution"] = d => { var e = (RatioResolutionRequestEntity)d; return AspectRatio.ConvertResolution(new Size(e.SrcSize.Width, e.SrcSize.Height), new Size(e.RatioSize.Width, e.RatioSize.Height)); };
         }
 
         /// <summary>
@@ -202,24 +202,26 @@ namespace SelneTro.Bridge
         }
 
         /// <summary>
-        /// The player of a port, created on first use; its id is the port's name.
+        /// The player of a port, created on first use; its id is the port's name, and the names of
+        /// one port reach one player.
         /// </summary>
         private PreviewController Player(EPort ePort)
         {
-            return Player(ePort.ToString());
-        }
-
-        private PreviewController Player(string playerId)
-        {
+            var playerId = ePort.ToString();
             lock (_players)
             {
                 if (!_players.TryGetValue(playerId, out var player))
                 {
-                    player = new PreviewController((EPort)Enum.Parse(typeof(EPort), playerId));
+                    player = new PreviewController(ePort);
                     _players[playerId] = player;
                 }
                 return player;
             }
+        }
+
+        private PreviewController Player(string playerId)
+        {
+            return Player((EPort)Enum.Parse(typeof(EPort), playerId));
         }
 
         /// <summary>
@@ -233,7 +235,7 @@ namespace SelneTro.Bridge
         {
             routes["PTProject.ProfessionalTrackEvent"] = d => { _trackEvent = ((RegisterProfessionalTrackEventEntity)d).OnTrackEvent; return null; };
             routes["PTProject.SetTemplateTrackEvent"] = d => { _templateEvent = ((RegisterProfessionalTrackEventEntity)d).OnTrackEvent; return null; };
-            routes["PTProject.CreateProject"] = d => ProjectFile.CreateProject((AspectRatioModel)d);
+            routes["PTProject.CreateProject"] = d => { var created = ProjectFile.CreateProject((AspectRatioModel)d); if (created) Raise(ProfessionalTrackEventType.SetAspectRatio, d); return created; };
             routes["PTProject.OpenProject"] = d => OpenProject((OpenProjectEntity)d);
             routes["PTProject.IsNewProject"] = d => ProjectFile.IsNewProject();
             routes["PTProject.ProjectChanged"] = d => ProjectFile.ProjectChanged();
@@ -247,6 +249,7 @@ namespace SelneTro.Bridge
             routes["Project.CreateProject"] = d => SimpleProjectFile.CreateProject((AspectRatioModel)d);
             routes["Project.SetAspectRatio"] = d => Run(STAspectRatioOper.SetAspectRatio((AspectRatioModel)d, null));
             routes["PTProject.SetAspectRatio"] = d => Run(PTAspectRatioOper.SetAspectRatio((AspectRatioModel)d, TrackEvent));
+            routes["PTProject.GetAspectRatio"] = d => { using (var logic = new ProjectService.ProfessionalTrack.Logic.AspectRatio.AspectRatioLogic()) { return logic.CurrentAspectRatio(); } };
             routes["ProjectManage.CheckTemplateProject"] = d => ProjectManage.CheckTemplateProject((string)d);
             routes["RecentProject.LoadRecentProject"] = d => RecentProject.GetRecentlyData();
 
@@ -301,23 +304,23 @@ namespace SelneTro.Bridge
             routes["PTProject.DeleteSelectedTrack"] = d => Run(TrackOper.DeleteSelectedTrack((string)d, TrackEvent));
             routes["PTProject.LockTrack"] = d => { var e = (LockTrackEntity)d; return Run(TrackOper.LockTrack(CurrentFrame, e.TrackId, e.IsLocked, TrackEvent)); };
             routes["PTProject.CanDeleteEmptyTrack"] = d => { using (var logic = new ProjectService.ProfessionalTrack.Logic.Track.TrackLogic()) return logic.CanDeleteEmptyTrack(); };
-            routes["PTProject.GetAudioTrackMaxCount"] = d => { using (var logic = new ProjectService.ProfessionalTrack.Logic.Track.TrackLogic()) return logic.GetAllAudioTrack().Count(); };
-            routes["PTProject.GetMaterialTrackMaxCount"] = d => { using (var logic = new ProjectService.ProfessionalTrack.Logic.Track.TrackLogic()) return logic.GetAllVideoTrack().Count(); };
+            routes["PTProject.GetAudioTrackMaxCount"] = d => ProjectService.ProfessionalTrack.Logic.Track.TrackLogic.GetAudioTrackMaxCount();
+            routes["PTProject.GetMaterialTrackMaxCount"] = d => ProjectService.ProfessionalTrack.Logic.Track.TrackLogic.GetMaterialTrackMaxCount();
             routes["PTProject.GetSliceRelational"] = d => Unitity.GetSliceRelational();
             routes["PTProject.SetSliceRelational"] = d => { SingletonBase<SystemTempConfig>.Instance.SetSliceRelational((bool)d); return null; };
 
             routes["PTProject.MaterialAddFromMaterial"] = d => Run(Unitity.MaterialAddFromMaterial((MaterialsAddEntity)d, TrackEvent));
-            routes["PTProject.CopyPaste"] = d => Run(new CopyPasteCommand(CurrentFrame, (List<CopyPasteContent>)d, TrackEvent));
+            routes["PTProject.CopyPaste"] = d => { var paste = new CopyPasteCommand(CurrentFrame, (List<CopyPasteContent>)d, TrackEvent); return Run(paste.HasCommand ? paste : null); };
             routes["PTProject.BatchDelete"] = d => Run(Unitity.BatchDelete((List<DeleteClipEntity>)d, CurrentFrame, TrackEvent));
             routes["PTProject.BatchSplit"] = d => Run(Unitity.BatchSplit((BatchSplitClipEntity)d, TrackEvent));
             routes["PTProject.CanShowSplit"] = d => Unitity.CanShowSplit((int)d);
             routes["PTProject.CanSpeed"] = d => { var e = (CanSpeedEntity)d; return Unitity.CanSpeed(e.ID, e.TrackId, e.Speed); };
+            // The timeline (TrackCommandService) reads Code 0 as "the clip may leave the main track"
+            // and shows the Msg of any other code.
             routes["PTProject.CheckMainTrackCanMoveToAttachTrack"] = d =>
             {
                 var e = (ClipMoveEntity)d;
-                return Unitity.CheckMainTrackCanMoveToAttachTrack(e.ID, e.Time, e.DesTrackId)
-                    ? new ResponseEntity { Code = (int)ResponseCode.Sucess }
-                    : new ResponseEntity { Code = (int)ResponseCode.Fail };
+                return new ResponseEntity { Code = Unitity.CheckMainTrackCanMoveToAttachTrack(e.ID, e.Time, e.DesTrackId) ? 0 : 1 };
             };
 
             routes["PTProject.MoveMainTrackMedia"] = d => { var e = (ClipMoveEntity)d; return Run(MainTrackOper.MoveMedia(e.ID, e.Time, e.DesTrackId, TrackEvent)); };
@@ -352,6 +355,11 @@ namespace SelneTro.Bridge
             routes["PTProject.AudioTrim"] = d => { var e = (ClipTrimEntity)d; return Run(AudioOper.AudioTrim(e.ID, e.TrackId, e.TrimLeft, e.TrimRight, TrackEvent)); };
             routes["PTProject.AudioEdit"] = d =>
             {
+                // The property panel sends a sound effect's clip audio here in the clip-audio form.
+                if (d is ClipAudioEditEntity clipAudio)
+                {
+                    return Run(AudioOper.AudioEdit(clipAudio.ClipContent, clipAudio.SrcPropertiesModel, clipAudio.ChangePropertiesModel, TrackEvent));
+                }
                 var e = (AudioEditEntity)d;
                 return Run(AudioOper.AudioEdit(ProjectFile.GetClipContent(e.ClipContent.ID) as AddClipContent, e.SrcEditProperties, e.DesEditProperties, TrackEvent));
             };
@@ -363,7 +371,7 @@ namespace SelneTro.Bridge
             routes["PTProject.TextMove"] = d => { var e = (ClipMoveEntity)d; return Run(TextOper.TextMove(e.ID, e.TrackId, e.Time, e.DesTrackId, TrackEvent)); };
             routes["PTProject.MainTrackTextMove"] = d => { var e = (ClipMoveEntity)d; return Run(TextOper.MainTrackTextMove(e.ID, e.TrackId, e.Time, e.DesTrackId, TrackEvent)); };
             routes["PTProject.TextTrim"] = d => { var e = (ClipTrimEntity)d; return Run(TextOper.TextTrim(e.ID, e.TrackId, e.TrimLeft, e.TrimRight, TrackEvent)); };
-            routes["PTProject.MainTrackTextTrim"] = routes["PTProject.TextTrim"];
+            routes["PTProject.MainTrackTextTrim"] = routes["PTProject.TrimMainTrackMedia"];
             routes["PTProject.SetTextLocationScale"] = d => { var e = (MedisLocationScaleEntity)d; return Run(TextOper.SetTextLocationScale(e.ClipContent, e.SrcPropertiesModel, e.ChangePropertiesModel, TrackEvent, CurrentFrame)); };
 
             routes["PTProject.AnimationMove"] = d => { var e = (ClipMoveEntity)d; return Run(AnimationOper.AnimationMove(e.ID, e.TrackId, e.Time, e.DesTrackId, TrackEvent)); };
@@ -379,12 +387,8 @@ namespace SelneTro.Bridge
             };
             routes["PTProject.MoveTrackFilter"] = d => { var e = (ClipMoveEntity)d; return Run(FilterOper.MoveTrackFilter(e.ID, e.TrackId, e.Time, e.DesTrackId, TrackEvent)); };
             routes["PTProject.TrimTrackFilter"] = d => { var e = (ClipTrimEntity)d; return Run(FilterOper.TrimTrackFilter(e.ID, e.TrackId, e.TrimLeft, e.TrimRight, TrackEvent)); };
-            routes["PTProject.FilterApplyToAll"] = d => Run(new FilterApplyToAllCommand((FilterApplyToAllEntity)d, TrackEvent));
-            routes["PTProject.FilterApplyToSelected"] = d =>
-            {
-                var e = (FilterApplyToSelectedEntity)d;
-                return FilterOper.CanApplyToSelected(e, out var clips) ? Run(new FilterApplyToSelectedCommand(clips, e.Material, TrackEvent)) : null;
-            };
+            routes["PTProject.FilterApplyToAll"] = d => Run(EffectCommandFactory.BuildEffectApplyToAllCmd((FilterApplyToAllEntity)d, TrackEvent));
+            routes["PTProject.FilterApplyToSelected"] = d => Run(EffectCommandFactory.BuildEffectApplyToSelectedCmd((FilterApplyToSelectedEntity)d, TrackEvent));
             routes["PTProject.MoveTrackMotion"] = d => { var e = (ClipMoveEntity)d; return Run(MotionOper.MoveTrackMotion(e.ID, e.TrackId, e.Time, e.DesTrackId, TrackEvent)); };
             routes["PTProject.TrimTrackMotion"] = d => { var e = (ClipTrimEntity)d; return Run(MotionOper.TrimTrackMotion(e.ID, e.TrackId, e.TrimLeft, e.TrimRight, TrackEvent)); };
 
@@ -401,17 +405,19 @@ namespace SelneTro.Bridge
             routes["PTProject.SetCustomAnimationKeyFrame"] = d => { var e = (EditCustomAnimationKeyFrameEntity)d; return Run(CommonCommandFactory.CreateEditClipCustomAnimationKeyFrameCommand(CurrentFrame, e.ClipContent, e.SrcProperties, e.DestProperties, TrackEvent)); };
 
             routes["PTProject.UpdatePropertyEdit"] = d => { PropertyEdit.UpdatePropertyEdit((List<NotifyPropertyEditEntity>)d); return null; };
-            routes["PTProject.SwitchPreviewEditView"] = d => { PreviewEditController.SwitchPreviewEditView((bool)d, TrackEvent).Wait(); return true; };
+            // The preview-edit events are not waited for: the windows handle them on the UI thread,
+            // from which these paths are called, so a wait here would never end.
+            routes["PTProject.SwitchPreviewEditView"] = d => { PreviewEditController.SwitchPreviewEditView((bool)d, TrackEvent); return true; };
             routes["PTProject.UpdatePreviewEdit"] = d =>
             {
                 var e = (PtUpdatePreviewEditEntity)d;
-                PreviewEditController.UpdatePreviewEdit(e.CurrentFrameIndex, EditEvent, e.SingleSelectedId, e.Screenshot).Wait();
+                PreviewEditController.UpdatePreviewEdit(e.CurrentFrameIndex, EditEvent, e.SingleSelectedId, e.Screenshot);
                 return null;
             };
             routes["PTProject.UpdateSwitchPreviewEditView"] = d =>
             {
                 var e = (PtUpdatePreviewEditEntity)d;
-                PreviewEditController.UpdateSwitchPreviewEditView(e.CurrentFrameIndex, TrackEvent, e.SingleSelectedId, e.Screenshot, true, e.ShowEditView).Wait();
+                PreviewEditController.UpdateSwitchPreviewEditView(e.CurrentFrameIndex, TrackEvent, e.SingleSelectedId, e.Screenshot, true, e.ShowEditView);
                 return null;
             };
             routes["PTProject.ClearPropertyEditCacheEditPreview"] = d => Raise(ProfessionalTrackEventType.EditUpdate, null);
@@ -442,9 +448,18 @@ namespace SelneTro.Bridge
         }
 
         /// <summary>
-        /// The main window's handler of the back-end events.
+        /// The main window's handler of the back-end events. The seek a command asks of the preview
+        /// (SeekTime, SetTotalTimeAndSeek) is made on the main player first, which reads the new
+        /// length and reports the frame, with the command's tag, to the player and the timeline.
         /// </summary>
-        private Func<ProfessionalTrackEventEntity, Task> TrackEvent => e => _trackEvent?.Invoke(e) ?? Task.CompletedTask;
+        private Func<ProfessionalTrackEventEntity, Task> TrackEvent => e =>
+        {
+            if (e.EventData is ProjectService.ProfessionalTrack.Logic.Media.PreviewSeekEntity seek)
+            {
+                Player(MainPreviewPort).UpdateTotalFrame(seek.SeekTime, seek.Tag);
+            }
+            return _trackEvent?.Invoke(e) ?? Task.CompletedTask;
+        };
 
         /// <summary>
         /// The template editor's handler while it is open, else the main window's: text and preview
@@ -474,7 +489,11 @@ namespace SelneTro.Bridge
             routes["Material.LoadCategoryItems"] = d =>
             {
                 var e = (LoadCategoryItemsEntity)d;
-                MaterialOf(m => m.CategoryType == e.Type)?.LoadCategoryItems(e.CategoryName, e.SortField, e.SortWay);
+                // The media controller lists its items with the sort, the others by category only:
+                // each overrides one of the two forms and leaves the other empty.
+                var controller = MaterialOf(m => m.CategoryType == e.Type);
+                controller?.LoadCategoryItems(e.CategoryName);
+                controller?.LoadCategoryItems(e.CategoryName, e.SortField, e.SortWay);
                 return null;
             };
             routes["Material.SetDownLoadProgressUp"] = d =>
@@ -532,6 +551,7 @@ namespace SelneTro.Bridge
                     (EPort)e["ePort"], (AspectRatioModel)e["aspectRatio"], (bool)e["isTrimAudio"]);
             };
             routes["Export.CancelExport"] = d => { Export.CancelExport(); return null; };
+            routes["LimitRule.CheckingExportComplete"] = d => { new LimitRuleController().CheckingExportComplete(); return null; };
         }
 
         /// <summary>

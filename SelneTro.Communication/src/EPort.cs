@@ -18,7 +18,6 @@ namespace SelneTro.Communication
 
         #region M
         SelneTroMain = 36011,
-        CPP,
         Import_ProjectRestore,
         MainPort,
         DefaultPort,
@@ -27,22 +26,29 @@ namespace SelneTro.Communication
         #endregion
 
         #region V
+        /// <summary>
+        /// the main preview: the player of the main window, which plays the project the edits and the
+        /// restore are sent to
+        /// </summary>
         Preview = 36031,
         PreviewPort,
-        ppPreviewPort,
         PTPreview,
-        MediaMakePort,
         PlayerPort,
-        Player1,
         PP,
-        MainPlayer,
-        Previewer,
-        StoryTimelinePT,
-        Timeline,
         TemplateService,
         UIPreview,
         ePreviewMaterial1,
         二进制端口,
+
+        // The parts name the main preview differently: each name below is the same port as Preview.
+        CPP = Preview,
+        ppPreviewPort = Preview,
+        MediaMakePort = Preview,
+        Player1 = Preview,
+        MainPlayer = Preview,
+        Previewer = Preview,
+        StoryTimelinePT = Preview,
+        Timeline = Preview,
         #endregion
 
         #region W

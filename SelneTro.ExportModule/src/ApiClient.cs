@@ -3,25 +3,34 @@ using SelneTro.ExportService;
 using SelneTro.Models.Model.RatioModel;
 using System;
 using System.Collections.Generic;
-using System.Windows;
 using EPort = SelneTro.Communication.EPort;
 
 namespace SelneTro.ExportModule
 {
     /// <summary>
-    /// The export window's calls to the back end. A path is named after its ExportController method;
+    /// The export window's calls to the back end. A path is named after its back-end method;
     /// a call of several arguments sends them in a dictionary keyed by the method's parameter names.
     /// </summary>
     internal static class ApiClient
     {
         #region AspectRatio
         /// <summary>
-        /// The project's aspect ratio (an empty size asks for the current one).
+        /// The current project's aspect ratio.
         /// </summary>
         public static AspectRatioModel GetAspectRatioModel()
         {
-            var response = Entry.Instance.CallApi(new RequestEntity { Path = "AspectRatio.GetAspectRatioModel", Data = Size.Empty });
+            var response = Entry.Instance.CallApi(new RequestEntity { Path = "PTProject.GetAspectRatio" });
             return response.IsSuccess() ? response.Data as AspectRatioModel : null;
+        }
+        #endregion
+
+        #region LimitRule
+        /// <summary>
+        /// Counts a finished export against the free edition's free exports.
+        /// </summary>
+        public static void CheckingExportComplete()
+        {
+            Entry.Instance.CallApi(new RequestEntity { Path = "LimitRule.CheckingExportComplete" });
         }
         #endregion
 

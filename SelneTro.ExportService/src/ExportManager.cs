@@ -67,7 +67,7 @@ namespace SelneTro.ExportService
         public ExportConfig ExportConfig(AspectRatioModel aspectRatio)
         {
             var config = Load();
-            var ratio = aspectRatio != null && aspectRatio.RatioX > 0 && aspectRatio.RatioY > 0 ? aspectRatio.RatioX / aspectRatio.RatioY : 16.0 / 9;
+            var ratio = aspectRatio != null && aspectRatio.RatioX > 0 && aspectRatio.RatioY > 0 ? (double)aspectRatio.RatioX / aspectRatio.RatioY : 16.0 / 9;
             foreach (var item in config.PlatformTypes.SelectMany(p => p.TypeItems))
             {
                 var shortSide = item.Width > 0 ? Math.Min(item.Width, item.Height) : item.Height;
@@ -96,8 +96,8 @@ namespace SelneTro.ExportService
             {
                 return 0;
             }
-            double seconds = TimeSpan.TryParse(duration, CultureInfo.InvariantCulture, out var time) ? time.TotalSeconds
-                : double.TryParse(duration, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : 0;
+            double seconds = double.TryParse(duration, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value
+                : TimeSpan.TryParse(duration, CultureInfo.InvariantCulture, out var time) ? time.TotalSeconds : 0;
             var kbps = platFormTypeItem.VideoBitrate + (Load().AudioDecoders.FirstOrDefault()?.Bitrate ?? 0);
             return Math.Round(kbps * seconds / 8 / 1024, 2);
         }

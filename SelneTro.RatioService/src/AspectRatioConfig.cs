@@ -33,6 +33,10 @@ namespace SelneTro.RatioService
 
         public AspectRatioModel GetAspectRatioModel(Size ratioSize)
         {
+            if (ratioSize.IsEmpty)
+            {
+                return Create(_ratios[0][0], _ratios[0][1]);
+            }
             var x = (int)Math.Round(ratioSize.Width);
             var y = (int)Math.Round(ratioSize.Height);
             if (x <= 0 || y <= 0)
@@ -50,9 +54,13 @@ namespace SelneTro.RatioService
         }
         #endregion
 
+        /// <summary>
+        /// The ratio with its output resolution, the ratio fitted into <see cref="ResolutionConverter.OutputArea"/>.
+        /// </summary>
         private static AspectRatioModel Create(int x, int y)
         {
-            return new AspectRatioModel { RatioX = x, RatioY = y, Name = $"{x}:{y}" };
+            var resolution = new ResolutionConverter().ConvertResolution(ResolutionConverter.OutputArea, new Size(x, y));
+            return new AspectRatioModel { RatioX = x, RatioY = y, Name = $"{x}:{y}", ResolutionWidth = (int)resolution.Width, ResolutionHeight = (int)resolution.Height };
         }
 
         private static int Gcd(int a, int b)

@@ -15,7 +15,7 @@ namespace SelneTro.RatioService
         IList<AspectRatioModel> GetAspectRatio();
 
         /// <summary>
-        /// The ratio of a size (1920x1080 gives 16:9).
+        /// The ratio of a size (1920x1080 gives 16:9); an empty size gives the default one, 16:9.
         /// </summary>
         AspectRatioModel GetAspectRatioModel(Size ratioSize);
     }

@@ -8,6 +8,11 @@ namespace SelneTro.RatioService
     /// </summary>
     internal class ResolutionConverter : IResolutionConverter
     {
+        /// <summary>
+        /// Area a project's output resolution is fitted into.
+        /// </summary>
+        internal static readonly Size OutputArea = new Size(1920, 1080);
+
         #region IResolutionConverter
         public Size ConvertSize(Size srcRect, Size ratioRect)
         {

@@ -19,11 +19,14 @@ namespace SelneTro.StoryTimelinePT.Tests
             var split = new BatchSplitDto { SplitFrameIndex = 120 };
             split.BatchSplitItems.Add(new BatchSplitItemDto { Id = "v1", TrackId = "Track1", TrackItemType = TrackItemType.Video });
             split.BatchSplitItems.Add(new BatchSplitItemDto { Id = "a1", TrackId = "AudioTrack1", TrackItemType = TrackItemType.Audio });
+            split.BatchSplitItems.Add(new BatchSplitItemDto { Id = "t1", TrackId = "Track2", TrackItemType = TrackItemType.TextAdd });
 
             var entity = BatchSplitDto.ConvertToBatchSplitClipEntity(split);
 
             Assert.Equal(120, entity.SplitTime);
-            Assert.Equal(new[] { "v1/Track1", "a1/AudioTrack1" }, entity.Clips.Select(c => c.ID + "/" + c.TrackId));
+            Assert.Equal(new[] { "v1/Track1", "a1/AudioTrack1", "t1/Track2" }, entity.Clips.Select(c => c.ID + "/" + c.TrackId));
+            // The kinds BatchSplitCommand splits by: media, music, text.
+            Assert.Equal((TimeLineItemType.Media, TimeLineItemType.Music, TimeLineItemType.Text), (entity.Clips[0].ElementType, entity.Clips[1].ElementType, entity.Clips[2].ElementType));
 
             // Nothing under the playhead still gives a list the back end can walk.
             Assert.Empty(BatchSplitDto.ConvertToBatchSplitClipEntity(new BatchSplitDto { BatchSplitItems = null }).Clips);

@@ -61,8 +61,8 @@ namespace WelteTra.Views
             // These registrations are removed in the Unloaded handler through
             // Messenger.Default.Unregister(this).
             Messenger.Default.Register<string>(this,
-                Model.EnumType.MessageTokenType.RequestPerformSearchInProjectWindow, DoSearch);
-            Messenger.Default.Register<string>(this, Model.EnumType.MessageTokenType.RequestCanelModalWindow,
+                Model.EnumType.MessageTokenType.ProjectWindowToProjectItems, DoSearch);
+            Messenger.Default.Register<string>(this, Model.EnumType.MessageTokenType.ProjectWindowToMainWindowOpenProject,
                 s => { Close(); });
             // The view model is taken only when DataContext is already a ProjectWindowVM at this
             // point; otherwise _projectViewModule stays null and the Loaded, closing and search

@@ -160,7 +160,7 @@ namespace SelneTro.ProfessionalTrack.Views
 
         private void OnResizeEnd()
         {
-            Messenger.Default.Send("", EnumType.MessageTokenType.OnResizeEnd);
+            Messenger.Default.Send("", EnumType.MessageTokenType.PlayerEndResize);
         }
 
         #region "drag drop file"

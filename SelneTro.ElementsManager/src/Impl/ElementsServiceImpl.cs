@@ -163,9 +163,7 @@ namespace SelneTro.ElementsManager.Impl
                 case ResourceTypes.Music: return "music.json";
                 case ResourceTypes.Title:
                 case ResourceTypes.Text: return "text.json";
-                case ResourceTypes.Caption:
-                case ResourceTypes.Bubble:
-                case ResourceTypes.TextBubble: return "BubbleText.json";
+                case ResourceTypes.Caption: return "BubbleText.json";
                 case ResourceTypes.Animation:
                 case ResourceTypes.Elements: return "elements.json";
                 case ResourceTypes.Element:

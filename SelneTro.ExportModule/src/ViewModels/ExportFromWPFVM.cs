@@ -224,6 +224,7 @@ namespace SelneTro.ExportModule.ViewModels
                 IsExporting = false;
                 if (success)
                 {
+                    ApiClient.CheckingExportComplete();
                     RequestClose?.Invoke(true);
                 }
             });

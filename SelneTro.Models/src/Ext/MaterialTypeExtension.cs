@@ -16,32 +16,23 @@ namespace SelneTro.Models.Ext
                 case MaterialType.Element:
                     return TimeLineItemType.Animation;
                 case MaterialType.Text:
-                case MaterialType.TEXT:
                 case MaterialType.Title:
                 case MaterialType.Caption:
                     return TimeLineItemType.Text;
                 case MaterialType.Filter:
-                case MaterialType.FILTER:
-                case MaterialType.Filters:
                     return TimeLineItemType.Filter;
                 case MaterialType.Effect:
-                case MaterialType.Effects:
-                case MaterialType.EFFECT:
                     return TimeLineItemType.Effect;
                 case MaterialType.Motion:
-                case MaterialType.MOTION:
                     return TimeLineItemType.Motion;
                 case MaterialType.Transition:
                     return TimeLineItemType.Transition;
                 case MaterialType.Video:
-                case MaterialType.VIDEO:
-                case MaterialType.Media:
                 case MaterialType.Image:
                 case MaterialType.Picture:
                 case MaterialType.GIF:
                     return TimeLineItemType.Media;
                 case MaterialType.Audio:
-                case MaterialType.Music:
                 case MaterialType.AudioRecord:
                 case MaterialType.RecordVoice:
                 case MaterialType.Recording:

@@ -50,14 +50,13 @@ namespace SelneTro.Models.OperationFlow
             var type = element?.RawModel?._Type;
             if (element is AddFilterContent)
             {
-                return type == MaterialType.Filter || type == MaterialType.FILTER ? TimeLineItemType.Filter
-                    : type == MaterialType.Motion || type == MaterialType.MOTION ? TimeLineItemType.Motion
+                return type == MaterialType.Filter ? TimeLineItemType.Filter
+                    : type == MaterialType.Motion ? TimeLineItemType.Motion
                     : TimeLineItemType.Effect;
             }
             switch (type)
             {
                 case MaterialType.Text:
-                case MaterialType.TEXT:
                 case MaterialType.Title:
                     return TimeLineItemType.Text;
                 case MaterialType.Animation:
@@ -65,7 +64,6 @@ namespace SelneTro.Models.OperationFlow
                 case MaterialType.Element:
                     return TimeLineItemType.Animation;
                 case MaterialType.Audio:
-                case MaterialType.Music:
                 case MaterialType.AudioRecord:
                 case MaterialType.RecordVoice:
                 case MaterialType.Recording:

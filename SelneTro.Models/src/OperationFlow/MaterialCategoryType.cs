@@ -19,6 +19,8 @@ namespace SelneTro.Models.OperationFlow
         Motion,
         Title,
         Transition,
-        Text_Bubble,
+
+        // The text panel names the speech bubbles' category Text_Bubble, the back end Bubble.
+        Text_Bubble = Bubble,
     }
 }

@@ -7,12 +7,15 @@ namespace SelneTro.Models.OperationFlow
     {
         LoadCategory,
         LoadCategoryItems,
-        Category,
-        CategoryItem,
-        LoadCategroyItem,
         MaterialSelect,
         MaterialUnSelect,
         ClearMaterialSelect,
-        DataAny,
+
+        // The material controllers send the categories as LoadCategory or Category and the items as
+        // LoadCategoryItems, CategoryItem or LoadCategroyItem; the text panel waits for DataAny.
+        Category = LoadCategory,
+        CategoryItem = LoadCategoryItems,
+        LoadCategroyItem = LoadCategoryItems,
+        DataAny = LoadCategoryItems,
     }
 }

@@ -9,6 +9,10 @@ namespace SelneTro.Models.OperationFlow
     {
         public string PlayerId { get; set; }
         public Action ExecFinish { get; set; }
-        public bool NotifyStatus { get; set; }
+        /// <summary>
+        /// Whether the sources learn the new status: yes unless the caller says not, as with the
+        /// player's own Pause.
+        /// </summary>
+        public bool NotifyStatus { get; set; } = true;
     }
 }

@@ -6,7 +6,6 @@ namespace SelneTro.Models.OperationFlow
     public enum ProfessionalTrackEventType
     {
         SetSelection,
-        DeselectAll,
         AddAudio,
         TransitionAdd,
         TransitionDelete,
@@ -15,26 +14,12 @@ namespace SelneTro.Models.OperationFlow
         TrackMotionAdd,
         TrackMotionDelete,
         ClipMotionDelete,
-        TrackChanged,
-        SelectionChange,
         ChangeTextSelected,
-        DeleteClipFilter,
-        MultiSelectClip,
-        SelectionUpdate,
-        Selects,
-        SelectedItemChanged,
-        RefreshSelectionElements,
         ResetTrackMediaCategory,
         ResetTrackMediaCategoryItem,
-        DataSelected,
-        RefreshTimeLine,
-        SetSelections,
         PTSelectOverlay,
         MaterialSelectCounterEvent,
-        ClipDeleteEvent,
-        ClipAddEvent,
         HandleSelection,
-        AddSelection,
         None,
         WindowLoaded,
         PlayingLine140msTick,
@@ -49,39 +34,19 @@ namespace SelneTro.Models.OperationFlow
         UpdatePreviewEdit,
         ClipMotionAdd,
         SetAspectRatio,
-        SetSelect,
-        UpdateSelection,
-        DeleteAudio,
-        AddClipFilter,
-        TrackAddEffect,
-        TrackDelEffect,
-        TrackAddClip,
-        TrackDeleteClip,
-        ClipDelEffect,
         LoadTimelineSelectionEvent,
-        HiddeTrackPanel,
-        ShowTrackPanel,
         ClipSelect,
         UpdateMaterialCategory,
         UpdateMaterialCategoryItems,
         GraphicSelectedChange,
         SetEditContainerShowStatus,
-        SetTimelineSelectionChange,
         RefreshHtmlObjectEdit,
         DeleteTrackMedia,
         AddTrackMedia,
         ChangeAspectRatio,
-        PreviewEditLoad,
         ResourcesCheck,
-        Speed,
-        AspectRatioChanged,
-        PreviewEditChanged,
-        EditUpdate,
         PlayMainShadow,
         PlayScreenShot,
-        PreviewEditUpdate,
-        PTAfterSetMediaMute,
-        SelectedEvent,
         TrackMarkReachedChange,
         AutoControlPlayPosition,
         AutoControlPauseState,
@@ -106,21 +71,10 @@ namespace SelneTro.Models.OperationFlow
         TrackEffectAdd,
         TrackEffectDelete,
         LockTrackEffect,
-        OperationClipAudio,
-        RefreshPropertyEdit,
-        SwitchPlayAndEditView,
         SetTotalTimeAndSeek,
         SeekTime,
         RefreshHTMLObjectEdit,
-        UpdateBeginEndTime,
-        AddAnimation,
-        DeleteAnimation,
-        TotalTimeChanged,
-        PublishPlayViewScreenshot,
         SelectedMaterial,
-        TimeLineAnimationAdd,
-        TimeLineAnimationDelete,
-        RedoClipMotion,
         SwitchEditView,
         RefreshSelection,
         UpdateSwitchPreviewEditView,
@@ -129,15 +83,118 @@ namespace SelneTro.Models.OperationFlow
         SendMaterial,
         FreshMaterialPanel,
         OperationSelected,
-        AddClipEffect,
-        DeleteClipEffect,
-        ClipAddEffect,
-        SelectedSegment,
         SelectElementChgEvent,
-        UpdateTrackLock,
         UpdatePropertyEdit,
         RebuildSelectedClip,
         Initialize,
-        AddClipMotion,
+
+        #region 别名
+        // The parts name some events differently from the back end that raises them: each name
+        // below is the same event as the one it is set to.
+        /// <summary>the player's name of <see cref="UpdatePreviewEdit"/></summary>
+        EditUpdate = UpdatePreviewEdit,
+        /// <summary>the template editor's name of <see cref="UpdatePreviewEdit"/></summary>
+        PreviewEditLoad = UpdatePreviewEdit,
+        /// <summary>the player's name of <see cref="UpdateSwitchPreviewEditView"/></summary>
+        PreviewEditUpdate = UpdateSwitchPreviewEditView,
+        /// <summary>the player's name of <see cref="SwitchEditView"/></summary>
+        PreviewEditChanged = SwitchEditView,
+        /// <summary>the commands' name of <see cref="SwitchEditView"/></summary>
+        SwitchPlayAndEditView = SwitchEditView,
+        /// <summary>the mute command's name of <see cref="AfterSetMediaMute"/></summary>
+        OperationClipAudio = AfterSetMediaMute,
+        /// <summary>the clip-audio command's name of <see cref="AfterSetMediaMute"/></summary>
+        PTAfterSetMediaMute = AfterSetMediaMute,
+        /// <summary>the lock command's name of <see cref="LockTrackEffect"/></summary>
+        UpdateTrackLock = LockTrackEffect,
+        /// <summary>the add-track commands' name of <see cref="TrackAdd"/></summary>
+        ShowTrackPanel = TrackAdd,
+        /// <summary>the delete-track commands' name of <see cref="TrackDelete"/></summary>
+        HiddeTrackPanel = TrackDelete,
+        /// <summary>the delete-empty-tracks command's name of <see cref="SetSelection"/></summary>
+        SetSelections = SetSelection,
+        /// <summary>the delete-track command's name of <see cref="SetSelection"/></summary>
+        SelectedSegment = SetSelection,
+        /// <summary>the crop command's name of <see cref="SetSelection"/></summary>
+        SelectedEvent = SetSelection,
+        /// <summary>the main-track speed command's name of <see cref="SetSelection"/></summary>
+        Speed = SetSelection,
+        /// <summary>the media speed command's name of <see cref="SetSelection"/></summary>
+        AddSelection = SetSelection,
+        /// <summary>the audio speed command's name of <see cref="SetSelection"/></summary>
+        SelectionChange = SetSelection,
+        /// <summary>the commands' name of <see cref="UpdateTrackItemBeginEndTime"/></summary>
+        UpdateBeginEndTime = UpdateTrackItemBeginEndTime,
+        /// <summary>the commands' name of <see cref="NotifyTotalFramesChanged"/></summary>
+        TotalTimeChanged = NotifyTotalFramesChanged,
+        /// <summary>the commands' name of <see cref="GraphicSelectedChange"/> (the property panel's refresh)</summary>
+        RefreshPropertyEdit = GraphicSelectedChange,
+        /// <summary>the player's name of <see cref="SetAspectRatio"/></summary>
+        AspectRatioChanged = SetAspectRatio,
+        /// <summary>the property editor's name of <see cref="SetAspectRatio"/></summary>
+        SetTimelineSelectionChange = SetAspectRatio,
+        /// <summary>the media add/delete commands' name of <see cref="AddStoryClip"/></summary>
+        ClipAddEvent = AddStoryClip,
+        /// <summary>the media add/delete commands' name of <see cref="DeleteStoryClip"/></summary>
+        ClipDeleteEvent = DeleteStoryClip,
+        /// <summary>the add-sticker command's name of <see cref="AnimationAdd"/></summary>
+        AddAnimation = AnimationAdd,
+        /// <summary>the add-sticker command's name of <see cref="AnimationDelete"/></summary>
+        DeleteAnimation = AnimationDelete,
+        /// <summary>the delete-sticker command's name of <see cref="AnimationAdd"/></summary>
+        TimeLineAnimationAdd = AnimationAdd,
+        /// <summary>the delete-sticker command's name of <see cref="AnimationDelete"/></summary>
+        TimeLineAnimationDelete = AnimationDelete,
+        /// <summary>the audio add/delete commands' name of <see cref="AudioDelete"/></summary>
+        DeleteAudio = AudioDelete,
+        /// <summary>the add-clip-effect command's name of <see cref="ClipEffectAdd"/></summary>
+        AddClipEffect = ClipEffectAdd,
+        /// <summary>the add-clip-effect command's name of <see cref="ClipEffectDelete"/></summary>
+        DeleteClipEffect = ClipEffectDelete,
+        /// <summary>the delete-clip-effect command's name of <see cref="ClipEffectAdd"/></summary>
+        ClipAddEffect = ClipEffectAdd,
+        /// <summary>the delete-clip-effect command's name of <see cref="ClipEffectDelete"/></summary>
+        ClipDelEffect = ClipEffectDelete,
+        /// <summary>the track-effect commands' name of <see cref="TrackEffectAdd"/></summary>
+        TrackAddEffect = TrackEffectAdd,
+        /// <summary>the track-effect commands' name of <see cref="TrackEffectDelete"/></summary>
+        TrackDelEffect = TrackEffectDelete,
+        /// <summary>the clip-filter commands' name of <see cref="ClipFilterAdd"/></summary>
+        AddClipFilter = ClipFilterAdd,
+        /// <summary>the clip-filter commands' name of <see cref="ClipFilterDelete"/></summary>
+        DeleteClipFilter = ClipFilterDelete,
+        /// <summary>the track-filter commands' name of <see cref="TrackFilterAdd"/></summary>
+        TrackAddClip = TrackFilterAdd,
+        /// <summary>the track-filter commands' name of <see cref="TrackFilterDelete"/></summary>
+        TrackDeleteClip = TrackFilterDelete,
+        /// <summary>the add-clip-motion command's name of <see cref="ClipMotionAdd"/></summary>
+        AddClipMotion = ClipMotionAdd,
+        /// <summary>the add-clip-motion command's (on undo) name of <see cref="ClipMotionDelete"/></summary>
+        RedoClipMotion = ClipMotionDelete,
+        /// <summary>the commands' name of <see cref="PlayScreenShot"/> (the cover screenshot at a frame)</summary>
+        PublishPlayViewScreenshot = PlayScreenShot,
+        /// <summary>the sticker move/trim commands' name of <see cref="SetSelection"/></summary>
+        SetSelect = SetSelection,
+        /// <summary>the track-motion move/trim commands' name of <see cref="SetSelection"/></summary>
+        UpdateSelection = SetSelection,
+        /// <summary>the track-effect move/trim and audio edit commands' name of <see cref="SetSelection"/></summary>
+        TrackChanged = SetSelection,
+        /// <summary>the track-filter move/trim commands' name of <see cref="SetSelection"/></summary>
+        SelectedItemChanged = SetSelection,
+        /// <summary>the main-track trim and image edit commands' name of <see cref="SetSelection"/></summary>
+        DataSelected = SetSelection,
+        /// <summary>the main-to-overlay move and image duration commands' name of <see cref="SetSelection"/></summary>
+        RefreshTimeLine = SetSelection,
+        /// <summary>the clip animation and key-frame commands' name of <see cref="SetSelection"/></summary>
+        RefreshSelectionElements = SetSelection,
+        /// <summary>the image basic and colour commands' name of <see cref="SetSelection"/></summary>
+        DeselectAll = SetSelection,
+        /// <summary>the video basic and colour commands' name of <see cref="SetSelection"/></summary>
+        MultiSelectClip = SetSelection,
+        /// <summary>the filter apply commands' name of <see cref="SetSelection"/></summary>
+        Selects = SetSelection,
+        /// <summary>the transition apply commands' name of <see cref="SetSelection"/></summary>
+        SelectionUpdate = SetSelection,
+        #endregion
     }
 }

@@ -10,11 +10,6 @@ namespace SelneTro.RatioService.Converter
     {
         #region Fields
         /// <summary>
-        /// Area a project's output resolution is fitted into.
-        /// </summary>
-        private static readonly Size _outputArea = new Size(1920, 1080);
-
-        /// <summary>
         /// Smallest side, in output pixels, an element may be shrunk to.
         /// </summary>
         private const double MinElementPixels = 20;
@@ -55,7 +50,7 @@ namespace SelneTro.RatioService.Converter
 
         public Point CalcAnimationUIBasicScale(Size originalSize, Size ratioSize)
         {
-            var output = _resolutionConverter.ConvertResolution(_outputArea, ratioSize);
+            var output = _resolutionConverter.ConvertResolution(ResolutionConverter.OutputArea, ratioSize);
             return new Point(Round(originalSize.Width / output.Width), Round(originalSize.Height / output.Height));
         }
 

@@ -292,8 +292,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project
             var textAdd = _materialAddEntity.Text;
             if (textAdd != null)
             {
-                // Text materials are matched by MaterialType.Effect. Only the first match is used.
-                var textMaterial = textAdd.Materials.FirstOrDefault(t => t._Type == MaterialType.Effect);
+                // Only the first text material is used.
+                var textMaterial = textAdd.Materials.FirstOrDefault(t => t._Type == MaterialType.Text);
                 if (textMaterial != null)
                 {
                     RecodeText(textMaterial);

@@ -863,7 +863,7 @@ namespace SelneTro.ProfessionalTrack.ViewModels.MenuModule
         /// </summary>
         private void RefreshProjectInfo()
         {
-            Messenger.Default.Send<string>(string.Empty, MessageTokenType.RemoveProjectDelegate);
+            Messenger.Default.Send<string>(string.Empty, MessageTokenType.RefreshMaterialDownloadState);
         }
 
 

@@ -19,18 +19,18 @@ namespace SelneTro.Models.Model.EnumType
         public const string RefreshMaterialDownloadState = "RefreshMaterialDownloadState";
         public const string AddToTimeline = "AddToTimeline";
         public const string AfterChangeAspectRatio = "AfterChangeAspectRatio";
-        public const string ApplyEffectToCurrentSource = "ApplyEffectToCurrentSource";
-        public const string ApplyFilterToAllSource = "ApplyFilterToAllSource";
-        public const string ApplyFilterToCurrentSource = "ApplyFilterToCurrentSource";
-        public const string ApplyFilterToSelectedSource = "ApplyFilterToSelectedSource";
-        public const string ApplyMotionToCurrentSource = "ApplyMotionToCurrentSource";
-        public const string ApplyTransitionToAllSource = "ApplyTransitionToAllSource";
-        public const string ApplyTransitionToCurrentSource = "ApplyTransitionToCurrentSource";
-        public const string ApplyTransitionToSelectedSource = "ApplyTransitionToSelectedSource";
-        public const string AutoUpdatePjtSave = "AutoUpdatePjtSave";
+        // The timeline takes its material messages off under these names (TimeLineVm.5
+        // MessengerUnRegister); they are the messages it registered (TimeLineVm.4 MessengerRegister).
+        public const string ApplyEffectToCurrentSource = PrepareEffectAdd;
+        public const string ApplyFilterToAllSource = FilterApplyToAll;
+        public const string ApplyFilterToCurrentSource = PrepareFilterAdd;
+        public const string ApplyFilterToSelectedSource = FilterApplySelected;
+        public const string ApplyMotionToCurrentSource = PrepareMotionAdd;
+        public const string ApplyTransitionToAllSource = TransitionApplyToAll;
+        public const string ApplyTransitionToCurrentSource = PrepareTransitionAdd;
+        public const string ApplyTransitionToSelectedSource = TransitionApplySelected;
         public const string CloseSelnetro = "CloseSelnetro";
         public const string CommondCmdSaveProject = "CommondCmdSaveProject";
-        public const string CreateNewProject = "CreateNewProject";
         public const string DrageStop = "DrageStop";
         public const string Edit_ChangeSelectionByPlay = "Edit_ChangeSelectionByPlay";
         public const string FileExit = "FileExit";
@@ -40,11 +40,9 @@ namespace SelneTro.Models.Model.EnumType
         public const string ImportFromPC = "ImportFromPC";
         public const string ImportFromPCFram = "ImportFromPCFram";
         public const string LimitFeatureUpgradeView = "LimitFeatureUpgradeView";
-        public const string MainWindowClosing = "MainWindowClosing";
         public const string MaterialPreview = "MaterialPreview";
         public const string NewProject = "NewProject";
         public const string OnCheckingOnlineRendered = "OnCheckingOnlineRendered";
-        public const string OpenProjectMVVM = "OpenProjectMVVM";
         public const string OpenWalkthroghImportFormPC = "OpenWalkthroghImportFormPC";
         public const string PlayerEndResize = "PlayerEndResize";
         public const string PlayWindowSelectKey = "PlayWindowSelectKey";
@@ -62,9 +60,6 @@ namespace SelneTro.Models.Model.EnumType
         public const string ProjectWindowToMainWindowOpenProjectFile = "ProjectWindowToMainWindowOpenProjectFile";
         public const string ProjectWindowToProjectItems = "ProjectWindowToProjectItems";
         public const string RegisterStateChanged = "RegisterStateChanged";
-        public const string RemoveProjectDelegate = "RemoveProjectDelegate";
-        public const string RequestCanelModalWindow = "RequestCanelModalWindow";
-        public const string RequestPerformSearchInProjectWindow = "RequestPerformSearchInProjectWindow";
         public const string ResizeEnd = "ResizeEnd";
         public const string ShowLicenseWindow = "ShowLicenseWindow";
         public const string SkinChange = "SkinChange";
@@ -75,11 +70,9 @@ namespace SelneTro.Models.Model.EnumType
         public const string UpdateRegisterInfo = "UpdateRegisterInfo";
         public const string Application_Closing_Token = "Application_Closing_Token";
         public const string IngestTimelineClipFinish = "IngestTimelineClipFinish";
-        public const string OnResizeEnd = "OnResizeEnd";
         public const string RefreshLib = "RefreshLib";
         public const string SaveMediaData_Token = "SaveMediaData_Token";
         public const string SaveTextEdit = "SaveTextEdit";
-        public const string Send_KeyDown_Event = "Send_KeyDown_Event";
         public const string Shell_CloseCommand = "Shell_CloseCommand";
     }
 }

@@ -6,12 +6,21 @@ namespace SelneTro.Models.Model.EnumType
     public enum PlayStatus
     {
         Play,
-        Playing,
         Stop,
         Pause,
         NotPlay,
-        Paused,
-        Pausing,
-        Work,
+
+        #region 别名
+        // The parts name the states the player reports differently: each name below is the same
+        // state as the one it is set to.
+        /// <summary>same as <see cref="Play"/></summary>
+        Playing = Play,
+        /// <summary>same as <see cref="Play"/>: the player is running</summary>
+        Work = Play,
+        /// <summary>same as <see cref="Pause"/></summary>
+        Pausing = Pause,
+        /// <summary>same as <see cref="Pause"/></summary>
+        Paused = Pause,
+        #endregion
     }
 }

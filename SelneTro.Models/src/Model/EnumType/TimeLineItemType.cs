@@ -14,11 +14,8 @@ namespace SelneTro.Models.Model.EnumType
         Effect,
         Transition,
         Clip,
-        VIDEO,
-        PICTURE,
         Image,
         MediaMove,
-        ANIMATION,
         MainVideo,
         Music,
         TrackFilter,
@@ -28,21 +25,29 @@ namespace SelneTro.Models.Model.EnumType
         video,
         Effects,
         AudioAndVideo,
-        特技效果,
         AttachClip,
         Unknown,
         EffectLayer,
         Media,
         TrackEffect,
-        AUDIO,
-        FILTER,
-        EFFECT,
-        MOTION,
         TRANSITION,
-        Transistion,
         TransitionSign,
         AudioClip,
         TrackMotion,
         VideoClip,
+
+        // The delete (BatchDeleteCommand) names the kinds the split (BatchSplitCommand) names
+        // otherwise, and the timeline (RemoveTransitionTrackItemDto) names a transition 特技效果;
+        // one kind is one value, so a timeline item reaches both.
+        VIDEO = Media,
+        PICTURE = Text,
+        ANIMATION = Animation,
+        AUDIO = Music,
+        FILTER = TrackFilter,
+        EFFECT = TrackEffect,
+        MOTION = TrackMotion,
+        特技效果 = TRANSITION,
+        // The property panel (ApiClient.SavePropertyEdit) names the transition Transistion.
+        Transistion = Transition,
     }
 }

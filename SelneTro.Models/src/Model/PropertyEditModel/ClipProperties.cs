@@ -35,12 +35,12 @@ namespace SelneTro.Models.Model.PropertyEditModel
         }
 
         /// <summary>
-        /// The clip's filters whose material is of one of the given kinds.
+        /// The clip's filters whose material is of the given kind.
         /// </summary>
-        public static List<AddFilterContent> Filters(AddClipContent clip, params MaterialType[] types)
+        public static List<AddFilterContent> Filters(AddClipContent clip, MaterialType type)
         {
             return (clip.EffectIds ?? new List<AddFilterContent>())
-                .Where(t => t.RawModel != null && types.Contains(t.RawModel._Type)).ToList();
+                .Where(t => t.RawModel != null && t.RawModel._Type == type).ToList();
         }
 
         private static double? Number(Dictionary<object, object> property, string key)

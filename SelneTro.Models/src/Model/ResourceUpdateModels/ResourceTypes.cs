@@ -7,7 +7,6 @@ namespace SelneTro.Models.Model.ResourceUpdateModels
     {
         Effect,
         Transition,
-        Bubble,
         Animation,
         Audio,
         Caption,
@@ -17,10 +16,14 @@ namespace SelneTro.Models.Model.ResourceUpdateModels
         Music,
         Elements,
         VisualEffect,
-        TextBubble,
         Null,
         Media,
         Motion,
         Title,
+
+        // The text panel asks for the speech bubbles as Bubble, the lost-resource check as
+        // TextBubble, the back end keeps them as Caption; one kind is one value.
+        Bubble = Caption,
+        TextBubble = Caption,
     }
 }

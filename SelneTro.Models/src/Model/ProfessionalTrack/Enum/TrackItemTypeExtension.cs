@@ -8,8 +8,8 @@ namespace SelneTro.Models.Model.ProfessionalTrack.Enum
     public static class TrackItemTypeExtension
     {
         /// <summary>
-        /// The element kind of a timeline item. Texts, like images, are pictures; elements are
-        /// animations.
+        /// The element kind of a timeline item. Images, like videos, are media clips (split and
+        /// deleted through the media logic); texts are pictures; elements are animations.
         /// </summary>
         public static TimeLineItemType ParseToTimeLineItemType(this TrackItemType trackItemType)
         {
@@ -26,12 +26,12 @@ namespace SelneTro.Models.Model.ProfessionalTrack.Enum
                 case TrackItemType.Clip:
                 case TrackItemType.ProjectClip:
                 case TrackItemType.视频:
-                    return TimeLineItemType.VIDEO;
                 case TrackItemType.Image:
                 case TrackItemType.ImageType:
                 case TrackItemType.ImageTrackItem:
                 case TrackItemType.ImageTrackItemModel:
                 case TrackItemType.图片:
+                    return TimeLineItemType.VIDEO;
                 case TrackItemType.Text:
                 case TrackItemType.TextAdd:
                 case TrackItemType.TextType:

@@ -25,9 +25,9 @@ namespace SelneTro.Models.Model.PropertyEditModel.Image
                 Id = clipContent.ID,
                 ResizeEditProperties = ClipProperties.ReadResize(clipContent),
                 Duration = clipContent.Duration,
-                Effects = ClipProperties.Filters(clipContent, MaterialType.Effect, MaterialType.Effects, MaterialType.EFFECT),
-                Filters = ClipProperties.Filters(clipContent, MaterialType.Filter, MaterialType.Filters, MaterialType.FILTER),
-                Motions = ClipProperties.Filters(clipContent, MaterialType.Motion, MaterialType.MOTION),
+                Effects = ClipProperties.Filters(clipContent, MaterialType.Effect),
+                Filters = ClipProperties.Filters(clipContent, MaterialType.Filter),
+                Motions = ClipProperties.Filters(clipContent, MaterialType.Motion),
                 IsApplyAll = isApplyAll
             };
         }

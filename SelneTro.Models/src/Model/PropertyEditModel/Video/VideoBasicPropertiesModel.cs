@@ -23,9 +23,9 @@ namespace SelneTro.Models.Model.PropertyEditModel.Video
             {
                 Id = clipContent.ID,
                 ResizeEditProperties = ClipProperties.ReadResize(clipContent),
-                Effects = ClipProperties.Filters(clipContent, MaterialType.Effect, MaterialType.Effects, MaterialType.EFFECT),
-                Filters = ClipProperties.Filters(clipContent, MaterialType.Filter, MaterialType.Filters, MaterialType.FILTER),
-                Motions = ClipProperties.Filters(clipContent, MaterialType.Motion, MaterialType.MOTION),
+                Effects = ClipProperties.Filters(clipContent, MaterialType.Effect),
+                Filters = ClipProperties.Filters(clipContent, MaterialType.Filter),
+                Motions = ClipProperties.Filters(clipContent, MaterialType.Motion),
                 IsApplyAll = isApplyAll
             };
         }

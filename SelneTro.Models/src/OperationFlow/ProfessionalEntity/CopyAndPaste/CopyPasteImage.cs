@@ -5,9 +5,9 @@ namespace SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste
     /// <summary>
     /// A copied image clip.
     /// </summary>
-    public class CopyPasteImage : CopyPasteContent
+    public class CopyPasteImage : CopyPasteMedia
     {
-        public static CopyPasteImage ConvertFrom(AddClipContent content)
+        public static new CopyPasteImage ConvertFrom(AddClipContent content)
         {
             return ConvertFrom<CopyPasteImage>(content);
         }

@@ -3,7 +3,7 @@ using SelneTro.Models.JsonModels;
 namespace SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste
 {
     /// <summary>
-    /// A copied main-track media clip.
+    /// A copied media clip (video, image, or a caption of the main track).
     /// </summary>
     public class CopyPasteMedia : CopyPasteContent
     {

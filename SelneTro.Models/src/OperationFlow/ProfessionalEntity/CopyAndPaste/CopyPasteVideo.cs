@@ -5,9 +5,9 @@ namespace SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste
     /// <summary>
     /// A copied video clip.
     /// </summary>
-    public class CopyPasteVideo : CopyPasteContent
+    public class CopyPasteVideo : CopyPasteMedia
     {
-        public static CopyPasteVideo ConvertFrom(AddClipContent content)
+        public static new CopyPasteVideo ConvertFrom(AddClipContent content)
         {
             return ConvertFrom<CopyPasteVideo>(content);
         }

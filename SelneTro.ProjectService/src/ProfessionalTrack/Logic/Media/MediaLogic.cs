@@ -318,8 +318,9 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Media
         }
 
         /// <summary>
-        /// New (in, out, source start, source duration, service, resource) of a clip at a speed and direction;
-        /// in/out scale from the old speed length to the new one, reverse mirrors them.
+        /// New (in, out, source start, source duration, service, resource) of a clip at a speed, turned
+        /// round when <paramref name="reverse"/> is set; in/out scale from the old speed length to the new one,
+        /// turning round mirrors them.
         /// </summary>
         public Tuple<int, int, int, int, string, string> CalcMediaSpeedAndReverse(AddClipContent clip, double speed, int srcSpeedLength, int speedLength, bool reverse)
         {
@@ -330,12 +331,13 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Media
             double scale = (double)speedLength / srcSpeedLength;
             int inFrame = (int)Math.Round(ParseFrame(clip.In) * scale);
             int length = Math.Max(1, (int)Math.Round(Duration(clip) * scale));
-            if (reverse != ClipHelper.GetIsReverse(clip.Resource))
+            if (reverse)
             {
                 inFrame = Math.Max(0, speedLength - inFrame - length);
             }
-            var service = speed == 1 && !reverse ? "avformat" : "timewarp";
-            return Tuple.Create(inFrame, inFrame + length - 1, clip.SourceStart, clip.SourceDuration, service, ClipHelper.BuildResource(clip.Resource, speed, reverse));
+            bool reversed = reverse != ClipHelper.GetIsReverse(clip.Resource);
+            var service = speed == 1 && !reversed ? "avformat" : "timewarp";
+            return Tuple.Create(inFrame, inFrame + length - 1, clip.SourceStart, clip.SourceDuration, service, ClipHelper.BuildResource(clip.Resource, speed, reversed));
         }
 
         public CommandModel SetMediaSpeedAndReverse(AddClipContent clip, int inFrame, int outFrame, int speedLength, string mltService, string resource, bool reverse, out int newIn, out int newOut)
@@ -389,15 +391,19 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Media
             return Tuple.Create(src, dest);
         }
 
-        public CommandModel ChangeAudioProperties(AddClipContent clip, double volume, int fadeIn, int fadeOut, bool mute)
+        /// <summary>
+        /// Gain and fades of a clip, as given (a mute comes as gain 0); <paramref name="isTrim"/> marks
+        /// fades a trim cut short.
+        /// </summary>
+        public CommandModel ChangeAudioProperties(AddClipContent clip, double volume, int fadeIn, int fadeOut, bool isTrim)
         {
-            var filter = ClipFilters.SetAudio(clip, fadeIn, fadeOut, (mute ? 0 : volume).ToString(System.Globalization.CultureInfo.InvariantCulture));
+            var filter = ClipFilters.SetAudio(clip, fadeIn, fadeOut, volume.ToString(System.Globalization.CultureInfo.InvariantCulture));
             return Cmd(EngineAction.UpdateFilter, filter);
         }
 
-        public CommandModel ChangeAudioProperties(AddClipContent clip, int volume, int fadeIn, int fadeOut, bool mute)
+        public CommandModel ChangeAudioProperties(AddClipContent clip, int volume, int fadeIn, int fadeOut, bool isTrim)
         {
-            return ChangeAudioProperties(clip, (double)volume, fadeIn, fadeOut, mute);
+            return ChangeAudioProperties(clip, (double)volume, fadeIn, fadeOut, isTrim);
         }
         #endregion
 

@@ -24,6 +24,8 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Track
         #region Tracks
         public static int GetMaterialTrackMaxCount() => MaterialTrackMaxCount;
 
+        public static int GetAudioTrackMaxCount() => AudioTrackMaxCount;
+
         public int GetVideoTrackCount() => VideoTracks.Count;
 
         public int GetAudioTrackCount() => AudioTracks.Count;

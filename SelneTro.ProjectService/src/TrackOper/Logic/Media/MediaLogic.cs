@@ -41,7 +41,7 @@ namespace SelneTro.ProjectService.TrackOper.Logic.Media
 
         public List<AddClipContent> FindAllPicClip() => Real.Where(IsPicture).ToList();
 
-        public List<AddClipContent> GetAllNotTextClip() => Real.Where(c => c.RawModel == null || (c.RawModel._Type != MaterialType.Text && c.RawModel._Type != MaterialType.TEXT)).ToList();
+        public List<AddClipContent> GetAllNotTextClip() => Real.Where(c => c.RawModel == null || c.RawModel._Type != MaterialType.Text).ToList();
 
         public Tuple<AddClipContent, AddClipContent> FindThisAndNextMedia(int index) => Tuple.Create(FindByIndex(index), FindByIndex(index + 1));
 
