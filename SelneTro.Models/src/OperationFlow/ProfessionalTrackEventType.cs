@@ -14,7 +14,6 @@ namespace SelneTro.Models.OperationFlow
         TrackMotionAdd,
         TrackMotionDelete,
         ClipMotionDelete,
-        ChangeTextSelected,
         ResetTrackMediaCategory,
         ResetTrackMediaCategoryItem,
         PTSelectOverlay,
@@ -43,7 +42,6 @@ namespace SelneTro.Models.OperationFlow
         RefreshHtmlObjectEdit,
         DeleteTrackMedia,
         AddTrackMedia,
-        ChangeAspectRatio,
         ResourcesCheck,
         PlayMainShadow,
         PlayScreenShot,
@@ -85,7 +83,6 @@ namespace SelneTro.Models.OperationFlow
         OperationSelected,
         SelectElementChgEvent,
         UpdatePropertyEdit,
-        RebuildSelectedClip,
         Initialize,
 
         #region 别名
@@ -133,6 +130,12 @@ namespace SelneTro.Models.OperationFlow
         AspectRatioChanged = SetAspectRatio,
         /// <summary>the property editor's name of <see cref="SetAspectRatio"/></summary>
         SetTimelineSelectionChange = SetAspectRatio,
+        /// <summary>the template player's name of <see cref="SetAspectRatio"/></summary>
+        ChangeAspectRatio = SetAspectRatio,
+        /// <summary>the text reset command's name of <see cref="SetSelection"/></summary>
+        ChangeTextSelected = SetSelection,
+        /// <summary>the split command's name of <see cref="SetSelection"/></summary>
+        RebuildSelectedClip = SetSelection,
         /// <summary>the media add/delete commands' name of <see cref="AddStoryClip"/></summary>
         ClipAddEvent = AddStoryClip,
         /// <summary>the media add/delete commands' name of <see cref="DeleteStoryClip"/></summary>

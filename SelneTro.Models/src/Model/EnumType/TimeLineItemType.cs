@@ -15,25 +15,19 @@ namespace SelneTro.Models.Model.EnumType
         Transition,
         Clip,
         Image,
-        MediaMove,
         MainVideo,
         Music,
-        TrackFilter,
         MEDIA,
         ELEMENT,
         TEXT,
         video,
         Effects,
         AudioAndVideo,
-        AttachClip,
         Unknown,
         EffectLayer,
         Media,
-        TrackEffect,
         TRANSITION,
-        TransitionSign,
         AudioClip,
-        TrackMotion,
         VideoClip,
 
         // The delete (BatchDeleteCommand) names the kinds the split (BatchSplitCommand) names
@@ -49,5 +43,13 @@ namespace SelneTro.Models.Model.EnumType
         特技效果 = TRANSITION,
         // The property panel (ApiClient.SavePropertyEdit) names the transition Transistion.
         Transistion = Transition,
+        // The commands tell the timeline (DoUpdateTrackItemBeginEndTime) a clip's new begin and end
+        // under these names.
+        MediaMove = Clip,
+        AttachClip = Clip,
+        TrackFilter = Filter,
+        TrackEffect = Effect,
+        TrackMotion = Motion,
+        TransitionSign = Transition,
     }
 }
