@@ -111,8 +111,8 @@ namespace SelneTro.FFmpeg.Impl
         }
 
         /// <summary>
-        /// Imported video or picture: type GifGraph, category Videos or Pictures; audio: type
-        /// AudioResource, category Music. Null when the file is not media.
+        /// Imported video or picture: type Local (the template editor's check), category Videos or
+        /// Pictures; audio: type AudioResource, category Music. Null when the file is not media.
         /// </summary>
         public MaterialModel GetModelByFileImport(string filePath, ThumbManager thumbManager, int index = 0)
         {
@@ -144,7 +144,7 @@ namespace SelneTro.FFmpeg.Impl
                 return model;
             }
             var isPicture = probe.IsPicture || ImageTypeList.Contains(Path.GetExtension(filePath).ToLowerInvariant());
-            model._Type = MaterialType.GifGraph;
+            model._Type = MaterialType.Local;
             model.Category = isPicture ? MediaType.Pictures : MediaType.Videos;
             model.FpsLength = info.Video.Length;
             model.Fps = info.Video.FrameRate;
