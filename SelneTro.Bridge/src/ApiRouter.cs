@@ -235,15 +235,25 @@ namespace SelneTro.Bridge
         {
             routes["PTProject.ProfessionalTrackEvent"] = d => { _trackEvent = ((RegisterProfessionalTrackEventEntity)d).OnTrackEvent; return null; };
             routes["PTProject.SetTemplateTrackEvent"] = d => { _templateEvent = ((RegisterProfessionalTrackEventEntity)d).OnTrackEvent; return null; };
-            routes["PTProject.CreateProject"] = d => { var created = ProjectFile.CreateProject((AspectRatioModel)d); if (created) Raise(ProfessionalTrackEventType.SetAspectRatio, d); return created; };
+            routes["PTProject.CreateProject"] = d =>
+            {
+                var created = ProjectFile.CreateProject((AspectRatioModel)d);
+                if (created)
+                {
+                    // As after an open, the media library starts from the new project's materials.
+                    _media?.RestExtMaterial(ProjectMaterials);
+                    Raise(ProfessionalTrackEventType.SetAspectRatio, d);
+                }
+                return created;
+            };
             routes["PTProject.OpenProject"] = d => OpenProject((OpenProjectEntity)d);
             routes["PTProject.IsNewProject"] = d => ProjectFile.IsNewProject();
             routes["PTProject.ProjectChanged"] = d => ProjectFile.ProjectChanged();
             routes["PTProject.GetProjectInfo"] = d => ProjectFile.GetProjectInfo();
             routes["PTProject.GetClipContentById"] = d => ProjectFile.GetClipContent((string)d);
-            routes["PTProject.SaveProject"] = d => ProjectFile.SaveProject((string)d, ProjectMaterials);
-            routes["PTProject.SaveAsProject"] = d => ProjectFile.SaveAsProject((string)d, ProjectMaterials);
-            routes["PTProject.AutoSaveProject"] = d => ProjectFile.AutoSaveProject(ProjectMaterials);
+            routes["PTProject.SaveProject"] = d => ProjectFile.SaveProject((string)d, LibraryMaterials);
+            routes["PTProject.SaveAsProject"] = d => ProjectFile.SaveAsProject((string)d, LibraryMaterials);
+            routes["PTProject.AutoSaveProject"] = d => ProjectFile.AutoSaveProject(LibraryMaterials);
             routes["Project.DeleteProjectFile"] = d => { ProjectFile.DeleteProjectFile(); return null; };
             routes["Project.AutoSaveProject"] = d => SimpleProjectFile.AutoSaveProject(ProjectMaterials);
             routes["Project.CreateProject"] = d => SimpleProjectFile.CreateProject((AspectRatioModel)d);
@@ -254,7 +264,7 @@ namespace SelneTro.Bridge
             routes["RecentProject.LoadRecentProject"] = d => RecentProject.GetRecentlyData();
 
             routes["PTProject.EnterTemplateModel"] = d => { Template.EnterTemplateModel(); return null; };
-            routes["PTProject.ExitTemplateModel"] = d => { Template.ExitTemplateModel(); return null; };
+            routes["PTProject.ExitTemplateModel"] = d => { Template.ExitTemplateModel(); _templateEvent = null; return null; };
             routes["PTProject.OpenTemplate"] = d => Template.OpenTemplate((string)d);
             routes["PTProject.SaveAsTemplate"] = d => Template.SaveAsTemplate((string)d);
             routes["PTProject.LoadTemplateMaterialCategory"] = d => { Template.LoadTemplateMaterialCategory((MaterialCategoryType)d); return null; };
@@ -285,9 +295,16 @@ namespace SelneTro.Bridge
         }
 
         /// <summary>
-        /// The materials of the current project, which the save paths write with it.
+        /// The materials of the current project, which the media library restores and the older
+        /// editor's auto-save writes.
         /// </summary>
         private List<Models.MaterialModel> ProjectMaterials => Application.Current.GetService<IProjectManager>()?.CurrentProject?.MaterialModelList;
+
+        /// <summary>
+        /// The materials of the media library (restored with the project or imported since), which
+        /// the save paths write with the project; the project's own until the library has registered.
+        /// </summary>
+        private List<Models.MaterialModel> LibraryMaterials => _media?.GetAllMediaExtMaterial() ?? ProjectMaterials;
         #endregion
 
         #region Edit
@@ -507,7 +524,10 @@ namespace SelneTro.Bridge
             {
                 var e = (LostOnlineMaterialDownloadEntity)d;
                 var controller = (LostOnlineMaterialController)Add(_controllers, new LostOnlineMaterialController());
-                return controller.Download(e.LostOnlineMaterials, e.DownloadEventHandle, null, e.Token);
+                // The check window closes when the whole queue is done; a cancelled queue (the window
+                // closed) is not.
+                return controller.Download(e.LostOnlineMaterials, e.DownloadEventHandle, null, e.Token)
+                    .ContinueWith(t => e.DownloadQueueCompletionHandle?.Invoke(), e.Token);
             };
 
             routes["ModulesStatus.AddStatusEvent"] = d =>

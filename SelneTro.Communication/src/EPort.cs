@@ -32,7 +32,6 @@ namespace SelneTro.Communication
         /// </summary>
         Preview = 36031,
         PreviewPort,
-        PTPreview,
         PlayerPort,
         PP,
         TemplateService,
@@ -49,6 +48,10 @@ namespace SelneTro.Communication
         Previewer = Preview,
         StoryTimelinePT = Preview,
         Timeline = Preview,
+
+        // The template editor starts its preview's server under PTPreview, its player plays on
+        // TemplateService: one port.
+        PTPreview = TemplateService,
         #endregion
 
         #region W

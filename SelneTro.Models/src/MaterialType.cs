@@ -28,16 +28,11 @@ namespace SelneTro.Models
         LUT3D,
         Form,
         TITLE,
-        InsertMedia,
-        InsertAudio,
-        InsertSound,
         BgMusic,
         EffectMusic,
-        素材,
         Title,
         Sticker,
         FilterEffect,
-        Picture,
         picture,
         transition,
         videoEffect,
@@ -70,7 +65,6 @@ namespace SelneTro.Models
         Animated_titles,
         AudioRecord,
         DEFAULT_PEIXIAN_FILTER,
-        AnimationSticker,
         SoundEffect,
         TrackEffect,
         Block,
@@ -118,5 +112,17 @@ namespace SelneTro.Models
         Effects = Effect,
         EFFECT = Effect,
         MOTION = Motion,
+        // The property panel (ApiClient.SavePropertyEdit) saves a sticker's place on the canvas
+        // under AnimationSticker; the timeline adds stickers as Element.
+        AnimationSticker = Element,
+        // The template editor lists a template's imported media as Picture and 素材 (its media tab
+        // and material tabs, which trim and thumb them as Local), the template's back end as
+        // InsertMedia; its audio as InsertAudio and InsertSound, which the template file stores as
+        // Music and AudioRecord.
+        Picture = Video,
+        素材 = Video,
+        InsertMedia = Video,
+        InsertAudio = Music,
+        InsertSound = AudioRecord,
     }
 }

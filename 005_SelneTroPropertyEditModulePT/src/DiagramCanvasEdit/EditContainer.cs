@@ -397,7 +397,7 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit
                 var screenshortProducer = producerInfos.FirstOrDefault(t => t.Id == clipContent.ID);
 
                 //图片
-                if (clipContent.RawModel._Type == MaterialType.Image)
+                if (clipContent.RawModel._Type == MaterialType.Media)
                 {
                     parsedDatas.Add(this.CreateHtmlMediaElement(clipContent as AddClipContent, screenshortProducer?.ImagePath));
                 }
@@ -1920,7 +1920,7 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit
             {
                 list.AddRange(this.CreateHtmlTextElement(content as AddClipContent, edit?.ImagePath, isReset: isReset));
             }
-            else if (content.RawModel._Type == MaterialType.Image)
+            else if (content.RawModel._Type == MaterialType.Media)
             {
                 list.Add(this.CreateHtmlMediaElement(content as AddClipContent, edit?.ImagePath));
             }

@@ -23,9 +23,19 @@ namespace SelneTro.GuideService.Interfaces
             return _step > 0;
         }
 
+        /// <summary>
+        /// Whether the guide is still to be given: true on the first ask after install only, which
+        /// counts the guide as given (its overlays close nothing here, and a check that waits on
+        /// them would hold back the limit dialog for good).
+        /// </summary>
         public bool CheckIsGuide()
         {
-            return !_userConfig.Get<bool>(ShownKey);
+            if (_userConfig.Get<bool>(ShownKey))
+            {
+                return false;
+            }
+            _userConfig.Set(ShownKey, true);
+            return true;
         }
 
         public void Start()

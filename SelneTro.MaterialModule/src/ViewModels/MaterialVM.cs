@@ -60,7 +60,7 @@ namespace SelneTro.MaterialModule.ViewModels
             Messenger.Default.Register<Tuple<List<string>, Action<List<MaterialModel>>>>(this,
                 MessageTokenType.IngestMaterialSharedItemFinish, t => t.Item2?.Invoke(ImportFiles(t.Item1)));
             Messenger.Default.Register<Tuple<List<MaterialModel>, DragEventArgs>>(this,
-                MessageTokenType.IngestTimelineClipFinish, t => Messenger.Default.Send(t.Item1, MessageTokenType.PrepareMediaAdd));
+                MessageTokenType.IngestTimelineClipFinish, t => Messenger.Default.Send(t, MessageTokenType.MaterialDragTrack));
             Messenger.Default.Register<string>(this, MessageTokenType.SaveMediaData_Token, s => ApiClient.SaveMaterial());
         }
         #endregion

@@ -29,7 +29,6 @@ namespace SelneTro.Models.Ext
                     return TimeLineItemType.Transition;
                 case MaterialType.Video:
                 case MaterialType.Image:
-                case MaterialType.Picture:
                 case MaterialType.GIF:
                     return TimeLineItemType.Media;
                 case MaterialType.Audio:

@@ -7,8 +7,6 @@ namespace SelneTro.Models.OperationFlow
     {
         Media,
         Audio,
-        BackgroundMusic,
-        VideoAndImage,
         Picture,
         AnimationCategory,
         Effect,
@@ -22,5 +20,9 @@ namespace SelneTro.Models.OperationFlow
 
         // The text panel names the speech bubbles' category Text_Bubble, the back end Bubble.
         Text_Bubble = Bubble,
+        // The template editor names its media tab's category VideoAndImage and its audio tab's
+        // BackgroundMusic, the back end Media and Audio.
+        VideoAndImage = Media,
+        BackgroundMusic = Audio,
     }
 }

@@ -14,11 +14,8 @@ namespace SelneTro.Models.OperationFlow
         TrackMotionAdd,
         TrackMotionDelete,
         ClipMotionDelete,
-        ResetTrackMediaCategory,
-        ResetTrackMediaCategoryItem,
         PTSelectOverlay,
         MaterialSelectCounterEvent,
-        HandleSelection,
         None,
         WindowLoaded,
         PlayingLine140msTick,
@@ -38,10 +35,7 @@ namespace SelneTro.Models.OperationFlow
         UpdateMaterialCategory,
         UpdateMaterialCategoryItems,
         GraphicSelectedChange,
-        SetEditContainerShowStatus,
         RefreshHtmlObjectEdit,
-        DeleteTrackMedia,
-        AddTrackMedia,
         ResourcesCheck,
         PlayMainShadow,
         PlayScreenShot,
@@ -71,19 +65,13 @@ namespace SelneTro.Models.OperationFlow
         LockTrackEffect,
         SetTotalTimeAndSeek,
         SeekTime,
-        RefreshHTMLObjectEdit,
         SelectedMaterial,
         SwitchEditView,
-        RefreshSelection,
         UpdateSwitchPreviewEditView,
-        NotifyNotFoundMaterials,
         UpdateClipContent,
         SendMaterial,
         FreshMaterialPanel,
-        OperationSelected,
         SelectElementChgEvent,
-        UpdatePropertyEdit,
-        Initialize,
 
         #region 别名
         // The parts name some events differently from the back end that raises them: each name
@@ -198,6 +186,30 @@ namespace SelneTro.Models.OperationFlow
         Selects = SetSelection,
         /// <summary>the transition apply commands' name of <see cref="SetSelection"/></summary>
         SelectionUpdate = SetSelection,
+        /// <summary>the template editor's name of <see cref="UpdateMaterialCategory"/></summary>
+        ResetTrackMediaCategory = UpdateMaterialCategory,
+        /// <summary>the template editor's name of <see cref="UpdateMaterialCategoryItems"/></summary>
+        ResetTrackMediaCategoryItem = UpdateMaterialCategoryItems,
+        /// <summary>the template editor's name of <see cref="AddStoryClip"/></summary>
+        AddTrackMedia = AddStoryClip,
+        /// <summary>the template editor's name of <see cref="DeleteStoryClip"/></summary>
+        DeleteTrackMedia = DeleteStoryClip,
+        /// <summary>the open's name of <see cref="ResourcesCheck"/> (the online materials a project misses)</summary>
+        NotifyNotFoundMaterials = ResourcesCheck,
+        /// <summary>the restore command's name of <see cref="CleanStoryTimeline"/> (the timeline emptied before a project is restored)</summary>
+        Initialize = CleanStoryTimeline,
+        /// <summary>the selection event's name of <see cref="GraphicSelectedChange"/> (the property panel's refresh)</summary>
+        UpdatePropertyEdit = GraphicSelectedChange,
+        /// <summary>the commands' name of <see cref="RefreshHtmlObjectEdit"/></summary>
+        RefreshHTMLObjectEdit = RefreshHtmlObjectEdit,
+        /// <summary>the text edit command's name of <see cref="SetSelection"/></summary>
+        OperationSelected = SetSelection,
+        /// <summary>the media canvas edit and media move commands' name of <see cref="SetSelection"/></summary>
+        HandleSelection = SetSelection,
+        /// <summary>the sticker canvas edit command's name of <see cref="SetSelection"/></summary>
+        RefreshSelection = SetSelection,
+        /// <summary>the property editor's name of <see cref="SwitchEditView"/> (whether the canvas edit view shows)</summary>
+        SetEditContainerShowStatus = SwitchEditView,
         #endregion
     }
 }

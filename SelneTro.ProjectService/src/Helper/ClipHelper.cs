@@ -93,13 +93,7 @@ namespace SelneTro.ProjectService.Helper
         /// </summary>
         public static ResizeEditPropertiesModel GetProperty(AddClipContent clip)
         {
-            var filter = ClipFilters.Get(clip, ClipFilters.Transform);
-            if (filter?.Property == null || filter.Property.Count == 0)
-            {
-                return new ResizeEditPropertiesModel();
-            }
-            var json = new Newtonsoft.Json.Linq.JObject(filter.Property.Select(p => new Newtonsoft.Json.Linq.JProperty(p.Key.ToString(), p.Value)));
-            return json.ToObject<ResizeEditPropertiesModel>();
+            return ClipProperties.ReadResize(clip);
         }
         #endregion
     }

@@ -6,6 +6,10 @@ namespace SelneTro.Models.Model.EnumType
     public static class ProfessionalTrackMessageTokenType
     {
         public const string SetTimelineSelectedItem = "SetTimelineSelectedItem";
-        public const string PreviewSelectItemChanged = "PreviewSelectItemChanged";
+        /// <summary>
+        /// The canvas editor's name of <see cref="SetTimelineSelectedItem"/>: the element picked on
+        /// the preview is selected on the timeline.
+        /// </summary>
+        public const string PreviewSelectItemChanged = SetTimelineSelectedItem;
     }
 }

@@ -21,7 +21,6 @@ namespace SelneTro.Models.Model.EnumType
         ELEMENT,
         TEXT,
         video,
-        Effects,
         AudioAndVideo,
         Unknown,
         EffectLayer,
@@ -51,5 +50,8 @@ namespace SelneTro.Models.Model.EnumType
         TrackEffect = Effect,
         TrackMotion = Motion,
         TransitionSign = Transition,
+        // The canvas editor (EditContainer.RefreshBackground) names the preview overlay's effect item
+        // (PreviewEditController) Effects.
+        Effects = EffectLayer,
     }
 }

@@ -18,9 +18,11 @@ namespace SelneTro.Models.Model.ProjectManagementModel
         /// </summary>
         public string SavePath { get; set; }
         /// <summary>
-        /// The project file the engine opens: the saved file.
+        /// The project's copy in the recent-projects cache, whose folder the chooser deletes with an
+        /// unusable entry; the entries' configs do not name it, so it is null and the folder of the
+        /// user's saved file is never deleted.
         /// </summary>
-        public string CppSavePath => SavePath;
+        public string CppSavePath { get; set; }
         /// <summary>
         /// Preview image of the project.
         /// </summary>

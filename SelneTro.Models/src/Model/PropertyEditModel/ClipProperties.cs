@@ -8,7 +8,7 @@ namespace SelneTro.Models.Model.PropertyEditModel
     /// <summary>
     /// Reads the current properties of a clip for the property models.
     /// </summary>
-    internal static class ClipProperties
+    public static class ClipProperties
     {
         private const string AttributeFilterTitle = "attribute";
 

@@ -84,9 +84,7 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
 
         public CommandModel EditLocationScale(AddClipContent clip, ResizeEditPropertiesModel src, ResizeEditPropertiesModel dest)
         {
-            var filter = ClipFilters.GetOrAdd(clip, ClipFilters.Transform);
-            ClipFilters.SetProperties(filter, dest);
-            return Cmd(EngineAction.UpdateFilter, filter);
+            return Cmd(EngineAction.UpdateFilter, ClipFilters.SetPlacement(clip, dest, true));
         }
     }
 

@@ -1,4 +1,3 @@
-using Newtonsoft.Json.Linq;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.PropertyEditModel;
@@ -19,7 +18,11 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
         public const string Motion = "Motion";
         public static readonly string Crop = FilterType.Crop.ToString();
         public static readonly string ColorCorrection = FilterType.ColorCorrection.ToString();
-        public const string Transform = "Transform";
+        /// <summary>
+        /// Title of the filter that holds a clip's place on the canvas (the project upgrade, the
+        /// players and the property panel keep and read it under this title).
+        /// </summary>
+        public const string Attribute = "attribute";
         public const string Volume = "Volume";
         public const string ClipAnimation = "ClipAnimation";
         public const string FadeIn = "fadein";
@@ -71,19 +74,32 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
         }
 
         /// <summary>
-        /// Writes the public values of a model into the filter's properties.
+        /// Writes the place of a clip (flips, rotation, scale, offset) into its "attribute" filter
+        /// under the engine's keys; animations and texts also take their scale as width/height.
         /// </summary>
-        public static void SetProperties(AddFilterContent filter, object model)
+        public static AddFilterContent SetPlacement(ContentBase clip, ResizeEditPropertiesModel model, bool sizeScale)
         {
+            var filter = Filters(clip).LastOrDefault(f => f.Title == Attribute) ?? GetOrAdd(clip, Attribute);
+            filter.Title = Attribute;
             filter.Property = filter.Property ?? new Dictionary<object, object>();
+            // A text edit without a frame (no ResizeModel) leaves the place as it is.
             if (model == null)
             {
-                return;
+                return filter;
             }
-            foreach (var item in JObject.FromObject(model))
+            filter.Property["avfilter.hflip"] = model.Flip_H ? "1" : "0";
+            filter.Property["avfilter.vflip"] = model.Flip_V ? "1" : "0";
+            filter.Property["transition.fix_rotate_x"] = Text(model.Rotate);
+            filter.Property["scale.x"] = Text(model.Scale_X);
+            filter.Property["scale.y"] = Text(model.Scale_Y);
+            filter.Property["transform.x"] = Text(model.Transform_X);
+            filter.Property["transform.y"] = Text(model.Transform_Y);
+            if (sizeScale)
             {
-                filter.Property[item.Key] = item.Value?.ToString();
+                filter.Property["width"] = Text(model.Scale_X);
+                filter.Property["height"] = Text(model.Scale_Y);
             }
+            return filter;
         }
 
         /// <summary>
@@ -118,6 +134,11 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
             volume.Property[FadeOut] = fadeOut.ToString();
             volume.Property[Gain] = gain;
             return volume;
+        }
+
+        private static string Text(double value)
+        {
+            return value.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private static int ToInt(AddFilterContent filter, string key)

@@ -6,16 +6,25 @@ namespace SelneTro.Models.Model.ProfessionalTrack.Enum
     public enum TrackType
     {
         Audio,
-        Video,
         Material,
         Main,
         Professional,
-        Auidio,
-        AudioTrack,
         Helper,
         None,
         Unknown,
         Custom,
         SUBTITLE,
+
+        #region 别名
+        // The timeline's clean and dispose name the track kinds its models carry (Audio,
+        // Material) as Auidio and Video, the back end makes media tracks as Video: one kind is
+        // one value.
+        /// <summary>the back end's and the timeline's clean name of <see cref="Material"/> (a media track)</summary>
+        Video = Material,
+        /// <summary>the timeline's clean name of <see cref="Audio"/></summary>
+        Auidio = Audio,
+        /// <summary>the track name's name of <see cref="Audio"/></summary>
+        AudioTrack = Audio,
+        #endregion
     }
 }

@@ -7,7 +7,7 @@ namespace SelneTro.Models.OperationFlow.ProfessionalEntity.Template
     /// </summary>
     public class MaterialRootEntity
     {
-        public List<MaterialCategoryEntity> Categories { get; set; }
+        public List<MaterialCategoryEntity> Categories { get; } = new List<MaterialCategoryEntity>();
         public MaterialCategoryType Type { get; set; }
     }
 }

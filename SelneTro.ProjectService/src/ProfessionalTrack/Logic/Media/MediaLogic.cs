@@ -52,7 +52,7 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Media
         private static bool IsPicture(AddClipContent clip)
         {
             var type = clip.RawModel?._Type;
-            return type == MaterialType.Image || type == MaterialType.Picture || type == MaterialType.picture;
+            return type == MaterialType.Image || type == MaterialType.picture;
         }
         #endregion
 
@@ -482,11 +482,9 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Media
         /// <summary>
         /// Position/scale/rotation of a clip on the canvas.
         /// </summary>
-        public CommandModel EditLocationScale(AddClipContent clip, AbstractPropertiesModel src, AbstractPropertiesModel dest)
+        public CommandModel EditLocationScale(AddClipContent clip, ResizeEditPropertiesModel src, ResizeEditPropertiesModel dest)
         {
-            var filter = ClipFilters.GetOrAdd(clip, ClipFilters.Transform);
-            ClipFilters.SetProperties(filter, dest);
-            return Cmd(EngineAction.UpdateFilter, filter);
+            return Cmd(EngineAction.UpdateFilter, ClipFilters.SetPlacement(clip, dest, false));
         }
 
         public CommandModel ChangeColorEffect(AddClipContent clip, float brightness, float saturation, float contrast)

@@ -10,11 +10,12 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Template
     public class TemplateLogic : LogicBase
     {
         /// <summary>
-        /// The media text template clips of the video tracks, in time order.
+        /// The media and text clips of the video tracks, in time order: the template editor lists
+        /// the media in its media tab and the texts in its text tab.
         /// </summary>
         public List<AddClipContent> LoadTemplateMediaTextSegments()
         {
-            return VideoContents().OfType<AddClipContent>().Where(c => c.RawModel != null && c.RawModel.IsMediaTextTemplate()).ToList();
+            return VideoContents().OfType<AddClipContent>().Where(c => c.RawModel != null).ToList();
         }
     }
 }

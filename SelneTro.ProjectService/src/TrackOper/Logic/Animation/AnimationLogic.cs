@@ -15,9 +15,7 @@ namespace SelneTro.ProjectService.TrackOper.Logic.Animation
         /// </summary>
         public CommandModel EditProperty(AddClipContent clip, ResizeEditPropertiesModel src, ResizeEditPropertiesModel dest)
         {
-            var filter = ClipFilters.GetOrAdd(clip, ClipFilters.Transform);
-            ClipFilters.SetProperties(filter, dest);
-            return Cmd(EngineAction.UpdateFilter, filter);
+            return Cmd(EngineAction.UpdateFilter, ClipFilters.SetPlacement(clip, dest, true));
         }
     }
 }

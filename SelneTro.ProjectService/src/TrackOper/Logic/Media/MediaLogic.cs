@@ -55,7 +55,7 @@ namespace SelneTro.ProjectService.TrackOper.Logic.Media
         private static bool IsPicture(AddClipContent clip)
         {
             var type = clip.RawModel?._Type;
-            return type == MaterialType.Image || type == MaterialType.Picture || type == MaterialType.picture;
+            return type == MaterialType.Image || type == MaterialType.picture;
         }
 
         /// <summary>
