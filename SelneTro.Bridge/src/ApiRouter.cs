@@ -240,9 +240,12 @@ namespace SelneTro.Bridge
                 var created = ProjectFile.CreateProject((AspectRatioModel)d);
                 if (created)
                 {
-                    // As after an open, the media library starts from the new project's materials.
+                    // As after an open, the media library starts from the new project's materials and
+                    // the project is restored, into an emptied engine: the restore's events empty the
+                    // timeline and bring its tracks, the ratio, an empty property panel and the seek.
                     _media?.RestExtMaterial(ProjectMaterials);
-                    Raise(ProfessionalTrackEventType.SetAspectRatio, d);
+                    Player(MainPreviewPort).ClearProject(true);
+                    RestoreProject.RestoreProject(Application.Current.GetService<IProjectManager>().CurrentProject);
                 }
                 return created;
             };

@@ -9,6 +9,7 @@ using SelneTro.Common.Utls;
 using SelneTro.DependencyInjection;
 using SelneTro.Models;
 using SelneTro.Models.Base;
+using SelneTro.Models.Ext;
 using SelneTro.ProfessionalTrack.Models;
 using SelneTro.Translation;
 using SelneTro.UICommon;
@@ -115,7 +116,7 @@ namespace SelneTro.ProfessionalTrack.ViewModels
         /// </summary>
         private string GetTypeName(MaterialType materialType)
         {
-            var typeName = materialType.ToString();
+            var typeName = materialType.Name();
             switch (materialType)
             {
                 case MaterialType.Audio:

@@ -1,12 +1,24 @@
 using SelneTro.Models.Model.EnumType;
+using System.Linq;
+using System.Reflection;
 
 namespace SelneTro.Models.Ext
 {
     /// <summary>
-    /// Maps a material kind to the kind of timeline element it makes.
+    /// The declared name of a material kind, and the kind of timeline element it makes.
     /// </summary>
     public static class MaterialTypeExtension
     {
+        /// <summary>
+        /// The name a kind is declared under (the first of its names). A kind has several names
+        /// (Local, Media, ... are Video), and ToString gives any one of them.
+        /// </summary>
+        public static string Name(this MaterialType materialType)
+        {
+            return typeof(MaterialType).GetFields(BindingFlags.Public | BindingFlags.Static)
+                .FirstOrDefault(f => (MaterialType)f.GetValue(null) == materialType)?.Name ?? materialType.ToString();
+        }
+
         public static TimeLineItemType ToTimeLineItemType(this MaterialType materialType)
         {
             switch (materialType)

@@ -1,5 +1,6 @@
 using SelneTro.Communication;
 using SelneTro.Models;
+using SelneTro.Models.Ext;
 using SelneTro.Models.JsonModels;
 using SelneTro.ProjectService.ProfessionalTrack.Logic;
 using System;
@@ -18,7 +19,7 @@ namespace SelneTro.ProjectService.TrackOper.Logic.Effect
         public Tuple<AddFilterContent, CommandModel> AddByMaterial(AddClipContent clip, MaterialModel material)
         {
             var command = DeleteEffect(clip, material?._Type ?? MaterialType.Effect);
-            var filter = ClipFilters.Create(clip, material, (material?._Type ?? MaterialType.Effect).ToString());
+            var filter = ClipFilters.Create(clip, material, (material?._Type ?? MaterialType.Effect).Name());
             ClipFilters.Filters(clip).Add(filter);
             command.Combine(Cmd(EngineAction.AddFilter, filter));
             return Tuple.Create(filter, command);
@@ -27,7 +28,7 @@ namespace SelneTro.ProjectService.TrackOper.Logic.Effect
         public CommandModel DeleteEffect(AddClipContent clip, MaterialType materialType)
         {
             var command = new CommandModel();
-            foreach (var filter in ClipFilters.Filters(clip).Where(f => f.FilterType == materialType.ToString()).ToList())
+            foreach (var filter in ClipFilters.Filters(clip).Where(f => f.FilterType == materialType.Name()).ToList())
             {
                 ClipFilters.Filters(clip).Remove(filter);
                 command.Combine(Cmd(EngineAction.DeleteFilter, filter));
