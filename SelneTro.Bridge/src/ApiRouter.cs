@@ -291,6 +291,8 @@ namespace SelneTro.Bridge
                     return new ResponseEntity { Code = (int)ResponseCode.Fail, Msg = "Open project failed: " + entity.FileName };
                 }
                 restore.SetCurrentProject(project.Id);
+                // The restore adds the project's tracks and clips, so the engine is emptied first.
+                Player(MainPreviewPort).ClearProject(true);
                 restore.RestoreProject(project);
                 _media?.RestExtMaterial(project.MaterialModelList);
                 return new ResponseEntity { Code = (int)ProjectReponseCodeType.Success, Data = project.Id };
