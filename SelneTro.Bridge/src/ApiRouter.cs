@@ -58,6 +58,7 @@ using SelneTro.OperationFlow.Register;
 using SelneTro.OperationFlow.SimpleTrack.ModulesStatus;
 using SelneTro.OperationFlow.SimpleTrack.ProjectManage;
 using SelneTro.OperationFlow.Update;
+using SelneTro.ProjectService.ProfessionalTrack.Logic;
 using PTAspectRatioOper = SelneTro.OperationFlow.ProfessionalTrack.Project.AspectRatio.AspectRatioOper;
 using PTProjectFileController = SelneTro.OperationFlow.ProfessionalTrack.Project.ProjectFileController;
 using STMedisOper = SelneTro.OperationFlow.SimpleTrack.Project.Media.MedisOper;
@@ -78,11 +79,6 @@ namespace SelneTro.Bridge
         /// The port of the main player (002 PlayerMainVM's): PTProject edits read the current frame there.
         /// </summary>
         private const EPort MainPreviewPort = EPort.Player1;
-
-        /// <summary>
-        /// The track id of the main track.
-        /// </summary>
-        private const string MainTrackId = "Track1";
 
         private AppStartController _appStart;
         private readonly Dictionary<string, PreviewController> _players = new Dictionary<string, PreviewController>();
@@ -354,17 +350,17 @@ namespace SelneTro.Bridge
             routes["PTProject.SetMediaSpeed"] = d =>
             {
                 var e = (ClipSpeedEditEntity)d;
-                return Run(e.TrackId == MainTrackId ? MainTrackOper.SetMediaSpeed(e.ID, e.TrackId, e.Speed, TrackEvent) : MedisOper.SetMediaSpeed(e.ID, e.TrackId, e.Speed, TrackEvent));
+                return Run(e.TrackId == LogicBase.MainTrackId ? MainTrackOper.SetMediaSpeed(e.ID, e.TrackId, e.Speed, TrackEvent) : MedisOper.SetMediaSpeed(e.ID, e.TrackId, e.Speed, TrackEvent));
             };
             routes["PTProject.SetMediaReverse"] = d =>
             {
                 var e = (ClipReverseEditEntity)d;
-                return Run(e.TrackId == MainTrackId ? MainTrackOper.SetMediaReverse(e.ID, e.TrackId, TrackEvent) : MedisOper.SetMediaReverse(e.ID, e.TrackId, TrackEvent));
+                return Run(e.TrackId == LogicBase.MainTrackId ? MainTrackOper.SetMediaReverse(e.ID, e.TrackId, TrackEvent) : MedisOper.SetMediaReverse(e.ID, e.TrackId, TrackEvent));
             };
             routes["PTProject.SetMediaSpeedReverse"] = d =>
             {
                 var e = (ClipSpeedReverseEditEntity)d;
-                return Run(e.TrackId == MainTrackId ? MainTrackOper.SetMediaSpeedReverse(e.ID, e.TrackId, e.Speed, e.Reverse, TrackEvent) : MedisOper.SetMediaSpeedReverse(e.ID, e.TrackId, e.Speed, e.Reverse, TrackEvent));
+                return Run(e.TrackId == LogicBase.MainTrackId ? MainTrackOper.SetMediaSpeedReverse(e.ID, e.TrackId, e.Speed, e.Reverse, TrackEvent) : MedisOper.SetMediaSpeedReverse(e.ID, e.TrackId, e.Speed, e.Reverse, TrackEvent));
             };
             routes["PTProject.SetMedisLocationScale"] = d => { var e = (MedisLocationScaleEntity)d; return Run(MedisOper.SetMedisLocationScale(e.ClipContent, e.SrcPropertiesModel, e.ChangePropertiesModel, TrackEvent, CurrentFrame)); };
             routes["PTProject.SetClipAudioProperties"] = d => { var e = (ClipAudioEditEntity)d; return Run(MedisOper.SetClipAudioProperties(e.ClipContent, e.SrcPropertiesModel, e.ChangePropertiesModel, TrackEvent)); };

@@ -22,7 +22,7 @@ namespace SelneTro.DependencyInjection
         {
             var builder = new HostBuilder();
             Current = builder;
-            register?.Invoke(builder.ServiceContext);
+            register(builder.ServiceContext);
             return builder;
         }
         #endregion

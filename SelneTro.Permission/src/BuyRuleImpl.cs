@@ -6,7 +6,7 @@ namespace SelneTro.Permission
     public class BuyRuleImpl : IBuyRule
     {
         /// <summary>Longest free timeline in frames.</summary>
-        public const long FreeTotalFrame = 5 * 60 * 25;
+        private const long FreeTotalFrame = 5 * 60 * 25;
 
         public bool LimitTotalTimeRule(long totalFrame)
         {

@@ -1,5 +1,3 @@
-using SelneTro.LogFactory.ITF;
-
 namespace SelneTro.ProjectXmlService
 {
     /// <summary>
@@ -7,11 +5,5 @@ namespace SelneTro.ProjectXmlService
     /// </summary>
     internal class FrameRateConverter : IMltXmlConverter
     {
-        private readonly ILog _logger;
-
-        public FrameRateConverter(ILog logger)
-        {
-            _logger = logger;
-        }
     }
 }

@@ -9,7 +9,7 @@ namespace SelneTro.ProjectXmlService
     {
         public static IMltXmlConverter CreateConverter(ILog logger)
         {
-            return new FrameRateConverter(logger);
+            return new FrameRateConverter();
         }
     }
 }

@@ -1,7 +1,7 @@
 namespace SelneTro.ProjectXmlService
 {
     /// <summary>
-    /// Converter of the engine's MLT project xml, registered as a service (no caller uses a member yet).
+    /// Converter of the engine's MLT project xml, registered as a service; no caller uses a member.
     /// </summary>
     public interface IMltXmlConverter
     {

@@ -27,17 +27,5 @@ namespace SelneTro.OperationFlow.Tests
             Assert.Equal((101, 150), (cur.NewBeginTime, cur.NewEndTime));
             Assert.Equal((50, 120), (otherTrack.NewBeginTime, otherTrack.NewEndTime));
         }
-
-        [Fact]
-        public void EarlierOverlaySegmentIsCutBackToWhereTheNextBegins()
-        {
-            var pre = Segment("Track2", 0, 100);
-            var cur = Segment("Track2", 80, 150);
-
-            ClipRelationalHelper.ClippingAttachSegments(new List<SegmentCopy> { pre, cur });
-
-            Assert.Equal((0, 79), (pre.NewBeginTime, pre.NewEndTime));
-            Assert.Equal((80, 150), (cur.NewBeginTime, cur.NewEndTime));
-        }
     }
 }

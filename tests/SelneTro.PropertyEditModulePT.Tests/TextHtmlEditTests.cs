@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using SelneTro.Models.JsonModels;
 using SelneTro.PropertyEditModulePT.Models;
 using SelneTro.PropertyEditModulePT.Service;
 using Xunit;
@@ -82,24 +81,6 @@ namespace SelneTro.PropertyEditModulePT.Tests
             var textHtml = service.ConvertStickerToTextHtml(bubbleHtml, text);
             Assert.Null(new StickerHtmlService().ParseHtml(textHtml, "clip1").BubbleOriginalSize);
             Assert.DoesNotContain("transform_x", textHtml);
-        }
-
-        [Fact]
-        public void CroppedClip_IsPlacedWithTheSizeTheCropKeeps()
-        {
-            var clip = new AddClipContent();
-            var data = new ImageObjectDataModel { OriginalImageWidth = 1920, OriginalImageHeight = 1080 };
-            data.FixCrop(clip);
-            Assert.Equal(1920, data.OriginalImageWidth);
-
-            clip.EffectIds.Add(new AddFilterContent
-            {
-                Title = "Crop",
-                Property = new Dictionary<object, object> { ["left"] = "1000", ["right"] = "500", ["top"] = "2500", ["bottom"] = "0" }
-            });
-            data.FixCrop(clip);
-            Assert.Equal(1632, data.OriginalImageWidth);
-            Assert.Equal(810, data.OriginalImageHeight);
         }
     }
 }

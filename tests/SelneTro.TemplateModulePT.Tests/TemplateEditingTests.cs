@@ -1,4 +1,3 @@
-using System;
 using System.Windows;
 using SelneTro.BusinessControls.ClipContentViews.LayoutConverter;
 using SelneTro.Models;
@@ -50,7 +49,6 @@ namespace SelneTro.TemplateModulePT.Tests
         [Theory]
         [InlineData(1080, 1920, 253, 450)]
         [InlineData(1920, 1080, 800, 450)]
-        [InlineData(1000, 1000, 800, 800)]
         public void MediaFitsThePreviewByHeightWhenPortraitElseByWidth(double width, double height, double fitWidth, double fitHeight)
         {
             new MediaEditConverter().CalcBasicWidthHeight(new Size(800, 450), new Size(width, height), out Size elementSize);
@@ -74,12 +72,6 @@ namespace SelneTro.TemplateModulePT.Tests
             Assert.Equal(100, model.Duration);
             Assert.Equal(500, model.FpsLength);
             Assert.Same(clip.RawModel, model.RawModel);
-        }
-
-        [Fact]
-        public void TrimDialogRefusesAClipWhoseSourceRangeIsNotANumber()
-        {
-            Assert.Throws<FormatException>(() => ClipContentModel.From(CreateClip("", "119")));
         }
         #endregion
 

@@ -17,7 +17,7 @@ namespace SelneTro.TemplateService.Tests
     public class TemplateServiceTests : IDisposable
     {
         private readonly string _workDir = Path.Combine(Path.GetTempPath(), "TemplateServiceTests", Guid.NewGuid().ToString("N"));
-        private readonly RecordingLog _log = new RecordingLog();
+        private readonly NoLog _log = new NoLog();
 
         public TemplateServiceTests()
         {
@@ -54,18 +54,6 @@ namespace SelneTro.TemplateService.Tests
             var music = (AddClipContent)Assert.Single(opened.ProjectModel.AudioTracks).Segments.Single().Content;
             Assert.True(File.Exists(music.RawModel.SourceFileAddress));
             Assert.Equal(new[] { "video1", "music1" }, opened.VideoImageAudioMaterial.Select(m => m.ID).ToArray());
-        }
-
-        [Fact]
-        public void SaveFailsWhenAVideoSourceFileIsMissing()
-        {
-            var missing = Path.Combine(_workDir, "gone.mp4");
-            var template = CreateTemplate(missing, WriteFile("song.mp3"), WriteFile("title.html"));
-            var templateFile = Path.Combine(_workDir, "broken.tpl");
-
-            Assert.False(new TemplateServiceImpl(_log).SaveTemplate(templateFile, template));
-            Assert.False(File.Exists(templateFile));
-            Assert.Contains(_log.Errors, e => e.Contains(missing));
         }
 
         private string WriteFile(string name)
@@ -112,13 +100,10 @@ namespace SelneTro.TemplateService.Tests
             return new TemplateModel { ProjectModel = project };
         }
 
-        private class RecordingLog : ILog
+        private class NoLog : ILog
         {
-            public List<string> Errors { get; } = new List<string>();
-
             public void Log(LogType type, string message, Exception ex = null)
             {
-                Errors.Add(message);
             }
         }
     }

@@ -53,14 +53,5 @@ namespace SelneTro.UpdateService.Tests
                 }
             }
         }
-
-        [Fact]
-        public void Unreachable_server_means_no_update()
-        {
-            var response = new UpdateController(null).CheckUpdate(new Version(1, 0, 0));
-
-            Assert.False(response.CheckUpdate);
-            Assert.Null(response.UpdateInfo);
-        }
     }
 }

@@ -105,7 +105,7 @@ namespace SelneTro.OperationFlow.Update
                 UpdateDescription = _UpdateLogic.UpdateDescription,
                 FullyDownLoadPath = _UpdateLogic.FullyDownLoadPath,
                 IsDownLoading = _UpdateLogic.IsDownLoading,
-                UpdateInfo = _UpdateLogic.UpdateInfo == null ? null : new UpdateInfo { LatestVersion = _UpdateLogic.UpdateInfo.LatestVersion },
+                UpdateInfo = _UpdateLogic.UpdateInfo,
                 UpgradeInfos = _UpdateLogic.UpgradeInfos
             };
         }

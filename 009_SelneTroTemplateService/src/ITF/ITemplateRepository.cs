@@ -1,7 +1,7 @@
 namespace SelneTro.TemplateService.ITF
 {
     /// <summary>
-    /// Template store registered at start-up (no member is called yet).
+    /// Template store registered at start-up; nothing calls a member of it.
     /// </summary>
     public interface ITemplateRepository
     {

@@ -8,11 +8,8 @@ namespace SelneTro.TemplateService.Impl
     /// </summary>
     public class TemplateRepository : ITemplateRepository
     {
-        private ILog _logger;
-
         public TemplateRepository(ILog logger)
         {
-            _logger = logger;
         }
     }
 }

@@ -15,20 +15,18 @@ namespace SelneTro.Bll.Services
     {
         #region Fields
         private readonly ILog _logger;
-        private readonly IUserOperateData _userOperate;
         #endregion
 
         #region Constructors
         public DMPService(ILog logger, IUserOperateData userOperate)
         {
             _logger = logger;
-            _userOperate = userOperate;
         }
         #endregion
 
         #region Methods
         /// <summary>
-        /// Packs the .log and .dmp files of a folder into one zip inside it.
+        /// Packs the .log, .dmp and .txt files of a folder into one zip inside it.
         /// </summary>
         public void Compress(string logPath)
         {

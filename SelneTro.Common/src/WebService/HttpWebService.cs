@@ -7,11 +7,8 @@ namespace SelneTro.Common.WebService
     /// </summary>
     public class HttpWebService : IWebService
     {
-        private readonly ILog _logger;
-
         public HttpWebService(ILog logger)
         {
-            _logger = logger;
         }
     }
 }

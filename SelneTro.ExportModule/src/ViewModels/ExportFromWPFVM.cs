@@ -1,3 +1,4 @@
+using SelneTro.Common.Utls;
 using SelneTro.ExportService;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.RatioModel;
@@ -46,8 +47,6 @@ namespace SelneTro.ExportModule.ViewModels
         #endregion
 
         #region Fields
-        /// <summary>Frames a second of the player's timecode.</summary>
-        private const int TimelineFps = 25;
         private readonly EPort _ePort;
         private readonly AspectRatioModel _aspectRatio;
         private readonly ExportConfig _config;
@@ -260,7 +259,7 @@ namespace SelneTro.ExportModule.ViewModels
         /// The translation key of what is wrong with the target, or null; <paramref name="fullName"/>
         /// is the file to write.
         /// </summary>
-        internal static string CheckSavePath(string folder, string fileName, string format, double sizeMB, out string fullName)
+        private static string CheckSavePath(string folder, string fileName, string format, double sizeMB, out string fullName)
         {
             fullName = null;
             if (string.IsNullOrWhiteSpace(fileName) || fileName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
@@ -298,7 +297,7 @@ namespace SelneTro.ExportModule.ViewModels
             double seconds = 0;
             if (parts.Length == 4 && parts.All(p => int.TryParse(p, out _)))
             {
-                seconds = int.Parse(parts[0]) * 3600 + int.Parse(parts[1]) * 60 + int.Parse(parts[2]) + int.Parse(parts[3]) / (double)TimelineFps;
+                seconds = int.Parse(parts[0]) * 3600 + int.Parse(parts[1]) * 60 + int.Parse(parts[2]) + int.Parse(parts[3]) / (double)FrameUtil.DefaultFps;
             }
             return seconds.ToString(CultureInfo.InvariantCulture);
         }

@@ -14,19 +14,11 @@ namespace SelneTro.GuideService.Controls
     public class GuideInfo : ContentControl
     {
         /// <summary>Brush of the dimmed area.</summary>
-        public static readonly DependencyProperty MaskBrushProperty = DependencyProperty.Register(
-            nameof(MaskBrush), typeof(Brush), typeof(GuideInfo),
-            new FrameworkPropertyMetadata(new SolidColorBrush(Color.FromArgb(0x99, 0, 0, 0)), FrameworkPropertyMetadataOptions.AffectsRender));
+        private static readonly Brush MaskBrush = new SolidColorBrush(Color.FromArgb(0x99, 0, 0, 0));
 
         public GuideInfo()
         {
             IsVisibleChanged += (s, e) => InvalidateVisual();
-        }
-
-        public Brush MaskBrush
-        {
-            get => (Brush)GetValue(MaskBrushProperty);
-            set => SetValue(MaskBrushProperty, value);
         }
 
         /// <summary>Elements left open in the overlay.</summary>

@@ -24,9 +24,7 @@ namespace SelneTro.GuideService.Interfaces
         }
 
         /// <summary>
-        /// Whether the guide is still to be given: true on the first ask after install only, which
-        /// counts the guide as given (its overlays close nothing here, and a check that waits on
-        /// them would hold back the limit dialog for good).
+        /// True on the first ask after install only; the ask counts the guide as given.
         /// </summary>
         public bool CheckIsGuide()
         {

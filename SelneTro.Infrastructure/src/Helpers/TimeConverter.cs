@@ -1,4 +1,4 @@
-using System;
+using SelneTro.Common.Utls;
 
 namespace SelneTro.Infrastructure.Helpers
 {
@@ -13,8 +13,6 @@ namespace SelneTro.Infrastructure.Helpers
         /// Shortest clip the timeline keeps, in frames.
         /// </summary>
         private const int MinFps = 2;
-
-        private const int Fps = 25;
         #endregion
 
         #region Methods
@@ -47,9 +45,7 @@ namespace SelneTro.Infrastructure.Helpers
         /// </summary>
         public static string ConvertToString(int frames)
         {
-            frames = Math.Max(0, frames);
-            var time = TimeSpan.FromSeconds(frames / Fps);
-            return $"{(int)time.TotalHours:00}:{time.Minutes:00}:{time.Seconds:00}:{frames % Fps:00}";
+            return FrameUtil.ConvertToFrameString(frames);
         }
         #endregion
     }

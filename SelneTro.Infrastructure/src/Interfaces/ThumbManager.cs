@@ -9,14 +9,12 @@ namespace SelneTro.Infrastructure.Interfaces
     public class ThumbManager : IThumb
     {
         #region Fields
-        private readonly ILog _logger;
         private readonly string _thumbPath;
         #endregion
 
         #region Constructor
         public ThumbManager(ILog logger, string thumbPath)
         {
-            _logger = logger;
             _thumbPath = thumbPath;
         }
         #endregion

@@ -1,3 +1,4 @@
+using SelneTro.UpdateService.ITF;
 using System;
 using System.Collections.Generic;
 

@@ -1,3 +1,5 @@
+using SelneTro.Infrastructure.Helpers;
+using SelneTro.Models.Ext;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.ProjectService.ProfessionalTrack.Logic;
@@ -36,7 +38,7 @@ namespace SelneTro.ProjectService.Helper
         /// <summary>
         /// Path part of a resource.
         /// </summary>
-        public static string GetPath(object resource)
+        private static string GetPath(object resource)
         {
             var text = Convert.ToString(resource) ?? string.Empty;
             var index = text.IndexOf(':');
@@ -73,19 +75,17 @@ namespace SelneTro.ProjectService.Helper
             return Math.Max(1, (int)Math.Round(length / speed));
         }
 
-        public static int GetSpeedPropertyLength(AddClipContent clip, int speed, bool isAudio)
-        {
-            return GetSpeedPropertyLength(clip, (double)speed, isAudio);
-        }
-
         /// <summary>
-        /// Speed rounded to two places that fits a source length into a length.
+        /// The speed a material of <paramref name="length"/> frames plays at when its length at
+        /// <paramref name="speed"/> is rounded to whole frames (as <see cref="GetSpeedPropertyLength(AddClipContent, double, bool)"/> rounds it).
         /// </summary>
-        public static double CalculationActualSpeed(int length, object clip)
+        public static double CalculationActualSpeed(int length, double speed)
         {
-            var content = clip as AddClipContent;
-            double source = content?.RawModel?.FpsLength ?? 0;
-            return length <= 0 || source <= 0 ? 1.0 : Math.Round(source / length, 2);
+            if (length <= 0 || speed <= 0)
+            {
+                return 1.0;
+            }
+            return (double)length / Math.Max(1, (int)Math.Round(length / speed));
         }
 
         /// <summary>
@@ -120,9 +120,9 @@ namespace SelneTro.ProjectService.Helper
     {
         public static int MediaTrackToInt(this string trackId) => ToNumber(trackId, LogicBase.VideoTrackPrefix);
 
-        public static string MediaTrackToString(this int number) => LogicBase.VideoTrackPrefix + number;
+        public static string MediaTrackToString(this int number) => number.LevelToTrack();
 
-        public static int AudioTrackIdToInt(this string trackId) => ToNumber(trackId, LogicBase.AudioTrackPrefix);
+        public static int AudioTrackIdToInt(this string trackId) => trackId.GetAudioTrackID();
 
         public static string AudioTrackIdToString(this int number) => LogicBase.AudioTrackPrefix + number;
 

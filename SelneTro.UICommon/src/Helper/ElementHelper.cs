@@ -22,7 +22,7 @@ namespace SelneTro.UICommon.Helper
         /// </summary>
         public static ResizeEditPropertiesModel GetProperty(AddClipContent clipContent)
         {
-            return Read(clipContent, "scale.x", "scale.y");
+            return ClipProperties.ReadResize(clipContent);
         }
 
         /// <summary>
@@ -31,40 +31,24 @@ namespace SelneTro.UICommon.Helper
         /// </summary>
         public static ResizeEditPropertiesModel GetAnimationProperty(AddClipContent clipContent)
         {
-            return Read(clipContent, "width", "height");
-        }
-
-        private static ResizeEditPropertiesModel Read(AddClipContent clipContent, string scaleXKey, string scaleYKey)
-        {
-            var property = clipContent?.EffectIds?.LastOrDefault(f => f.Title == AttributeFilterTitle)?.Property;
-            var model = new ResizeEditPropertiesModel { Id = clipContent?.ID, Scale_X = 1, Scale_Y = 1, Alpha = 1 };
-            if (property == null)
+            var model = ClipProperties.ReadResize(clipContent);
+            var property = clipContent.EffectIds?.LastOrDefault(f => f.Title == AttributeFilterTitle)?.Property;
+            if (property != null)
             {
-                return model;
+                model.Scale_X = Number(property, "width") ?? model.Scale_X;
+                model.Scale_Y = Number(property, "height") ?? model.Scale_Y;
             }
-            model.Scale_X = Number(property, scaleXKey) ?? Number(property, "scale.x") ?? 1;
-            model.Scale_Y = Number(property, scaleYKey) ?? Number(property, "scale.y") ?? 1;
-            model.Transform_X = Number(property, "transform.x") ?? 0;
-            model.Transform_Y = Number(property, "transform.y") ?? 0;
-            model.Rotate = (int)(Number(property, "transition.fix_rotate_x") ?? 0);
-            model.Alpha = Number(property, "alpha") ?? 1;
-            model.Flip_H = Number(property, "avfilter.hflip") == 1;
-            model.Flip_V = Number(property, "avfilter.vflip") == 1;
             return model;
         }
 
         /// <summary>
-        /// The value under <paramref name="key"/> as a number ("1"/"0", numbers, True/False), or null when missing.
+        /// The value under <paramref name="key"/> as a number, or null when missing.
         /// </summary>
         private static double? Number(System.Collections.Generic.IDictionary<object, object> property, string key)
         {
             if (!property.TryGetValue(key, out var value) || value == null)
             {
                 return null;
-            }
-            if (value is bool flag)
-            {
-                return flag ? 1 : 0;
             }
             return double.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out var number)
                 ? number

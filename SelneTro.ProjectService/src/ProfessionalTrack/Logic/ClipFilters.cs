@@ -59,7 +59,7 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
         {
             return new AddFilterContent
             {
-                ID = Guid.NewGuid().ToString("N"),
+                ID = LogicBase.NewId(),
                 ClipID = clip.ID,
                 TrackID = clip.TrackID,
                 // Property filters (volume, crop, transform...) get a material of their own, as every

@@ -21,10 +21,6 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
         public const string MainTrackId = "Track1";
         public const string VideoTrackPrefix = "Track";
         public const string AudioTrackPrefix = "AudioTrack";
-        /// <summary>
-        /// Frame rate of the timeline (transition lengths are given in seconds).
-        /// </summary>
-        public const int FramesPerSecond = 25;
         #endregion
 
         #region Properties
@@ -160,7 +156,7 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
         #endregion
 
         #region Helpers
-        protected static int Duration(ContentBase content) => content.EndTime - content.BeginTime + 1;
+        protected internal static int Duration(ContentBase content) => content.EndTime - content.BeginTime + 1;
 
         protected static void SetTime(ContentBase content, int beginTime, int endTime)
         {
@@ -168,16 +164,14 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
             content.EndTime = Math.Max(beginTime, endTime);
         }
 
-        protected static string NewId() => Guid.NewGuid().ToString("N");
+        protected internal static string NewId() => Guid.NewGuid().ToString("N");
 
-        protected static CommandModel Cmd(string action, object content)
+        protected internal static CommandModel Cmd(string action, object content)
         {
             var command = new CommandModel();
             command.Add(action, content);
             return command;
         }
-
-        protected static bool IsAudioTrack(string trackId) => trackId != null && trackId.StartsWith(AudioTrackPrefix);
 
         public virtual void Dispose()
         {
@@ -199,8 +193,6 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
         public const string AddTransition = "AddTransition";
         public const string DeleteTransition = "DeleteTransition";
         public const string UpdateTransition = SelneTro.Communication.MovieCommand.SetTransitionProperty;
-        public const string AddTrack = "AddTrack";
-        public const string DeleteTrack = "DeleteTrack";
         public const string SetAspectRatio = "SetAspectRatio";
     }
 }

@@ -6,6 +6,7 @@ using SelneTro.ProjectService.ProfessionalTrack.Logic;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using static SelneTro.ProjectService.ProfessionalTrack.Logic.LogicBase;
 
 namespace SelneTro.ProjectService.TrackOper.Logic
 {

@@ -1,9 +1,7 @@
-using SelneTro.Communication;
 using SelneTro.DependencyInjection;
 using SelneTro.Infrastructure.Interfaces;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.ProjectManagementModel;
-using SelneTro.ProjectService.ProfessionalTrack.Logic;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -72,17 +70,6 @@ namespace SelneTro.ProjectService.TrackOper.Logic
         }
 
         protected int AudioEnd() => Audios.Count == 0 ? 0 : Audios.Max(a => a.ClipData?.EndTime ?? a.EndTime);
-
-        protected static int Duration(ContentBase content) => content.EndTime - content.BeginTime + 1;
-
-        protected static string NewId() => Guid.NewGuid().ToString("N");
-
-        protected static CommandModel Cmd(string action, object content)
-        {
-            var command = new CommandModel();
-            command.Add(action, content);
-            return command;
-        }
 
         public virtual void Dispose()
         {

@@ -4,6 +4,7 @@ using System.Linq;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.Models.Interfaces;
 using SelneTro.Models.JsonModels;
+using SelneTro.ProjectService.Helper;
 
 namespace SelneTro.UICommon.Unitity.Speed
 {
@@ -19,12 +20,7 @@ namespace SelneTro.UICommon.Unitity.Speed
         /// </summary>
         public static double GetSpeedValue(string resource)
         {
-            var index = string.IsNullOrEmpty(resource) ? -1 : resource.IndexOf(':');
-            if (index > 0 && double.TryParse(resource.Substring(0, index), NumberStyles.Float, CultureInfo.InvariantCulture, out var speed) && speed != 0)
-            {
-                return Math.Abs(speed);
-            }
-            return 1.0;
+            return ClipHelper.GetSpeed(resource);
         }
 
         /// <summary>
@@ -40,7 +36,7 @@ namespace SelneTro.UICommon.Unitity.Speed
         /// </summary>
         public static bool GetIsReverse(string resource)
         {
-            return !string.IsNullOrEmpty(resource) && resource.StartsWith("-");
+            return ClipHelper.GetIsReverse(resource);
         }
 
         /// <summary>

@@ -1,6 +1,4 @@
-// Stand-in for CefSharp's JavascriptObjectRepository: keeps the .NET objects a page may reach by name.
-using System.Collections.Generic;
-
+// Stand-in for CefSharp's JavascriptObjectRepository: there is no page, so a bound object is not kept.
 namespace CefSharp
 {
     /// <summary>
@@ -19,18 +17,13 @@ namespace CefSharp
     /// </summary>
     public class JavascriptObjectRepository
     {
-        #region Fields
-        private readonly Dictionary<string, object> _objects = new Dictionary<string, object>();
-        #endregion
-
         public JavascriptBindingSettings Settings { get; } = new JavascriptBindingSettings();
 
         /// <summary>
-        /// Binds <paramref name="value"/> under <paramref name="name"/>; a name bound twice keeps the last object.
+        /// Binds <paramref name="value"/> under <paramref name="name"/> for the page.
         /// </summary>
         public void Register(string name, object value, bool isAsync)
         {
-            _objects[name] = value;
         }
     }
 }

@@ -10,17 +10,14 @@ namespace SelneTro.Models.Model.ProjectManagementModel.ProfessionalTrack
     {
         /// <param name="trackType">kind of track</param>
         /// <param name="trackKey">track id, e.g. "Track1"</param>
-        /// <param name="isMet">whether the track is met (kept as given)</param>
         public TrackContent(TrackType trackType, string trackKey, bool isMet)
         {
             TrackType = trackType;
             ID = trackKey;
-            IsMet = isMet;
         }
 
         public string ID { get; set; }
         public TrackType TrackType { get; set; }
-        public bool IsMet { get; set; }
         public int Level { get; set; }
         public bool IsLocked { get; set; }
         public List<Segment> Segments { get; set; } = new List<Segment>();

@@ -7,11 +7,6 @@ namespace SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste
     /// </summary>
     public class CopyPasteMedia : CopyPasteContent
     {
-        public static CopyPasteMedia ConvertFrom(AddClipContent content)
-        {
-            return ConvertFrom<CopyPasteMedia>(content);
-        }
-
         public static AddClipContent ConvertTo(CopyPasteMedia copy)
         {
             return Paste<AddClipContent>(copy);

@@ -1,3 +1,4 @@
+using SelneTro.Common.Utls;
 using SelneTro.Communication;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.Models;
@@ -74,7 +75,7 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Transition
             return (other == null || other.ID == transition.ID) && CanApplyTransionType(trackId, transition.TranTime, transition.TransitionType, clipAId, clipBId);
         }
 
-        private static int Frames(double tranTime) => (int)Math.Round(tranTime * LogicBase.FramesPerSecond);
+        private static int Frames(double tranTime) => (int)Math.Round(tranTime * FrameUtil.DefaultFps);
         #endregion
 
         #region Edit

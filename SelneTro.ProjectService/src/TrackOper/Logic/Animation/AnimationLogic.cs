@@ -2,6 +2,7 @@ using SelneTro.Communication;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.ProjectService.ProfessionalTrack.Logic;
+using static SelneTro.ProjectService.ProfessionalTrack.Logic.LogicBase;
 
 namespace SelneTro.ProjectService.TrackOper.Logic.Animation
 {

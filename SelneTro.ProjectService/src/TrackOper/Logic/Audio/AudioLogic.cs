@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using static SelneTro.ProjectService.ProfessionalTrack.Logic.LogicBase;
 
 namespace SelneTro.ProjectService.TrackOper.Logic.Audio
 {

@@ -5,6 +5,7 @@ using SelneTro.Models.JsonModels;
 using SelneTro.ProjectService.ProfessionalTrack.Logic;
 using System;
 using System.Linq;
+using static SelneTro.ProjectService.ProfessionalTrack.Logic.LogicBase;
 
 namespace SelneTro.ProjectService.TrackOper.Logic.Effect
 {

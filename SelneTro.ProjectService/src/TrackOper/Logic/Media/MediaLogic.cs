@@ -1,3 +1,4 @@
+using SelneTro.Common.Utls;
 using SelneTro.Communication;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.Models;
@@ -11,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using static SelneTro.ProjectService.ProfessionalTrack.Logic.LogicBase;
 
 namespace SelneTro.ProjectService.TrackOper.Logic.Media
 {
@@ -65,8 +67,8 @@ namespace SelneTro.ProjectService.TrackOper.Logic.Media
         {
             var before = Transitions.FirstOrDefault(t => t.ClipBID == clip.ID);
             var after = Transitions.FirstOrDefault(t => t.ClipAID == clip.ID);
-            transitionIn = before == null ? 0 : (int)Math.Round(before.Duration * LogicBase.FramesPerSecond);
-            transitionOut = after == null ? 0 : (int)Math.Round(after.Duration * LogicBase.FramesPerSecond);
+            transitionIn = before == null ? 0 : (int)Math.Round(before.Duration * FrameUtil.DefaultFps);
+            transitionOut = after == null ? 0 : (int)Math.Round(after.Duration * FrameUtil.DefaultFps);
         }
         #endregion
 

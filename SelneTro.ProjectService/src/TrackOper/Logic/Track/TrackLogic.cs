@@ -5,6 +5,7 @@ using SelneTro.ProjectService.TrackOper.Logic.Interface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using static SelneTro.ProjectService.ProfessionalTrack.Logic.LogicBase;
 
 namespace SelneTro.ProjectService.TrackOper.Logic.Track
 {

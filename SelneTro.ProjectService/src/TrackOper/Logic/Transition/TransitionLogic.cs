@@ -1,3 +1,4 @@
+using SelneTro.Common.Utls;
 using SelneTro.Communication;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.Models;
@@ -7,6 +8,7 @@ using SelneTro.ProjectService.ProfessionalTrack.Logic;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using static SelneTro.ProjectService.ProfessionalTrack.Logic.LogicBase;
 
 namespace SelneTro.ProjectService.TrackOper.Logic.Transition
 {
@@ -64,7 +66,7 @@ namespace SelneTro.ProjectService.TrackOper.Logic.Transition
             return (other == null || other == transition) && CanApplyTransionType(transition.RawModel, transition.Duration, transition.TransitionType, toIndex);
         }
 
-        private static int Frames(double seconds) => (int)Math.Round(seconds * LogicBase.FramesPerSecond);
+        private static int Frames(double seconds) => (int)Math.Round(seconds * FrameUtil.DefaultFps);
         #endregion
 
         #region Edit
