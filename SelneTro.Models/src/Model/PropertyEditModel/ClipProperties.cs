@@ -10,7 +10,11 @@ namespace SelneTro.Models.Model.PropertyEditModel
     /// </summary>
     public static class ClipProperties
     {
-        private const string AttributeFilterTitle = "attribute";
+        /// <summary>
+        /// Title of the filter that holds a clip's place on the canvas (the project upgrade, the
+        /// players and the property panel keep and read it under this title).
+        /// </summary>
+        public const string AttributeFilterTitle = "attribute";
 
         /// <summary>
         /// The placement kept in the clip's "attribute" filter; scale 1 and opacity 1 without it.

@@ -18,11 +18,6 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
         public const string Motion = "Motion";
         public static readonly string Crop = FilterType.Crop.ToString();
         public static readonly string ColorCorrection = FilterType.ColorCorrection.ToString();
-        /// <summary>
-        /// Title of the filter that holds a clip's place on the canvas (the project upgrade, the
-        /// players and the property panel keep and read it under this title).
-        /// </summary>
-        public const string Attribute = "attribute";
         public const string Volume = "Volume";
         public const string ClipAnimation = "ClipAnimation";
         public const string FadeIn = "fadein";
@@ -79,8 +74,8 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
         /// </summary>
         public static AddFilterContent SetPlacement(ContentBase clip, ResizeEditPropertiesModel model, bool sizeScale)
         {
-            var filter = Filters(clip).LastOrDefault(f => f.Title == Attribute) ?? GetOrAdd(clip, Attribute);
-            filter.Title = Attribute;
+            var filter = Filters(clip).LastOrDefault(f => f.Title == ClipProperties.AttributeFilterTitle) ?? GetOrAdd(clip, ClipProperties.AttributeFilterTitle);
+            filter.Title = ClipProperties.AttributeFilterTitle;
             filter.Property = filter.Property ?? new Dictionary<object, object>();
             // A text edit without a frame (no ResizeModel) leaves the place as it is.
             if (model == null)
