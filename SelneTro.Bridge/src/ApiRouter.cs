@@ -241,6 +241,7 @@ namespace SelneTro.Bridge
                     // timeline and bring its tracks, the ratio, an empty property panel and the seek.
                     _media?.RestExtMaterial(ProjectMaterials);
                     Player(MainPreviewPort).ClearProject(true);
+                    UndoRedo.Clear();
                     RestoreProject.RestoreProject(Application.Current.GetService<IProjectManager>().CurrentProject);
                 }
                 return created;
@@ -289,6 +290,7 @@ namespace SelneTro.Bridge
                 restore.SetCurrentProject(project.Id);
                 // The restore adds the project's tracks and clips, so the engine is emptied first.
                 Player(MainPreviewPort).ClearProject(true);
+                UndoRedo.Clear();
                 restore.RestoreProject(project);
                 _media?.RestExtMaterial(project.MaterialModelList);
                 return new ResponseEntity { Code = (int)ProjectReponseCodeType.Success, Data = project.Id };

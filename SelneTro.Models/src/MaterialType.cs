@@ -82,7 +82,6 @@ namespace SelneTro.Models
         mt_Filter,
         mt_Motion,
         GifGraph,
-        Music,
 
         // One kind of material stands under other words in other files (the timeline adds Video,
         // Local and Media and sorts video and audio, the back end takes Media, Audio and Animate,
@@ -100,6 +99,8 @@ namespace SelneTro.Models
         audio = Audio,
         音频 = Audio,
         AudioResource = Audio,
+        // The timeline's "+" and the template's audio copy take audio as Music.
+        Music = Audio,
         TEXT = Text,
         text = Text,
         mt_Text = Text,

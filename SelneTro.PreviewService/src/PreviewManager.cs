@@ -159,7 +159,7 @@ namespace SelneTro.PreviewService
         public bool Pause(bool notifyStatus, Action execFinish)
         {
             var ok = Apply(Run("Pause"));
-            SetStatus(PlayStatus.Pause, notifyStatus);
+            SetStatus(PlayStatus.Paused, notifyStatus);
             Notify(null, null);
             execFinish?.Invoke();
             return ok;
@@ -169,7 +169,7 @@ namespace SelneTro.PreviewService
         {
             Apply(Run("DragStart"));
             _isDragStart = true;
-            SetStatus(PlayStatus.Pause, true);
+            SetStatus(PlayStatus.Paused, true);
         }
 
         public bool Stop(Action execFinish)
@@ -292,7 +292,7 @@ namespace SelneTro.PreviewService
             var ok = Apply(Run(action));
             if (Status == PlayStatus.Play)
             {
-                SetStatus(PlayStatus.Pause, true);
+                SetStatus(PlayStatus.Paused, true);
             }
             Notify(null, null);
             execFinish?.Invoke();
@@ -318,7 +318,7 @@ namespace SelneTro.PreviewService
                 Take(state);
                 if (!state.Playing)
                 {
-                    SetStatus(PlayStatus.Pause, true);
+                    SetStatus(PlayStatus.Paused, true);
                 }
                 Notify(null, null);
             }
@@ -374,9 +374,8 @@ namespace SelneTro.PreviewService
             {
                 _timer.Change(Timeout.Infinite, Timeout.Infinite);
             }
-            var changed = Status != status;
             Status = status;
-            if (notify && changed)
+            if (notify)
             {
                 foreach (var item in _events.Values)
                 {

@@ -1,8 +1,10 @@
 // Stand-in for the online material server: materials/index lists one config per material type,
-// materials/configs/<file> holds one downloadable placeholder material, materials/files/<id>.zip
-// serves it and materials/trending answers an empty trending list.
+// materials/configs/<file> holds one downloadable placeholder material per kind of that list,
+// materials/files/<id>.zip serves it and materials/trending answers an empty trending list.
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Text;
 
@@ -10,7 +12,18 @@ namespace OutsideServer
 {
     internal static class MaterialsStandIn
     {
-        private static readonly string[] Configs = { "effect", "elements", "music", "text", "transition", "visual_effect", "BubbleText" };
+        // The kind (_Type) each list's placeholders carry, under which the library files them and the
+        // timeline adds them; visual_effect.json holds the filters and the motions.
+        private static readonly Dictionary<string, string[]> Configs = new Dictionary<string, string[]>
+        {
+            ["effect"] = new[] { "Effect" },
+            ["elements"] = new[] { "Element" },
+            ["music"] = new[] { "Audio" },
+            ["text"] = new[] { "Text" },
+            ["transition"] = new[] { "Transition" },
+            ["visual_effect"] = new[] { "Filter", "Motion" },
+            ["BubbleText"] = new[] { "TextBubble" },
+        };
 
         public static void Handle(HttpListenerContext context, string action)
         {
@@ -18,19 +31,19 @@ namespace OutsideServer
             if (action == "index")
             {
                 var types = new StringBuilder();
-                foreach (var name in Configs)
+                foreach (var name in Configs.Keys)
                 {
                     types.Append(types.Length > 0 ? "," : "")
                         .Append($"{{\"Name\":\"{name}\",\"Config\":\"{name}.json\",\"Url\":\"{root}configs/{name}.json\",\"Version\":\"1\"}}");
                 }
                 Program.WriteJson(context.Response, "{\"Types\":[" + types + "]}");
             }
-            else if (action.StartsWith("configs/"))
+            else if (action.StartsWith("configs/") && Configs.TryGetValue(Path.GetFileNameWithoutExtension(action), out var kinds))
             {
                 var name = Path.GetFileNameWithoutExtension(action);
-                Program.WriteJson(context.Response,
-                    $"[{{\"Name\":\"Online\",\"Materials\":[{{\"ID\":\"online_{name}\",\"DisplayName\":\"Online {name}\"," +
-                    $"\"FileName\":\"{name}.json\",\"MaterialDownLoadUrl\":\"{root}files/online_{name}.zip\"}}]}}]");
+                Program.WriteJson(context.Response, "[{\"Name\":\"Online\",\"Materials\":[" + string.Join(",", kinds.Select(kind =>
+                    $"{{\"ID\":\"online_{name}_{kind}\",\"DisplayName\":\"Online {name} {kind}\",\"_Type\":\"{kind}\"," +
+                    $"\"FileName\":\"{name}_{kind}.json\",\"MaterialDownLoadUrl\":\"{root}files/online_{name}_{kind}.zip\"}}")) + "]}]");
             }
             else if (action.StartsWith("files/"))
             {

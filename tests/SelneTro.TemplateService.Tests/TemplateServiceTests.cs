@@ -87,13 +87,14 @@ namespace SelneTro.TemplateService.Tests
                 ID = "music1",
                 TrackID = "Track0",
                 Resource = musicFile,
-                RawModel = new MaterialModel { ID = "music1", _Type = MaterialType.Music, SourceFileAddress = musicFile }
+                RawModel = new MaterialModel { ID = "music1", _Type = MaterialType.AudioResource, SourceFileAddress = musicFile }
             };
             var track = new TrackContent(TrackType.Video, "Track1", false);
             track.Segments.Add(new Segment { Type = MaterialType.Video, Content = video });
             track.Segments.Add(new Segment { Type = MaterialType.Text, Content = text });
             var audioTrack = new TrackContent(TrackType.Audio, "Track0", false);
-            audioTrack.Segments.Add(new Segment { Type = MaterialType.Music, Content = music });
+            // Audio as the project holds it: imported as AudioResource, put on its track as Audio.
+            audioTrack.Segments.Add(new Segment { Type = MaterialType.Audio, Content = music });
             var project = new ProfessionalTrackModel();
             project.Tracks.Add(track);
             project.AudioTracks.Add(audioTrack);

@@ -120,7 +120,6 @@ namespace SelneTro.ProfessionalTrack.ViewModels
             switch (materialType)
             {
                 case MaterialType.Audio:
-                case MaterialType.Music:
                     typeName = "MaterialModule_Audio_Header";
                     break;
                 case MaterialType.Caption:

@@ -32,6 +32,11 @@ namespace SelneTro.Bll.UndoRedo
         /// Executes again the last undone command.
         /// </summary>
         void Redo();
+
+        /// <summary>
+        /// Empties both stacks, so that a new or opened project replays no command of the one before.
+        /// </summary>
+        void Clear();
         #endregion
     }
 }

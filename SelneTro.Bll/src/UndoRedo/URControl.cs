@@ -88,6 +88,15 @@ namespace SelneTro.Bll.UndoRedo
             }
         }
 
+        public void Clear()
+        {
+            lock (_lock)
+            {
+                _undoStack.Clear();
+                _redoStack.Clear();
+            }
+        }
+
         /// <summary>
         /// Sends the engine command of a step (an empty one is not sent) and runs the command's after-steps.
         /// </summary>

@@ -209,6 +209,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project
         public override CommandModel Execute()
         {
             ClearEditSelection();
+            CurrentCmdExecuteType = CmdExecuteType.Execute;
             CommandModel cmd = new CommandModel();
             this._commands.ForEach(t =>
             {
@@ -229,6 +230,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project
             // Undo clears the selection and property edits without refilling them, so nothing
             // stays selected afterwards.
             ClearEditSelection();
+            CurrentCmdExecuteType = CmdExecuteType.UnExecute;
             CommandModel cmd = new CommandModel();
             // Sub-commands are undone in the same order they were executed, not in reverse.
             this._commands.ForEach(t =>

@@ -55,8 +55,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Template
 
         public bool SaveAsTemplate(string savePath)
         {
-            // Saving as a template always reports failure.
-            return false;
+            return _templateService.SaveTemplate(savePath, new TemplateModel { ProjectModel = _project.CurrentProject?.ProfessionalTrack });
         }
 
         /// <summary>

@@ -6,7 +6,8 @@ namespace SelneTro.Models.Model.EnumType
     public static class MessageTokenType
     {
         public const string ProjectWindowToMainWindowOpenProject = "ProjectWindowToMainWindowOpenProject";
-        public const string HelpVideo = "HelpVideo";
+        // The timeline sends the speed help popup under HelpVideo; the player shows it under PreviewHelp.
+        public const string HelpVideo = PreviewHelp;
         public const string ShowHelpVideoToken = "ShowHelpVideoToken";
         public const string AfterImportFiles = "AfterImportFiles";
         public const string IngestMaterialSharedItemFinish = "IngestMaterialSharedItemFinish";
@@ -31,7 +32,9 @@ namespace SelneTro.Models.Model.EnumType
         public const string ApplyTransitionToSelectedSource = TransitionApplySelected;
         public const string CloseSelnetro = "CloseSelnetro";
         public const string CommondCmdSaveProject = "CommondCmdSaveProject";
-        public const string DrageStop = "DrageStop";
+        // The player sends the end of a play-line drag under DrageStop; the timeline re-pushes the
+        // selection to the property panel under UpdateProperty.
+        public const string DrageStop = UpdateProperty;
         public const string Edit_ChangeSelectionByPlay = "Edit_ChangeSelectionByPlay";
         public const string FileExit = "FileExit";
         public const string FilterApplySelected = "FilterApplySelected";

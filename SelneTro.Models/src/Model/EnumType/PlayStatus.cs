@@ -7,8 +7,7 @@ namespace SelneTro.Models.Model.EnumType
     {
         Play,
         Stop,
-        Pause,
-        NotPlay,
+        Paused,
 
         #region 别名
         // The parts name the states the player reports differently: each name below is the same
@@ -17,10 +16,12 @@ namespace SelneTro.Models.Model.EnumType
         Playing = Play,
         /// <summary>same as <see cref="Play"/>: the player is running</summary>
         Work = Play,
-        /// <summary>same as <see cref="Pause"/></summary>
-        Pausing = Pause,
-        /// <summary>same as <see cref="Pause"/></summary>
-        Paused = Pause,
+        /// <summary>same as <see cref="Paused"/></summary>
+        Pausing = Paused,
+        /// <summary>same as <see cref="Play"/>: the timeline pauses, seeks and resumes a player it reads as Pause</summary>
+        Pause = Play,
+        /// <summary>same as <see cref="Play"/>: the timeline resumes a player it read as NotPlay after a play-line drag</summary>
+        NotPlay = Play,
         #endregion
     }
 }
