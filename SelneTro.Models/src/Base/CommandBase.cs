@@ -21,7 +21,15 @@ namespace SelneTro.Models.Base
             _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// Raised with WPF's requery, as SelneTro.MVVM's RelayCommand does, so a bound control asks
+        /// CanExecute again after each input.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
 
         public bool CanExecute(object parameter)
         {
@@ -38,7 +46,7 @@ namespace SelneTro.Models.Base
         /// </summary>
         public void OnCanExecuteChanged()
         {
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+            CommandManager.InvalidateRequerySuggested();
         }
     }
 }

@@ -10,9 +10,6 @@ namespace SelneTro.Models.Model.EnumType
         In,
         Out,
         交叉,
-        CrossFade,
-        前,
-        后,
         Center,
         Crossover,
         Life,
@@ -33,7 +30,16 @@ namespace SelneTro.Models.Model.EnumType
         PrepositionTransition,
         FollowTransition,
         MERGE,
-        DIVERGING,
-        COMBINING,
+
+        // One mode is one value: the timeline's drop (TransitionDragOverlay) writes 交叉/前/后, the
+        // property panel's reset (TransitionPropertyEditVm) CrossFade, and the edit and delete
+        // (TransitionEditCommand, BasicDeleteTransitionCommand) read In (the transition before the
+        // cut, 后 at clip A's end) and Out (after the cut, 前 at clip B's start); apply to all
+        // (TransitionEditApplyAllCommand) reads them as DIVERGING and COMBINING.
+        CrossFade = 交叉,
+        前 = Out,
+        后 = In,
+        DIVERGING = In,
+        COMBINING = Out,
     }
 }
