@@ -9,7 +9,7 @@ namespace SelneTro.ColorPicker
 {
     /// <summary>
     /// A colour button that opens theme and standard colour swatches and a "more colours" dialog;
-    /// picking a colour raises <see cref="ColorPickerFinishEvent"/> once.
+    /// picking a colour sets <see cref="SelectedColor"/> and raises <see cref="ColorPickerFinishEvent"/> once.
     /// </summary>
     public class PresetColorPicker : ContentControl
     {
@@ -51,6 +51,22 @@ namespace SelneTro.ColorPicker
             root.Children.Add(button);
             root.Children.Add(_popup);
             Content = root;
+        }
+        #endregion
+
+        #region Properties
+        public static readonly DependencyProperty SelectedColorProperty = DependencyProperty.Register(
+            nameof(SelectedColor), typeof(Color), typeof(PresetColorPicker),
+            new FrameworkPropertyMetadata(Colors.White, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                (d, e) => ((PresetColorPicker)d)._swatch.Background = new SolidColorBrush((Color)e.NewValue)));
+
+        /// <summary>
+        /// The colour shown on the button; a pick sets it before <see cref="ColorPickerFinishEvent"/> is raised.
+        /// </summary>
+        public Color SelectedColor
+        {
+            get => (Color)GetValue(SelectedColorProperty);
+            set => SetValue(SelectedColorProperty, value);
         }
         #endregion
 
@@ -101,7 +117,7 @@ namespace SelneTro.ColorPicker
         private void Finish(Color color)
         {
             _popup.IsOpen = false;
-            _swatch.Background = new SolidColorBrush(color);
+            SelectedColor = color;
             ColorPickerFinishEvent?.Invoke(color);
         }
         #endregion

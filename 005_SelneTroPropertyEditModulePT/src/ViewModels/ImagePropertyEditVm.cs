@@ -13,8 +13,8 @@ using SelneTro.Models.JsonModels;
 namespace SelneTro.PropertyEditModulePT.ViewModels
 {
     /// <summary>
-    /// Holds two image sub-editors, basic and colour, between which the view switches.
-    /// ImageCustomAnimationEditVm is declared but never created.
+    /// Holds three image sub-editors, basic, colour and custom animation, between which the view
+    /// switches.
     /// </summary>
     public class ImagePropertyEditVm : PropertyEditBase
     {
@@ -28,11 +28,13 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
             TitleKey = "PropertyEdit_Image_Property";
             _imageBasicEditVm = new ImageBasicEditVm(logger, clipContent);
             _imageColorEditVm = new ImageColorEditVm(logger, clipContent);
+            _imageCustomAnimationEditVm = new ImageCustomAnimationEditVm(logger, clipContent);
             ImageEditProperties = new ObservableCollection<PropertyEditBase>
             {
                 _imageBasicEditVm,
                 _imageColorEditVm
             };
+            ImageEditProperties.Add(_imageCustomAnimationEditVm);
 
             // The basic editor is selected first.
             CurrentEditProperty = ImageEditProperties.First();

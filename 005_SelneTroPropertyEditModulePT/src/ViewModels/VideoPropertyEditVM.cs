@@ -76,6 +76,8 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
                 this._videoEditProperties.Add(new MediaAudioEditVM(this._clipContent, this.Logger));
             }
 
+            this._videoEditProperties.Add(new VideoCustomAnimationEditVm(this.Logger, this._clipContent));
+
             this.CurrentEditProperty = this._videoEditProperties.First();
         }
 

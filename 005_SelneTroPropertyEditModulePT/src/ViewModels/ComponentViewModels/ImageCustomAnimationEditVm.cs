@@ -27,6 +27,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
 
         public ImageCustomAnimationEditVm(ILog logger, AddClipContent editClip) : base(logger, editClip)
         {
+            TitleKey = "PropertyEdit_Custom_Animation";
             // The collection must exist before InitializeData, which adds into it.
             KeyFrameModels = new ObservableCollection<ImageCustomAnimationKeyFrameModel>();
             InitializeData(editClip);

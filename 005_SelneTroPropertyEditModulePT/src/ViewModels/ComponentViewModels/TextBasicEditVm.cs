@@ -636,6 +636,12 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
         {
             try
             {
+                // The view binds in the constructor before the lists and the reset command are
+                // set, so they are announced here with the values.
+                OnPropertyChanged("FontFamilyList");
+                OnPropertyChanged("FontSizeList");
+                OnPropertyChanged("LineSpacingList");
+                OnPropertyChanged("ReSetCommand");
                 OnPropertyChanged("IsFontAlignLeft");
                 OnPropertyChanged("IsFontAlignRight");
                 OnPropertyChanged("IsFontAlignCenter");

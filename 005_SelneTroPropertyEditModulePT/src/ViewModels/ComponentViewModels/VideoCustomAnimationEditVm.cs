@@ -27,6 +27,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
         public VideoCustomAnimationEditVm(ILog logger, AddClipContent editClip)
             : base(logger, editClip)
         {
+            TitleKey = "PropertyEdit_Custom_Animation";
             // Must exist before InitializeData, which adds the clip's keyframes into it.
             KeyFrameModels = new ObservableCollection<VideoCustomAnimationKeyFrameModel>();
             InitializeData(editClip);
@@ -189,8 +190,9 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
             // The old value is taken from the clip before any edits so the video service receives
             // both the before and after state.
             OldPropertyValue = ClipCustomAnimationKeyFramePropertyModel.CreateClipCustomAnimationKeyFramePropertyModel(clipContent);
-            // Adds onto the existing list without clearing it, so on UpdatePropertyValue the
-            // clip's keys are appended to whatever the list already holds.
+            // Cleared first, so on UpdatePropertyValue (the panel refreshes every tab after each
+            // edit, Apply included) the list holds the clip's keys once.
+            KeyFrameModels.Clear();
             foreach (var entity in OldPropertyValue.CustomAnimationKeyFrameEntities)
             {
                 // Entities are converted using the clip's BeginTime, and SaveEditProperties
