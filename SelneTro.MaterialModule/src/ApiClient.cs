@@ -61,6 +61,22 @@ namespace SelneTro.MaterialModule
             });
         }
 
+        /// <summary>
+        /// The download progress of one material kind's items; the callback runs on the UI thread.
+        /// </summary>
+        public static void SetDownLoadProgressUp(ResourceTypes type, Action<DownloadEventHandleModel> downLoadProgressUp)
+        {
+            Entry.Instance.CallApi(new RequestEntity
+            {
+                Path = "Material.SetDownLoadProgressUp",
+                Data = new DownLoadProgressUpdateSetingEntity
+                {
+                    Type = type,
+                    DownLoadProgressUpdate = item => Application.Current?.Dispatcher.BeginInvoke(new Action(() => downLoadProgressUp(item)))
+                }
+            });
+        }
+
         #endregion
 
         #region 媒体库

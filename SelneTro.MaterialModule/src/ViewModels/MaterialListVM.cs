@@ -95,12 +95,25 @@ namespace SelneTro.MaterialModule.ViewModels
                 {
                     ItemsInfo.Add(new MaterialModelProxy(material)
                     {
-                        IsDownload = material.IsDownload || !material.IsSystem,
+                        IsDownload = material.IsDownload || (SupportImport && !material.IsSystem),
                         IsNotFound = material.IsNotFound,
                         IsFilter = true
                     });
                 }
+                ((CommandBase)CmdDownloadAll).OnCanExecuteChanged();
             }
+        }
+
+        /// <summary>
+        /// Shows the download progress of an item of this kind; Download all is asked again whether
+        /// any item is left to download.
+        /// </summary>
+        public void OnDownLoadProgressUpdate(DownloadEventHandleModel args)
+        {
+            var item = ItemsInfo.OfType<MaterialModelProxy>().FirstOrDefault(t => t.RealData == args.MaterialModel);
+            if (item != null)
+                item.DnldProgress = args.ProgressValue;
+            ((CommandBase)CmdDownloadAll).OnCanExecuteChanged();
         }
 
         /// <summary>

@@ -54,6 +54,7 @@ namespace SelneTro.MaterialModule.ViewModels
                     MessageTokenType.TransitionApplySelected, MessageTokenType.TransitionApplyToAll),
             };
             ApiClient.SetMaterialEvent(OnMaterialEvent);
+            MaterialItems.ForEach(t => ApiClient.SetDownLoadProgressUp(t.ListVM.ResourceType, t.ListVM.OnDownLoadProgressUpdate));
             CurrentMaterialItem = MaterialItems[0];
 
             Messenger.Default.Register<string>(this, MessageTokenType.ImportFromPCFram, s => ImportFromPC());

@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using MVVMLight.Messaging;
 using SelneTro.Models;
 using SelneTro.Models.CustomerListBoxModel;
+using SelneTro.Models.Model.EnumType;
 
 namespace SelneTro.MaterialModule.Views
 {
@@ -27,6 +30,29 @@ namespace SelneTro.MaterialModule.Views
                 return;
             var data = new DataObject(typeof(List<MaterialModel>), new List<MaterialModel> { item.RealData });
             DragDrop.DoDragDrop(listBox, data, DragDropEffects.Copy);
+        }
+
+        /// <summary>
+        /// Hovering an item shows its preview (the player's PreviewPlayer) beside the item, at a
+        /// screen point.
+        /// </summary>
+        private void MediaItemContent_MouseEnter(object sender, MouseEventArgs e)
+        {
+            var element = (FrameworkElement)sender;
+            // The popup's offsets are device-independent units; PointToScreen gives pixels.
+            var point = element.PointToScreen(new Point(element.ActualWidth, 0));
+            SendPreview(element, PresentationSource.FromVisual(element).CompositionTarget.TransformFromDevice.Transform(point), Visibility.Visible);
+        }
+
+        private void MediaItemContent_MouseLeave(object sender, MouseEventArgs e)
+        {
+            SendPreview((FrameworkElement)sender, new Point(), Visibility.Collapsed);
+        }
+
+        private static void SendPreview(FrameworkElement element, Point point, Visibility visibility)
+        {
+            if (element.DataContext is MaterialModelProxy item)
+                Messenger.Default.Send(Tuple.Create(point, item.RealData, visibility), MessageTokenType.PreviewMaterial);
         }
     }
 }
