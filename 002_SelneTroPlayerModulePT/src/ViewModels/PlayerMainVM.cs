@@ -187,10 +187,11 @@ namespace SelneTro.PlayerModulePT.ViewModels
         /// A real change is logged, recorded and applied to the project. AspectRatioEnable stays
         /// false while ApiClient.SetAspectRatio runs, which keeps the selector disabled for that
         /// call.
+        /// It reads as the AspectRatioList item of the same Name, the one the ratio box can show.
         /// </summary>
         public AspectRatioModel SelectedAspectRatio
         {
-            get { return _selectedAspectRatio; }
+            get { return _aspectRatioList.FirstOrDefault(r => r.Name == _selectedAspectRatio.Name) ?? _selectedAspectRatio; }
             set
             {
                 if (SetProperty(ref _selectedAspectRatio, value))

@@ -397,7 +397,7 @@ namespace SelneTro.PlayerModulePT.Views
         {
             // Unhooks the full-screen preview events before the display switch, so no status or
             // progress callback reaches this window while it is closing.
-            ApiClient.RemovePreviewEvent(_playerID, "PreviewFullScreenPT");
+            ApiClient.RemovePreviewEvent(_playerID, _playerPreviewName);
 
             int handle = playPanel.Handle.ToInt32();
             // Hands the player back to the normal preview at its saved size and the current frame.

@@ -4,6 +4,7 @@ using SelneTro.Common.Base;
 using SelneTro.DependencyInjection;
 using SelneTro.MVVM;
 using SelneTro.Models.Base;
+using SelneTro.Models.OperationFlow;
 using SelneTro.TemplateModulePT.Service;
 
 namespace SelneTro.TemplateModulePT.ViewModels
@@ -34,6 +35,9 @@ namespace SelneTro.TemplateModulePT.ViewModels
         internal void OpenTemplate()
         {
             SingletonBase<ServiceFactory>.Instance.TemplateService.OpenTemplate(_templateProjectFile);
+            // The media tab's categories are read from the opened template, so they are asked for
+            // here; the audio tab asks for its own when it is first shown.
+            SingletonBase<ServiceFactory>.Instance.TemplateService.LoadTemplateMaterialCategory(MaterialCategoryType.VideoAndImage);
         }
     }
 }

@@ -29,6 +29,8 @@ namespace SelneTro.TemplateModule
             Background = Brushes.Transparent;
             Width = 0;
             Height = 0;
+            // ContentRendered is raised only for a window with content.
+            Content = new System.Windows.Controls.Grid();
             ContentRendered += TemplateMainWindow_ContentRendered;
         }
         #endregion

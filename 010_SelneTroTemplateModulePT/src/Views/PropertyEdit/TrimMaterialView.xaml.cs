@@ -54,6 +54,8 @@ namespace SelneTro.TemplateModulePT.Views.PropertyEdit
         private void TrimMaterialView_ContentRendered(object sender, EventArgs e)
         {
             _viewModel.PreviewMaterial();
+            // The strip reads its template parts and width, which exist only once it has rendered.
+            VirtualListBox.ClipContent = _clipContent;
         }
 
         private void SetPlayerView()
