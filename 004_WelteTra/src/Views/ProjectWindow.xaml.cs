@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using System.Windows.Input;
 using System.Windows.Threading;
 using WelteTra.ViewModels;
 using SelneTro.Bridge;
@@ -368,6 +369,15 @@ namespace WelteTra.Views
             }
         }
 
+
+        /// <summary>
+        /// A double-click on a recent project opens it; the first click has made it the selected
+        /// item.
+        /// </summary>
+        private void ProjectItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            _projectViewModule.OpenProject.Execute(null);
+        }
 
         private void RbtnView_Click(object sender, RoutedEventArgs e)
         {
