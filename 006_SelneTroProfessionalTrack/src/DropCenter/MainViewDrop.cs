@@ -14,6 +14,7 @@ using MVVMLight.Messaging;
 using System;
 using System.IO;
 using System.Windows;
+using System.Windows.Media;
 using EnumType = SelneTro.Models.Model.EnumType;
 
 namespace SelneTro.ProfessionalTrack.DropCenter
@@ -39,7 +40,7 @@ namespace SelneTro.ProfessionalTrack.DropCenter
         {
             string[] fileDrop = (string[])e.Data.GetData(DataFormats.FileDrop);
             ILog logger = Application.Current.GetService<ILog>();
-            FrameworkElement element = e.Source as FrameworkElement;
+            FrameworkElement element = FindDropView(e.OriginalSource as DependencyObject);
             try
             {
                 if (element is TimeLineView)
@@ -61,6 +62,20 @@ namespace SelneTro.ProfessionalTrack.DropCenter
                 // thread.
                 logger?.Log(LogType.Error, "DropFile Fail.", ex);
             }
+        }
+
+        /// <summary>
+        /// The timeline or library view that holds the element the files were dropped on, found by
+        /// walking up from it; null when the drop was on neither. (At the window, e.Source is the
+        /// innermost logical element under the mouse, not the view that holds it.)
+        /// </summary>
+        static FrameworkElement FindDropView(DependencyObject element)
+        {
+            while (element != null && !(element is TimeLineView) && !(element is MaterialMainView))
+            {
+                element = element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
+            }
+            return element as FrameworkElement;
         }
     }
 }
