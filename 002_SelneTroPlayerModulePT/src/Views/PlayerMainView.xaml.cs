@@ -144,6 +144,9 @@ namespace SelneTro.PlayerModulePT.Views
             Messenger.Default.Register<KeyEventArgs>(this, MessageTokenType.ProjectInfoKeyUp, UserControl_PreviewKeyUp);
 
             _guideService = ApplicationServiceExtensions.GetService<IGuideService>(Application.Current);
+            // The guide's play (4) and export (5) steps are shown over the player.
+            UserGuidePlayButton.Follow(_guideService, 4, CalcPlayButtonLocation);
+            UserGuideExportButton.Follow(_guideService, 5, CalcExportButtonLocation);
             _gaService = ApplicationServiceExtensions.GetService<IGAService>(Application.Current);
             _htmlToXamlConverter = ApplicationServiceExtensions.GetService<IHtmlToXamlConverter>(Application.Current);
 
@@ -1048,6 +1051,13 @@ namespace SelneTro.PlayerModulePT.Views
         _viewModel?.Dispose();
 
         base.Dispose();
+    }
+    /// <summary>
+    /// The close cross of a guide tip ends the guide.
+    /// </summary>
+    private void CloseUseGuide_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+    {
+        _guideService.Close();
     }
     /// <summary>
     /// btnExport_Click

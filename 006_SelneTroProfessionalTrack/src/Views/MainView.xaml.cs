@@ -114,6 +114,20 @@ namespace SelneTro.ProfessionalTrack.Views
         {
             //新手教程服务
             _guideService = Application.Current.GetService<IGuideService>();
+            // The guide's first three steps are shown here; play (4) and export (5) are shown by
+            // the player.
+            UserGuideImport.Follow(_guideService, 1, CalcImportLocation);
+            UserMaterialGuide.Follow(_guideService, 2, CalcMaterialLocation);
+            UseFilterGuide.Follow(_guideService, 3, CalcFilterMaterialLocation);
+            // The import step is done once the import from the PC it points at has run; the
+            // library's own handler was registered first, so it runs before this one.
+            Messenger.Default.Register<string>(this, EnumType.MessageTokenType.ImportFromPCFram, s =>
+            {
+                if (_guideService.CurrentStep == 1)
+                {
+                    _guideService.Next();
+                }
+            });
         }
 
         /// <summary>
@@ -405,6 +419,9 @@ namespace SelneTro.ProfessionalTrack.Views
 
                 point = icon.TranslatePoint(new Point(0, 0), parent);
 
+                // The hole over the import button has the icon's size.
+                MouseRec.Width = icon.ActualWidth;
+                MouseRec.Height = icon.ActualHeight;
                 UserGuideImport.MouseElements.Add(new MouseRectInfo() { MouseElement = MouseRec });
                 UserGuideImport.MouseElements.Add(new MouseRectInfo() { MouseElement = BtnCloseUserGuid0, RectType = MouseRectType.CroessRectangle });
                 // The tooltip is placed 107 below the icon's bottom edge, measured from the icon's
@@ -451,6 +468,9 @@ namespace SelneTro.ProfessionalTrack.Views
                 point = listBox.TranslatePoint(new Point(0, 0), parent);
 
                 MaterialBorder.Margin = new Thickness(point.X, point.Y, 0, 0);
+                // The hole over the library list has the list's size, so its items can be added.
+                MouseRecMaterial.Width = listBox.ActualWidth;
+                MouseRecMaterial.Height = listBox.ActualHeight;
 
                 UserMaterialGuide.MouseElements.Add(new MouseRectInfo() { MouseElement = MouseRecMaterial });
                 UserMaterialGuide.MouseElements.Add(new MouseRectInfo() { MouseElement = BtnCloseUserGuid1, RectType = MouseRectType.CroessRectangle });

@@ -1,4 +1,5 @@
 using SelneTro.GuideService.Interfaces;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -23,6 +24,37 @@ namespace SelneTro.GuideService.Controls
 
         /// <summary>Elements left open in the overlay.</summary>
         public List<MouseRectInfo> MouseElements { get; } = new List<MouseRectInfo>();
+
+        /// <summary>The close cross of a guide tip: a white X of 16 by 16.</summary>
+        public static ImageSource CloseImage { get; } =
+            new DrawingImage(new GeometryDrawing(null, new Pen(Brushes.White, 2), Geometry.Parse("M0,0 L16,16 M16,0 L0,16")));
+
+        /// <summary>
+        /// Shows the overlay only while <paramref name="step"/> is the guide's current step. Each
+        /// time it shows, the holes are cleared and <paramref name="calcLocation"/> registers them
+        /// again and returns the point, in the window's coordinates, where the tip content goes.
+        /// </summary>
+        public void Follow(IGuideService guideService, int step, Func<Window, FrameworkElement, Point> calcLocation)
+        {
+            void Update()
+            {
+                if (guideService.CurrentStep != step)
+                {
+                    Visibility = Visibility.Collapsed;
+                    return;
+                }
+                var window = Window.GetWindow(this);
+                MouseElements.Clear();
+                var point = window.TranslatePoint(calcLocation(window, this), this);
+                if (Content is FrameworkElement content)
+                {
+                    content.Margin = new Thickness(point.X, point.Y, 0, 0);
+                }
+                Visibility = Visibility.Visible;
+            }
+            Update();
+            guideService.StepChanged += (s, e) => Update();
+        }
 
         protected override void OnRender(DrawingContext drawingContext)
         {

@@ -18,6 +18,10 @@ namespace SelneTro.GuideService.Interfaces
         private int _step;
         #endregion
 
+        public int CurrentStep => _step;
+
+        public event EventHandler StepChanged;
+
         public bool IsShowGuide()
         {
             return _step > 0;
@@ -39,6 +43,7 @@ namespace SelneTro.GuideService.Interfaces
         public void Start()
         {
             _step = 1;
+            StepChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public void Next()
@@ -50,13 +55,16 @@ namespace SelneTro.GuideService.Interfaces
             if (++_step > StepCount)
             {
                 Close();
+                return;
             }
+            StepChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public void Close()
         {
             _step = 0;
             _userConfig.Set(ShownKey, true);
+            StepChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public object GetCache(string key)

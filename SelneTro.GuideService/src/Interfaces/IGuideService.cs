@@ -1,3 +1,5 @@
+using System;
+
 namespace SelneTro.GuideService.Interfaces
 {
     /// <summary>
@@ -5,6 +7,15 @@ namespace SelneTro.GuideService.Interfaces
     /// </summary>
     public interface IGuideService
     {
+        /// <summary>
+        /// Current step, 1-based (import, material, filter, play, export); 0 when the guide is
+        /// not showing.
+        /// </summary>
+        int CurrentStep { get; }
+
+        /// <summary>Raised when Start, Next or Close has changed <see cref="CurrentStep"/>.</summary>
+        event EventHandler StepChanged;
+
         /// <summary>True while the guide is on screen.</summary>
         bool IsShowGuide();
 
