@@ -13,7 +13,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Transition
     {
         public static readonly DependencyProperty IsShowProperty =
             DependencyProperty.RegisterAttached(
-                "IsShow", typeof(bool), typeof(HorizontalResize), new PropertyMetadata(false, IsShowChanged));
+                "IsShow", typeof(bool), typeof(Overlayout), new PropertyMetadata(false, IsShowChanged));
 
         public static bool GetIsShow(DependencyObject obj)
         {

@@ -8,11 +8,9 @@ namespace SelneTro.Models.Model.ProfessionalTrack.Enum
         Audio,
         Material,
         Main,
-        Professional,
         Helper,
         None,
         Unknown,
-        Custom,
         SUBTITLE,
 
         #region 别名
@@ -25,6 +23,12 @@ namespace SelneTro.Models.Model.ProfessionalTrack.Enum
         Auidio = Audio,
         /// <summary>the track name's name of <see cref="Audio"/></summary>
         AudioTrack = Audio,
+        // The timeline's clip drags move a clip only onto a track of kind Professional (video)
+        // or Custom (the other visual clips); its models make every visual track Material.
+        /// <summary>the video clip drag's name of <see cref="Material"/></summary>
+        Professional = Material,
+        /// <summary>the other visual clip drags' name of <see cref="Material"/></summary>
+        Custom = Material,
         #endregion
     }
 }
