@@ -595,6 +595,7 @@ namespace SelneTro.StoryTimelinePT.Views
 
             MainTrackTickScrollViewer.ScrollToHorizontalOffset(horizontalOffset);
             TrackScrollViewer.ScrollToHorizontalOffset(horizontalOffset);
+            PlayLineScrollViewer.ScrollToHorizontalOffset(horizontalOffset);
         }
 
         /// <summary>
