@@ -409,7 +409,6 @@ namespace SelneTro.Translation
         public const string PropertyEdit_Text_HighLight_Color_ToolTip = nameof(PropertyEdit_Text_HighLight_Color_ToolTip);
         public const string PropertyEdit_Opacity = nameof(PropertyEdit_Opacity);
         public const string PropertyEdit_Bubble = nameof(PropertyEdit_Bubble);
-        public const string PropertyEdit_Custom_Animation = nameof(PropertyEdit_Custom_Animation);
         /// <summary>
         /// Shared Loading text.
         /// </summary>
