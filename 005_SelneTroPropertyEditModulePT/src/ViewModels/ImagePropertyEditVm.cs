@@ -63,6 +63,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
             {
                 _imageBasicEditVm.UpdatePropertyValue(timeLineItemContent);
                 _imageColorEditVm.UpdatePropertyValue(timeLineItemContent);
+                _imageCustomAnimationEditVm.UpdatePropertyValue(timeLineItemContent);
             }
         }
     }

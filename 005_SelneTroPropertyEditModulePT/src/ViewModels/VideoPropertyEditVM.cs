@@ -11,7 +11,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
 {
     /// <summary>
     /// Video editor with tabs for basic, color and speed settings, plus an audio tab only when the
-    /// clip has audio.
+    /// clip has audio, and the custom animation tab last.
     /// </summary>
     public class VideoPropertyEditVM : PropertyEditBase
     {

@@ -22,6 +22,7 @@ using SelneTro.GuideService.Interfaces;
 using SelneTro.Infrastructure.Interfaces;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
+using SelneTro.MaterialModule.ViewModels;
 using SelneTro.Models;
 using SelneTro.Models.CustomerListBoxModel;
 using SelneTro.Models.Model;
@@ -114,6 +115,14 @@ namespace SelneTro.ProfessionalTrack.Views
         {
             //新手教程服务
             _guideService = Application.Current.GetService<IGuideService>();
+            // The filter step points at the first of the library's filters, which it shows first.
+            _guideService.StepChanged += (s, e) =>
+            {
+                if (_guideService.CurrentStep == 3 && MaterialView.DataContext is MaterialVM materialVM)
+                {
+                    materialVM.CurrentMaterialItem = materialVM.MaterialItems.First(t => t.ListVM.CategoryType == MaterialCategoryType.Filter);
+                }
+            };
             // The guide's first three steps are shown here; play (4) and export (5) are shown by
             // the player.
             UserGuideImport.Follow(_guideService, 1, CalcImportLocation);
@@ -582,6 +591,9 @@ namespace SelneTro.ProfessionalTrack.Views
                         point = grid.TranslatePoint(new Point(0, 0), parent);
 
                         FilterBorder.Margin = new Thickness(point.X, point.Y, 0, 0);
+                        // The hole over the first filter has the item's size, so it can be added.
+                        MouseRecFilter.Width = grid.ActualWidth;
+                        MouseRecFilter.Height = grid.ActualHeight;
 
                         UseFilterGuide.MouseElements.Add(new MouseRectInfo() { MouseElement = MouseRecFilter });
                         UseFilterGuide.MouseElements.Add(new MouseRectInfo() { MouseElement = BtnCloseUserGuid3, RectType = MouseRectType.CroessRectangle });

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using System.Windows.Threading;
 
 namespace SelneTro.GuideService.Controls
 {
@@ -33,14 +34,22 @@ namespace SelneTro.GuideService.Controls
         /// Shows the overlay only while <paramref name="step"/> is the guide's current step. Each
         /// time it shows, the holes are cleared and <paramref name="calcLocation"/> registers them
         /// again and returns the point, in the window's coordinates, where the tip content goes.
+        /// It is placed once the layout has run, so a view that the step brings up is measured.
         /// </summary>
         public void Follow(IGuideService guideService, int step, Func<Window, FrameworkElement, Point> calcLocation)
         {
             void Update()
             {
+                Visibility = Visibility.Collapsed;
+                if (guideService.CurrentStep == step)
+                {
+                    Dispatcher.BeginInvoke(new Action(Show), DispatcherPriority.Loaded);
+                }
+            }
+            void Show()
+            {
                 if (guideService.CurrentStep != step)
                 {
-                    Visibility = Visibility.Collapsed;
                     return;
                 }
                 var window = Window.GetWindow(this);

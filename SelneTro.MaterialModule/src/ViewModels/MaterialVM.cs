@@ -53,6 +53,8 @@ namespace SelneTro.MaterialModule.ViewModels
                 Tab("Transitions", MaterialCategoryType.Transition, ResourceTypes.Transition, MessageTokenType.PrepareTransitionAdd,
                     MessageTokenType.TransitionApplySelected, MessageTokenType.TransitionApplyToAll),
             };
+            // The guide's filter step (006 MainView) looks for the filters' list as a ListView named listView.
+            ((MaterialListView)MaterialItems.First(t => t.ListVM.CategoryType == MaterialCategoryType.Filter).MaterialContent).listBox.Name = "listView";
             ApiClient.SetMaterialEvent(OnMaterialEvent);
             MaterialItems.ForEach(t => ApiClient.SetDownLoadProgressUp(t.ListVM.ResourceType, t.ListVM.OnDownLoadProgressUpdate));
             CurrentMaterialItem = MaterialItems[0];

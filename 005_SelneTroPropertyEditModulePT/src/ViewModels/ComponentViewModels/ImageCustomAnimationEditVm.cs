@@ -244,14 +244,14 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
         {
             OldPropertyValue = ClipCustomAnimationKeyFramePropertyModel.CreateClipCustomAnimationKeyFramePropertyModel(clipContent);
 
-            // Stored keyframes are turned into models relative to the clip's BeginTime.
+            // Stored keyframes are turned into models relative to the clip's BeginTime; the list
+            // is cleared first, so a refresh after an edit holds the clip's keys once.
+            KeyFrameModels.Clear();
             foreach (var oldCustomAnimationKeyFrameEntity in OldPropertyValue.CustomAnimationKeyFrameEntities)
             {
                 var keyFrameModel = ImageCustomAnimationKeyFrameModel.CreateAnimationKeyFrameModel(
                     clipContent.BeginTime, oldCustomAnimationKeyFrameEntity);
 
-                // Models are appended to the existing collection without clearing it, so loading
-                // another clip keeps the old keyframes too.
                 KeyFrameModels.Add(keyFrameModel);
             }
 
