@@ -115,12 +115,14 @@ namespace SelneTro.ProfessionalTrack.Views
         {
             //新手教程服务
             _guideService = Application.Current.GetService<IGuideService>();
-            // The filter step points at the first of the library's filters, which it shows first.
+            // The import step points at the media tab's "+", the filter step at the first of the
+            // library's filters: the library shows that tab first.
             _guideService.StepChanged += (s, e) =>
             {
-                if (_guideService.CurrentStep == 3 && MaterialView.DataContext is MaterialVM materialVM)
+                if ((_guideService.CurrentStep == 1 || _guideService.CurrentStep == 3) && MaterialView.DataContext is MaterialVM materialVM)
                 {
-                    materialVM.CurrentMaterialItem = materialVM.MaterialItems.First(t => t.ListVM.CategoryType == MaterialCategoryType.Filter);
+                    var categoryType = _guideService.CurrentStep == 1 ? MaterialCategoryType.MediaCategory : MaterialCategoryType.Filter;
+                    materialVM.CurrentMaterialItem = materialVM.MaterialItems.First(t => t.ListVM.CategoryType == categoryType);
                 }
             };
             // The guide's first three steps are shown here; play (4) and export (5) are shown by

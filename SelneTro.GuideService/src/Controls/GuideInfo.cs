@@ -34,7 +34,9 @@ namespace SelneTro.GuideService.Controls
         /// Shows the overlay only while <paramref name="step"/> is the guide's current step. Each
         /// time it shows, the holes are cleared and <paramref name="calcLocation"/> registers them
         /// again and returns the point, in the window's coordinates, where the tip content goes.
-        /// It is placed once the layout has run, so a view that the step brings up is measured.
+        /// It is placed once the layout has run, so a view that the step brings up is measured;
+        /// while calcLocation finds nothing to open (a list whose items are still loading), it is
+        /// placed again after the next layout.
         /// </summary>
         public void Follow(IGuideService guideService, int step, Func<Window, FrameworkElement, Point> calcLocation)
         {
@@ -60,6 +62,21 @@ namespace SelneTro.GuideService.Controls
                     content.Margin = new Thickness(point.X, point.Y, 0, 0);
                 }
                 Visibility = Visibility.Visible;
+                if (MouseElements.Count == 0)
+                {
+                    EventHandler retry = null;
+                    retry = (s, e) =>
+                    {
+                        LayoutUpdated -= retry;
+                        Dispatcher.BeginInvoke(new Action(Show), DispatcherPriority.Loaded);
+                    };
+                    LayoutUpdated += retry;
+                }
+                else
+                {
+                    // The holes are drawn again where calcLocation has just put them.
+                    InvalidateVisual();
+                }
             }
             Update();
             guideService.StepChanged += (s, e) => Update();
