@@ -5,7 +5,7 @@ namespace SelneTro.Models.JsonModels
     /// </summary>
     public static class BscUtil
     {
-        public static int BscMax { get; set; }
-        public static int BscMin { get; set; }
+        public static int BscMax { get; set; } = 100;
+        public static int BscMin { get; set; } = -100;
     }
 }

@@ -194,7 +194,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
 
             if (previousKeyFrameModel != null)
             {
-                CurrentKeyFrameModel = new ImageCustomAnimationKeyFrameModel()
+                _currentKeyFrameModel = new ImageCustomAnimationKeyFrameModel()
                 {
                     KeyFrameIndex = frameIndex,
                     Left = previousKeyFrameModel.Left,
@@ -206,7 +206,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
             else
             {
                 // With no earlier keyframe the defaults are origin and 100 by 100.
-                CurrentKeyFrameModel = new ImageCustomAnimationKeyFrameModel()
+                _currentKeyFrameModel = new ImageCustomAnimationKeyFrameModel()
                 {
                     KeyFrameIndex = frameIndex,
                     Left = 0,
@@ -219,6 +219,8 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
             // The new keyframe is appended unsorted; the other commands order by KeyFrameIndex
             // themselves.
             KeyFrameModels.Add(CurrentKeyFrameModel);
+            // Announced once the key is in the list, so a list bound to the selection finds it there.
+            OnPropertyChanged(nameof(CurrentKeyFrameModel));
         }
 
         private bool CanApplyCmdHandler()

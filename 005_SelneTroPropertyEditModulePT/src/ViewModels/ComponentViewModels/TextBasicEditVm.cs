@@ -706,6 +706,8 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
             // segment raises no property writes back to the preview; NotifyPropertyChanged
             // refreshes the UI afterwards.
             _fontFamily = _textDataModel.fontName;
+            // Put in the list like size and spacing below, so the font combo can show a font it lacks.
+            EnsureValueInList(FontFamilyList, _fontFamily);
             _fontIsBold = _textDataModel.isBold;
             _fontIsItalic = _textDataModel.isItalic;
             // Line height is normalised before matching against the preset list, whose entries are

@@ -141,7 +141,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
             var previousFrameModel = KeyFrameModels.OrderBy(s => s.KeyFrameIndex).LastOrDefault(s => s.KeyFrameIndex < frameIndex);
             if (previousFrameModel != null)
             {
-                CurrentKeyFrameModel = new VideoCustomAnimationKeyFrameModel()
+                _currentKeyFrameModel = new VideoCustomAnimationKeyFrameModel()
                 {
                     KeyFrameIndex = frameIndex,
                     Left = previousFrameModel.Left,
@@ -152,7 +152,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
             }
             else
             {
-                CurrentKeyFrameModel = new VideoCustomAnimationKeyFrameModel()
+                _currentKeyFrameModel = new VideoCustomAnimationKeyFrameModel()
                 {
                     KeyFrameIndex = frameIndex,
                     Left = 0,
@@ -165,6 +165,8 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
             // The new key is selected and added but not saved; nothing reaches the clip until
             // Apply.
             KeyFrameModels.Add(CurrentKeyFrameModel);
+            // Announced once the key is in the list, so a list bound to the selection finds it there.
+            OnPropertyChanged(nameof(CurrentKeyFrameModel));
         }
 
         private bool CanApplyCmdHandler()
