@@ -239,7 +239,7 @@ namespace SelneTro.TemplateModulePT.ViewModels
             // Remember the level before zeroing it so unmute can restore it. The field is set
             // directly to skip the Volume setter, which would overwrite _oldVolume with 0.
             _oldVolume = _volume;
-            SetProperty(ref _volume, 0D);
+            SetProperty(ref _volume, 0D, nameof(Volume));
             SetVolume(_volume);
         }
         
@@ -251,7 +251,7 @@ namespace SelneTro.TemplateModulePT.ViewModels
             {
                 _oldVolume = 100;
             }
-            SetProperty(ref _volume, _oldVolume);
+            SetProperty(ref _volume, _oldVolume, nameof(Volume));
             SetVolume(_volume);
         }
 
