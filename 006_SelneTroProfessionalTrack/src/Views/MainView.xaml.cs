@@ -93,6 +93,14 @@ namespace SelneTro.ProfessionalTrack.Views
             });
             Messenger.Default.Register<AspectRatioModel>(this, EnumType.MessageTokenType.ProjectWindowToMainWindownNewProject, NewProjectCmd);
             Messenger.Default.Register<object>(this, EnumType.MessageTokenType.OpenWalkthroghImportFormPC, o => _guideService.Start());
+            // A project opened from the chooser takes the place of the new project the first-run guide is for.
+            Messenger.Default.Register<Tuple<string, bool>>(this, EnumType.MessageTokenType.ProjectWindowToMainWindowOpenProjectFile, t =>
+            {
+                if (!_guideService.IsShowGuide())
+                {
+                    _guideService.Close();
+                }
+            });
             Messenger.Default.Register<object>(this, EnumType.MessageTokenType.LimitFeatureUpgradeView, o => new LimitFeatureUpgradeView { Owner = this }.ShowDialog());
             EnableDrop();
             SetProjectOperEvent();

@@ -16,6 +16,8 @@ namespace SelneTro.GuideService.Interfaces
         private readonly UserConfig _userConfig = new UserConfig();
         /// <summary>Current step (1-based); 0 when the guide is not showing.</summary>
         private int _step;
+        /// <summary>The guide has been found due and has not started or closed yet.</summary>
+        private bool _due;
         #endregion
 
         public int CurrentStep => _step;
@@ -28,20 +30,28 @@ namespace SelneTro.GuideService.Interfaces
         }
 
         /// <summary>
-        /// True on the first ask after install only; the ask counts the guide as given.
+        /// True while the guide shows, and from the first ask after install until the guide
+        /// starts or closes (the player asks first, while the first new project is made, and holds
+        /// back its limit dialog; the main window then starts the guide). The first ask counts the
+        /// guide as given.
         /// </summary>
         public bool CheckIsGuide()
         {
+            if (_step > 0 || _due)
+            {
+                return true;
+            }
             if (_userConfig.Get<bool>(ShownKey))
             {
                 return false;
             }
             _userConfig.Set(ShownKey, true);
-            return true;
+            return _due = true;
         }
 
         public void Start()
         {
+            _due = false;
             _step = 1;
             StepChanged?.Invoke(this, EventArgs.Empty);
         }
@@ -62,6 +72,7 @@ namespace SelneTro.GuideService.Interfaces
 
         public void Close()
         {
+            _due = false;
             _step = 0;
             _userConfig.Set(ShownKey, true);
             StepChanged?.Invoke(this, EventArgs.Empty);

@@ -19,7 +19,7 @@ namespace SelneTro.GuideService.Interfaces
         /// <summary>True while the guide is on screen.</summary>
         bool IsShowGuide();
 
-        /// <summary>True when the user has not seen the guide yet.</summary>
+        /// <summary>True while the guide is due (not yet seen, not yet started or closed) or on screen.</summary>
         bool CheckIsGuide();
 
         void Start();
