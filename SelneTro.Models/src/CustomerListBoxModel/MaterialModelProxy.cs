@@ -8,9 +8,11 @@ namespace SelneTro.Models.CustomerListBoxModel
     /// </summary>
     public class MaterialModelProxy : IListBoxItemData, INotifyPropertyChanged
     {
+        #region fields
         private bool _isSelected;
         private bool _isDownload;
         private double _dnldProgress;
+        #endregion
 
         public MaterialModelProxy(MaterialModel realData)
         {
