@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
+using System.Windows.Media;
 using SelneTro.StoryTimelinePT.Controls.Track;
 using SelneTro.StoryTimelinePT.Controls.TrackItem;
 using SelneTro.StoryTimelinePT.Models.Enum;
@@ -211,6 +212,19 @@ namespace SelneTro.StoryTimelinePT.Controls.Resizeable
                 // The thumb takes the track item control's DataContext so its bindings see the
                 // track.
                 DataContext = trackItemControl.DataContext;
+            }
+        }
+
+        /// <summary>
+        /// A drop on the handle lands on its template's root, so that root bears the name the
+        /// timeline view accepts a drop on: a transition dropped on a cut reaches the track.
+        /// </summary>
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            if (VisualTreeHelper.GetChildrenCount(this) > 0 && VisualTreeHelper.GetChild(this, 0) is FrameworkElement root)
+            {
+                root.Name = nameof(HorizontalResizeThumb);
             }
         }
 
