@@ -112,7 +112,9 @@ namespace SelneTro.FFmpeg.Impl
 
         /// <summary>
         /// Imported video or picture: type Local (the template editor's check), category Videos or
-        /// Pictures; audio: type AudioResource, category Music. Null when the file is not media.
+        /// Pictures, its sound (BarFile) set when it has any; audio: type AudioResource, category
+        /// Music. An imported file is on disk, so it counts as downloaded. Null when the file is not
+        /// media.
         /// </summary>
         public MaterialModel GetModelByFileImport(string filePath, ThumbManager thumbManager, int index = 0)
         {
@@ -132,7 +134,8 @@ namespace SelneTro.FFmpeg.Impl
                 FileFormat = Path.GetExtension(filePath).TrimStart('.'),
                 FileSize = new FileInfo(filePath).Length,
                 PreviewPath = filePath,
-                SortIndex = index
+                SortIndex = index,
+                IsDownload = true
             };
             if (info.Video == null)
             {
@@ -151,6 +154,11 @@ namespace SelneTro.FFmpeg.Impl
             model.Duration = info.Video.Time;
             model.Width = info.Video.Width;
             model.Height = info.Video.Height;
+            if (info.Audio != null)
+            {
+                // The file itself holds the sound; the import makes no separate wave file.
+                model.BarFile = filePath;
+            }
             var thumb = Path.Combine(thumbManager.ThumbPath, id + ".png");
             if (_ffmpeg.VideoFrameToImage(filePath, isPicture ? 0 : info.Video.Length / 2, thumb, ThumbWidth, ThumbHeight))
             {
