@@ -15,18 +15,36 @@ namespace SelneTro.MaterialModule.Views
     /// </summary>
     public partial class MaterialListView : UserControl
     {
+        /// <summary>
+        /// The list item the left button was pressed on (null off the items, e.g. on the scroll
+        /// bar), and where.
+        /// </summary>
+        private ListBoxItem _pressedItem;
+        private Point _pressPoint;
+
         public MaterialListView()
         {
             InitializeComponent();
         }
 
+        private void ListBox_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            _pressedItem = ItemsControl.ContainerFromElement(listBox, (DependencyObject)e.OriginalSource) as ListBoxItem;
+            _pressPoint = e.GetPosition(listBox);
+        }
+
         /// <summary>
         /// Dragging a downloaded item carries its material to the timeline, which takes a List&lt;MaterialModel&gt;.
+        /// The drag starts from a press on an item once the mouse has moved past the system's drag
+        /// distance, so a click on an item's button keeps its click.
         /// </summary>
         private void ListBox_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            if (e.LeftButton != MouseButtonState.Pressed || !(DataContext is MaterialListBoxViewModelBase vm)
-                || !(listBox.SelectedItem is MaterialModelProxy item) || !vm.CmdMouseMove.CanExecute(item))
+            var moved = e.GetPosition(listBox) - _pressPoint;
+            if (e.LeftButton != MouseButtonState.Pressed || _pressedItem == null
+                || (Math.Abs(moved.X) < SystemParameters.MinimumHorizontalDragDistance && Math.Abs(moved.Y) < SystemParameters.MinimumVerticalDragDistance)
+                || !(DataContext is MaterialListBoxViewModelBase vm)
+                || !(_pressedItem.DataContext is MaterialModelProxy item) || !vm.CmdMouseMove.CanExecute(item))
                 return;
             var data = new DataObject(typeof(List<MaterialModel>), new List<MaterialModel> { item.RealData });
             DragDrop.DoDragDrop(listBox, data, DragDropEffects.Copy);
