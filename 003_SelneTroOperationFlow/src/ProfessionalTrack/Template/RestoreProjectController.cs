@@ -27,9 +27,9 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Template
 
         public void Restore(TemplateModel templateModel)
         {
-            // A fresh project must exist before the restore command runs against the project
+            // A fresh project must be current before the restore command runs against the project
             // manager.
-            _projectManager.CreateProject(new AspectRatioModel(), "ProfessionalTrack Mode");
+            _projectManager.SetCurrentProject(_projectManager.CreateProject(new AspectRatioModel(), "ProfessionalTrack Mode").Id);
             var command = new RestoreProjectCommand(_projectManager, templateModel.ProjectModel, _afterTemplateExecCmd);
             var cp = command.Execute();
             using (var manualResetEvent = new System.Threading.ManualResetEventSlim(initialState: false))

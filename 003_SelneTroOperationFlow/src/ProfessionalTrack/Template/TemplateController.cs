@@ -33,6 +33,10 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Template
         private readonly ILog _logger = Application.Current.GetService<ILog>();
         private readonly ITemplateService _templateService = Application.Current.GetService<ITemplateService>();
         private readonly IProjectManager _project = Application.Current.GetService<IProjectManager>();
+        /// <summary>
+        /// The main window's project, put aside while template mode lasts.
+        /// </summary>
+        private string _mainProjectId;
 
         public TemplateController(Func<ProfessionalTrackEventEntity, System.Threading.Tasks.Task> templateEvent)
         {
@@ -42,15 +46,27 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Template
         }
 
         /// <summary>
-        /// Entering and leaving template mode do nothing here.
+        /// Template mode works on a project of its own: the main window's project is put aside and
+        /// none is current until the template's project is opened, so creating that one leaves the
+        /// main project's auto-save alone.
         /// </summary>
         public void EnterTemplateModel()
         {
+            _mainProjectId = _project.CurrentProject?.Id;
+            _project.SetCurrentProject(null);
         }
 
+        /// <summary>
+        /// The main window's project is current again, as it was, and the template's is removed.
+        /// </summary>
         public void ExitTemplateModel()
         {
-
+            var templateProjectId = _project.CurrentProject?.Id;
+            _project.SetCurrentProject(_mainProjectId);
+            if (templateProjectId != null)
+            {
+                _project.RemoveProject(templateProjectId);
+            }
         }
 
         public bool SaveAsTemplate(string savePath)
