@@ -88,6 +88,10 @@ namespace SelneTro.Bridge
         private readonly List<IDisposable> _controllers = new List<IDisposable>();
         private Func<ProfessionalTrackEventEntity, Task> _trackEvent;
         private Func<ProfessionalTrackEventEntity, Task> _templateEvent;
+        /// <summary>
+        /// The undo stack of the template editor's edits, on its player's port, while it is open.
+        /// </summary>
+        private IURControl _templateUndoRedo;
         private AspectRatioController _aspectRatio;
         private PTProjectFileController _projectFile;
         private STProjectFileController _simpleProjectFile;
@@ -263,8 +267,13 @@ namespace SelneTro.Bridge
             routes["ProjectManage.CheckTemplateProject"] = d => ProjectManage.CheckTemplateProject((string)d);
             routes["RecentProject.LoadRecentProject"] = d => RecentProject.GetRecentlyData();
 
-            routes["PTProject.EnterTemplateModel"] = d => { Template.EnterTemplateModel(); return null; };
-            routes["PTProject.ExitTemplateModel"] = d => { Template.ExitTemplateModel(); _templateEvent = null; return null; };
+            routes["PTProject.EnterTemplateModel"] = d =>
+            {
+                Template.EnterTemplateModel();
+                _templateUndoRedo = new URControl(Application.Current.GetService<Communication.ITF.IPCContainer>(), EPort.TemplateService, -1);
+                return null;
+            };
+            routes["PTProject.ExitTemplateModel"] = d => { Template.ExitTemplateModel(); _templateEvent = null; _templateUndoRedo = null; return null; };
             routes["PTProject.OpenTemplate"] = d => Template.OpenTemplate((string)d);
             routes["PTProject.SaveAsTemplate"] = d => Template.SaveAsTemplate((string)d);
             routes["PTProject.LoadTemplateMaterialCategory"] = d => { Template.LoadTemplateMaterialCategory((MaterialCategoryType)d); return null; };
@@ -483,11 +492,23 @@ namespace SelneTro.Bridge
 
         /// <summary>
         /// The template editor's handler while it is open, else the main window's: text and preview
-        /// edits are made in both.
+        /// edits are made in both. In the editor the seek a command asks of the preview is made on
+        /// the template's player first, as TrackEvent makes it on the main player.
         /// </summary>
-        private Func<ProfessionalTrackEventEntity, Task> EditEvent => e => (_templateEvent ?? _trackEvent)?.Invoke(e) ?? Task.CompletedTask;
+        private Func<ProfessionalTrackEventEntity, Task> EditEvent => e =>
+        {
+            if (_templateEvent != null && e.EventData is ProjectService.ProfessionalTrack.Logic.Media.PreviewSeekEntity seek)
+            {
+                Player(EPort.TemplateService).UpdateTotalFrame(seek.SeekTime, seek.Tag);
+            }
+            return (_templateEvent ?? _trackEvent)?.Invoke(e) ?? Task.CompletedTask;
+        };
 
-        private IURControl UndoRedo => Application.Current.GetService<IURControl>();
+        /// <summary>
+        /// The template editor's undo stack while it is open, so that its edits reach its player and
+        /// leave the main project's stack alone; else the main window's.
+        /// </summary>
+        private IURControl UndoRedo => _templateUndoRedo ?? Application.Current.GetService<IURControl>();
         #endregion
 
         #region Material, ModulesStatus, Register, Update, Export

@@ -8,7 +8,7 @@ namespace SelneTro.Communication
     public enum EPort
     {
         #region 服务进程
-        /// <summary>main engine: project, restore, manager</summary>
+        /// <summary>main engine: project, manager</summary>
         M = 36001,
         /// <summary>preview engine: every player</summary>
         V = 36002,
@@ -18,7 +18,6 @@ namespace SelneTro.Communication
 
         #region M
         SelneTroMain = 36011,
-        Import_ProjectRestore,
         MainPort,
         DefaultPort,
         ProjectManagePort,
@@ -50,8 +49,9 @@ namespace SelneTro.Communication
         Timeline = Preview,
 
         // The template editor starts its preview's server under PTPreview, its player plays on
-        // TemplateService: one port.
+        // TemplateService and its template's restore is sent to Import_ProjectRestore: one port.
         PTPreview = TemplateService,
+        Import_ProjectRestore = TemplateService,
         #endregion
 
         #region W
