@@ -78,7 +78,7 @@ namespace SelneTro.ExportModule
         /// <summary>
         /// Starts the export; false when the back end refused it (its end then comes by no callback).
         /// </summary>
-        public static bool ExportAsync(string savePath, ExportConfigPlatformType platformType, TypeItem platFormTypeItem, ExportConfigAudioDecoder audioDecoder, ExportConfigDecoderItem videoDecoderItem, double exportSize, string exportDuration, EPort ePort, AspectRatioModel aspectRatio)
+        public static bool ExportAsync(string savePath, ExportConfigPlatformType platformType, TypeItem platFormTypeItem, ExportConfigAudioDecoder audioDecoder, ExportConfigDecoderItem videoDecoderItem, double exportSize, string exportDuration, EPort ePort, AspectRatioModel aspectRatio, bool isTemplateExport, bool isTrimAudio)
         {
             var response = Entry.Instance.CallApi(new RequestEntity
             {
@@ -92,11 +92,11 @@ namespace SelneTro.ExportModule
                     ["videoDecoderItem"] = videoDecoderItem,
                     ["exportSize"] = exportSize,
                     ["exportDuration"] = exportDuration,
-                    ["isTemplateExport"] = false,
+                    ["isTemplateExport"] = isTemplateExport,
                     ["isVideo"] = true,
                     ["ePort"] = ePort,
                     ["aspectRatio"] = aspectRatio,
-                    ["isTrimAudio"] = false
+                    ["isTrimAudio"] = isTrimAudio
                 }
             });
             return response.IsSuccess();

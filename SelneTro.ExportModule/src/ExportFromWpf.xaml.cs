@@ -21,10 +21,11 @@ namespace SelneTro.ExportModule
         #region Constructor
         /// <param name="ePort">port of the player whose project is exported</param>
         /// <param name="duration">the project's length, "hh:mm:ss:ff"</param>
-        public ExportFromWpf(EPort ePort, string duration)
+        /// <param name="isTemplateExport">the movie of the template editor</param>
+        public ExportFromWpf(EPort ePort, string duration, bool isTemplateExport = false)
         {
             InitializeComponent();
-            ViewModel = new ExportFromWPFVM(ePort, duration);
+            ViewModel = new ExportFromWPFVM(ePort, duration, isTemplateExport);
             ViewModel.RequestClose += OnRequestClose;
             ViewModel.ShowMessage += OnShowMessage;
             DataContext = ViewModel;

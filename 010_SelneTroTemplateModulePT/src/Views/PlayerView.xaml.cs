@@ -87,6 +87,16 @@ public partial class PlayerView: MVVM.View
     {
         set => _viewModel.OnProgressChangeEvent = value;
     }
+
+    /// <summary>
+    /// The movie's length in frames, as the player last reported it.
+    /// </summary>
+    public int TotalFrame => _viewModel.TotalFrame;
+
+    /// <summary>
+    /// The movie's length, "hh:mm:ss:ff", as the player last reported it.
+    /// </summary>
+    public string TotalTime => _viewModel.TotalTime;
     #endregion
 
     private readonly EPort _ePort = EPort.TemplateService;

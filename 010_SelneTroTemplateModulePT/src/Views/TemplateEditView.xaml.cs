@@ -7,8 +7,11 @@ using System.Windows.Input;
 using SelneTro.BusinessControls.ClipContentViews;
 using SelneTro.Common.Base;
 using SelneTro.Communication;
+using SelneTro.DependencyInjection;
+using SelneTro.ExportModule;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.OperationFlow;
+using SelneTro.RegistModule.ITF;
 using SelneTro.TemplateModulePT.Helper;
 using SelneTro.TemplateModulePT.Service;
 using SelneTro.TemplateModulePT.ViewModels;
@@ -100,6 +103,27 @@ public partial class TemplateEditView : Window, IDisposable, IModalWindow
         }
     }
     public bool? Result => DialogResult;
+
+    /// <summary>
+    /// Exports the template's movie from its player as the main player's export does: the free
+    /// edition's export limit is checked first, and a written file is shown in the prompt.
+    /// </summary>
+    private void BtnExport_Click(object sender, RoutedEventArgs e)
+    {
+        Application.Current.GetService<ILimitRuleDialogService>().CheckingExport(PlayerView.TotalFrame, limitExport =>
+        {
+            if (limitExport)
+            {
+                return;
+            }
+            var view = new ExportFromWpf(_ePort, PlayerView.TotalTime, true) { Owner = this };
+            view.ShowDialog();
+            if (view.Result == true)
+            {
+                new Export_promptForm(view.ViewModel.ExportFullName) { Owner = this }.ShowDialog();
+            }
+        });
+    }
 
     protected override void OnClosing(CancelEventArgs e)
     {

@@ -48,6 +48,7 @@ namespace SelneTro.ExportModule.ViewModels
 
         #region Fields
         private readonly EPort _ePort;
+        private readonly bool _isTemplateExport;
         private readonly AspectRatioModel _aspectRatio;
         private readonly ExportConfig _config;
         private string _fileName;
@@ -64,9 +65,11 @@ namespace SelneTro.ExportModule.ViewModels
         #region Constructor
         /// <param name="ePort">port of the player whose project is exported</param>
         /// <param name="duration">the project's length, "hh:mm:ss:ff"</param>
-        public ExportFromWPFVM(EPort ePort, string duration)
+        /// <param name="isTemplateExport">the movie of the template editor, whose music is cut at the movie's end</param>
+        public ExportFromWPFVM(EPort ePort, string duration, bool isTemplateExport)
         {
             _ePort = ePort;
+            _isTemplateExport = isTemplateExport;
             Duration = duration;
             _aspectRatio = ApiClient.GetAspectRatioModel();
             _config = ApiClient.LoadExportConfig(_aspectRatio) ?? new ExportConfig();
@@ -187,7 +190,7 @@ namespace SelneTro.ExportModule.ViewModels
             IsExporting = true;
             ApiClient.SetExportEvent(OnExportComplete, OnExportError, p => OnUI(() => Percentage = p), t => OnUI(() => TakeTime = t));
             if (!ApiClient.ExportAsync(fullName, SelectedPlatformType, SelectedTypeItem, _config.AudioDecoders.FirstOrDefault(),
-                SelectedPlatformType?.VideoDecoders.FirstOrDefault()?.Items.FirstOrDefault(), ExportSize, Duration, _ePort, _aspectRatio))
+                SelectedPlatformType?.VideoDecoders.FirstOrDefault()?.Items.FirstOrDefault(), ExportSize, Duration, _ePort, _aspectRatio, _isTemplateExport, _isTemplateExport))
             {
                 IsExporting = false;
                 ShowMessage?.Invoke(LanguageContents.ExportManager_Export_Error._T());
