@@ -73,7 +73,6 @@ namespace SelneTro.Models
         DynamicGraph,
         GIF,
         LocalAudioGetBgms,
-        TextBubble,
         Transion,
         VisualEffect,
         combinationText,
@@ -101,6 +100,9 @@ namespace SelneTro.Models
         AudioResource = Audio,
         // The timeline's "+" and the template's audio copy take audio as Music.
         Music = Audio,
+        // The online materials and the lost-material download type a text bubble TextBubble, the
+        // lost-material check BubbleText.
+        TextBubble = BubbleText,
         TEXT = Text,
         text = Text,
         mt_Text = Text,
