@@ -75,10 +75,13 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.TrackKeyFrame
         }
 
         /// <summary>
-        /// Sets the custom-animation keyframes of a clip.
+        /// Sets the custom-animation keyframes of a clip: its keyframe list, which the property
+        /// panel reads back, and its filter.
         /// </summary>
-        public CommandModel UpdateClipCustomAnimationKeyFrameModel(AddClipContent clip, object keyFrames)
+        public CommandModel UpdateClipCustomAnimationKeyFrameModel(AddClipContent clip, List<CustomAnimationKeyFrameEntity> keyFrames)
         {
+            clip.KeyFrameBaseEntities.RemoveAll(k => k is CustomAnimationKeyFrameEntity);
+            clip.KeyFrameBaseEntities.AddRange(keyFrames);
             var filter = ClipFilters.GetOrAdd(clip, CustomAnimation);
             filter.Property["keyframes"] = Newtonsoft.Json.JsonConvert.SerializeObject(keyFrames);
             return Cmd(EngineAction.UpdateFilter, filter);
