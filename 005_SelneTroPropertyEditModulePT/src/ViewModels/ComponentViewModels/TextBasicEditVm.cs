@@ -706,7 +706,10 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
             // segment raises no property writes back to the preview; NotifyPropertyChanged
             // refreshes the UI afterwards.
             _fontFamily = _textDataModel.fontName;
-            // Put in the list like size and spacing below, so the font combo can show a font it lacks.
+            // The page reports the font quoted ('Arial') and the list holds names unquoted, so it is
+            // unquoted, then put in the list like size and spacing below, so the font combo can show
+            // a font it lacks.
+            _fontFamily = _fontFamily?.Trim('\'', '"');
             EnsureValueInList(FontFamilyList, _fontFamily);
             _fontIsBold = _textDataModel.isBold;
             _fontIsItalic = _textDataModel.isItalic;
