@@ -98,6 +98,14 @@ namespace SelneTro.OperationFlow.ProfessionalTrack
                         previewEditItemEntity = new PreviewEditItemEntity { ElementType = TimeLineItemType.Audio, Element = clip, IsLocked = isLocked };
                         break;
 
+                    case MaterialType.Text:
+                        previewEditItemEntity = new PreviewEditItemEntity { ElementType = TimeLineItemType.TEXT, Element = clip, IsLocked = isLocked };
+                        break;
+
+                    case MaterialType.Element:
+                        previewEditItemEntity = new PreviewEditItemEntity { ElementType = TimeLineItemType.ELEMENT, Element = clip, IsLocked = isLocked };
+                        break;
+
                     // Only video-replace effects get an item, and it is always locked whatever the
                     // track state.
                     case MaterialType.Effect:

@@ -594,7 +594,8 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit
                 {
                     //生成截图
                     if (item.ElementType == TimeLineItemType.AudioAndVideo ||
-                        item.ElementType == TimeLineItemType.Video)
+                        item.ElementType == TimeLineItemType.Video ||
+                        item.ElementType == TimeLineItemType.ELEMENT)
                     {
                         var clip = new ScreenshotProducer();
                         clip.ID = content.ID;

@@ -7,9 +7,9 @@ namespace SelneTro.Models.Model.EnumType
     /// </summary>
     public class PreviewEditEntity
     {
-        public List<PreviewEditItemEntity> EditItems { get; set; }
+        public List<PreviewEditItemEntity> EditItems { get; set; } = new List<PreviewEditItemEntity>();
         public int Frame { get; set; }
-        public List<PreviewEditItemEntity> SelectionItemList { get; set; }
+        public List<PreviewEditItemEntity> SelectionItemList { get; set; } = new List<PreviewEditItemEntity>();
         public bool ReloadEdit { get; set; }
         public bool Screenshot { get; set; }
         public bool ShowEditView { get; set; }
