@@ -7,7 +7,6 @@ namespace SelneTro.Models
     {
         Text,
         Audio,
-        Animation,
         Video,
         Motion,
         Effect,
@@ -18,7 +17,6 @@ namespace SelneTro.Models
         转场,
         FilterType,
         MotionType,
-        ANIMATION,
         RecordVoice,
         Recording,
         Find,
@@ -105,6 +103,10 @@ namespace SelneTro.Models
         text = Text,
         mt_Text = Text,
         Animate = Element,
+        // A sticker is one kind: the library and the timeline add it as Element, the canvas and the
+        // lost-material marking ask for Animation, the back end's trims and deletes for ANIMATION.
+        Animation = Element,
+        ANIMATION = Element,
         FilterVideo = Filter,
         Filters = Filter,
         FILTER = Filter,

@@ -23,8 +23,6 @@ namespace SelneTro.Models.Ext
         {
             switch (materialType)
             {
-                case MaterialType.Animation:
-                case MaterialType.ANIMATION:
                 case MaterialType.Element:
                     return TimeLineItemType.Animation;
                 case MaterialType.Text:

@@ -59,8 +59,6 @@ namespace SelneTro.Models.OperationFlow
                 case MaterialType.Text:
                 case MaterialType.Title:
                     return TimeLineItemType.Text;
-                case MaterialType.Animation:
-                case MaterialType.ANIMATION:
                 case MaterialType.Element:
                     return TimeLineItemType.Animation;
                 case MaterialType.Audio:

@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization;
+using SelneTro.Models;
+using SelneTro.Models.JsonModels;
+using SelneTro.Models.Model.ProfessionalTrack.Enum;
+using SelneTro.Models.Model.ProjectManagementModel.ProfessionalTrack;
+using SelneTro.StorageService.Services.MaterialNotFound;
+using Xunit;
+
+namespace SelneTro.StorageService.Services.Tests
+{
+    /// <summary>
+    /// The materials of an opened project whose files are gone are marked lost, so the resources
+    /// check lists them.
+    /// </summary>
+    public class MaterialNotFoundTests
+    {
+        [Fact]
+        public void AStickerAddedFromTheLibraryIsMarkedLostWhenItsFileIsGone()
+        {
+            // A sticker as the library and the timeline add it, on an overlay track.
+            var sticker = new MaterialModel { ID = "sticker1", _Type = MaterialType.Element, SourceFileAddress = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".gif") };
+            var track = new TrackContent(TrackType.Material, "Track2", false);
+            track.Segments.Add(new Segment { Type = MaterialType.Element, Content = new AddClipContent { ID = "clip1", RawModel = sticker } });
+            var project = new ProjectManagementModel(null) { ProfessionalTrack = new ProfessionalTrackModel() };
+            project.ProfessionalTrack.Tracks.Add(track);
+
+            // The constructor only looks up the logger of the running application.
+            var mark = (MaterialNotFoundMark)FormatterServices.GetUninitializedObject(typeof(MaterialNotFoundMark));
+            var lost = mark.Mark(project);
+
+            Assert.True(sticker.IsNotFound);
+            Assert.Contains(sticker, lost);
+        }
+    }
+}
