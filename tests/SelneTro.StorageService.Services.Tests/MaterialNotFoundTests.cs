@@ -33,5 +33,22 @@ namespace SelneTro.StorageService.Services.Tests
             Assert.True(sticker.IsNotFound);
             Assert.Contains(sticker, lost);
         }
+
+        [Fact]
+        public void ALostOnlineTextBubbleIsMarkedLost()
+        {
+            // A text clip with an online bubble, typed as the online materials type it.
+            var bubble = new MaterialModel { ID = "bubble1", _Type = MaterialType.TextBubble, SourceFileAddress = "lost/bubble1.json" };
+            var track = new TrackContent(TrackType.Material, "Track2", false);
+            track.Segments.Add(new Segment { Type = MaterialType.Text, Content = new AddClipContent { ID = "text1", BubbleMaterial = bubble } });
+            var project = new ProjectManagementModel(null) { ProfessionalTrack = new ProfessionalTrackModel() };
+            project.ProfessionalTrack.Tracks.Add(track);
+
+            var mark = (MaterialNotFoundMark)FormatterServices.GetUninitializedObject(typeof(MaterialNotFoundMark));
+            var lost = mark.Mark(project);
+
+            Assert.True(bubble.IsNotFound);
+            Assert.Contains(bubble, lost);
+        }
     }
 }
