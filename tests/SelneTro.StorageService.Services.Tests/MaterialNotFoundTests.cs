@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
 using SelneTro.Models;
@@ -21,14 +22,8 @@ namespace SelneTro.StorageService.Services.Tests
         {
             // A sticker as the library and the timeline add it, on an overlay track.
             var sticker = new MaterialModel { ID = "sticker1", _Type = MaterialType.Element, SourceFileAddress = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".gif") };
-            var track = new TrackContent(TrackType.Material, "Track2", false);
-            track.Segments.Add(new Segment { Type = MaterialType.Element, Content = new AddClipContent { ID = "clip1", RawModel = sticker } });
-            var project = new ProjectManagementModel(null) { ProfessionalTrack = new ProfessionalTrackModel() };
-            project.ProfessionalTrack.Tracks.Add(track);
 
-            // The constructor only looks up the logger of the running application.
-            var mark = (MaterialNotFoundMark)FormatterServices.GetUninitializedObject(typeof(MaterialNotFoundMark));
-            var lost = mark.Mark(project);
+            var lost = Mark(new Segment { Type = MaterialType.Element, Content = new AddClipContent { ID = "clip1", RawModel = sticker } });
 
             Assert.True(sticker.IsNotFound);
             Assert.Contains(sticker, lost);
@@ -39,16 +34,26 @@ namespace SelneTro.StorageService.Services.Tests
         {
             // A text clip with an online bubble, typed as the online materials type it.
             var bubble = new MaterialModel { ID = "bubble1", _Type = MaterialType.TextBubble, SourceFileAddress = "lost/bubble1.json" };
-            var track = new TrackContent(TrackType.Material, "Track2", false);
-            track.Segments.Add(new Segment { Type = MaterialType.Text, Content = new AddClipContent { ID = "text1", BubbleMaterial = bubble } });
-            var project = new ProjectManagementModel(null) { ProfessionalTrack = new ProfessionalTrackModel() };
-            project.ProfessionalTrack.Tracks.Add(track);
 
-            var mark = (MaterialNotFoundMark)FormatterServices.GetUninitializedObject(typeof(MaterialNotFoundMark));
-            var lost = mark.Mark(project);
+            var lost = Mark(new Segment { Type = MaterialType.Text, Content = new AddClipContent { ID = "text1", BubbleMaterial = bubble } });
 
             Assert.True(bubble.IsNotFound);
             Assert.Contains(bubble, lost);
+        }
+
+        /// <summary>
+        /// Marks the lost materials of a project whose overlay track holds the segment.
+        /// </summary>
+        private static List<MaterialModel> Mark(Segment segment)
+        {
+            var track = new TrackContent(TrackType.Material, "Track2", false);
+            track.Segments.Add(segment);
+            var project = new ProjectManagementModel(null) { ProfessionalTrack = new ProfessionalTrackModel() };
+            project.ProfessionalTrack.Tracks.Add(track);
+
+            // The constructor only looks up the logger of the running application.
+            var mark = (MaterialNotFoundMark)FormatterServices.GetUninitializedObject(typeof(MaterialNotFoundMark));
+            return mark.Mark(project);
         }
     }
 }
