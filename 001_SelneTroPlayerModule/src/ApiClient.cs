@@ -465,9 +465,8 @@ namespace SelneTro.PlayerModule
                         Volume = volume
                     }
                 });
-            // The payload is cast without checking the response code, so a failed call with a
-            // non-bool payload throws InvalidCastException.
-            return (bool)response.Data;
+            // A null or non-bool payload, as from a failed call, counts as false.
+            return response.Data is bool && (bool)response.Data;
         }
 
         /// <summary>
