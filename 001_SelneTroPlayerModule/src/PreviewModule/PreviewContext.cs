@@ -66,6 +66,10 @@ namespace SelneTro.PlayerModule.PreviewModule
         public void Display(MaterialModel materialModel)
         {
             var mp = MateialPreviewFactory.Build(materialModel);
+            if (mp == null)
+            {
+                return;
+            }
             mp.SetFileOperation(this._FileOpration);
             mp.SetDisplay(_RatioWidth, _RatioHeight);
             if (mp.CreateAttachTrack())
