@@ -204,9 +204,9 @@ namespace SelneTro.PlayerModulePT
                 Data = new PreviewVolumeRequestEntity() { PlayerId = playerID, Volume = volume }
             };
             ResponseEntity respRes = Entry.Instance.CallApi(requestEntity);
-            // No success check is made here. The result is the bridge's Data cast to bool, so the
-            // call relies on Data being a bool.
-            return (bool)respRes.Data;
+            // A failed call returns false before Data is cast, so a failure response with a
+            // non-bool payload does not reach the cast.
+            return respRes.Code == (int)ResponseCode.Sucess && (bool)respRes.Data;
         }
 
         /// <summary>
