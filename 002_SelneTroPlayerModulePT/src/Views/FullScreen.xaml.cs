@@ -127,7 +127,7 @@ namespace SelneTro.PlayerModulePT.Views
             // on the UI thread.
             if (this._isFrist)
             {
-                this._isFrist = true;
+                this._isFrist = false;
                 int winHandle = playPanel.Handle.ToInt32();
                 int plyWidth = playPanel.Width;
                 int plyHeight = playPanel.Height;
