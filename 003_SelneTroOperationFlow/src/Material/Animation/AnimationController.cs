@@ -24,6 +24,11 @@ namespace SelneTro.OperationFlow.Material.Animation
         string _searchContent;
 
         /// <summary>
+        /// 素材加载任务
+        /// </summary>
+        private Task _loadTask;
+
+        /// <summary>
         /// 动画素材
         /// </summary>
         public AnimationController(Action<MaterialEventEntity> materialEvent)
@@ -41,14 +46,18 @@ namespace SelneTro.OperationFlow.Material.Animation
         {
             if (LstSysCategory != null)
             {
+                if (_loadTask != null)
+                {
+                    await _loadTask;
+                }
                 return;
             }
-            // Empty lists are assigned before the background load, so a second caller returns
-            // early at once and sees empty data until the load fills them.
+            // Empty lists are assigned before the background load, so a second caller
+            // waits for the same load to finish before using them.
             LstSysCategory = new List<Models.Interfaces.ICategory>();
             LstSysMaterial = new List<MaterialModel>();
             _logger?.Log(LogFactory.LogType.Debug, $"start execute animation load data.");
-            await Task.Run(() =>
+            _loadTask = Task.Run(() =>
             {
                 try
                 {
@@ -65,6 +74,7 @@ namespace SelneTro.OperationFlow.Material.Animation
                     _logger.Log(LogFactory.LogType.Debug, "execute animation load data :" + ex.Message + ".");
                 }
             });
+            await _loadTask;
         }
 
         /// <summary>
