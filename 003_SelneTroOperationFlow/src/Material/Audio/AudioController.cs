@@ -19,6 +19,7 @@ namespace SelneTro.OperationFlow.Material.Audio
         private string _searchContent;
         private Action<MaterialEventEntity> _materialEvent;
         private List<MaterialModel> _lstQueryBaseMaterial = new List<MaterialModel>();
+        private Task _loadTask;
         public AudioController(Action<MaterialEventEntity> materialEvent)
         {
             _materialEvent = materialEvent;
@@ -33,6 +34,10 @@ namespace SelneTro.OperationFlow.Material.Audio
         {
             if (LstSysCategory != null)
             {
+                if (_loadTask != null)
+                {
+                    await _loadTask;
+                }
                 return;
             }
 
@@ -40,7 +45,7 @@ namespace SelneTro.OperationFlow.Material.Audio
             LstSysMaterial = new List<MaterialModel>();
 
             _logger?.Log(LogFactory.LogType.Normal, "start execute audio load data.");
-            await Task.Run(() =>
+            _loadTask = Task.Run(() =>
             {
                 try
                 {
@@ -56,6 +61,7 @@ namespace SelneTro.OperationFlow.Material.Audio
                     _logger.Log(LogFactory.LogType.Normal, "execute audio load data :" + ex.Message + ".");
                 }
             });
+            await _loadTask;
         }
 
         private void NotifyCategory()
