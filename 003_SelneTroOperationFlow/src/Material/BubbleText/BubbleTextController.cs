@@ -18,6 +18,7 @@ namespace SelneTro.OperationFlow.Material.BubbleText
 
         private Action<MaterialEventEntity> _materialEvent;
         private List<MaterialModel> _lstQueryBaseMaterial = new List<MaterialModel>();
+        private Task _loadSysTask;
         public BubbleTextController(Action<MaterialEventEntity> materialEvent)
         {
             _materialEvent = materialEvent;
@@ -27,9 +28,13 @@ namespace SelneTro.OperationFlow.Material.BubbleText
 
         private async Task LoadSysMaterial()
         {
-            // Loads once: the category list is set before the background load, so a second caller
-            // returns immediately, possibly before data arrives, and a failed load is never
-            // retried.
+            // Loads once: a later caller awaits the same background load instead of returning
+            // before data arrives, and a failed load is never retried.
+            if (_loadSysTask != null)
+            {
+                await _loadSysTask;
+                return;
+            }
             if (LstSysCategory != null)
             {
                 return;
@@ -39,7 +44,7 @@ namespace SelneTro.OperationFlow.Material.BubbleText
             LstSysMaterial = new List<MaterialModel>();
 
             _logger?.Log(LogFactory.LogType.Normal, "start execute BubbleText load data.");
-            await Task.Run(() =>
+            _loadSysTask = Task.Run(() =>
              {
                  try
                  {
@@ -59,6 +64,7 @@ namespace SelneTro.OperationFlow.Material.BubbleText
                      _logger.Log(LogFactory.LogType.Normal, "execute BubbleText load data :" + ex.Message + ".");
                  }
              });
+            await _loadSysTask;
         }
 
         private void NotifyCategory()
