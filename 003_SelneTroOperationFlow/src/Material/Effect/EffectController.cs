@@ -24,6 +24,11 @@ namespace SelneTro.OperationFlow.Material.Effect
         private List<MaterialModel> _lstQueryBaseMaterial;
 
         /// <summary>
+        /// 后台加载任务
+        /// </summary>
+        private Task _loadTask;
+
+        /// <summary>
         /// 构造器
         /// </summary>
         public EffectController(Action<MaterialEventEntity> materialEvent)
@@ -41,14 +46,18 @@ namespace SelneTro.OperationFlow.Material.Effect
         {
             if (LstSysCategory != null)
             {
+                if (_loadTask != null)
+                {
+                    await _loadTask;
+                }
                 return;
             }
-            // Empty lists are assigned before the background load, so a second caller returns
-            // early at once and sees empty data until the load fills them.
+            // Empty lists are assigned before the background load; a second caller waits for
+            // the same load to finish before it uses them.
             LstSysCategory = new List<Models.Interfaces.ICategory>();
             LstSysMaterial = new List<MaterialModel>();
             _logger?.Log(LogFactory.LogType.Debug, $"start execute effect load data.");
-            await Task.Run(() =>
+            _loadTask = Task.Run(() =>
             {
                 try
                 {
@@ -65,6 +74,7 @@ namespace SelneTro.OperationFlow.Material.Effect
                     _logger.Log(LogFactory.LogType.Debug, "execute effect load data :" + ex.Message + ".");
                 }
             });
+            await _loadTask;
         }
 
         private void NotifyCategory()
