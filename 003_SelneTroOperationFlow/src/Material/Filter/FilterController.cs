@@ -20,6 +20,8 @@ namespace SelneTro.OperationFlow.Material.Filter
 
         private string _searchContent;
 
+        private Task _loadSysMaterialTask;
+
         public FilterController(Action<MaterialEventEntity> materialEvent)
         {
             _materialEvent = materialEvent;
@@ -28,13 +30,15 @@ namespace SelneTro.OperationFlow.Material.Filter
         }
 
         /// <summary>
-        /// Loads once: a non-null category list marks the load as started, so later calls return at
-        /// once even if the first load failed and left both lists empty.
+        /// Loads once: a non-null category list marks the load as started, so later calls wait for the
+        /// first load and then return, even if it failed and left both lists empty.
         /// </summary>
         private async Task LoadSysMaterial()
         {
             if (LstSysCategory != null)
             {
+                if (_loadSysMaterialTask != null)
+                    await _loadSysMaterialTask;
                 return;
             }
 
@@ -43,7 +47,7 @@ namespace SelneTro.OperationFlow.Material.Filter
             _logger?.Log(LogFactory.LogType.Normal, "start execute filter load data.");
             // The service call runs off the calling thread; a failure is only logged, leaving
             // empty lists rather than throwing to the panel.
-            await Task.Run(() =>
+            _loadSysMaterialTask = Task.Run(() =>
            {
                try
                {
@@ -60,6 +64,7 @@ namespace SelneTro.OperationFlow.Material.Filter
                    _logger?.Log(LogFactory.LogType.Normal, "execute filter load data :" + ex.Message + ".");
                }
            });
+            await _loadSysMaterialTask;
         }
 
         public override async Task LoadCategory()
