@@ -29,12 +29,16 @@ namespace SelneTro.OperationFlow.Material.Motion
 
         /// <summary>
         /// The non-null category list marks the load as started. It is set before the await, so
-        /// later calls return at once, even while the first load is still running.
+        /// later calls wait for the running load and then return without loading again.
         /// </summary>
         private async Task LoadSysMaterial()
         {
             if (LstSysCategory != null)
             {
+                if (_loadTask != null)
+                {
+                    await _loadTask;
+                }
                 return;
             }
 
@@ -45,7 +49,7 @@ namespace SelneTro.OperationFlow.Material.Motion
 
             // If loading throws, the error is only logged. The lists stay empty and are never
             // loaded again for this instance.
-            await Task.Run(() =>
+            _loadTask = Task.Run(() =>
             {
                 try
                 {
@@ -64,7 +68,11 @@ namespace SelneTro.OperationFlow.Material.Motion
                     _logger?.Log(LogType.Info, "execute motion load data :" + ex.Message + ".");
                 }
             });
+
+            await _loadTask;
         }
+
+        private Task _loadTask;
 
         public override async Task LoadCategory()
         {
