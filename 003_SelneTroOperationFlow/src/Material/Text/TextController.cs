@@ -28,14 +28,21 @@ namespace SelneTro.OperationFlow.Material.Text
             CategoryType = MaterialCategoryType.Title;
         }
 
+        private Task _loadTask;
+
         /// <summary>
         /// The non-null category list marks the load as started. It is set before the await, so a
-        /// second call made during loading finds no effects yet.
+        /// second call made during loading waits for that same load to finish.
         /// </summary>
         private async Task LoadSysMaterial()
         {
             if (LstSysCategory != null)
             {
+                if (_loadTask != null)
+                {
+                    await _loadTask;
+                }
+
                 return;
             }
 
@@ -47,7 +54,7 @@ namespace SelneTro.OperationFlow.Material.Text
 
             // If loading throws, the error is only logged. The lists stay empty and are never
             // loaded again for this instance.
-            await Task.Run(() =>
+            _loadTask = Task.Run(() =>
             {
                 try
                 {
@@ -67,6 +74,8 @@ namespace SelneTro.OperationFlow.Material.Text
                 }
 
             });
+
+            await _loadTask;
         }
 
         public override async Task LoadCategory()
