@@ -19,6 +19,8 @@ namespace SelneTro.OperationFlow.Material.Transition
     {
         Action<MaterialEventEntity> _materialEvent;
 
+        private Task _loadTask;
+
         public TransitionController(Action<MaterialEventEntity> materialEvent)
         {
             _materialEvent = materialEvent;
@@ -29,12 +31,16 @@ namespace SelneTro.OperationFlow.Material.Transition
 
         /// <summary>
         /// The non-null category list marks the load as started. It is set before the await, so
-        /// later calls return at once, even while the first load is still running.
+        /// later calls wait for the first load to finish instead of loading again.
         /// </summary>
         private async Task LoadSysMaterial()
         {
             if (LstSysCategory != null)
             {
+                if (_loadTask != null)
+                {
+                    await _loadTask;
+                }
                 return;
             }
 
@@ -45,7 +51,7 @@ namespace SelneTro.OperationFlow.Material.Transition
 
             // If loading throws, the error is only logged. The lists stay empty and are never
             // loaded again for this instance.
-            await Task.Run(() =>
+            _loadTask = Task.Run(() =>
             {
                 try
                 {
@@ -64,6 +70,8 @@ namespace SelneTro.OperationFlow.Material.Transition
                     _logger?.Log(LogType.Info, "execute transition load data :" + ex.Message + ".");
                 }
             });
+
+            await _loadTask;
         }
 
         public override async Task LoadCategory()
