@@ -166,10 +166,9 @@ namespace SelneTro.OperationFlow.ProfessionalTrack
                     }
                 }
             }
-            // When AfterExecCmd is null, the ?. yields a null Task and awaiting it throws
-            // NullReferenceException. The same applies to every await on AfterExecCmd in this
-            // class.
-            await this.AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity() { EventType = ProfessionalTrackEventType.RefreshPropertyEdit, EventData = changeParams });
+            // When AfterExecCmd is null, the notification is skipped. The same applies to every
+            // await on AfterExecCmd in this class.
+            await (this.AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity() { EventType = ProfessionalTrackEventType.RefreshPropertyEdit, EventData = changeParams }) ?? Task.CompletedTask);
         }
 
         /// <summary>
@@ -186,7 +185,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack
         /// </summary>
         protected async Task SwitchPlayEditView(bool showPlayEdit = false)
         {
-            await this.AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity() { EventType = ProfessionalTrackEventType.SwitchPlayAndEditView, EventData = showPlayEdit });
+            await (this.AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity() { EventType = ProfessionalTrackEventType.SwitchPlayAndEditView, EventData = showPlayEdit }) ?? Task.CompletedTask);
         }
 
         /// <summary>
@@ -213,11 +212,11 @@ namespace SelneTro.OperationFlow.ProfessionalTrack
         /// </summary>
         protected async Task RefreshHtmlObjectEdit(ContentBase content)
         {
-            await this.AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity()
+            await (this.AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity()
             {
                 EventType = ProfessionalTrackEventType.RefreshHTMLObjectEdit,
                 EventData = content
-            });
+            }) ?? Task.CompletedTask);
         }
 
         /// <summary>
@@ -266,7 +265,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack
                 // instead of becoming 1.
                 totalTime = totalTime == 0 ? 0 : totalTime + 1;
             }
-            await this.AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity() { EventType = ProfessionalTrackEventType.TotalTimeChanged, EventData = totalTime });
+            await (this.AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity() { EventType = ProfessionalTrackEventType.TotalTimeChanged, EventData = totalTime }) ?? Task.CompletedTask);
         }
 
         /// <summary>
@@ -275,7 +274,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack
         /// <returns></returns>
         protected async Task TakePlayViewScreenshot(int? position)
         {
-            await this.AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity() { EventType = ProfessionalTrackEventType.PublishPlayViewScreenshot, EventData = position });
+            await (this.AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity() { EventType = ProfessionalTrackEventType.PublishPlayViewScreenshot, EventData = position }) ?? Task.CompletedTask);
         }
 
         public virtual void Dispose() { }
