@@ -121,11 +121,11 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Animation
         {
             Selections.Clear();
             Selections.Add(new SelectedOperEntity(_clipContent));
-            await AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity
+            await (AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity
             {
                 EventType = ProfessionalTrackEventType.SetSelect,
                 EventData = Selections
-            });
+            }) ?? Task.CompletedTask);
         }
     }
 }
