@@ -79,11 +79,11 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.ClipAnimation
         {
             Selections.Clear();
             Selections.Add(new SelectedOperEntity(ClipContent));
-            await AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity()
+            await (AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity()
             {
                 EventType = ProfessionalTrackEventType.RefreshSelectionElements,
                 EventData = Selections
-            });
+            }) ?? Task.CompletedTask);
         }
     }
 }
