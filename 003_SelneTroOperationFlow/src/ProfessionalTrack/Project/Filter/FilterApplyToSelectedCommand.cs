@@ -35,9 +35,10 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter
         {
             foreach (var addClipContent in _addClipContents)
             {
-                // Unlike apply-to-all, a null result is not filtered out here.
+                // As with apply-to-all, a null result is filtered out here.
                 var effectCmd = FilterOper.AddClipFilter(addClipContent.ID, addClipContent.TrackID, _material, AfterExecCmd);
-                _addClipEffectCommands.Add(effectCmd);
+                if (effectCmd != null)
+                    _addClipEffectCommands.Add(effectCmd);
             }
         }
 
