@@ -82,8 +82,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter
             var commandModel = new CommandModel();
             // Undo removes the second part before the first is stretched back, so the two never
             // overlap.
-            commandModel.Combine(_addEffectCommand.UnExecute());
-            commandModel.Combine(_trimEffectCommand.UnExecute());
+            commandModel.Combine(_addEffectCommand?.UnExecute());
+            commandModel.Combine(_trimEffectCommand?.UnExecute());
 
             return commandModel;
         }
