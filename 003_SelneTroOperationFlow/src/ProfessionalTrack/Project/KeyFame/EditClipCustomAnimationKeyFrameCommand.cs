@@ -78,7 +78,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.KeyFame
         {
             Selections.Clear();
             Selections.Add(new SelectedOperEntity(ClipContent));
-            await AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity()
+            if (AfterExecCmd == null) return;
+            await AfterExecCmd.Invoke(new ProfessionalTrackEventEntity()
             {
                 EventType = ProfessionalTrackEventType.RefreshSelectionElements,
                 EventData = Selections
