@@ -227,9 +227,9 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.ClipRelatio
             using (TrackLogic logic = new TrackLogic())
             {
                 var segments = logic.GetSegments("");
-                // Max throws if the main track has no segments, so this assumes at least one clip
-                // sits on "Track1".
-                mainTrackMaxTime = segments.Where(t => t.TrackID == "Track1").Max(t => t.EndTime);
+                // With no segments on "Track1" the main track end time stays 0.
+                mainTrackMaxTime = segments.Where(t => t.TrackID == "Track1").Select(t => t.EndTime)
+                    .DefaultIfEmpty(0).Max();
                 return SegmentCopy.From(segments.Where(t => t.TrackID != "Track1").ToList());
             }
         }
