@@ -56,7 +56,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.ClipRelatio
         private void InitCommand()
         {
             // The right trim goes through a type-specific trim command with a left trim of 0.
-            // Types not listed leave _updateCommand null, which makes Execute throw.
+            // Types not listed fall back to setting the begin and end times only.
             if (_trimRight!=0)
             {
                 switch (_clipContent.RawModel._Type)
@@ -81,7 +81,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.ClipRelatio
                         break;
                     case MaterialType.Filter:
                         // Filter, effect and motion use AddFilterContent. The other types use
-                        // AddClipContent, so a type mismatch leaves no command.
+                        // AddClipContent, so a type mismatch leaves no trim command.
                         if (_clipContent is AddFilterContent filterContent)
                         {
                             _updateCommand = new BasicTrimTrackFilterCommand(filterContent, 0, _trimRight, AfterExecCmd);
@@ -99,6 +99,10 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.ClipRelatio
                             _updateCommand = new BasicTrimTrackMotionCommand(motionContent, 0, _trimRight, AfterExecCmd);
                         }
                         break;
+                }
+                if (_updateCommand == null)
+                {
+                    _updateCommand = new UpdateBeginEndTimeCommand(_clipContent, _newBeginTime, _newEndTime, AfterExecCmd);
                 }
             }
 
