@@ -119,7 +119,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
         private async Task SetSelection(AddClipContent clipContent)
         {
             Selections.Clear();
-            Selections.AddRange(_clipAddCommand.Selections);
+            if (_clipAddCommand != null)
+                Selections.AddRange(_clipAddCommand.Selections);
 
             await (AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity()
             {
@@ -129,7 +130,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
         }
         private async Task UpdatePropertyEdit(AddClipContent clipContent)
         {
-            await UpdatePropertyEdit(_clipAddCommand.PropertyEdits, true);
+            if (_clipAddCommand != null)
+                await UpdatePropertyEdit(_clipAddCommand.PropertyEdits, true);
         }
 
         public override CommandModel Execute()
@@ -147,8 +149,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
             // The original clip is deleted before the copy is added.
             stCmd.Combine(_clipDeleteCommand?.Execute(), _clipDeleteCommand?.SendToCpp);
             // _clipAddCommand stays null when the trimmed length is under the minimum, and the
-            // null-conditional calls then skip it. SetSelection and UpdatePropertyEdit dereference
-            // it directly, though.
+            // null-conditional calls then skip it. SetSelection and UpdatePropertyEdit skip it as
+            // well.
             stCmd.Combine(_clipAddCommand?.Execute(), _clipAddCommand?.SendToCpp);
             stCmd.Combine(_attachRelationalCommand?.Execute(), _attachRelationalCommand?.SendToCpp);
 
