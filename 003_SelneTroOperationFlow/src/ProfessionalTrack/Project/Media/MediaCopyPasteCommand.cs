@@ -173,7 +173,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
                     {
                         return;
                     }
-                    srcOut = TimeConverter.GetOut(totalFrame);
+                    srcOut = int.Parse(clipContent.In) + TimeConverter.GetOut(totalFrame);
                 }
                 var materialAddCommand = new BasicMediaAddCommand(
                     AfterExecCmd,
