@@ -275,6 +275,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
                 // The copy still carries the source track id, so it is moved to the destination
                 // track before the command uses it.
                 destUpdateTrackTransitionEntity.DestClipContent.TrackID = _desTrackId;
+                destUpdateTrackTransitionEntity.DestClipContent.UpdateKeyFrameModels(_trimLeft, _trimRight);
+                destUpdateTrackTransitionEntity.DestClipContent.UpdateBeginEndTime(_destTime, _destTime + _clipContent.Duration + _trimRight - _trimLeft);
 
                 var lstDestTransitionEntity = new List<UpdateTrackTransitionEntity>() { destUpdateTrackTransitionEntity };
 
