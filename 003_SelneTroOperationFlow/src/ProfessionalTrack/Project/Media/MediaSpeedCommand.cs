@@ -373,11 +373,11 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
         {
             Selections.Clear();
             Selections.Add(new SelectedOperEntity(_clipContent));
-            await AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity
+            await (AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity
             {
                 EventType = ProfessionalTrackEventType.AddSelection,
                 EventData = Selections
-            });
+            }) ?? Task.CompletedTask);
         }
         #endregion
     }
