@@ -201,11 +201,11 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
             // Replaces the selection with only the cropped clip.
             Selections.Clear();
             Selections.Add(new SelectedOperEntity(_clipContent));
-            await AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity
+            await (AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity
             {
                 EventType = ProfessionalTrackEventType.SelectedEvent,
                 EventData = Selections
-            });
+            }) ?? Task.CompletedTask);
         }
         #endregion
     }
