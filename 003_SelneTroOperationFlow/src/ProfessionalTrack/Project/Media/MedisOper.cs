@@ -177,14 +177,12 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
             CopyPasteMedia stFirstCopyPasteClip = pasteContents.First();
             // The paste placement is sized by the sum of all item durations starting at the first
             // item's begin time, with no preferred track and no selection.
-            if (!Unitity.CalcAttachClipAddDuration(stFirstCopyPasteClip.PasteBeginTime, pasteContents.Sum(t => t.Duration), "", false, new string[0], out string pasteTrackId, out int duration))
+            if (!Unitity.CalcAttachClipAddDuration(stFirstCopyPasteClip.PasteBeginTime, pasteContents.Sum(t => t.Duration), "", false, new string[0], out string pasteTrackId, out _))
             {
                 return null;
             }
-            // Only the first item receives the chosen track, and its Duration is overwritten with
-            // the second output of the placement calculation.
+            // Only the first item receives the chosen track, and its Duration is kept as copied.
             stFirstCopyPasteClip.PasteTrackId = pasteTrackId;
-            stFirstCopyPasteClip.Duration = duration;
             return new MediaCopyPasteCommand(pasteContents, afterExecCmd);
         }
 
