@@ -265,7 +265,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
                 // Pictures are capped at 750 frames: with in 0 and a 1000-frame span, out becomes
                 // GetOut(750).
                 if (retainDuration > 750)
-                    outVal = TimeConverter.GetOut(750);
+                    outVal = inVal + TimeConverter.GetOut(750);
             }
         }
 
