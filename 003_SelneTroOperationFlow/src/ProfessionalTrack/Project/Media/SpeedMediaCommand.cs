@@ -67,8 +67,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
             _srcData = Tuple.Create(_srcIn, _srcOut, _clipContent.SourceStart, _clipContent.SourceDuration, _clipContent.MltService, _clipContent.Resource);
             using (var logic = new MediaLogic())
             {
-                // Calculated once at construction. If it returns null, SetSpeed would dereference
-                // null, and MediaSpeedCommand likewise treats null as "nothing to change".
+                // Calculated once at construction. If it returns null, SetSpeed changes nothing,
+                // as MediaSpeedCommand likewise treats null as "nothing to change".
                 _destData = logic.CalcMediaSpeedAndReverse(_clipContent, _speed, _srcSpeedLength, _speedLength, _reverse);
             }
         }
@@ -103,6 +103,11 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
 
         private void SetSpeed(CommandModel stCmd)
         {
+            if (_destData == null)
+            {
+                return;
+            }
+
             using (var logic = new MediaLogic())
             {
                 var cmdList = logic.SetMediaSpeedAndReverse(_clipContent, _destData.Item1, _destData.Item2, _speedLength, _destData.Item5, _destData.Item6, _reverse, out _inFrame, out _outFrame);
