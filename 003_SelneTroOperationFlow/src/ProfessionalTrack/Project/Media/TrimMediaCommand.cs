@@ -167,9 +167,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
                 DestClipContent = _clipContent.DeepCopyClipContent()
             };
             updateModelEntity.DestClipContent.UpdateKeyFrameModels(_trimLeft, _trimLeft, KeyFrameType.In);
-            // Begin and end both shift by the same left trim amount, so the destination copy keeps
-            // its length while moving.
-            updateModelEntity.DestClipContent.UpdateBeginEndTime(_clipContent.BeginTime + _trimLeft, _clipContent.EndTime + _trimLeft);
+            // Begin and end move by their own trim amounts, as the trim moves the clip's edges.
+            updateModelEntity.DestClipContent.UpdateBeginEndTime(_clipContent.BeginTime + _trimLeft, _clipContent.EndTime + _trimRight);
             lstTrackTransitionClips.Add(updateModelEntity);
             _updateTrackTransitionCommand = new TrackTransition.UpdateTrackTransitionCommand(_clipContent.TrackID, lstTrackTransitionClips, AfterExecCmd);
         }
