@@ -54,6 +54,10 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Text
             ClearSelectionPropertyEdit();
             CurrentCmdExecuteType = CmdExecuteType.Execute;
             CommandModel stCmd = new CommandModel();
+            if (_trimTextCommand == null || _addTextCommand == null)
+            {
+                return stCmd;
+            }
             // The trim runs first so the right-hand range is freed before the new clip is added
             // there.
             stCmd.Combine(_trimTextCommand.Execute());
@@ -70,6 +74,10 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Text
             ClearSelectionPropertyEdit();
             CurrentCmdExecuteType = CmdExecuteType.UnExecute;
             CommandModel stCmd = new CommandModel();
+            if (_trimTextCommand == null || _addTextCommand == null)
+            {
+                return stCmd;
+            }
             // Undo removes the right clip before the original is stretched back over its range.
             stCmd.Combine(_addTextCommand.UnExecute());
             stCmd.Combine(_trimTextCommand.UnExecute());
