@@ -584,9 +584,9 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
                 return;
             }
 
-            // New audio track numbers start at 0. If every listed audio track is empty, they start
-            // at 1 instead.
-            var trackCount = 0;
+            // New audio track numbers start at 1, after the kept "AudioTrack0". This also holds
+            // when every listed audio track is empty.
+            var trackCount = 1;
             if (tracks.All(s => s.Segments.Count == 0))
             {
                 trackCount = 1;
@@ -598,8 +598,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
                 foreach (var track in tracks)
                 {
                     // The ID is taken before trackCount is raised, so the nth non-empty track gets
-                    // the number start+n-1. Example: start 0, tracks A(clips), B(empty), C(clips)
-                    // gives A→0 and C→1. The ID computed for B is not used, because B has no
+                    // the number start+n-1. Example: start 1, tracks A(clips), B(empty), C(clips)
+                    // gives A→1 and C→2. The ID computed for B is not used, because B has no
                     // segments.
                     var trackId = logic.GetAudioTrackId(trackCount);
                     var clipContents = logic.GetAudioSegments(track.ID);
