@@ -71,7 +71,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Transition
                 transitionContent = transitionLogic.FindTransition(moveEntity.ID, moveEntity.TrackId);
                 // Null when the transition is missing or cannot move to the target pair. The
                 // caller gets no command.
-                if (transitionContent == null || !transitionLogic.CanMoveTransition(transitionContent, moveEntity.TrackId, moveEntity.ClipAID, moveEntity.ClipBID))
+                if (transitionContent == null || !transitionLogic.CanMoveTransition(transitionContent, moveEntity.DesTrackId, moveEntity.ClipAID, moveEntity.ClipBID))
                 {
                     return null;
                 }
