@@ -69,12 +69,6 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Transition
                     continue;
                 }
 
-                // Only pairs on "Track1" get a transition; pairs on any other track are skipped.
-                if (nextVideoOrImageContentBase.TrackID != "Track1")
-                {
-                    continue;
-                }
-
                 const double defaultTime = 1.0;
                 const TransitionType defaultTransitionType = default(TransitionType);
 
