@@ -118,7 +118,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Transition
             {
                 // Looks up a transition already on the target pair so the move replaces it.
                 var transitionA = transitionLogic.FindTransition(_trackId, this._clipAID, this._clipBID);
-                if (transitionA != null)
+                if (transitionA != null && !Equals(transitionA, _transitionContent))
                 {
                     _deleteTransitionCommands.Add(new BasicDeleteTransitionCommand(transitionA, AfterExecCmd));
                 }
