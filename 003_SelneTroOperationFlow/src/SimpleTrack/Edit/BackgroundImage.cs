@@ -64,6 +64,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Edit
             {
                 this._Logger.Log(LogFactory.LogType.ERROR, "image scale filter fail.", e);
                 bitmap?.Dispose();
+                return;
             }
 
             var mergeResult = this.Merge(bitmap, size, dstRect.Location);
@@ -103,8 +104,9 @@ namespace SelneTro.OperationFlow.SimpleTrack.Edit
             FileStream fsImage;
 
             using (fsImage = new FileStream(imagePath, FileMode.Open))
+            using (var image = Image.FromStream(fsImage))
             {
-                return (Bitmap)Image.FromStream(fsImage);
+                return new Bitmap(image);
             }
         }
 
