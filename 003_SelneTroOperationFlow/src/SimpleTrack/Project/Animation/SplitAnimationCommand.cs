@@ -67,14 +67,16 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Animation
             _addAnimationCommand?.AfterCPPCmd(msg);
         }
         /// <summary>
-        /// If the split point was too close to an edge, the sub-commands are null and this throws,
-        /// so callers must not run a split that built nothing.
+        /// If the split point was too close to an edge, the sub-commands are null and this returns
+        /// an empty result without changing anything.
         /// </summary>
         public override CommandModel Execute()
         {
             _executeType = "Execute";
 
             CommandModel result = new CommandModel();
+            if (_trimAnimationCommand == null || _addAnimationCommand == null)
+                return result;
             CommandModel tCmd = _trimAnimationCommand.Execute();
             result.Combine(tCmd);
 
@@ -89,6 +91,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Animation
 
             CommandModel result = new CommandModel();
            
+            if (_trimAnimationCommand == null || _addAnimationCommand == null)
+                return result;
             CommandModel tCmd = _addAnimationCommand.UnExecute();
             result.Combine(tCmd);
 
