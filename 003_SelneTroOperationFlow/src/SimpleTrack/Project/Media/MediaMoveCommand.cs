@@ -293,7 +293,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
                 // moved clip is inserted before it; moving later breaks the transition going out
                 // of the target clip. Transitions already collected are skipped so none is deleted
                 // twice.
-                if (_toIndex < _srcIndex) // 往前移
+                if (clip != null && _toIndex < _srcIndex) // 往前移
                 {
                     t = logicTransition.FindTransition("", clip.ID);
                     if ( t != null && !lstTransition.Contains(t))
@@ -301,7 +301,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
                         lstTransition.Add(t);
                     }
                 }
-                else
+                else if (clip != null)
                 {
                     t = logicTransition.FindTransition(clip.ID, "");
                     if (t != null && !lstTransition.Contains(t))
