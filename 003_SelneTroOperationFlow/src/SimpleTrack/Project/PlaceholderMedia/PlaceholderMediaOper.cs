@@ -38,10 +38,10 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.PlaceholderMedia
                     return true;
                 else  //占位符时长与计算值不一致
                 {
-                    // The check compares against the computed value plus one.
-                    // UpdatePlaceholderMedia compares without the extra frame, so the two methods
-                    // can disagree.
-                    if (clipPlaceholder.Duration != placeholderDur+1)
+                    // The check compares against the computed value.
+                    // UpdatePlaceholderMedia compares the same way, so the two methods
+                    // agree.
+                    if (clipPlaceholder.Duration != placeholderDur)
                         return true;
                 }
             }
