@@ -30,7 +30,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Text
             _afterExecCmd = afterExecCmd;
 
             // If InitCommand returns early both inner commands stay null, and Execute, UnExecute
-            // and the callbacks would then dereference null.
+            // and the callbacks then do nothing.
             InitCommand();
             this.Selection = _stClipContent;
 
@@ -38,6 +38,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Text
 
         public override void AfterExecuteCmd()
         {
+            if (_trimTextCommand == null || _addTextCommand == null) return;
             RefreshProject();
 
             // Notifications follow the order of the operations: trim then add on Execute, and the
@@ -63,6 +64,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Text
 
         public override void AfterCPPCmd(string msg)
         {
+            if (_trimTextCommand == null || _addTextCommand == null) return;
             _trimTextCommand.AfterCPPCmd(msg);
             _addTextCommand.AfterCPPCmd(msg);
         }
@@ -72,6 +74,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Text
             _executeType = "Execute";
 
             CommandModel cmdModel = new CommandModel();
+            if (_trimTextCommand == null || _addTextCommand == null) return cmdModel;
             var trimCmdModel = _trimTextCommand.Execute();
             cmdModel.Combine(trimCmdModel);
 
@@ -86,6 +89,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Text
             _executeType = "UnExecute";
 
             CommandModel cmdModel = new CommandModel();
+            if (_trimTextCommand == null || _addTextCommand == null) return cmdModel;
             // Undo reverses the Execute order: the added piece is removed before the trim is
             // undone.
             var trimCmdModel = _addTextCommand.UnExecute();
