@@ -34,9 +34,10 @@ namespace SelneTro.OperationFlow.SimpleTrack.ProjectManage
                 item.VerifyCanUse();
 
                 var pic = item.DisplayImg;
-                // The existence test uses the stored path, while the value kept is that path
-                // combined with the cache folder.
-                pic = File.Exists(pic) ? Path.Combine(PathUtils.CachePath, pic) : none;
+                // The existence test and the value kept both use the stored path combined with
+                // the cache folder.
+                var full = Path.Combine(PathUtils.CachePath, pic ?? string.Empty);
+                pic = File.Exists(full) ? full : none;
                 item.DisplayImg = pic;
             }
             return list;
