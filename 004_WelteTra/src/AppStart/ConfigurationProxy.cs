@@ -37,7 +37,15 @@ namespace WelteTra.AppStart
             }
             set
             {
-                m_realConfig.AppSettings.Settings["skinName"].Value = value;
+                var tmpKeyValue = m_realConfig.AppSettings.Settings[key];
+                if (tmpKeyValue == null)
+                {
+                    m_realConfig.AppSettings.Settings.Add(key, value);
+                }
+                else
+                {
+                    tmpKeyValue.Value = value;
+                }
                 m_realConfig.Save(ConfigurationSaveMode.Modified);
                 // Refreshes the cached section so later ConfigurationManager reads see the value
                 // just saved.
