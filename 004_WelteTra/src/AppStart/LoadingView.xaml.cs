@@ -101,8 +101,7 @@ namespace WelteTra.AppStart
         {
             if (gifComplete)
             {
-                updateProgressStory?.Stop(this);
-                this.Dispatcher.Invoke(() => { progressBar.Value = 100; });
+                this.Dispatcher.Invoke(() => { updateProgressStory?.Stop(this); progressBar.Value = 100; });
             }
         }
         /// <summary>
