@@ -319,10 +319,10 @@ namespace WelteTra.Components
 
                 if (!string.IsNullOrWhiteSpace(sourceFullPath))
                 {
-                    // The clip data comes from the current selection, not from sourceFullPath.
-                    // When the default path was substituted and nothing is selected, the method
-                    // returns here without sending any command.
-                    MaterialModel model = (SelectedItemInfo as MaterialModelProxy)?.RealData;
+                    // The clip data comes from the listed item whose path matches sourceFullPath.
+                    // When no such item is listed, the method returns here without sending any
+                    // command.
+                    MaterialModel model = ItemsInfo.Select(t => t as MaterialModelProxy).FirstOrDefault(t => t != null && !t.IsImport && !t.IsDeleted && (t.RealData.SourceFileAddress == sourceFullPath || t.RealData.PreviewPath == sourceFullPath))?.RealData;
                     if (model == null)
                     {
                         return;
@@ -651,7 +651,7 @@ namespace WelteTra.Components
                 // After Stop, this tick still runs UpdatePro one last time.
                 if (!model.IsPlaying)
                 {
-                    m_timer.Stop();
+                    ((System.Timers.Timer)s).Stop();
                 }
 
                 UpdatePro(model);
