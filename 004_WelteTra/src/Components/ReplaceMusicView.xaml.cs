@@ -41,16 +41,16 @@ namespace WelteTra.Components
         }
 
         /// <summary>
-        /// Music is paused and the user's imported music is saved on every close. DialogResult must
-        /// already be set first: btnClose and OnRequestColse set it, but a close that leaves it
-        /// null throws at Value and is only logged.
+        /// Music is paused on every close; the user's imported music is saved only when
+        /// DialogResult is true. btnClose and OnRequestColse set it; a close that leaves it null
+        /// counts as not replaced, as btnClose does.
         /// </summary>
         private void ReplaceMusicView_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             try
             {
                 _ViewModel.PauseMusic(null);
-                _ViewModel.SaveUserImportMusic(this.DialogResult.Value);
+                _ViewModel.SaveUserImportMusic(this.DialogResult ?? false);
             }
             catch (Exception ex)
             {
