@@ -180,12 +180,14 @@ namespace WelteTra.Modules.StoryModule
                 // enables speed only, so currentSelectedMedia is cleared.
                 if (tuple.Item1 != null)
                 {
+                    speedSelectedItem = null;
+                    SpeedVisibility = Visibility.Collapsed;
+                    currentSelectedMedia = null;
                     var model = tuple.Item1.ContentData as AddClipContent;
                     if (model != null && model.RawModel.Category == SelneTro.Models.MediaType.Videos && string.IsNullOrEmpty(model.RawModel.TextType))
                     {
                        
-                        // Other content types change nothing here, so the previous speed selection
-                        // stays in place.
+                        // Other content types leave the selection cleared.
                         speedSelectedItem = tuple.Item1;
                         SpeedVisibility = Visibility.Visible;
                         currentSelectedMedia = tuple.Item1;
