@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using System.ComponentModel;
+using System.Runtime.ExceptionServices;
 using SelneTro.Common.Base;
 using SelneTro.Common.Utls;
 using SelneTro.ElementsManager.ITF;
@@ -19,6 +20,8 @@ namespace WelteTra.Modules.StoryModule.View
         #region 私有变量
 
         private BackgroundWorker m_bgWorker;
+
+        private Exception m_workError;
 
         private ILog m_logger;
         #endregion
@@ -71,6 +74,7 @@ namespace WelteTra.Modules.StoryModule.View
         /// </summary>
         private void M_bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            m_workError = e.Error;
             this.Close();
         }
         #endregion
@@ -98,6 +102,8 @@ namespace WelteTra.Modules.StoryModule.View
             }));
             // Blocks until the completed handler closes the window.
             window.ShowDialog();
+            if (window.m_workError != null)
+                ExceptionDispatchInfo.Capture(window.m_workError).Throw();
         }
     }
 }
