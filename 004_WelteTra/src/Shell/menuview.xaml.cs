@@ -8,7 +8,12 @@ namespace WelteTra.Shell
     /// </summary>
     public partial class MenuView : UserControl
     {
-        public static readonly DependencyProperty AddMenuButtonProperty = DependencyProperty.Register("AddMenuButton", typeof(RadioButton), typeof(MenuView), new FrameworkPropertyMetadata());
+        public static readonly DependencyProperty AddMenuButtonProperty = DependencyProperty.Register("AddMenuButton", typeof(RadioButton), typeof(MenuView), new FrameworkPropertyMetadata(OnAddMenuButtonChanged));
+
+        private static void OnAddMenuButtonChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((MenuView)d).StackPanelAddBtn((RadioButton)e.NewValue);
+        }
         public MenuView()
         {
             InitializeComponent();
@@ -23,9 +28,8 @@ namespace WelteTra.Shell
             set
             {
                 SetValue(AddMenuButtonProperty, value);
-                // Each set appends the new button to the panel. The old button is never removed,
-                // so setting the property twice shows both.
-                StackPanelAddBtn(AddMenuButton);
+                // Each change appends the new button to the panel through the change callback.
+                // The old button is never removed, so setting the property twice shows both.
             }
         }
 
