@@ -25,9 +25,9 @@ namespace WelteTra.Utils
         private static void Element_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             var command = GetCommand(sender as Control);
-            // Expects a command to be set; the event is marked handled only when the command
+            // The command may be unset; the event is marked handled only when the command
             // actually runs.
-            if (command.CanExecute(null))
+            if (command != null && command.CanExecute(null))
             {
                 command.Execute(null);
                 e.Handled = true;
