@@ -463,12 +463,12 @@ namespace WelteTra.ViewModels
         {
             _ProjectFile = string.Empty;
             _AutoSave = autoSave;
-            // The cast assumes the call returns a bool; a null response throws here.
-            bool projectIsNeedLoadTemplate = (bool)Entry.Instance.CallApi(new RequestEntity()
+            // A failed call or a response without a bool is treated as not needing a template.
+            bool projectIsNeedLoadTemplate = (Entry.Instance.CallApi(new RequestEntity()
             {
                 Path = "ProjectManage.CheckTemplateProject",
                 Data = projectFile
-            })?.Data;
+            })?.Data as bool?) ?? false;
 
             if (projectIsNeedLoadTemplate)
             {
