@@ -155,9 +155,9 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit
         {
             // Runs only while Children is empty. The constructor calls this before adding the
             // background border, so the browser becomes the first child. After the border is
-            // added, later calls add nothing. If the plugin is still null here, dereferencing it
-            // throws.
-            if (Instance != null && Instance.Children.Count == 0)
+            // added, later calls add nothing. If the plugin is still null here, the browser is
+            // skipped.
+            if (Instance != null && Instance.Children.Count == 0 && ChromiumWebBrowserPlugin != null)
             {
                 Instance.SetWebMessageReceived();
                 Instance.Children.Add(ChromiumWebBrowserPlugin.View);
@@ -1897,9 +1897,8 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit
         {
             // Strings are JSON-escaped, so quotes inside the value survive. Booleans become
             // lowercase true or false, null becomes the JS literal null, and other values pass
-            // through ToString lowered. Numbers therefore depend on the current culture's decimal
-            // separator.
-            var valueJson = value is string s ? JsonConvert.SerializeObject(s) : (value is bool ? value.ToString().ToLower() : value?.ToString().ToLower() ?? "null");
+            // through ToString lowered. Numbers are formatted with the invariant culture.
+            var valueJson = value is string s ? JsonConvert.SerializeObject(s) : (value is bool ? value.ToString().ToLower() : (value == null ? "null" : Convert.ToString(value, CultureInfo.InvariantCulture).ToLower()));
 
             // The id and prop are placed inside single quotes unescaped, so a quote in either
             // breaks the script.
