@@ -99,22 +99,24 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.EffectEdit
 
             try
             {
-                // The file is opened without disposal, so the frame file can stay locked for a
-                // while after this call.
-                System.Drawing.Image image = System.Drawing.Image.FromFile(imagePath);
+                // The file and the intermediate bitmaps are released once the frame is converted.
+                using (System.Drawing.Image image = System.Drawing.Image.FromFile(imagePath))
+                {
+                    // Needs SetLocation to have run first, because the target size comes from the
+                    // diagram canvas.
+                    GetAspectRatioSize(image, out var scaleSize, out var srcSize);
+                    using (var resized = ImageResizer.ResizeImage(image, scaleSize.Width, scaleSize.Height))
+                    {
+                        // Crops horizontally from the centre only and keeps the full height; an image
+                        // narrower than the canvas gives a negative left offset and transparent edges.
+                        var cropArea = new RectangleF(new PointF((resized.Width - srcSize.Width) / 2f, 0), new SizeF(srcSize.Width, srcSize.Height));
 
-                // Needs SetLocation to have run first, because the target size comes from the
-                // diagram canvas.
-                GetAspectRatioSize(image, out var scaleSize, out var srcSize);
-                image = ImageResizer.ResizeImage(image, scaleSize.Width, scaleSize.Height);
-
-                // Crops horizontally from the centre only and keeps the full height; an image
-                // narrower than the canvas gives a negative left offset and transparent edges.
-                var cropArea = new RectangleF(new PointF((image.Width - srcSize.Width) / 2f, 0), new SizeF(srcSize.Width, srcSize.Height));
-
-                image = ImageResizer.CropImage(image, cropArea);
-
-                return ImageResizer.BitmapToImageSource(image);
+                        using (var cropped = ImageResizer.CropImage(resized, cropArea))
+                        {
+                            return ImageResizer.BitmapToImageSource(cropped);
+                        }
+                    }
+                }
             }
             catch (Exception ex)
             {
