@@ -70,8 +70,8 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.EffectEdit
             int duration = clipContent.RawModel.Duration.ConvertToFrame();
             int relFrame = _frame - clipContent.BeginTime;
             // Maps the absolute frame into one loop of the effect. Example: duration 30 and offset
-            // 65 give (65 - 2) % 30 = 3. A zero duration throws.
-            relFrame = (relFrame - relFrame / duration) % duration;
+            // 65 give 65 % 30 = 5. A zero duration throws.
+            relFrame = relFrame % duration;
 
             string dir = Path.Combine(PathUtils.TimeLineCachePath, "Elements");
             if (!Directory.Exists(dir))
