@@ -53,7 +53,7 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.FontPropertyEdit {
                     totalWidth = 0;
                 }
             }
-            return list.Max();
+            return list.DefaultIfEmpty(0).Max();
         }
         private static IEnumerable<TextElement> GetRunsAndParagraphs(FlowDocument doc) {
             if (doc == null)
