@@ -169,7 +169,7 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.FontPropertyEdit
         {
             try
             {
-                var originWidth = _TextRichTextBox.ActualWidth;
+                var originWidth = _TextRichTextBox.Width;
                 // Ratio of the item's on-screen width to the text box width, used to turn the
                 // box's width change into an item width change.
                 var zoom = ContentBox.ActualWidth / originWidth;
@@ -801,9 +801,9 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.FontPropertyEdit
             // Fits the text into the bubble's content rectangle in source pixels and yields two
             // styles: the HTML style drives the box size and the saved size, the WPF style is used
             // only when the XAML is read back.
-            FlowDocumentConvert.CalcStickerHtmlSize(_TextRichTextBox.FlowDocument, new Size(boundWidth, boundHeight), 1, 0, out _htmlStyle, out _wpfStyle);
             if (_TextRichTextBox != null)
             {
+                FlowDocumentConvert.CalcStickerHtmlSize(_TextRichTextBox.FlowDocument, new Size(boundWidth, boundHeight), 1, 0, out _htmlStyle, out _wpfStyle);
                 SetRichTextBoxFontSize(_htmlStyle.FontSize);
                 // One extra pixel on the width, also kept in the unscaled width below, so the
                 // fitted text is not pushed onto a new line by rounding.
