@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Globalization;
+using System.Net;
 
 namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.FontPropertyEdit
 {
@@ -70,7 +72,7 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.FontPropertyEdit
             }
             else if (LineHeight > 0)
             {
-                builder.Append("line-height:").Append(LineHeight).Append(";");
+                builder.Append("line-height:").Append(LineHeight.ToString(CultureInfo.InvariantCulture)).Append(";");
             }
 
             builder.Append("\">");
@@ -93,16 +95,16 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.FontPropertyEdit
             StringBuilder builder = new StringBuilder();
             builder.Append("<span style=\"");
             builder.Append("font-family:'").Append(FontFamily).Append("';");
-            // The number is formatted with the current culture. Under a comma-decimal culture,
-            // 12.5 becomes "12,5px".
-            builder.Append("font-size:").Append(FontSize).Append("px;");
+            // The number is formatted with the invariant culture, so under any culture
+            // 12.5 becomes "12.5px".
+            builder.Append("font-size:").Append(FontSize.ToString(CultureInfo.InvariantCulture)).Append("px;");
             builder.Append("font-style:").Append(FontStyle).Append(";");
             builder.Append("font-weight:").Append(FontWeight.ToLower()).Append(";");
             builder.Append("\">");
             if (!string.IsNullOrEmpty(Text))
             {
-                // The text is inserted without HTML escaping.
-                builder.Append(Text);
+                // The text is inserted with HTML escaping.
+                builder.Append(WebUtility.HtmlEncode(Text));
             }
             builder.Append("</span>");
             return builder.ToString();
