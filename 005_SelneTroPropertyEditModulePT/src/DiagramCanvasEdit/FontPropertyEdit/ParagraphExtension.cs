@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text;
 using System.Windows.Documents;
 using System.Windows.Media;
@@ -39,9 +40,9 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.FontPropertyEdit
         public static Run GetRunByFontSizeMax(this Paragraph graph)
         {
             Run run = null;
-            // Casting each inline to Run throws InvalidCastException when the paragraph holds any
-            // other inline type. The method returns null for a paragraph with no inlines.
-            foreach(Run inline in graph.Inlines)
+            // Only Run inlines are considered; other inline types are skipped. The method returns
+            // null for a paragraph with no Run inlines.
+            foreach(Run inline in graph.Inlines.OfType<Run>())
             {
                 if(run == null)
                 {
