@@ -335,7 +335,7 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.FontPropertyEdit
             AddClipContent clipContent = CurrentTimeLineItem as AddClipContent;
             if (clipContent.BubbleMaterial != null)
             {
-                stickerCanvasItem.SetBubbleImage(img);
+                stickerCanvasItem?.SetBubbleImage(img);
                 return;
             }
             //如果是时间元素 设置背景为当前视频的第一帧元素图片
@@ -510,10 +510,10 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.FontPropertyEdit
             object fontFamilyValue = this.SelectItem?.GetPropertyValue(FontProperty.FontFamily);
             // With no selected item, every field falls back to its default, and the font family
             // falls back to "Arial".
-            model.FontFamily = (fontFamilyValue ?? ("Arial")).ToString();
+            model.FontFamily = GetProperty<object>(fontFamilyValue, "Arial").ToString();
             object fontSizeValue = this.SelectItem?.GetPropertyValue(FontProperty.FontSize);
             // The size is compared as a string, and an empty string means no single size.
-            model.FontSize = GetProperty<string>(fontSizeValue?.ToString(), "");
+            model.FontSize = GetProperty<object>(fontSizeValue, "").ToString();
             object lineSpacingValue = this.SelectItem?.GetPropertyValue(FontProperty.FontLineSpacing);
             model.FontLineSpacing = GetProperty(lineSpacingValue, double.NaN);
             object fontIsBoldValue = this.SelectItem?.GetPropertyValue(FontProperty.FontIsBold);
@@ -602,7 +602,7 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.FontPropertyEdit
                 {
                     this.SelectItem?.SetPropertyValue(FontProperty.FontSize, model.FontSize);
                 }
-                if (model.FontLineSpacing != orginModel.FontLineSpacing && this.SelectItem != null && !this.SelectItem.IsStickerModel)
+                if (!model.FontLineSpacing.Equals(orginModel.FontLineSpacing) && this.SelectItem != null && !this.SelectItem.IsStickerModel)
                 {
                     this.SelectItem?.SetPropertyValue(FontProperty.FontLineSpacing, model.FontLineSpacing);
                 }
