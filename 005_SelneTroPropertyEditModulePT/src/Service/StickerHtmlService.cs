@@ -90,8 +90,8 @@ namespace SelneTro.PropertyEditModulePT.Service
                 {
                     model.BubbleOriginalSize = new BubbleSizeModel
                     {
-                        Width = ParseDouble(parts[0]),
-                        Height = ParseDouble(parts[1])
+                        Width = ParseDimension(parts[0]),
+                        Height = ParseDimension(parts[1])
                     };
                 }
             }
@@ -106,10 +106,10 @@ namespace SelneTro.PropertyEditModulePT.Service
                 {
                     model.BubbleContentRec = new BubbleContentRecModel
                     {
-                        Left = ParseDouble(parts[0]),
-                        Top = ParseDouble(parts[1]),
-                        Width = ParseDouble(parts[2]),
-                        Height = ParseDouble(parts[3])
+                        Left = ParseDimension(parts[0]),
+                        Top = ParseDimension(parts[1]),
+                        Width = ParseDimension(parts[2]),
+                        Height = ParseDimension(parts[3])
                     };
                 }
             }
@@ -845,7 +845,7 @@ namespace SelneTro.PropertyEditModulePT.Service
             }
 
             // An unparsable value, or one in a unit other than px such as "em", yields 0.
-            return double.TryParse(dimension, out double result) ? result : 0;
+            return double.TryParse(dimension, NumberStyles.Float, CultureInfo.InvariantCulture, out double result) ? result : 0;
         }
 
         private double ParsePercent(string percent)
@@ -861,7 +861,7 @@ namespace SelneTro.PropertyEditModulePT.Service
                 percent = percent.Substring(0, percent.Length - 1);
             }
 
-            return double.TryParse(percent, out double result) ? result : 0;
+            return double.TryParse(percent, NumberStyles.Float, CultureInfo.InvariantCulture, out double result) ? result : 0;
         }
 
         private double ParseRotation(string transform)
@@ -935,25 +935,25 @@ namespace SelneTro.PropertyEditModulePT.Service
         {
             if (value == Math.Truncate(value))
             {
-                return value.ToString("F0");
+                return value.ToString("F0", CultureInfo.InvariantCulture);
             }
-            return value.ToString("F10").TrimEnd('0').TrimEnd('.');
+            return value.ToString("F10", CultureInfo.InvariantCulture).TrimEnd('0').TrimEnd('.');
         }
 
         private string FormatPercent(double value)
         {
             // Rounds to 4 places and trims trailing zeros. For example, 33.333333 gives "33.3333"
             // and 10 gives "10".
-            return value.ToString("F4").TrimEnd('0').TrimEnd('.');
+            return value.ToString("F4", CultureInfo.InvariantCulture).TrimEnd('0').TrimEnd('.');
         }
 
         private string FormatMarginValue(double value)
         {
             if (value == Math.Truncate(value))
             {
-                return value.ToString("F0");
+                return value.ToString("F0", CultureInfo.InvariantCulture);
             }
-            return value.ToString("F10").TrimEnd('0').TrimEnd('.');
+            return value.ToString("F10", CultureInfo.InvariantCulture).TrimEnd('0').TrimEnd('.');
         }
 
         private void EnsureFontsCssLink(HtmlDocument doc)
