@@ -465,8 +465,8 @@ namespace SelneTro.PropertyEditModulePT.Service
             styles["top"] = FormatPercent(updateData.TopPercent) + "%";
 
             // 회전
-            styles["-webkit-transform"] = $"rotate({updateData.Rotation}deg)";
-            styles["transform"] = $"rotate({updateData.Rotation}deg)";
+            styles["-webkit-transform"] = $"rotate({updateData.Rotation.ToString(CultureInfo.InvariantCulture)}deg)";
+            styles["transform"] = $"rotate({updateData.Rotation.ToString(CultureInfo.InvariantCulture)}deg)";
 
             // 배경 색상 (텍스트 박스 자체의 배경색)
             if (!string.IsNullOrEmpty(updateData.BackgroundColor))
@@ -490,7 +490,7 @@ namespace SelneTro.PropertyEditModulePT.Service
             // Four decimals, then trailing zeros and any bare point are trimmed. For example, 12.5
             // → "12.5000" → "12.5", and 3 → "3.0000" → "3". The trim looks for '.', so a comma
             // separator would leave "3,".
-            return value.ToString("F4").TrimEnd('0').TrimEnd('.');
+            return value.ToString("F4", CultureInfo.InvariantCulture).TrimEnd('0').TrimEnd('.');
         }
 
         /// <summary>
@@ -498,7 +498,7 @@ namespace SelneTro.PropertyEditModulePT.Service
         /// </summary>
         private string FormatPercent(double value)
         {
-            return value.ToString("F4").TrimEnd('0').TrimEnd('.');
+            return value.ToString("F4", CultureInfo.InvariantCulture).TrimEnd('0').TrimEnd('.');
         }
 
         /// <summary>
@@ -506,7 +506,7 @@ namespace SelneTro.PropertyEditModulePT.Service
         /// </summary>
         private string FormatMarginValue(double value)
         {
-            return value.ToString("F4").TrimEnd('0').TrimEnd('.');
+            return value.ToString("F4", CultureInfo.InvariantCulture).TrimEnd('0').TrimEnd('.');
         }
 
         /// <summary>
@@ -1018,7 +1018,7 @@ namespace SelneTro.PropertyEditModulePT.Service
             if (dimension.EndsWith("px"))
                 dimension = dimension.Substring(0, dimension.Length - 2);
 
-            if (double.TryParse(dimension, out double result))
+            if (double.TryParse(dimension, NumberStyles.Float, CultureInfo.InvariantCulture, out double result))
                 return result;
 
             return 0;
@@ -1036,7 +1036,7 @@ namespace SelneTro.PropertyEditModulePT.Service
             if (percent.EndsWith("%"))
                 percent = percent.Substring(0, percent.Length - 1);
 
-            if (double.TryParse(percent, out double result))
+            if (double.TryParse(percent, NumberStyles.Float, CultureInfo.InvariantCulture, out double result))
                 return result;
 
             return 0;
@@ -1060,7 +1060,7 @@ namespace SelneTro.PropertyEditModulePT.Service
                 if (rotateStr.EndsWith("deg"))
                     rotateStr = rotateStr.Substring(0, rotateStr.Length - 3);
 
-                if (double.TryParse(rotateStr, out double rotateVal))
+                if (double.TryParse(rotateStr, NumberStyles.Float, CultureInfo.InvariantCulture, out double rotateVal))
                     return rotateVal;
             }
 
