@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Input;
 using SelneTro.Models;
@@ -82,7 +83,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
                 }
                 // Gain is a factor and the slider is a percentage: "0.8" becomes 80. The cast
                 // truncates, so 0.555 becomes 55.
-                SetProperty(ref _volume, (int)(decimal.Parse(volumeString) * 100), nameof(Volume));
+                SetProperty(ref _volume, (int)(decimal.Parse(volumeString, CultureInfo.InvariantCulture) * 100), nameof(Volume));
                 SetProperty(ref _VolumeEnable, Volume != 0, nameof(VolumeEnable));
             }
 
@@ -256,7 +257,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
         {
             // Seconds go back to frames at 25 fps, and the percentage goes back to a gain factor
             // as a string: 80 becomes "0.8".
-            NewValue = new AudioEditPropertiesModel((int)(FadeIn * 25), (int)(FadeOut * 25), (Volume / 100.0).ToString());
+            NewValue = new AudioEditPropertiesModel((int)(FadeIn * 25), (int)(FadeOut * 25), (Volume / 100.0).ToString(CultureInfo.InvariantCulture));
             base.SavePropertyEdit();
         }
     }
