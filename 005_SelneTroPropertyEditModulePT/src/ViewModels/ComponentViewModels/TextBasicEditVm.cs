@@ -492,6 +492,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
                 return;
             }
             var result = await GetTextSegmentDataModel(segmentIndex);
+            if (result == null) return;
             _textDataModel = result;
             if (_textDataModel != null)
                 InitDataAndNotifyUi();
@@ -505,6 +506,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
                 return;
             }
             var result = await GetTextSegmentDataModel();
+            if (result == null) return;
             _textDataModel = result;
             if (_textDataModel != null)
                 InitDataAndNotifyUi();
