@@ -166,8 +166,9 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
         private void UpdateDownLoadProgress(DownloadEventHandleModel downloadEvent)
         {
             // The "None" entry has no Id; an event for a material not in the list leaves
-            // updateMaterial null and the next line throws.
+            // updateMaterial null and is ignored.
             var updateMaterial = _textBubbles.FirstOrDefault(t => t.Id == downloadEvent.MaterialModel.ID);
+            if (updateMaterial == null) { return; }
             updateMaterial.Downloading = downloadEvent.IsDownloading;
             updateMaterial.IsDownload = downloadEvent.IsDownload;
             updateMaterial.Progress = downloadEvent.ProgressValue;
