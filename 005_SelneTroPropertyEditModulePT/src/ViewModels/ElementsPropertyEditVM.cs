@@ -208,8 +208,9 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
         public override void UpdatePropertyValue(object editClip)
         {
             InitPropertyValue(editClip as AddClipContent);
-            // InitPropertyValue writes the fields directly, so the UI is told here. FlipH and
-            // FlipV get no notification.
+            // InitPropertyValue writes the fields directly, so the UI is told here.
+            OnPropertyChanged("FlipH");
+            OnPropertyChanged("FlipV");
             OnPropertyChanged("Rotate");
             OnPropertyChanged("Scale");
         }
