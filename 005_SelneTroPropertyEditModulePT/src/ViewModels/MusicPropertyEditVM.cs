@@ -6,6 +6,7 @@ using SelneTro.PropertyEditModulePT.DiagramCanvasEdit;
 using SelneTro.PropertyEditModulePT.Views;
 using SelneTro.Translation;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Input;
 using Newtonsoft.Json;
@@ -204,6 +205,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
             // reported.
             SetProperty(ref _fadeIn, 0, nameof(FadeIn));
             SetProperty(ref _volume, 100, nameof(Volume));
+            SetProperty(ref _VolumeEnable, true, nameof(VolumeEnable));
             SetProperty(ref _fadeOut, 0, nameof(FadeOut));
             SavePropertyEdit();
         }
@@ -240,10 +242,10 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
             {
                 volumeValue = volumeEffect.Property["gain"].ToString();
             }
-            var dvolume = double.Parse(volumeValue);
-            // The gain is parsed with the current culture, e.g. "0.75" -> 75. The fractional part
+            var dvolume = double.Parse(volumeValue, CultureInfo.InvariantCulture);
+            // The gain is parsed with the invariant culture, e.g. "0.75" -> 75. The fractional part
             // of the percentage is dropped.
-            SetProperty(ref _volume, (int)(decimal.Parse(volumeValue) * 100), nameof(Volume));
+            SetProperty(ref _volume, (int)(decimal.Parse(volumeValue, CultureInfo.InvariantCulture) * 100), nameof(Volume));
             SetProperty(ref _VolumeEnable, Volume != 0, nameof(VolumeEnable));
 
             // Clip length in whole seconds, e.g. In 0, Out 260 -> 261 frames -> 10 s.
@@ -273,8 +275,8 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
         {
 
             // Seconds are turned back into frames, e.g. 2 s -> 50. Any frames below one second in
-            // the loaded value are lost. Volume 75 -> "0.75", formatted with the current culture.
-            NewValue = new AudioEditPropertiesModel((int)(FadeIn * 25), (int)(FadeOut * 25), (Volume / 100.0).ToString());
+            // the loaded value are lost. Volume 75 -> "0.75", formatted with the invariant culture.
+            NewValue = new AudioEditPropertiesModel((int)(FadeIn * 25), (int)(FadeOut * 25), (Volume / 100.0).ToString(CultureInfo.InvariantCulture));
             base.SavePropertyEdit();
         }
         #endregion
