@@ -343,10 +343,14 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
             var element = propertyEditEntity.Element as AddClipContent;
             var textPropertyEditVm = new TextPropertyEditVm(element, this._logger, propertyEditEntity.TextDataModel?.ToObject<TextSegmentDataModel>());
             var initResult = await textPropertyEditVm.Initialize();
-            // If initialization fails, CurrentEdit still points at the editor disposed above.
+            // If initialization fails, CurrentEdit is cleared so the editor disposed above is no longer shown.
             if (initResult)
             {
                 CurrentEdit = textPropertyEditVm;
+            }
+            else
+            {
+                CurrentEdit = null;
             }
         }
         public override void Dispose(bool disposing)
