@@ -167,9 +167,9 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
                 {
                     if (content.ID == transitionContent.ID)
                     {
-                        // The editor is re-read from its own clip, not from the incoming object,
-                        // which only supplies the ID to compare.
-                        this.InitializeTransitionProperty(transitionContent);
+                        // The editor is re-read from the incoming object once its ID matches the
+                        // clip being edited.
+                        this.InitializeTransitionProperty(content);
                     }
                 }
             }
