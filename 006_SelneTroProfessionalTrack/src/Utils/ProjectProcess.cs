@@ -77,9 +77,10 @@ namespace SelneTro.ProfessionalTrack.Utils
         /// </summary>
         private async void RunThread()
         {
-            while (this.tokenSource != null && !this.tokenSource.IsCancellationRequested)
+            CancellationTokenSource source = this.tokenSource;
+            while (source != null && !source.IsCancellationRequested)
             {
-                CancellationToken token = this.tokenSource.Token;
+                CancellationToken token = source.Token;
                 try
                 {
                     // Cancellation ends the delay early with an exception; it is swallowed here
