@@ -66,8 +66,10 @@ namespace SelneTro.ProfessionalTrack.Views
 		{
 			Dispatcher.Invoke(() =>
 			{
-				// The error path still closes with DialogResult true; Close runs on the UI thread
-				// because the error is raised by the download service.
+				m_logger?.Log(LogType.Error, exception?.Message, exception);
+				// DialogResult true tells the caller the download failed, so it shows the error
+				// window; Close runs on the UI thread because the error is raised by the download
+				// service.
 				DialogResult = true;
 				Close();
 			});
