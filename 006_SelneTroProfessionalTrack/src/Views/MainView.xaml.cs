@@ -309,10 +309,14 @@ namespace SelneTro.ProfessionalTrack.Views
                         //TimeLineView TrackViewModels
                         StoryTimelinePT.Views.TimeLineView.Instance?.OnTrackOperateAction(trackEventEntity);
 
-                        await PlayerModulePT.Views.PlayerMainView.Instance?.OnProjectOperEvent(trackEventEntity);
+                        var playerMainView = PlayerModulePT.Views.PlayerMainView.Instance;
+                        if (playerMainView != null)
+                            await playerMainView.OnProjectOperEvent(trackEventEntity);
 
-                        await PropertyEditModulePT.Views.PropertyEditMainView.Instance?.OnProjectOperEvent(
-                            trackEventEntity);
+                        var propertyEditMainView = PropertyEditModulePT.Views.PropertyEditMainView.Instance;
+                        if (propertyEditMainView != null)
+                            await propertyEditMainView.OnProjectOperEvent(
+                                trackEventEntity);
 
                     }
                 }));
