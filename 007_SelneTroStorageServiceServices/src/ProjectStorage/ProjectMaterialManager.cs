@@ -56,11 +56,13 @@ namespace SelneTro.StorageService.Services.ProjectStorage
                 materials.ForEach(
                        t =>
                        {
+                           if (operationLog._videos != null)
                            foreach (var video in operationLog._videos)
                            {
                                video.EffectIds?.RemoveAll(s => s.RawModel != null && s.RawModel.ID == t.ID);
                            }
 
+                           if (operationLog.Tracks != null)
                            foreach (var track in operationLog.Tracks)
                            {
                                track.Segments?.RemoveAll(s => s.RawModel != null && s.RawModel.ID == t.ID);
@@ -121,7 +123,7 @@ namespace SelneTro.StorageService.Services.ProjectStorage
                     for (int i = 0; i < mainTrack.Segments.Count; i++)
                     {
                         var segment = mainTrack.Segments[i];
-                        if (segment.Content.RawModel._Type != MaterialType.Track)
+                        if (segment.Content.RawModel?._Type != MaterialType.Track)
                         {
                             var duration = segment.Content.EndTime - segment.Content.BeginTime;
                             segment.Content.BeginTime = beginTime;
