@@ -81,7 +81,8 @@ namespace SelneTro.StorageService.Services.ProjectStorage
             finally
             {
                 //执行完删除临时文件夹的内容
-                Directory.Delete(tempUnzipProjectPath, true);
+                if (Directory.Exists(tempUnzipProjectPath))
+                    Directory.Delete(tempUnzipProjectPath, true);
             }
         }
 
