@@ -207,6 +207,11 @@ namespace SelneTro.StorageService.Services.RecentProject
             var recentProject = Path.Combine(PathUtils.RecentProjectsCachePath, projectModel.Id);
             lock (_lockObject)
             {
+                var autoSavePath = Path.Combine(projectModel.AutoSaveDirectory, projectModel.AutoSaveName);
+                if (!File.Exists(autoSavePath))
+                {
+                    return;
+                }
                 // Writes the autosave entry before the autosave directory is moved away below.
                 SaveRecentProject(projectModel);
                 if (Directory.Exists(recentProject))
