@@ -139,7 +139,7 @@ namespace SelneTro.StorageService.Services.ResourceRepair
         {
             foreach (var clipContent in clipContents)
             {
-                if (clipContent.RawModel._Type == Models.MaterialType.TextMaterialType)
+                if (clipContent.RawModel?._Type == Models.MaterialType.TextMaterialType)
                 {
                     // The file name depends only on the clip ID, in the temp cache folder.
                     var htmlFileName = Path.Combine(PathUtils.TempFilesCachPath, $"{clipContent.ID}.HTML");
