@@ -127,6 +127,9 @@ namespace SelneTro.StorageService.Impl
                     {
                         _logger?.Log(LogType.Error, $"SaveProject Copy project file to savePath fail."
                                                    + $"sourceFileName={sourceFileName},destFileName={savePath}", ex);
+                        projectModel.Saved = orgSaved;
+                        projectModel.Changed = orgChange;
+                        projectModel.SavePath = orgSavePath;
                         error = ex.Message;
                         return false;
                     }
