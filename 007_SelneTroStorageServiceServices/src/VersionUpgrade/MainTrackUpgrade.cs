@@ -434,8 +434,8 @@ namespace SelneTro.StorageService.Services.VersionUpgrade
                         }
                     case "volume":
                         // This expects a "gain" entry on every "volume" effect, and parses it with
-                        // the current culture.
-                        volume = double.Parse(addFilterContent.Property["gain"].ToString());
+                        // the invariant culture.
+                        volume = double.Parse(addFilterContent.Property["gain"].ToString(), CultureInfo.InvariantCulture);
                         break;
                     case "volumefadeout":
                         {
