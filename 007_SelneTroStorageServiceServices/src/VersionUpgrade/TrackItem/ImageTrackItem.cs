@@ -78,19 +78,19 @@ namespace SelneTro.StorageService.Services.VersionUpgrade.TrackItem
                         };
 
 
-            // AttributeInfo is not null-checked here, unlike in Upgrade, so it must be present.
+            // AttributeInfo is null-checked here, as in Upgrade, so it may be absent.
             // Each old filter's dictionary must hold its own key.
-            if (clipContent.AttributeInfo.FilterFlipH != null)
+            if (clipContent.AttributeInfo?.FilterFlipH != null)
             {
                 property["avfilter.hflip"] = clipContent.AttributeInfo.FilterFlipH.Property["avfilter.hflip"];
             }
 
-            if (clipContent.AttributeInfo.FilterFlipV != null)
+            if (clipContent.AttributeInfo?.FilterFlipV != null)
             {
                 property["avfilter.vflip"] = clipContent.AttributeInfo.FilterFlipV.Property["avfilter.vflip"];
             }
 
-            if (clipContent.AttributeInfo.FilterRotate != null)
+            if (clipContent.AttributeInfo?.FilterRotate != null)
             {
                 property["transition.fix_rotate_x"] = clipContent.AttributeInfo.FilterRotate.Property["transition.fix_rotate_x"];
             }
