@@ -36,7 +36,13 @@ namespace SelneTro.StorageService.Services
         {
             if (!string.IsNullOrEmpty(projectId))
             {
-                if (_dicWorkProject.TryGetValue(projectId, out ProjectManagementModel value))
+                ProjectManagementModel value;
+                bool found;
+                lock (_lockObject)
+                {
+                    found = _dicWorkProject.TryGetValue(projectId, out value);
+                }
+                if (found)
                 {
                     return value;
                 }
