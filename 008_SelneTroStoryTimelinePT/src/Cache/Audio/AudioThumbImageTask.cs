@@ -129,10 +129,12 @@ namespace SelneTro.StoryTimelinePT.Cache.Audio
 
                 #endregion
 
-                // Ticks are null if parsing failed; the callback still fires, and AudioImageCache
-                // drops null results.
+                // Ticks are null if parsing failed; the callback still fires with a null result,
+                // which AudioImageCache drops.
                 var audioVisualTicks = GetAudioVisualTicks(audioDataFile);
-                _completedAction?.Invoke(new AudioThumbImageData {AudioVisualTicks = audioVisualTicks});
+                _completedAction?.Invoke(audioVisualTicks == null
+                    ? null
+                    : new AudioThumbImageData {AudioVisualTicks = audioVisualTicks});
 
                 // Cancellation is checked only after the callback, so here it changes only the
                 // reported state.
