@@ -177,7 +177,7 @@ namespace SelneTro.StoryTimelinePT.Cache.Video
                 {
                     token.ThrowIfCancellationRequested();
                     var thumbImage = thumbImages[i];
-                    var thumbFile = Path.Combine(_outputDir, $"{thumbImage.FrameIndex}.png");
+                    var thumbFile = Path.Combine(_outputDir, $"{(_sourceSpeed > 0 ? (int)Math.Floor(thumbImage.FrameIndex * _sourceSpeed) : thumbImage.FrameIndex)}.png");
                     // For missing media, every slot gets the default image path and is reported
                     // below.
                     if (_isNotFound) { thumbFile = this._defaultThumbImageFilePath; }
@@ -188,7 +188,7 @@ namespace SelneTro.StoryTimelinePT.Cache.Video
                         {
                             // FrameIndex is scaled to the source frame and floored. Example: speed
                             // 2 turns frame 150 into 300. A speed of zero or less uses the index
-                            // as is. The cache file name still uses the unscaled FrameIndex.
+                            // as is. The cache file name uses the same source frame index.
                             frameIndex = (int)Math.Floor(thumbImage.FrameIndex * _sourceSpeed);
                         }
                         var isSuccess = FrameToImage(_sourceFilePath, frameIndex, thumbFile);
