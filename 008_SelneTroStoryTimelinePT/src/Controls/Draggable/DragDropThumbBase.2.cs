@@ -208,6 +208,7 @@ namespace SelneTro.StoryTimelinePT.Controls.Draggable
             // Reset first so a drag that returns early does not reuse the previous offset for
             // auto-scroll.
             _mouseFrameIndex = 0;
+            _dragDropThumbAdorner = null;
             var track = GetDestTrackId(out TimeLineVm timeLinVm);
             if (track != null && track.IsLocked)
                 return;
