@@ -149,14 +149,13 @@ namespace SelneTro.StoryTimelinePT.Controls.MaterialDragDrop
                     return;
                 }
 
-                if (IsLock == false)
+                if (MainTrackItem != null && IsLock == false)
                 {
                     // Non-audio material is forwarded to the main track overlay; IsLock is raised
                     // around the call so that overlay does not forward the event back here.
                     if (MaterialModelList.Any(m => m._Type != MaterialType.Audio))
                     {
-                        // The main track is used without a null check here, unlike in the other
-                        // drag handlers.
+                        // The main track is checked for null here, as in the other drag handlers.
                         MainTrackItem.MaterialDragOverlay.IsLock = true;
                         MainTrackItem.MaterialDragOverlay.TrackItemControl_Drop(sender, e);
                         MainTrackItem.MaterialDragOverlay.IsLock = false;
