@@ -54,6 +54,10 @@ namespace SelneTro.StoryTimelinePT.Controls.MaterialDragDrop
             // The snap frame is cleared first so that a position with no snap match falls back to
             // the mouse frame on drop.
             _materialDragOverlay.AutoAdsorptionFrameIndex = null;
+            if (_materialDragOverlay.TrackTimeTick == null)
+            {
+                return mousePosition;
+            }
             // The preview width is converted to a frame count, so snapping can align either the
             // start or the end of the dragged span.
             int currentDuration = _materialDragOverlay.TrackTimeTick.ParseWidthToFrames(_materialDragOverlay.StackPanel.ActualWidth);
