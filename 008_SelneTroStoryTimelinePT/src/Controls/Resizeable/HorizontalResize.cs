@@ -23,8 +23,8 @@ namespace SelneTro.StoryTimelinePT.Controls.Resizeable
         }
 
         /// <summary>
-        /// Works only when an adorner layer is found; if none is found, setting the flag does
-        /// nothing.
+        /// Works only when an adorner layer is found; if none is found yet, turning the flag on
+        /// waits for the element to be loaded and tries again then.
         /// </summary>
         static void IsResizeableChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -33,7 +33,22 @@ namespace SelneTro.StoryTimelinePT.Controls.Resizeable
             // repeated true can add a second adorner.
             if (e.OldValue == e.NewValue) return;
             var layer = AdornerLayer.GetAdornerLayer(element);
-            if (layer == null) return;
+            if (layer == null)
+            {
+                if ((bool)e.NewValue && element is FrameworkElement fe)
+                {
+                    RoutedEventHandler onLoaded = null;
+                    onLoaded = (s, args) =>
+                    {
+                        fe.Loaded -= onLoaded;
+                        var loadedLayer = AdornerLayer.GetAdornerLayer(fe);
+                        if (loadedLayer != null && GetIsResizeable(fe))
+                            loadedLayer.Add(new HorizontalResizeAdorner(fe));
+                    };
+                    fe.Loaded += onLoaded;
+                }
+                return;
+            }
             if ((bool)e.NewValue)
             {
                 HorizontalResizeAdorner adorner = new HorizontalResizeAdorner(element);
