@@ -294,9 +294,9 @@ namespace SelneTro.StoryTimelinePT.Controls.Resizeable
                 TrimLeft = trimLeftFrame,
                 TrimRight = trimRightFrame,
             };
-            // Only video text on the main track uses the main-track text trim. This method reads
-            // track.IsMain without a null check, unlike the video and image paths.
-            if (trackItemModel.IsVideoText && track.IsMain)
+            // Only video text on the main track uses the main-track text trim. If the track
+            // cannot be found, the clip goes through the normal text trim.
+            if (trackItemModel.IsVideoText && track != null && track.IsMain)
             {
                 ServiceFactory.Instance.TextTrackItemService.MainTrackTextTrim(dto);
             }
