@@ -16,7 +16,7 @@ namespace SelneTro.StoryTimelinePT.Controls.Track
     {
         /// <summary>
         /// Only validated values may be finite or NaN. A change re-arranges the parent panel only
-        /// when the child overlaps the displayed range.
+        /// when the child overlaps the displayed range before or after the change.
         /// </summary>
         public static readonly DependencyProperty LeftProperty =
             DependencyProperty.RegisterAttached("Left", typeof(double), typeof(HorizontalVirtualDisplayCanvas),
@@ -92,10 +92,13 @@ namespace SelneTro.StoryTimelinePT.Controls.Track
 
             double elementLeft = HorizontalVirtualDisplayCanvas.GetLeft(element);
             double elementWidth = element.RenderSize.Width;
+            double oldLeft = (double)e.OldValue;
 
             //only re-arrange when item has been in or out of now displayed region
-            if (elementLeft + elementWidth < panel.DisplayLeft ||
-                elementLeft > (panel.DisplayLeft+panel.DisplayWidth))
+            if ((elementLeft + elementWidth < panel.DisplayLeft ||
+                elementLeft > (panel.DisplayLeft+panel.DisplayWidth)) &&
+                (oldLeft + elementWidth < panel.DisplayLeft ||
+                oldLeft > (panel.DisplayLeft+panel.DisplayWidth)))
                 return;
 
             panel.InvalidateArrange();
