@@ -50,7 +50,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Text
             {
                 // Leaving the main track for an attached track must first be approved by the
                 // command service for that frame and track.
-                if (!destTrackModel.IsMain && !SingletonBase<ServiceFactory>.Instance.TrackCommandService.CheckMainTrackCanMoveToAttachTrack(trackItemModel.Id, startFrameIndex, destTrackModel.Id))
+                if (destTrackModel != null && !destTrackModel.IsMain && !SingletonBase<ServiceFactory>.Instance.TrackCommandService.CheckMainTrackCanMoveToAttachTrack(trackItemModel.Id, startFrameIndex, destTrackModel.Id))
                 {
                     return;
                 }
