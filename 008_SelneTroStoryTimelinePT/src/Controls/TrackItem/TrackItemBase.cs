@@ -105,11 +105,10 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem
         private bool _isLoaded;
         private LineAdorner _lineAdorner;
         /// <summary>
-        /// Static, so the first item loaded fixes the view and view model for every item, including
-        /// items in later timelines.
+        /// Per item, so each item uses the view and view model of the timeline it is loaded in.
         /// </summary>
-        private static TimeLineView _timeLineView;
-        private static TimeLineVm _timeLineVm;
+        private TimeLineView _timeLineView;
+        private TimeLineVm _timeLineVm;
 
         /// <summary>轨道项类型</summary>
         public abstract TrackItemType TrackItemType { get; }
