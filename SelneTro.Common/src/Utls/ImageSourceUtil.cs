@@ -5,6 +5,7 @@ using SelneTro.LogFactory.ITF;
 using System;
 using System.Drawing;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
@@ -20,6 +21,9 @@ namespace SelneTro.Common.Utls
     {
         public const int ThumbImageWidth = 90;
         public const int ThumbImageHeight = 90;
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         #region method
 
@@ -94,8 +98,8 @@ namespace SelneTro.Common.Utls
         }
 
         /// <summary>
-        /// Thumbnails are cached by file name alone, so two sources with the same name in different
-        /// folders share one cached thumbnail.
+        /// Thumbnails are cached by a hash of the full source path plus the file name, so sources
+        /// with the same name in different folders get separate cached thumbnails.
         /// </summary>
         public static string GetMediaThumbImage(string imgPath)
         {
@@ -103,7 +107,7 @@ namespace SelneTro.Common.Utls
             {
                 return string.Empty;
             }
-            string imgFile = Path.GetFileName(imgPath);
+            string imgFile = $"{MD5Utl.GetMD5String(imgPath)}_{Path.GetFileName(imgPath)}";
 
             var thumbDic = Path.Combine(PathUtils.TimeLineCachePath, "ProfessionalTrackMedia");
             if (!Directory.Exists(thumbDic))
@@ -211,10 +215,12 @@ namespace SelneTro.Common.Utls
             {
                 var buffer = imgBuffer;
 
+                if (buffer == null || buffer.Length == 0)
+                    return null;
+
                 imageSource.BeginInit();
 
-                // With an empty buffer the BitmapImage is returned after BeginInit with no
-                // EndInit.
+                // An empty buffer returns null above, before BeginInit is called.
                 if (buffer != null && buffer.Length > 0)
                 {
                     using (var ms = new MemoryStream(buffer))
@@ -258,11 +264,19 @@ namespace SelneTro.Common.Utls
                         if (width.HasValue && height.HasValue)
                             sizeOptions = BitmapSizeOptions.FromWidthAndHeight(width.Value, height.Value);
 
-                        imageSource = Imaging.CreateBitmapSourceFromHBitmap(
-                            bitmap.GetHbitmap(),
-                            IntPtr.Zero,
-                            System.Windows.Int32Rect.Empty,
-                            sizeOptions);
+                        var hBitmap = bitmap.GetHbitmap();
+                        try
+                        {
+                            imageSource = Imaging.CreateBitmapSourceFromHBitmap(
+                                hBitmap,
+                                IntPtr.Zero,
+                                System.Windows.Int32Rect.Empty,
+                                sizeOptions);
+                        }
+                        finally
+                        {
+                            DeleteObject(hBitmap);
+                        }
                     }
                 }
             }
