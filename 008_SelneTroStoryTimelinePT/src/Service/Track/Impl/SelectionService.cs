@@ -485,9 +485,9 @@ namespace SelneTro.StoryTimelinePT.Service.Track.Impl
 
         private void UpdatePreviewEdit()
         {
-            // Cast assumes every selected item is a TrackItemBaseModel; any other ISelectable in
-            // the list throws InvalidCastException here.
-            var selectedItems = _selectedList.Cast<TrackItemBaseModel>().ToList();
+            // Only selected items that are TrackItemBaseModel are considered; any other ISelectable
+            // in the list is skipped here.
+            var selectedItems = _selectedList.OfType<TrackItemBaseModel>().ToList();
             var curIndex = SingletonBase<ServiceFactory>.Instance.PlayerService.GetCurrentFrameIndex();
             // The preview enters edit mode only for exactly one selected clip; with zero or
             // several it is left as it is.
