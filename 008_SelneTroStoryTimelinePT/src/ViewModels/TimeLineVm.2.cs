@@ -395,7 +395,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
 
             BatchAddTransitionTrackItemDto dto = new BatchAddTransitionTrackItemDto
             {
-                Material = list.FirstOrDefault(),
+                Material = transition,
                 ClipIds = selectedTrackItemIds
             };
             SingletonBase<ServiceFactory>.Instance.TransitionTrackItemService.BatchAdd(dto);
