@@ -48,9 +48,9 @@ namespace SelneTro.StoryTimelinePT.ViewModels
                 return;
             }
 
-            // Only the presence of a filter material is checked above; the first item of the list,
-            // whatever its type, is what gets passed on.
-            SingletonBase<ServiceFactory>.Instance.FilterTrackItemService.ApplyToAll(list.FirstOrDefault());
+            // The first filter material found above is what gets passed on; other types are
+            // ignored.
+            SingletonBase<ServiceFactory>.Instance.FilterTrackItemService.ApplyToAll(material);
         }
         /// <summary>
         /// Elements that are not AddFilterContent are ignored. The track and item IDs are passed on
