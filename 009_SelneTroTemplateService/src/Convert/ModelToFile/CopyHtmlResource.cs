@@ -28,7 +28,7 @@ namespace SelneTro.TemplateService.Convert.ModelToFile
                         _logger?.Log(LogType.Error, $"CopyHtmlResource Fail. Can not find SourceFileAddress[{sourceFile}]");
                         return false;
                     }
-                    File.Copy(sourceFile, templateFile);
+                    File.Copy(sourceFile, templateFile, true);
                 }
             }
             return true;
