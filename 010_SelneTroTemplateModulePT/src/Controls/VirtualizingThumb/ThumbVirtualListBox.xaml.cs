@@ -93,6 +93,11 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
 
             _scrollViewer = ListBox.FindVisualChild<ScrollViewer>().FirstOrDefault();
 
+            if (_scrollViewer == null)
+            {
+                return;
+            }
+
             var stackPanel = _scrollViewer.FindVisualChild<StackPanel>().FirstOrDefault();
 
             var borders = stackPanel.FindVisualChild<Border>();
@@ -125,6 +130,13 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
 
             FindOverlayControl();
 
+            if (_scrollViewer == null)
+            {
+                Loaded -= ThumbVirtualListBox_Loaded;
+                Loaded += ThumbVirtualListBox_Loaded;
+                return;
+            }
+
             _itemsSource.Clear();
 
             // One thumb per 90 px of frames at one frame per unit, e.g. 1000 frames give 12
@@ -143,6 +155,12 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
             InitOverlayDefaultWidth();
         }
 
+        private void ThumbVirtualListBox_Loaded(object sender, RoutedEventArgs e)
+        {
+            Loaded -= ThumbVirtualListBox_Loaded;
+            Initialize();
+        }
+
         private void InitOverlayDefaultWidth()
         {
             // Pixels per frame, e.g. 3600 px / 1000 frames = 3.6, so a 250-frame duration gives a
@@ -151,12 +169,12 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
 
             SliderWidth = (int) (perUnitWidth * ClipContent.Duration);
 
-            // ActualWidth is 0 before layout, which would make the right overlay width negative.
+            // ActualWidth is 0 before layout, so the right overlay width is kept at zero or more.
             var valBoard = (int) _scrollViewer.ActualWidth;
 
             _perOverlay.Width = 0;
             _sliderThumb.Width = SliderWidth;
-            _nextOverlay.Width = valBoard - SliderWidth;
+            _nextOverlay.Width = Math.Max(0, valBoard - SliderWidth);
 
             NotifyOnFrameChange();
         }
