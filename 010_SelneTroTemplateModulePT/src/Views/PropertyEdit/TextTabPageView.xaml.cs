@@ -137,7 +137,7 @@ public partial class TextTabPageView : UserControl
                             // Saves the canvas text and then the item model, so both hold the
                             // edited text after every keystroke.
                             textEditManagement.SaveText();
-                            _viewModel.SaveTextEdit(textItemModel);
+                            ViewModel.SaveTextEdit(textItemModel);
                         }
                     }
                 }
