@@ -157,7 +157,7 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
                 this._TextRichTextBox.UpdateWidth();
                 double newWidth = _TextRichTextBox.Width;
 
-                if (double.IsNaN(currentWidth))
+                if (double.IsNaN(currentWidth) || currentWidth == 0)
                 {
                     this.Width = newWidth;
                 }
