@@ -151,15 +151,15 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
                 // below.
                 if (Double.IsNaN(value))
                     return "auto";
-                return value.ToString();
+                return value.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
                 if (this.fontEditManagement != null)
                 {
-                    // Any text other than "auto" must parse as a number in the current culture, or
+                    // Any text other than "auto" must parse as a number in the invariant culture, or
                     // Double.Parse throws.
-                    double cal = (value == "auto") ? Double.NaN : Double.Parse(value);
+                    double cal = (value == "auto") ? Double.NaN : Double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
                     this.fontEditManagement.FontLineSpacing = cal;
                 }
             }
@@ -412,6 +412,7 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
                 OnPropertyChanged("FontSize");
                 OnPropertyChanged("FontForegroundIndex");
                 OnPropertyChanged("BackgroundIndex");
+                OnPropertyChanged("Opacity");
             }
             catch (Exception err)
             {
