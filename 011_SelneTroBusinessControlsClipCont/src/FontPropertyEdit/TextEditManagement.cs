@@ -169,14 +169,11 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
 
                     var insertItemList = GetCanvasItem(_clipContent);
 
-                    // The indexes are taken before the old items are removed, so the new items go
-                    // back at the same place in the canvas.
+                    // The index and the selection are taken before the old items are removed, so the
+                    // new items go back at the same place in the canvas.
                     var startIndex = diagramCanvas.Children.IndexOf(item);
-                    var lastIndex = startIndex;
-                    if (diagramCanvas.SelectedItem != null)
-                    {
-                        lastIndex = diagramCanvas.Children.IndexOf(diagramCanvas.SelectedItem);
-                    }
+                    var selected = diagramCanvas.SelectedItem as CanvasItem;
+                    var selectedOffset = selected != null ? canvasItemList.IndexOf(selected) : -1;
 
                     foreach (var rr in canvasItemList)
                     {
@@ -187,10 +184,13 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
                     diagramCanvas.InsertRange(startIndex, canvasItemList);
                     SetZIndex(startZIndex);
 
-                    // lastIndex is reused after the items were replaced, so the selection goes to
-                    // whatever now sits at that position. If the new list is shorter, this index
-                    // access can throw.
-                    var lastItem = diagramCanvas.Children[lastIndex] as CanvasItem;
+                    // The selection goes to the new item at the same position in the list, or to the
+                    // last new item when the new list is shorter.
+                    CanvasItem lastItem = selected;
+                    if (selected == null)
+                        lastItem = canvasItemList.FirstOrDefault();
+                    else if (selectedOffset >= 0)
+                        lastItem = canvasItemList.ElementAtOrDefault(Math.Min(selectedOffset, canvasItemList.Count() - 1));
                     if (lastItem != null)
                     {
                         diagramCanvas.SelectedItem = lastItem;
@@ -333,7 +333,7 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
             // Arial.
             propertyModel.FontFamily = (tempFontFamily ?? "Arial").ToString();
             var tempFontSize = this.SelectItem?.GetPropertyValue(FontProperty.FontSize);
-            propertyModel.FontSize = GetProperty(tempFontSize?.ToString(), "");
+            propertyModel.FontSize = GetProperty<object>(tempFontSize, "").ToString();
             var tempFontLineSpacing = this.SelectItem?.GetPropertyValue(FontProperty.FontLineSpacing);
             propertyModel.FontLineSpacing = GetProperty(tempFontLineSpacing, Double.NaN);
             var tempFontIsBold = this.SelectItem?.GetPropertyValue(FontProperty.FontIsBold);
@@ -392,11 +392,13 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
         }
 
         /// <summary>
-        /// This assumes a backdrop item exists. When the clip has no preview video,
-        /// elementCanvasItem is null, and this call throws.
+        /// When the clip has no preview video, elementCanvasItem is null, and this call does
+        /// nothing.
         /// </summary>
         void SetBackgroundProperty(ResizeEditPropertiesModel resizeProperty)
         {
+            if (elementCanvasItem == null)
+                return;
             elementCanvasItem.Flip_H = resizeProperty.Flip_H;
             elementCanvasItem.Flip_V = resizeProperty.Flip_V;
             elementCanvasItem.ScaleX = resizeProperty.Scale_X;
