@@ -15,8 +15,8 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
     public class TextRichTextBox : CaretRichTextBox
     {
         /// <summary>
-        /// Last XAML assigned through XamlContent, replayed into the live document on Loaded so
-        /// content set before load is not lost.
+        /// Last XAML assigned through XamlContent, or the live document captured on Unloaded,
+        /// replayed into the live document on Loaded so content set before load is not lost.
         /// </summary>
         private string _SectionXaml;
         private RichTextBox _CacheRichTextBox;
@@ -38,6 +38,7 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
             this.Document.LineStackingStrategy = LineStackingStrategy.MaxHeight;
             this.Document.PagePadding = new Thickness(0);
             this.Loaded += TextRichTextBox_Loaded;
+            this.Unloaded += (s, e) => this._SectionXaml = FlowDocumentExtensions.GetXaml(this.Document);
             // Replaces the default paste handling with OnPaste, which only pastes when the
             // clipboard holds a string.
             this.CommandBindings.Add(this.CommandBinding);
