@@ -122,7 +122,7 @@ namespace SelneTro.BusinessControls.ClipContentViews.MediaEdit
             System.Drawing.Image image = System.Drawing.Image.FromFile(imagePath);
             // _originalSize is already reduced by SetCrop, so the new bitmap is exactly the kept
             // region.
-            var newImage = new System.Drawing.Bitmap((int)this._originalSize.Width, (int)this._originalSize.Height, image.PixelFormat);//容纳裁剪后的图像大小
+            var newImage = new System.Drawing.Bitmap((int)this._originalSize.Width, (int)this._originalSize.Height, (image.PixelFormat & System.Drawing.Imaging.PixelFormat.Indexed) != 0 ? System.Drawing.Imaging.PixelFormat.Format32bppArgb : image.PixelFormat);//容纳裁剪后的图像大小
             // Left and top are fractions of the full size. For example, 0.1 of a 1000 px wide
             // image starts the copy at x = 100.
             float cropX = (float)(this._left * this._originalWidth);
