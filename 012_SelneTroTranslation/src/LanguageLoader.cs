@@ -51,9 +51,8 @@ namespace SelneTro.Translation
 
             if (!string.IsNullOrEmpty(defaultLang))
             {
-                // Alias.Equals throws if a locale's Language.ini has no Alias= line, because Alias
-                // is then null.
-                _currentLocale = _configLang.FirstOrDefault(t => t.Alias.Equals(defaultLang));
+                // A locale whose Language.ini has no Alias= line has a null Alias and never matches.
+                _currentLocale = _configLang.FirstOrDefault(t => defaultLang.Equals(t.Alias));
             }
 
             if (_currentLocale == null)
@@ -172,7 +171,7 @@ namespace SelneTro.Translation
         /// </summary>
         public static string _English(string key, params object[] values)
         {
-            var currLocale = _configLang.FirstOrDefault(t => t.Alias.Equals("en"));
+            var currLocale = _configLang.FirstOrDefault(t => "en".Equals(t.Alias));
 
             Dictionary<string,string> dicString;
             if (currLocale != null && _languageDictionary.TryGetValue(currLocale.Key, out dicString))
