@@ -99,10 +99,12 @@ namespace WelteTra.Utils
         /// </summary>
         private async void RunThread()
         {
-            while (null != tokenSource && !tokenSource.IsCancellationRequested)
+            // The loop keeps the source it started with, since Stop sets tokenSource to null
+            // and a later Start makes a new one.
+            CancellationTokenSource source = tokenSource;
+            while (null != source && !source.IsCancellationRequested)
             {
-                // The token is taken per pass because Stop sets tokenSource to null.
-                CancellationToken token = tokenSource.Token;
+                CancellationToken token = source.Token;
 
                 try
                 {
