@@ -73,6 +73,7 @@ namespace WelteTra.Modules.MenuModule.Views
             // are marshalled through the dispatcher.
             this.Dispatcher.Invoke(() =>
             {
+                m_logger?.Log(LogType.ERROR, exception?.Message, exception);
                 // 更新失败，关闭更新窗口
                 this.DialogResult = true;
                 Close();
