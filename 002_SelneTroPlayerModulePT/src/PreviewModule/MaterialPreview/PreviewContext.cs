@@ -114,6 +114,10 @@ namespace SelneTro.PlayerModulePT.PreviewModule.MaterialPreview
             // A new builder is made for each call and given the current ratio size, so a resize
             // takes effect on the next Display.
             IMaterialPreview materialPreview = MateialPreviewFactory.Build(materialModel);
+            if (materialPreview == null)
+            {
+                return;
+            }
             materialPreview.SetFileOperation(_FileOpration);
             materialPreview.SetDisplay(_RatioWidth, _RatioHeight);
 
