@@ -250,11 +250,11 @@ namespace SelneTro.TemplateModulePT.Service.Preview.Impl
         }
 
         /// <summary>
-        /// Throws if the response data is not a boxed bool, or if the response is null.
+        /// A failed call returns false before the response data is cast to bool.
         /// </summary>
         bool IPreviewService.SetVolume(string playerId, double volume)
         {
-            return (bool)Entry.Instance.CallApi(new RequestEntity
+            var response = Entry.Instance.CallApi(new RequestEntity
             {
                 Path = "Preview.SetVolume",
                 Data = new PreviewVolumeRequestEntity
@@ -262,7 +262,8 @@ namespace SelneTro.TemplateModulePT.Service.Preview.Impl
                     PlayerId = playerId,
                     Volume = volume
                 }
-            }).Data;
+            });
+            return response.Code == 1 && (bool)response.Data;
         }
 
         /// <summary>
