@@ -53,5 +53,13 @@ namespace SelneTro.PlayerModulePT.Tests
             Assert.Equal("0.2", join.Property["softness"]);
         }
         #endregion
+
+        #region Volume
+        [Fact]
+        public void VolumeSetBeforeThePlayerIsCreatedIsNotAccepted()
+        {
+            Assert.False(ApiClient.SetVolume(null, 0.5));
+        }
+        #endregion
     }
 }
