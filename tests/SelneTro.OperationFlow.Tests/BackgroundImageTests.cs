@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using SelneTro.LogFactory;
+using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.OperationFlow.SimpleTrack.Edit;
@@ -67,6 +70,33 @@ namespace SelneTro.OperationFlow.Tests
             Assert.True(IsRed(Pixel(path, 80, 45)));
             Assert.True(IsBlack(Pixel(path, 150, 45)));
             File.Delete(path);
+        }
+
+        [Fact]
+        public void ThumbTooNarrowToScaleLeavesTheFileAsItWas()
+        {
+            // 1x100 fits into 160x90 as 0 wide, so the scale fails.
+            var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".png");
+            using (var bmp = new Bitmap(1, 100))
+            {
+                bmp.Save(path);
+            }
+            var clip = new AddClipContent { RawModel = new MaterialModel { Width = 1, Height = 100 } };
+
+            new BackgroundImage(new NoLog()).ApplyFilter(path, clip, new Size(160, 90));
+
+            using (var result = new Bitmap(path))
+            {
+                Assert.Equal(new Size(1, 100), result.Size);
+            }
+            File.Delete(path);
+        }
+
+        private class NoLog : ILog
+        {
+            public void Log(LogType type, string message, Exception ex = null)
+            {
+            }
         }
     }
 }
