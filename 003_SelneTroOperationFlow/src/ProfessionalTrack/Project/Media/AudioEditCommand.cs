@@ -63,7 +63,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
             Selections.Clear();
             var selectModel = new SelectedOperEntity(_stClipContent);
             Selections.Add(selectModel);
-            await AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity { EventType = ProfessionalTrackEventType.PTSelectOverlay, EventData = Selections });
+            await (AfterExecCmd?.Invoke(new ProfessionalTrackEventEntity { EventType = ProfessionalTrackEventType.PTSelectOverlay, EventData = Selections }) ?? System.Threading.Tasks.Task.CompletedTask);
         }
 
         private async System.Threading.Tasks.Task UpdatePropertyEdit()
