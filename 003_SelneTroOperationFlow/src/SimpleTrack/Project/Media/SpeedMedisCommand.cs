@@ -80,6 +80,10 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
 
         void SetSpeed(CommandModel stCmd)
         {
+            if (_destData == null)
+            {
+                return;
+            }
             using (MediaLogic logic = new MediaLogic())
             {
                 CommandModel st = logic.SetMediaSpeedAndReverse(_stClipContent, _destData.Item1,
