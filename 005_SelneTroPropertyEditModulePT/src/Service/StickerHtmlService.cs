@@ -563,7 +563,7 @@ namespace SelneTro.PropertyEditModulePT.Service
 
             styles["left"] = FormatPercent(updateData.LeftPercent) + "%";
             styles["top"] = FormatPercent(updateData.TopPercent) + "%";
-            styles["-webkit-transform"] = $"rotate({updateData.Rotation}deg)";
+            styles["-webkit-transform"] = $"rotate({updateData.Rotation.ToString(CultureInfo.InvariantCulture)}deg)";
             styles.Remove("transform");
             styles["opacity"] = updateData.Opacity;
 
@@ -882,7 +882,7 @@ namespace SelneTro.PropertyEditModulePT.Service
                     rotateValue = rotateValue.Substring(0, rotateValue.Length - 3);
                 }
 
-                return double.TryParse(rotateValue, out double result) ? result : 0;
+                return double.TryParse(rotateValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double result) ? result : 0;
             }
 
             return 0;
