@@ -843,7 +843,7 @@ namespace SelneTro.PropertyEditModulePT.Service
                     // TrimEnd removes any trailing run of the letters d, e and g, not only the
                     // "deg" suffix.
                     string rotateValue = rotateMatch.Groups[1].Value.TrimEnd('d', 'e', 'g');
-                    if (double.TryParse(rotateValue, out double rotation))
+                    if (double.TryParse(rotateValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double rotation))
                         model.Rotation = rotation;
                 }
             }
@@ -966,7 +966,7 @@ namespace SelneTro.PropertyEditModulePT.Service
 
             // 회전
             if (data.Rotation != 0)
-                styles["transform"] = $"rotate({Math.Round(data.Rotation, 2)}deg)";
+                styles["transform"] = $"rotate({Math.Round(data.Rotation, 2).ToString(CultureInfo.InvariantCulture)}deg)";
             else
                 styles.Remove("transform");
 
