@@ -272,7 +272,7 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
 
             _perOverlay.Width = perWidth;
 
-            _nextOverlay.Width = nextWidth;
+            _nextOverlay.Width = Math.Max(0, nextWidth);
         }
 
         private void SetScrollViewerOffset(double offset)
