@@ -51,7 +51,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Audio
             // the command is never created.
             _srcAudio = new AudioPropertiesStruct
             {
-                Gain = double.Parse(_srcEditProperties.VolumeGain),
+                Gain = double.Parse(_srcEditProperties.VolumeGain, System.Globalization.CultureInfo.InvariantCulture),
                 FadeIn = _srcEditProperties.FadeIn,
                 FadeOut = _srcEditProperties.FadeOut
             };
@@ -59,7 +59,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Audio
             // what Execute applies.
             _changeAudio = new AudioPropertiesStruct
             {
-                Gain = double.Parse(_desEditProperties.VolumeGain),
+                Gain = double.Parse(_desEditProperties.VolumeGain, System.Globalization.CultureInfo.InvariantCulture),
                 FadeIn = _desEditProperties.FadeIn,
                 FadeOut = _desEditProperties.FadeOut
             };

@@ -40,9 +40,9 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
 
             // The gain strings are parsed once here; a non-numeric VolumeGain throws in the
             // constructor, before anything changes.
-            _srcAudio = new AudioPropertiesStruct { Gain = double.Parse(_srcEditProperties.VolumeGain),
+            _srcAudio = new AudioPropertiesStruct { Gain = double.Parse(_srcEditProperties.VolumeGain, System.Globalization.CultureInfo.InvariantCulture),
                 FadeIn = this._srcEditProperties.FadeIn, FadeOut = _srcEditProperties.FadeOut };
-            _changeAudio = new AudioPropertiesStruct { Gain = double.Parse(_desEditProperties.VolumeGain),
+            _changeAudio = new AudioPropertiesStruct { Gain = double.Parse(_desEditProperties.VolumeGain, System.Globalization.CultureInfo.InvariantCulture),
                 FadeIn = this._desEditProperties.FadeIn, FadeOut = _desEditProperties.FadeOut };
         }
 
