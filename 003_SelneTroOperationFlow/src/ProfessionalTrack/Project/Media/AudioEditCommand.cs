@@ -29,8 +29,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
             _stClipContent = stClipContent;
             // VolumeGain is parsed with double.Parse, so a non-numeric value throws in the
             // constructor.
-            _srcAudio = new MedisAudioPropertiesStruct { Gain = double.Parse(srcPropertiesModel.VolumeGain), FadeIn = srcPropertiesModel.FadeIn, FadeOut = srcPropertiesModel.FadeOut };
-            _changeAudio = new MedisAudioPropertiesStruct { Gain = double.Parse(changePropertiesModel.VolumeGain), FadeIn = changePropertiesModel.FadeIn, FadeOut = changePropertiesModel.FadeOut };
+            _srcAudio = new MedisAudioPropertiesStruct { Gain = double.Parse(srcPropertiesModel.VolumeGain, System.Globalization.CultureInfo.InvariantCulture), FadeIn = srcPropertiesModel.FadeIn, FadeOut = srcPropertiesModel.FadeOut };
+            _changeAudio = new MedisAudioPropertiesStruct { Gain = double.Parse(changePropertiesModel.VolumeGain, System.Globalization.CultureInfo.InvariantCulture), FadeIn = changePropertiesModel.FadeIn, FadeOut = changePropertiesModel.FadeOut };
 
             _isTrim = isTrim;
         }

@@ -28,13 +28,13 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
             // VolumeGain strings must parse as double, or construction throws.
             this._srcAudio = new MedisAudioPropertiesStruct()
             {
-                Gain = Double.Parse(srcPropertiesModel.VolumeGain),
+                Gain = Double.Parse(srcPropertiesModel.VolumeGain, System.Globalization.CultureInfo.InvariantCulture),
                 FadeIn = srcPropertiesModel.FadeIn,
                 FadeOut = srcPropertiesModel.FadeOut
             };
             this._changeAudio = new MedisAudioPropertiesStruct()
             {
-                Gain = Double.Parse(changePropertiesModel.VolumeGain),
+                Gain = Double.Parse(changePropertiesModel.VolumeGain, System.Globalization.CultureInfo.InvariantCulture),
                 FadeIn = changePropertiesModel.FadeIn,
                 FadeOut = changePropertiesModel.FadeOut
             };
