@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using SelneTro.PropertyEditModulePT.Models;
 using SelneTro.PropertyEditModulePT.Service;
 using Xunit;
@@ -81,6 +83,41 @@ namespace SelneTro.PropertyEditModulePT.Tests
             var textHtml = service.ConvertStickerToTextHtml(bubbleHtml, text);
             Assert.Null(new StickerHtmlService().ParseHtml(textHtml, "clip1").BubbleOriginalSize);
             Assert.DoesNotContain("transform_x", textHtml);
+        }
+
+        [Fact]
+        public void CommaDecimalCulture_WritesPointDecimalsAndReadsThemBack()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var service = new TextHtmlService();
+                var edited = service.ParseHtmlMultiple(TwoSegments, "clip1")[1];
+                edited.LeftPercent = 35.5;
+                edited.Rotation = 12.5;
+                var html = service.UpdateHtmlContent(TwoSegments, edited);
+                Assert.Contains("35.5%", html);
+                Assert.Contains("rotate(12.5deg)", html);
+                var saved = service.ParseHtmlMultiple(html, "clip1")[1];
+                Assert.Equal(35.5, saved.LeftPercent);
+                Assert.Equal(12.5, saved.Rotation);
+
+                var sticker = new StickerObjectDataModel
+                {
+                    Id = "clip1",
+                    MainId = "clip1",
+                    SegmentIndex = 0,
+                    TextContent = "Hello",
+                    BubbleOriginalSize = new BubbleSizeModel { Width = 400.5, Height = 200 }
+                };
+                var bubbleHtml = new StickerHtmlService().ConvertToStickerHtml(TwoSegments, sticker);
+                Assert.Equal(400.5, new StickerHtmlService().ParseHtml(bubbleHtml, "clip1").BubbleOriginalSize.Width);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }
