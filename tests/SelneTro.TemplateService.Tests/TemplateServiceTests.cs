@@ -56,6 +56,23 @@ namespace SelneTro.TemplateService.Tests
             Assert.Equal(new[] { "video1", "music1" }, opened.VideoImageAudioMaterial.Select(m => m.ID).ToArray());
         }
 
+        [Fact]
+        public void TemplateWhoseTwoTextsShareOneHtmlFileSaves()
+        {
+            var htmlFile = WriteFile("title.html");
+            var template = CreateTemplate(WriteFile("clip.mp4"), WriteFile("song.mp3"), htmlFile);
+            var text = new AddClipContent
+            {
+                ID = "text2",
+                TrackID = "Track1",
+                Resource = htmlFile,
+                RawModel = new MaterialModel { ID = "text2", _Type = MaterialType.Text }
+            };
+            template.ProjectModel.Tracks[0].Segments.Add(new Segment { Type = MaterialType.Text, Content = text });
+
+            Assert.True(new TemplateServiceImpl(_log).SaveTemplate(Path.Combine(_workDir, "demo.tpl"), template));
+        }
+
         private string WriteFile(string name)
         {
             var path = Path.Combine(_workDir, name);
