@@ -19,5 +19,18 @@ namespace SelneTro.Translation.Tests
             Assert.Equal("Save As", "SaveAs"._T());
             Assert.Equal("NoSuchKey", "NoSuchKey"._T());
         }
+
+        [Fact]
+        public void LocaleWithoutAliasIsSkippedWhenMatchingAliases()
+        {
+            var saved = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            File.WriteAllText(saved, "[config]\r\nlanguage=de\r\n");
+
+            var languages = LanguageLoader.Load(null, saved);
+
+            Assert.Contains(languages, l => l.Key == "noalias" && l.Alias == null);
+            Assert.Equal("english", LanguageLoader.GetCurrentLanguage().Key);
+            Assert.Equal("Save As", "SaveAs"._English());
+        }
     }
 }
