@@ -115,9 +115,7 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
                 }
             }
 
-            // Max throws if no Paragraph or LineBreak end was seen, for example in a document with
-            // no blocks.
-            return widthList.Max();
+            return widthList.DefaultIfEmpty(0).Max();
         }
 
         /// <summary>
