@@ -331,7 +331,7 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
             var tempFontFamily = this.SelectItem?.GetPropertyValue(FontProperty.FontFamily);
             // If no item is selected or the font family is not set, the font family shows as
             // Arial.
-            propertyModel.FontFamily = (tempFontFamily ?? "Arial").ToString();
+            propertyModel.FontFamily = GetProperty<object>(tempFontFamily, "Arial").ToString();
             var tempFontSize = this.SelectItem?.GetPropertyValue(FontProperty.FontSize);
             propertyModel.FontSize = GetProperty<object>(tempFontSize, "").ToString();
             var tempFontLineSpacing = this.SelectItem?.GetPropertyValue(FontProperty.FontLineSpacing);
