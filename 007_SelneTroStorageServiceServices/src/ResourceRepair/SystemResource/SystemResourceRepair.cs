@@ -30,9 +30,8 @@ namespace SelneTro.StorageService.Services.ResourceRepair.SystemResource
         {
             foreach (var clipContent in clipContents)
             {
-                // RawModel must be set on every clip, or this line throws. Types not listed are
-                // left unchanged.
-                switch (clipContent.RawModel._Type)
+                // Clips without a raw model, and types not listed, are left unchanged.
+                switch (clipContent.RawModel?._Type)
                 {
                     case Models.MaterialType.VideoMaterialType:
                         // For video, only the attached effects are repaired, not the clip's own
