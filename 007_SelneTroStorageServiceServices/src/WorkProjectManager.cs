@@ -57,16 +57,11 @@ namespace SelneTro.StorageService.Services
 
         public void Remove(string projectId)
         {
-            // Checked again inside the lock because another thread may remove the entry between
-            // this check and taking the lock.
-            if (_dicWorkProject.ContainsKey(projectId))
+            lock (_lockObject)
             {
-                lock (_lockObject)
+                if (_dicWorkProject.ContainsKey(projectId))
                 {
-                    if (_dicWorkProject.ContainsKey(projectId))
-                    {
-                        _dicWorkProject.Remove(projectId);
-                    }
+                    _dicWorkProject.Remove(projectId);
                 }
             }
         }
