@@ -6,7 +6,9 @@ using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.ProfessionalTrack.Enum;
 using SelneTro.Models.Model.ProjectManagementModel.ProfessionalTrack;
+using SelneTro.Models.Model.ProjectManagementModel;
 using SelneTro.StorageService.Services.MaterialNotFound;
+using SelneTro.StorageService.Services.ProjectStorage;
 using Xunit;
 
 namespace SelneTro.StorageService.Services.Tests
@@ -39,6 +41,29 @@ namespace SelneTro.StorageService.Services.Tests
 
             Assert.True(bubble.IsNotFound);
             Assert.Contains(bubble, lost);
+        }
+
+        [Fact]
+        public void ALostOnlineMaterialIsDeletedFromAProjectWithoutSimpleTrackLists()
+        {
+            // A lost online clip first on the main track, then a clip without a raw model.
+            var online = new MaterialModel { ID = "online1", _Type = MaterialType.Video, MaterialDownLoadUrl = "http://localhost/online1.mp4" };
+            var rest = new AddClipContent { ID = "clip2", BeginTime = 100, EndTime = 149 };
+            var track = new TrackContent(TrackType.Main, "Track1", false);
+            track.Segments.Add(new Segment { Type = MaterialType.Video, Content = new AddClipContent { ID = "clip1", BeginTime = 0, EndTime = 99, RawModel = online } });
+            track.Segments.Add(new Segment { Type = MaterialType.Video, Content = rest });
+            var project = new ProjectManagementModel(null) { ProfessionalTrack = new ProfessionalTrackModel() };
+            project.ProfessionalTrack.Tracks.Add(track);
+            project.MaterialModelList.Add(online);
+            // The simple-track log of the project has neither a video nor a track list.
+            project._OperationLogs.Add(new OperationLog { _videos = null, Tracks = null });
+
+            new ProjectMaterialManager().DeleteMaterial(project, new List<MaterialModel> { online });
+
+            Assert.Empty(project.MaterialModelList);
+            Assert.Same(rest, Assert.Single(track.Segments).Content);
+            Assert.Equal(0, rest.BeginTime);
+            Assert.Equal(49, rest.EndTime);
         }
 
         /// <summary>
