@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Threading;
+using SelneTro.Models.JsonModels;
+using SelneTro.StorageService.Services.VersionUpgrade;
+using Xunit;
+
+namespace SelneTro.StorageService.Services.Tests
+{
+    /// <summary>
+    /// An opened project is upgraded from older versions and its resources repaired before use.
+    /// </summary>
+    public class OpenProjectTests
+    {
+        [Fact]
+        public void AnOldAudioGainKeepsItsLevelUnderACommaCulture()
+        {
+            var audio = new AudioClipContent { ClipData = new AddClipContent { In = "0", Out = "100" } };
+            audio.Effects.Add(new AddFilterContent { Title = "volume", Property = new Dictionary<object, object> { { "gain", "0.5" } } });
+            var args = new object[] { audio, null, null, null };
+
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                // The upgrade reads fades and gain here before it rebuilds the audio effects.
+                typeof(MainTrackUpgrade).GetMethod("GetAudioEffectData", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal(0.5, (double)args[3]);
+        }
+    }
+}
