@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using SelneTro.Models.JsonModels;
+using SelneTro.StorageService.Services.ResourceRepair.SystemResource;
 using SelneTro.StorageService.Services.VersionUpgrade;
 using Xunit;
 
@@ -34,6 +36,18 @@ namespace SelneTro.StorageService.Services.Tests
             }
 
             Assert.Equal(0.5, (double)args[3]);
+        }
+
+        [Fact]
+        public void AClipWithoutRawModelIsSkippedByTheRepair()
+        {
+            var clips = new List<AddClipContent> { new AddClipContent { ID = "clip1" } };
+
+            // The constructor only looks up the logger of the running application.
+            var repair = (SystemResourceRepair)FormatterServices.GetUninitializedObject(typeof(SystemResourceRepair));
+            var error = Record.Exception(() => repair.Repair(clips, new List<AddFilterContent>(), new List<TransitionContent>()));
+
+            Assert.Null(error);
         }
     }
 }
