@@ -327,7 +327,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
 
             // Transitions can only be applied on the main track, identified here by the literal id
             // "Track1"; if no selected item is on it, the user sees an error and nothing is added.
-            var mainTrackSelectedTrackItem = selectedTrackItems.Cast<TrackItemBaseModel>()
+            var mainTrackSelectedTrackItem = selectedTrackItems.OfType<TrackItemBaseModel>()
                 .Where(t => t.TrackId == "Track1");
             if (mainTrackSelectedTrackItem.Count() == 0)
             {
