@@ -178,7 +178,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem
             {
                 var allSelectedTrackItem = SingletonBase<ServiceFactory>.Instance.SelectionService
                     .GetSelected()
-                    .Cast<TrackItemBaseModel>()
+                    .OfType<TrackItemBaseModel>()
                     .Where(t => t.IsMain);
                 // The query runs twice, once for Count and once for Any, and Where never returns
                 // null.
