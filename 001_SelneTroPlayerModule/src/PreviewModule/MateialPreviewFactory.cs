@@ -12,7 +12,7 @@ namespace SelneTro.PlayerModule.PreviewModule
         {
             IMaterialPreview mp = null;
             // Types with no case, such as help videos or stickers of other kinds, leave mp null
-            // and the caller dereferences it.
+            // and the caller shows nothing.
             switch (materialModel._Type)
             {
                 // Recorded voice plays through the same single-clip path as media.
