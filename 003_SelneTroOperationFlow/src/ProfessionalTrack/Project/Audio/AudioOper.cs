@@ -50,14 +50,12 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Audio
  
             // The whole paste is checked against the first item's track and begin time; the
             // adjusted track is written back into that first item only.
-            var result = Unitity.CalcAudioClipAddDuration(entity.PasteBeginTime, pasteContents.Sum(t => t.Duration), newTrackId, new string[0], false, out newTrackId, out var dementionEndTime);
+            var result = Unitity.CalcAudioClipAddDuration(entity.PasteBeginTime, pasteContents.Sum(t => t.Duration), newTrackId, new string[0], false, out newTrackId, out _);
 
             if (!result)
                 return null;
 
             entity.PasteTrackId = newTrackId;
-            // Overwrites the first item's Duration with the value returned by the check.
-            entity.Duration = dementionEndTime;
             return new AudioCopyPasteCommand(pasteContents, afterExecCmd);
         }
 
