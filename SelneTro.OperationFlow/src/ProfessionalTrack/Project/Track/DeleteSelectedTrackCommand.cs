@@ -631,10 +631,10 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
 
                 return;
             }
-            // num is the id the next surviving track will take. It starts at the removed track's
-            // id, so with tracks 1 to 4 and track 2 removed, tracks 3 and 4 are rebuilt as 2 and
-            // 3.
-            int num = loseTrackId;
+            // nextTrackId is the id the next surviving track will take. It starts at the removed
+            // track's id, so with tracks 1 to 4 and track 2 removed, tracks 3 and 4 are rebuilt as
+            // 2 and 3.
+            int nextTrackId = loseTrackId;
             foreach (var audioTrackData in audioTracks)
             {
                 int trackId = audioTrackData.ID.AudioTrackIdToInt();
@@ -646,9 +646,9 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
                 var audioSegments = trackLogic.GetAudioSegments(audioTrackData.ID);
                 if (trackId == loseTrackId)
                 {
-                    foreach (var command in audioSegments)
+                    foreach (var clip in audioSegments)
                     {
-                        _audioDeleteCommands.Add(new BasicDeleteAudioCommand(command, AfterExecCmd));
+                        _audioDeleteCommands.Add(new BasicDeleteAudioCommand(clip, AfterExecCmd));
                     }
                 }
                 else
@@ -657,8 +657,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
                     // the track count after Execute is therefore one less than before.
                     _addTrackCommands.Add(new AddTrackCommand(this.AfterExecCmd,true, audioTrackData.IsLocked));
                     // The clips are re-added under the shifted id, not the id they were read from.
-                    this.InitAudioSegmentCommand(audioSegments, num.AudioTrackIdToString());
-                    ++num;
+                    this.InitAudioSegmentCommand(audioSegments, nextTrackId.AudioTrackIdToString());
+                    ++nextTrackId;
                 }
 
                 // Every track from the removed one onward is deleted as an empty track, including
@@ -717,9 +717,9 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
                 return;
             }
 
-            // As on the audio path, num is the id the next later track moves to, starting at the
-            // removed track's id.
-            int num = indexNum;
+            // As on the audio path, nextTrackId is the id the next later track moves to, starting
+            // at the removed track's id.
+            int nextTrackId = indexNum;
             foreach (var mediaTrackData in mediaTracks)
             {
                 int trackId = mediaTrackData.ID.MediaTrackToInt();
@@ -737,8 +737,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
                     _addTrackCommands.Add(new AddTrackCommand(this.AfterExecCmd, false, mediaTrackData.IsLocked));
                     this.InitVideoSegmentCommand(
                         mediaTrackData.Segments.Select(t => t.Content),
-                        num.MediaTrackToString());
-                    ++num;
+                        nextTrackId.MediaTrackToString());
+                    ++nextTrackId;
                 }
                 else
                 {
@@ -756,69 +756,69 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
         /// </summary>
         private void InitMediaTrackDelete(IEnumerable<ContentBase> segments)
         {
-            foreach (var command in segments)
+            foreach (var segment in segments)
             {
-                switch (command.RawModel._Type)
+                switch (segment.RawModel._Type)
                 {
                     case MaterialType.Video:
-                        if  (command is AddClipContent addClipContent1)
+                        if  (segment is AddClipContent videoClip)
                         {
                             _mediaDeleteCommands.Add(
-                                new BasicMediaDeleteCommand(addClipContent1, this.AfterExecCmd));
+                                new BasicMediaDeleteCommand(videoClip, this.AfterExecCmd));
                         }
 
                         break;
 
                     case MaterialType.Text:
-                        if (command is AddClipContent addClipContent2)
+                        if (segment is AddClipContent textClip)
                         {
                             _textDeleteCommands.Add(
-                                new BasicDeleteTextCommand(addClipContent2, this.AfterExecCmd));
+                                new BasicDeleteTextCommand(textClip, this.AfterExecCmd));
                         }
 
                         break;
 
                     case MaterialType.Animation:
-                        if (command is AddClipContent addClipContent3)
+                        if (segment is AddClipContent animationClip)
                         {
                             _animationDeleteCommands.Add(
-                                new BasicDeleteAnimationCommand(addClipContent3, this.AfterExecCmd));
+                                new BasicDeleteAnimationCommand(animationClip, this.AfterExecCmd));
                         }
 
                         break;
 
                     case MaterialType.Filter:
-                        if (command is AddFilterContent addFilterContent1)
+                        if (segment is AddFilterContent filter)
                         {
                             _filterDeleteCommands.Add(
-                                new BasicTrackFilterDeleteCommand(addFilterContent1, this.AfterExecCmd));
+                                new BasicTrackFilterDeleteCommand(filter, this.AfterExecCmd));
                         }
 
                         break;
 
                     case MaterialType.Effect:
-                        if (command is AddFilterContent addFilterContent2)
+                        if (segment is AddFilterContent effect)
                         {
                             _effectDeleteCommands.Add(
-                                new BasicTrackEffectDeleteCommand(addFilterContent2, this.AfterExecCmd));
+                                new BasicTrackEffectDeleteCommand(effect, this.AfterExecCmd));
                         }
 
                         break;
 
                     case MaterialType.Motion:
-                        if (command is AddFilterContent addFilterContent3)
+                        if (segment is AddFilterContent motion)
                         {
                             _motionDeleteCommands.Add(
-                                new BasicTrackMotionDeleteCommand(addFilterContent3, this.AfterExecCmd));
+                                new BasicTrackMotionDeleteCommand(motion, this.AfterExecCmd));
                         }
 
                         break;
 
                     case MaterialType.Transition:
-                        if (command is TransitionContent transitionCommand1)
+                        if (segment is TransitionContent transition)
                         {
                             _transitionDeleteCommands.Add(
-                                new BasicDeleteTransitionCommand(transitionCommand1, this.AfterExecCmd));
+                                new BasicDeleteTransitionCommand(transition, this.AfterExecCmd));
                         }
 
                         break;
@@ -832,53 +832,53 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
         /// </summary>
         private void InitVideoSegmentCommand(IEnumerable<ContentBase> segments, string trackId)
         {
-            foreach (var command in segments)
+            foreach (var segment in segments)
             {
-                switch (command.RawModel._Type)
+                switch (segment.RawModel._Type)
                 {
                     case MaterialType.Video:
-                        if (command is AddClipContent addClipContent1)
+                        if (segment is AddClipContent videoClip)
                         {
-                            var speed = ClipHelper.GetSpeed(addClipContent1.Resource);
-                            var isReverse = ClipHelper.GetIsReverse(addClipContent1.Resource);
+                            var speed = ClipHelper.GetSpeed(videoClip.Resource);
+                            var isReverse = ClipHelper.GetIsReverse(videoClip.Resource);
                             BasicMediaDeleteCommand basicMediaDeleteCommand = new BasicMediaDeleteCommand(
-                                addClipContent1,
+                                videoClip,
                                 this.AfterExecCmd);
                             _mediaDeleteCommands.Add(basicMediaDeleteCommand);
                             // The colour attributes are passed both as the whole AttributeInfo and
                             // one by one; AttributeInfo must not be null here.
                             BasicMediaAddCommand basicMediaAddCommand = new BasicMediaAddCommand(
                                 this.AfterExecCmd,
-                                addClipContent1.RawModel,
+                                videoClip.RawModel,
                                 trackId,
-                                addClipContent1.EffectIds,
-                                addClipContent1.AttributeInfo,
-                                addClipContent1.AttributeInfo.Brightness,
-                                addClipContent1.AttributeInfo.Saturation,
-                                addClipContent1.AttributeInfo.Contrast,
-                                addClipContent1.AttributeInfo.LUT3D,
-                                addClipContent1.BeginTime,
+                                videoClip.EffectIds,
+                                videoClip.AttributeInfo,
+                                videoClip.AttributeInfo.Brightness,
+                                videoClip.AttributeInfo.Saturation,
+                                videoClip.AttributeInfo.Contrast,
+                                videoClip.AttributeInfo.LUT3D,
+                                videoClip.BeginTime,
                                 speed,
                                 isReverse,
-                                addClipContent1.Type,
-                                int.Parse(addClipContent1.In),
-                                int.Parse(addClipContent1.Out),
-                                addClipContent1.SourceSpeedTotalFrames);
+                                videoClip.Type,
+                                int.Parse(videoClip.In),
+                                int.Parse(videoClip.Out),
+                                videoClip.SourceSpeedTotalFrames);
                             _mediaAddCommands.Add(basicMediaAddCommand);
                         }
 
                         break;
 
                     case MaterialType.Text:
-                        if (command is AddClipContent addClipContent2)
+                        if (segment is AddClipContent textClip)
                         {
                             BasicDeleteTextCommand basicDeleteTextCommand =
-                                new BasicDeleteTextCommand(addClipContent2, this.AfterExecCmd);
+                                new BasicDeleteTextCommand(textClip, this.AfterExecCmd);
                             _textDeleteCommands.Add(basicDeleteTextCommand);
                             BasicAddTextCommand basicAddTextCommand = new BasicAddTextCommand(
-                                addClipContent2,
-                                addClipContent2.BeginTime,
-                                addClipContent2.Duration,
+                                textClip,
+                                textClip.BeginTime,
+                                textClip.Duration,
                                 trackId,
                                 this.AfterExecCmd);
                             _textAddCommands.Add(basicAddTextCommand);
@@ -887,15 +887,15 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
                         break;
 
                     case MaterialType.Animation:
-                        if (command is AddClipContent addClipContent3)
+                        if (segment is AddClipContent animationClip)
                         {
                             BasicDeleteAnimationCommand basicDeleteAnimationCommand =
-                                new BasicDeleteAnimationCommand(addClipContent3, this.AfterExecCmd);
+                                new BasicDeleteAnimationCommand(animationClip, this.AfterExecCmd);
                             _animationDeleteCommands.Add(basicDeleteAnimationCommand);
                             BasicAddAnimationCommand basicAddAnimationCommand = new BasicAddAnimationCommand(
-                                addClipContent3,
-                                addClipContent3.BeginTime,
-                                addClipContent3.Duration,
+                                animationClip,
+                                animationClip.BeginTime,
+                                animationClip.Duration,
                                 trackId,
                                 this.AfterExecCmd);
                             _animationAddCommands.Add(basicAddAnimationCommand);
@@ -904,16 +904,16 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
                         break;
 
                     case MaterialType.Filter:
-                        if (command is AddFilterContent addFilterContent1)
+                        if (segment is AddFilterContent filter)
                         {
                             BasicTrackFilterDeleteCommand basicTrackFilterDeleteCommand =
-                                new BasicTrackFilterDeleteCommand(addFilterContent1, this.AfterExecCmd);
+                                new BasicTrackFilterDeleteCommand(filter, this.AfterExecCmd);
                             _filterDeleteCommands.Add(basicTrackFilterDeleteCommand);
                             BasicAddTrackFilterCommand basicAddTrackFilterCommand = new BasicAddTrackFilterCommand(
-                                addFilterContent1.RawModel,
+                                filter.RawModel,
                                 trackId,
-                                addFilterContent1.BeginTime,
-                                addFilterContent1.Duration,
+                                filter.BeginTime,
+                                filter.Duration,
                                 this.AfterExecCmd);
                             _filterAddCommands.Add(basicAddTrackFilterCommand);
                         }
@@ -921,16 +921,16 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
                         break;
 
                     case MaterialType.Effect:
-                        if (command is AddFilterContent addFilterContent2)
+                        if (segment is AddFilterContent effect)
                         {
                             BasicTrackEffectDeleteCommand basicTrackEffectDeleteCommand =
-                                new BasicTrackEffectDeleteCommand(addFilterContent2, this.AfterExecCmd);
+                                new BasicTrackEffectDeleteCommand(effect, this.AfterExecCmd);
                             _effectDeleteCommands.Add(basicTrackEffectDeleteCommand);
                             BasicAddTrackEffectCommand basicAddTrackEffectCommand = new BasicAddTrackEffectCommand(
-                                addFilterContent2.RawModel,
+                                effect.RawModel,
                                 trackId,
-                                addFilterContent2.BeginTime,
-                                addFilterContent2.Duration,
+                                effect.BeginTime,
+                                effect.Duration,
                                 this.AfterExecCmd);
                             _effectAddCommands.Add(basicAddTrackEffectCommand);
                         }
@@ -938,16 +938,16 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
                         break;
 
                     case MaterialType.Motion:
-                        if (command is AddFilterContent addFilterContent3)
+                        if (segment is AddFilterContent motion)
                         {
                             BasicTrackMotionDeleteCommand basicTrackMotionDeleteCommand =
-                                new BasicTrackMotionDeleteCommand(addFilterContent3, this.AfterExecCmd);
+                                new BasicTrackMotionDeleteCommand(motion, this.AfterExecCmd);
                             _motionDeleteCommands.Add(basicTrackMotionDeleteCommand);
                             BasicAddTrackMotionCommand addTrackMotionCommand = new BasicAddTrackMotionCommand(
-                                addFilterContent3.RawModel,
+                                motion.RawModel,
                                 trackId,
-                                addFilterContent3.BeginTime,
-                                addFilterContent3.Duration,
+                                motion.BeginTime,
+                                motion.Duration,
                                 this.AfterExecCmd);
                             _motionAddCommands.Add(addTrackMotionCommand);
                         }
@@ -955,20 +955,20 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
                         break;
 
                     case MaterialType.Transition:
-                        if (command is TransitionContent transitionCommand1)
+                        if (segment is TransitionContent transition)
                         {
                             BasicDeleteTransitionCommand basicDeleteTransitionCommand =
-                                new BasicDeleteTransitionCommand(transitionCommand1, this.AfterExecCmd);
+                                new BasicDeleteTransitionCommand(transition, this.AfterExecCmd);
                             _transitionDeleteCommands.Add(basicDeleteTransitionCommand);
                             // The transition keeps its ClipAID and ClipBID, so it relies on the
                             // re-added clips keeping the same ids on the new track.
                             BasicAddTransitionCommand basicAddTransitionCommand = new BasicAddTransitionCommand(
-                                transitionCommand1.ClipAID,
-                                transitionCommand1.ClipBID,
+                                transition.ClipAID,
+                                transition.ClipBID,
                                 trackId,
-                                transitionCommand1.RawModel,
-                                transitionCommand1.TransitionType,
-                                transitionCommand1.TranTime,
+                                transition.RawModel,
+                                transition.TransitionType,
+                                transition.TranTime,
                                 this.AfterExecCmd,
                                 false);
                             _transitionAddCommands.Add(basicAddTransitionCommand);
