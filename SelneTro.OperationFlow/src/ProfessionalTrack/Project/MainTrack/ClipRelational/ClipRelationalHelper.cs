@@ -31,39 +31,39 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.ClipRelatio
             switch (segment.RawModel._Type)
             {
                 case MaterialType.mt_Video:
-                    if (segment is AddClipContent content)
+                    if (segment is AddClipContent video)
                     {
-                        return new BasicMediaDeleteCommand(content, afterExecCmd);
+                        return new BasicMediaDeleteCommand(video, afterExecCmd);
                     }
                     break;
                 case MaterialType.mt_Animation:
-                    if(segment is AddClipContent content1)
+                    if(segment is AddClipContent animation)
                     {
-                        return new BasicDeleteAnimationCommand(content1,afterExecCmd);
+                        return new BasicDeleteAnimationCommand(animation,afterExecCmd);
                     }
                     break;
                 case MaterialType.mt_Text:
-                    if(segment is AddClipContent content2)
+                    if(segment is AddClipContent text)
                     {
-                        return new BasicDeleteTextCommand(content2, afterExecCmd);
+                        return new BasicDeleteTextCommand(text, afterExecCmd);
                     }
                     break;
                 case MaterialType.mt_Filter:
-                    if (segment is AddFilterContent content3)
+                    if (segment is AddFilterContent filter)
                     {
-                        return new BasicTrackFilterDeleteCommand(content3, afterExecCmd);
+                        return new BasicTrackFilterDeleteCommand(filter, afterExecCmd);
                     }
                     break;
                 case MaterialType.mt_Effect:
-                    if (segment is AddFilterContent content4)
+                    if (segment is AddFilterContent effect)
                     {
-                        return new BasicTrackEffectDeleteCommand(content4, afterExecCmd);
+                        return new BasicTrackEffectDeleteCommand(effect, afterExecCmd);
                     }
                     break;
                 case MaterialType.mt_Motion:
-                    if (segment is AddFilterContent content5)
+                    if (segment is AddFilterContent motion)
                     {
-                        return new BasicTrackMotionDeleteCommand(content5, afterExecCmd);
+                        return new BasicTrackMotionDeleteCommand(motion, afterExecCmd);
                     }
                     break;
                 default:
