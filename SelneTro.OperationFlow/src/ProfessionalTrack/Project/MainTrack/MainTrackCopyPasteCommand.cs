@@ -198,11 +198,11 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
                 // start. Example: paste end 300 and clip durations 50 and 80 give starts 300 and
                 // 350, with 430 as the next start.
                 var afterClips = logic.GetTimeAfterClip(_beginTime, _trackId);
-                foreach (var clip1 in afterClips)
+                foreach (var clip in afterClips)
                 {
-                    var clip2BeginTime = beginTime + clip1.Duration;
-                    _lstCommand.Add(new ClipRelational.UpdatePositionCommand(clip1, beginTime, TimeConverter.GetOut(clip2BeginTime), AfterExecCmd, null, false));
-                    beginTime = clip2BeginTime;
+                    var nextBeginTime = beginTime + clip.Duration;
+                    _lstCommand.Add(new ClipRelational.UpdatePositionCommand(clip, beginTime, TimeConverter.GetOut(nextBeginTime), AfterExecCmd, null, false));
+                    beginTime = nextBeginTime;
                 }
             }
         }
