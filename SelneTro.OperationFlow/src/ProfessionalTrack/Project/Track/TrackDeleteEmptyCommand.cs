@@ -776,7 +776,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
                                 };
                                 srcTrackTransitions.Add(srcMediaContent);
 
-                                var mediaContent2 = new UpdateTrackTransitionEntity
+                                var destMediaContent = new UpdateTrackTransitionEntity
                                 {
                                     SrcClipContent = null,
                                     DestClipContent = mediaContent.DeepCopyClipContent()
@@ -784,8 +784,8 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Track
                                 // The destination copy is moved to the new track ID so the
                                 // reattach step targets the rebuilt track, while the source copy
                                 // keeps the old track ID.
-                                mediaContent2.DestClipContent.TrackID = trackId;
-                                destTrackTransitions.Add(mediaContent2);
+                                destMediaContent.DestClipContent.TrackID = trackId;
+                                destTrackTransitions.Add(destMediaContent);
                             }
                         }
 
