@@ -305,11 +305,11 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
                     lstTransition.Add(transition);
                     _lstDeleteTransitionCommand.Add(new BasicDeleteTransitionCommand(transition, AfterExecCmd));
                 }
-                var transition1 = transLogic.FindTransition(clipContent.TrackID, "", clipContent.ID);
-                if (transition1 != null)
+                var transitionBefore = transLogic.FindTransition(clipContent.TrackID, "", clipContent.ID);
+                if (transitionBefore != null)
                 {
-                    lstTransition.Add(transition1);
-                    _lstDeleteTransitionCommand.Add(new BasicDeleteTransitionCommand(transition1, AfterExecCmd));
+                    lstTransition.Add(transitionBefore);
+                    _lstDeleteTransitionCommand.Add(new BasicDeleteTransitionCommand(transitionBefore, AfterExecCmd));
                 }
             }
             return lstTransition;
