@@ -335,15 +335,15 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
                 foreach (var clipModel in lstAfterClip)
                 {
                     int duration = clipModel.Duration;
-                    int newEndTime1 = newBeginTime + duration;
+                    int newEndTime = newBeginTime + duration;
 
                     var cmd = new UpdateBeginEndTimeCommand(clipModel
-                    , newBeginTime, TimeConverter.GetOut(newEndTime1), AfterExecCmd)
+                    , newBeginTime, TimeConverter.GetOut(newEndTime), AfterExecCmd)
                     { SendToCpp = false };
                     _lstUpdateClipCommand.Add(cmd);
 
-                    UpdateClipTransition(clipModel, TimeConverter.GetOut(newEndTime1));
-                    newBeginTime = newEndTime1;
+                    UpdateClipTransition(clipModel, TimeConverter.GetOut(newEndTime));
+                    newBeginTime = newEndTime;
                 }
             }
         }
@@ -355,12 +355,12 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
                 var rTrans = logic.FindTransition(clipContent.TrackID, clipContent.ID, "");
                 if (rTrans != null)
                 {
-                    int duration1 = TimeConverter.GetFPSLength(rTrans.EndTime - rTrans.BeginTime);
+                    int transitionDuration = TimeConverter.GetFPSLength(rTrans.EndTime - rTrans.BeginTime);
                     // The transition keeps its offset from the clip end and its length: clip end
                     // 500 moved to 600 takes a transition at 480 to 620.
                     int newBeginTime = rTrans.BeginTime - clipContent.EndTime + newEndTime;
 
-                    int transEndTime = newBeginTime + TimeConverter.GetOut(duration1);
+                    int transEndTime = newBeginTime + TimeConverter.GetOut(transitionDuration);
 
                     var cmd = new UpdateBeginEndTimeCommand(rTrans
                      , newBeginTime, transEndTime, AfterExecCmd)
