@@ -145,7 +145,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
             var inVal = _splitTime - _clipContent.BeginTime + inOriginVal;
             var outVal2 = outVal;
             var begintime = _splitTime;
-            var @fixed = ClipHelper.GetSpeed(_clipContent.Resource);
+            var speed = ClipHelper.GetSpeed(_clipContent.Resource);
             var isReverse = _clipContent.Resource.StartsWith("-");
             var fc = new List<AddFilterContent>();
             // The fade-in effect stays on the first half only; every other effect is copied to the
@@ -158,7 +158,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
 
             _mediaAddCommand = new BasicMediaAddCommand(AfterExecCmd, _clipContent.RawModel, _clipContent.TrackID, fc,
                 _clipContent.AttributeInfo, _clipContent.AttributeInfo.Brightness, _clipContent.AttributeInfo.Saturation,
-                _clipContent.AttributeInfo.Contrast, _clipContent.AttributeInfo.LUT3D, begintime, @fixed, isReverse, _clipContent.Type,
+                _clipContent.AttributeInfo.Contrast, _clipContent.AttributeInfo.LUT3D, begintime, speed, isReverse, _clipContent.Type,
                 inVal, outVal2, _clipContent.SourceSpeedTotalFrames);
         }
 
