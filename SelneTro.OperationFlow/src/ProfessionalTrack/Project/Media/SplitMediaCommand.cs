@@ -143,7 +143,6 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
             // Source in-point of the second half is the original in-point plus the frames already
             // played before the split. Example: In 10, BeginTime 20, split 40 gives 30.
             var inVal = _splitTime - _clipContent.BeginTime + inOriginVal;
-            var outVal2 = outVal;
             var begintime = _splitTime;
             var speed = ClipHelper.GetSpeed(_clipContent.Resource);
             var isReverse = _clipContent.Resource.StartsWith("-");
@@ -159,7 +158,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
             _mediaAddCommand = new BasicMediaAddCommand(AfterExecCmd, _clipContent.RawModel, _clipContent.TrackID, fc,
                 _clipContent.AttributeInfo, _clipContent.AttributeInfo.Brightness, _clipContent.AttributeInfo.Saturation,
                 _clipContent.AttributeInfo.Contrast, _clipContent.AttributeInfo.LUT3D, begintime, speed, isReverse, _clipContent.Type,
-                inVal, outVal2, _clipContent.SourceSpeedTotalFrames);
+                inVal, outVal, _clipContent.SourceSpeedTotalFrames);
         }
 
         private void HandleTransition()
