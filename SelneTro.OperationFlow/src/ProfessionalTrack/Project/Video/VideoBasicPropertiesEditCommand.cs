@@ -12,7 +12,6 @@ using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
 using SelneTro.Communication;
 using SelneTro.Models;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Effect;
-using int32=System.Int32;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Video
 {
@@ -30,7 +29,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Video
         private DeleteClipEffectCommand _deleteClipEffectCommand;
 
         private bool _firstExecute=true; 
-        public VideoBasicPropertiesEditCommand(int32 currentFrameIndex, AddClipContent clipContent, VideoBasicPropertiesModel srcPropertiesModel,
+        public VideoBasicPropertiesEditCommand(int currentFrameIndex, AddClipContent clipContent, VideoBasicPropertiesModel srcPropertiesModel,
                                                VideoBasicPropertiesModel destPropertiesModel, Func<ProfessionalTrackEventEntity, Task> afterExecCmd) :
             base(currentFrameIndex, clipContent, srcPropertiesModel, destPropertiesModel, afterExecCmd)
         {

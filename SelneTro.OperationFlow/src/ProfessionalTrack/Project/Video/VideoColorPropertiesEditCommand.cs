@@ -11,7 +11,6 @@ using SelneTro.OperationFlow.ProfessionalTrack.Project.Common;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Media;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
 using SelneTro.Models;
-using int32=System.Int32;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Video
 {
@@ -26,7 +25,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Video
         
         private bool _firstExecute = true;
 
-        public VideoColorPropertiesEditCommand(int32 currentFrameIndex, AddClipContent clipContent, VideoColorPropertiesModel srcPropertiesModel,
+        public VideoColorPropertiesEditCommand(int currentFrameIndex, AddClipContent clipContent, VideoColorPropertiesModel srcPropertiesModel,
                                                VideoColorPropertiesModel destPropertiesModel, Func<ProfessionalTrackEventEntity, Task> afterExecCmd) :
             base(currentFrameIndex, clipContent, srcPropertiesModel, destPropertiesModel, afterExecCmd)
         {
@@ -145,7 +144,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Video
     /// </summary>
     public sealed class VideoColorPropertiesApplyAllCommand : ApplyAllBaseCommand<AddClipContent, VideoColorPropertiesModel>
     {
-        public VideoColorPropertiesApplyAllCommand(int32 currentFrameIndex, AddClipContent clipContent, VideoColorPropertiesModel srcProperties, VideoColorPropertiesModel destProperties, Func<ProfessionalTrackEventEntity, Task> afterExecCmd) : base(currentFrameIndex, clipContent, srcProperties, destProperties, afterExecCmd)
+        public VideoColorPropertiesApplyAllCommand(int currentFrameIndex, AddClipContent clipContent, VideoColorPropertiesModel srcProperties, VideoColorPropertiesModel destProperties, Func<ProfessionalTrackEventEntity, Task> afterExecCmd) : base(currentFrameIndex, clipContent, srcProperties, destProperties, afterExecCmd)
         {
             InitApplyAllCommand();
         }
