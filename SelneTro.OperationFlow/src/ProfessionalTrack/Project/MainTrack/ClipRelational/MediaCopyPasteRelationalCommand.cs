@@ -4,7 +4,7 @@ using SelneTro.Models.OperationFlow.ProfessionalEntity.CopyAndPaste;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ProfessionalTrackEventArgsModel = SelneTro.Models.OperationFlow.ProfessionalTrackEventEntity;
+using SelneTro.Models.OperationFlow;
 using System.Threading.Tasks;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.ClipRelational
@@ -21,7 +21,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.ClipRelatio
         private List<BaseCommand> _lstCommand;
         private List<CopyPasteContent> _relationalClips;
 
-        public MediaCopyPasteRelationalCommand(AddClipContent clipContent, int pasteTime, int duration, List<CopyPasteContent> relationalClips, Func<ProfessionalTrackEventArgsModel, Task> afterExecCmd) : base(afterExecCmd)
+        public MediaCopyPasteRelationalCommand(AddClipContent clipContent, int pasteTime, int duration, List<CopyPasteContent> relationalClips, Func<ProfessionalTrackEventEntity, Task> afterExecCmd) : base(afterExecCmd)
         {
             _clipContent = clipContent;
             _pasteTime = pasteTime;
