@@ -93,8 +93,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter
         {
             using (var filterLogic = new FilterLogic())
             {
-                var deleteTrackEffect = filterLogic.DeleteTrackFilter(_filterContent.ID, _filterContent.TrackID);
-                return deleteTrackEffect;
+                return filterLogic.DeleteTrackFilter(_filterContent.ID, _filterContent.TrackID);
             }
         }
 
@@ -112,8 +111,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter
                     return result.Item2;
                 }
 
-                var addEffect = filterLogic.AddTrackEffect(_filterContent);
-                return addEffect;
+                return filterLogic.AddTrackEffect(_filterContent);
             }
         }
 

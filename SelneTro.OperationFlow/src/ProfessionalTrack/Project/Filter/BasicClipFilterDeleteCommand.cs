@@ -36,8 +36,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter
             CurrentCmdExecuteType = CmdExecuteType.Execute;
             using (var mediaLogic = new MediaLogic())
             {
-                var deleteEffect = mediaLogic.DeleteFilter(_clipContent, _filterContent.ID);
-                return deleteEffect;
+                return mediaLogic.DeleteFilter(_clipContent, _filterContent.ID);
             }
         }
 
@@ -46,8 +45,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter
             CurrentCmdExecuteType = CmdExecuteType.UnExecute;
             using (var mediaLogic = new MediaLogic())
             {
-                var result = mediaLogic.AddFilter(_clipContent, _filterContent);
-                return result;
+                return mediaLogic.AddFilter(_clipContent, _filterContent);
             }
         }
 

@@ -51,8 +51,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter
         {
             using (var filterLogic = new FilterLogic())
             {
-                var eventAddTimeline = filterLogic.AddTrackEffect(this._filterContent);
-                return eventAddTimeline;
+                return filterLogic.AddTrackEffect(this._filterContent);
             }
         }
 
@@ -62,8 +61,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter
             {
                 // The filter is found by its own ID and track, so it must still be on the track it
                 // was on when built.
-                var deleteTrackEffect = filterLogic.DeleteTrackFilter(this._filterContent.ID, this._filterContent.TrackID);
-                return deleteTrackEffect;
+                return filterLogic.DeleteTrackFilter(this._filterContent.ID, this._filterContent.TrackID);
             }
         }
     }

@@ -30,8 +30,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter
 
             // A "none" material adds nothing on a track, so no command is made.
             if (!addAll || material.NoneEffect) return null;
-            var command = new AddTrackFilterCommand(material, trackId, beginTime, duration, afterExecCmd);
-            return command;
+            return new AddTrackFilterCommand(material, trackId, beginTime, duration, afterExecCmd);
 
         }
 
@@ -48,8 +47,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter
             if (pasteContent == null || !Unitity.CalcAttachClipAddDuration(beginTime, duration, "", false, new string[0], out var trackId, out duration)) return null;
             pasteContent.PasteTrackId = trackId;
             pasteContent.Duration = duration;
-            var command = new FilterCopyPasteCommand(pasteContents, afterExecCmd);
-            return command;
+            return new FilterCopyPasteCommand(pasteContents, afterExecCmd);
         }
 
         public static BaseCommand AddClipFilter(string id, string trackId, MaterialModel material, Func<ProfessionalTrackEventEntity, System.Threading.Tasks.Task> afterExecCmd)
@@ -120,8 +118,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter
             }
 
             if (stClip == null || !Unitity.CheckClipCanSplit(stClip, splitTime, "")) return null;
-            var command = new SplitTrackFilterCommand(stClip, splitTime, afterExecCmd);
-            return command;
+            return new SplitTrackFilterCommand(stClip, splitTime, afterExecCmd);
         }
 
         public static bool CanApplyToSelected(FilterApplyToSelectedEntity effectApplyToSelectedEntity,
