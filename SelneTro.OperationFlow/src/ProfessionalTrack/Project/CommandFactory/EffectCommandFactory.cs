@@ -40,8 +40,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.CommandFactory
                 return null;
             }
 
-            var cmd = new FilterApplyToSelectedCommand(clipContent, effectApplyToSelectedEntity.Material, afterExecCmd);
-            return cmd;
+            return new FilterApplyToSelectedCommand(clipContent, effectApplyToSelectedEntity.Material, afterExecCmd);
         }
     }
 }

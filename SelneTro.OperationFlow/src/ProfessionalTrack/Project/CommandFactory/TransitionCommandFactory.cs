@@ -41,8 +41,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.CommandFactory
             }
             try
             {
-                var cmd = new TransitionApplyToSelectedCommand(transitionApplyToSelectedEntity, afterExecCmd);
-                return cmd;
+                return new TransitionApplyToSelectedCommand(transitionApplyToSelectedEntity, afterExecCmd);
             }
             catch
             {
