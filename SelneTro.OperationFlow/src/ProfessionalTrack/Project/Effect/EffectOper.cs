@@ -115,8 +115,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Effect
             // desTrackId is replaced by the track the snapping picked.
             var canMove = Unitity.CalcAttachClipMove(clip, destTime, desTrackId, out var beginTime, out desTrackId, out var rows, out var dragOffset);
             if (!canMove) return null;
-            var command = new TrackEffectMoveCommand(clip, beginTime, desTrackId, rows, dragOffset, afterExecCmd);
-            return command;
+            return new TrackEffectMoveCommand(clip, beginTime, desTrackId, rows, dragOffset, afterExecCmd);
         }
 
         public static SplitTrackEffectCommand TrackEffectSplit(string id, string trackId, int splitTime, Func<SelneTro.Models.OperationFlow.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> afterExecCmd)
