@@ -86,8 +86,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
         {
             using (var logic = new MediaLogic())
             {
-                var de = logic.TrimMainClip(_clipContent, trimLeft, trimRight);
-                return de;
+                return logic.TrimMainClip(_clipContent, trimLeft, trimRight);
             }
         }
 

@@ -61,8 +61,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.ClipRelatio
                 // Every track's segments are loaded here, and GetSegments filters out the main
                 // track.
                 var allContents = trackLogic.GetSegments(string.Empty).ToList();
-                var res = SegmentCopy.From(allContents);
-                return res;
+                return SegmentCopy.From(allContents);
             }
         }
     }
