@@ -108,8 +108,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Text
         private string CopyFile(MaterialModel materialModel, string clipID)
         {
 
-            string filePath = CopyHtml(materialModel, clipID);
-            return filePath;
+            return CopyHtml(materialModel, clipID);
         }
         private string CopyHtml(MaterialModel model, string filterId)
         {
