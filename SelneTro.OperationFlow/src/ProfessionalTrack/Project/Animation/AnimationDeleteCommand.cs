@@ -49,8 +49,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Animation
             // step.
             foreach (var item in _lstDeleteCommand)
             {
-                CommandModel temp = item.Execute();
-                stCmd.Combine(temp);
+                stCmd.Combine(item.Execute());
             }
 
 
@@ -63,8 +62,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Animation
             // Undo restores in the same order the deletes ran, not in reverse.
             foreach (var item in _lstDeleteCommand)
             {
-                CommandModel temp = item.UnExecute();
-                stCmd.Combine(temp);
+                stCmd.Combine(item.UnExecute());
             }
             return stCmd;
         }

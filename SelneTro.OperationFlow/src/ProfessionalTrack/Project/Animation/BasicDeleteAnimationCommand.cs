@@ -64,8 +64,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Animation
             {
                 // The same clip object is re-added on undo, keeping its id for any later commands
                 // that refer to it.
-                CommandModel temp = logic.AddClip(_clipContent);
-                CommandModelExtension.Combine(stCmd, temp);
+                CommandModelExtension.Combine(stCmd, logic.AddClip(_clipContent));
             }
         }
 
@@ -73,8 +72,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Animation
         {
             using (var logic = new AnimationLogic())
             {
-                CommandModel temp = logic.DeleteClip(_clipContent);
-                CommandModelExtension.Combine(stCmd, temp);
+                CommandModelExtension.Combine(stCmd, logic.DeleteClip(_clipContent));
             }
         }
     }
