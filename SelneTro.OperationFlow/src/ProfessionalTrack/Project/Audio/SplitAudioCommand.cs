@@ -188,13 +188,11 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Audio
             CommandModel stAllCmd = new CommandModel();
             if (_trimAudioCommand != null)
             {
-                var st1 = _trimAudioCommand.Execute();
-                stAllCmd.Combine(st1);
+                stAllCmd.Combine(_trimAudioCommand.Execute());
             }
             if (_trimAudioEffectCommand != null)
             {
-                var st2 = _trimAudioEffectCommand.Execute();
-                stAllCmd.Combine(st2);
+                stAllCmd.Combine(_trimAudioEffectCommand.Execute());
             }
             // For a right-edge change the seek frame is the clip's new end. Otherwise it is the
             // clip's start.
@@ -212,14 +210,12 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Audio
             CommandModel stAllCmd = new CommandModel();
             if (_trimAudioCommand != null)
             {
-                var st1 = _trimAudioCommand.UnExecute();
-                stAllCmd.Combine(st1);
+                stAllCmd.Combine(_trimAudioCommand.UnExecute());
             }
 
             if (_trimAudioEffectCommand != null)
             {
-                var st2 = _trimAudioEffectCommand.UnExecute();
-                stAllCmd.Combine(st2);
+                stAllCmd.Combine(_trimAudioEffectCommand.UnExecute());
             }
             _seekFrame = _audioClipContent.BeginTime;
             if (_rightChanged != 0)
