@@ -96,10 +96,10 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Effect
                 clip = logic.FindClip(id, trackId);
             }
 
-            // The trim is only allowed if the edge check passes; it also reduces the two amounts
-            // to one edge and one change.
-            if (clip == null || !Unitity.AttachElementCanTrim(clip, leftChanged, rightChanged, out int alignment, out int changed)) return null;
-            return new TrackEffectTrimCommand(clip, alignment, changed, afterExecCmd);
+            // The trim is only allowed if the edge check passes; the check may also shrink both
+            // changes to fit between the neighbouring items.
+            if (clip == null || !Unitity.AttachElementCanTrim(clip, leftChanged, rightChanged, out int newLeftChanged, out int newRightChanged)) return null;
+            return new TrackEffectTrimCommand(clip, newLeftChanged, newRightChanged, afterExecCmd);
         }
 
         public static IExecuteCommand MoveTrackEffect(string id, string trackId, int destTime, string desTrackId, Func<SelneTro.Models.OperationFlow.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> afterExecCmd)
