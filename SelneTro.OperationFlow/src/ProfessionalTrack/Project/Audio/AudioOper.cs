@@ -80,12 +80,12 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Audio
                 clip = audioLogic.FindClip(id, trackId);
             if (clip == null)
                 return null;
-            int dementionIsOutOfRange;
-            int dementionNewIn;
-            var result = Unitity.AudioCanTrim(clip, leftChanged, rightChanged, out dementionIsOutOfRange, out dementionNewIn);
+            int newLeftChanged;
+            int newRightChanged;
+            var result = Unitity.AudioCanTrim(clip, leftChanged, rightChanged, out newLeftChanged, out newRightChanged);
             if (!result)
                 return null;
-            return new AudioTrimCommand(clip, dementionIsOutOfRange, dementionNewIn, false, afterExecCmd);
+            return new AudioTrimCommand(clip, newLeftChanged, newRightChanged, false, afterExecCmd);
         }
 
         public static IExecuteCommand AudioMove(string id, string trackId, int destTime,
