@@ -85,11 +85,11 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter
             }
 
             if (stFilter == null) return null;
-            // Returns the new in and out points only when the trimmed filter would still be valid.
-            var canTrim = Unitity.AttachElementCanTrim(stFilter, leftChanged, rightChanged, out var trimtIn, out var trimOut);
+            // Gives the allowed left and right changes only when the trimmed filter would still be valid.
+            var canTrim = Unitity.AttachElementCanTrim(stFilter, leftChanged, rightChanged, out var newLeftChanged, out var newRightChanged);
             if (canTrim)
             {
-                return new TrackFilterTrimCommand(stFilter, trimtIn, trimOut, afterExecCmd);
+                return new TrackFilterTrimCommand(stFilter, newLeftChanged, newRightChanged, afterExecCmd);
             }
             return null;
         }
