@@ -99,9 +99,9 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.AttachTrack.Image
                 }
                 // The begin change is passed as 0, so the trim only moves the end by changeTime,
                 // within whatever limits AttachElementCanTrim sets.
-                if (addClipContent != null && Unitity.AttachElementCanTrim(addClipContent, 0, changeTime, out int trimBeginTiem, out int trimEndTime))
+                if (addClipContent != null && Unitity.AttachElementCanTrim(addClipContent, 0, changeTime, out int trimLeft, out int trimRight))
                 {
-                    _trimCommand = new BasicMediaTrimCommand(ClipContent, trimBeginTiem, trimEndTime, AfterExecCmd);
+                    _trimCommand = new BasicMediaTrimCommand(ClipContent, trimLeft, trimRight, AfterExecCmd);
                 }
             }
         }
