@@ -117,14 +117,14 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
                 return new MoveToMainTrackCommand(stClipContent, destTime, desTrackId, Unitity.GetSliceRelational(), afterExecCmd);
             }
             // The placement calculation may change the destination track, so desTrackId is
-            // overwritten with the track it picks. It also yields the adjusted begin time,
-            // vertical position and track index. A false result means the move is not allowed and
-            // no command is built.
-            if (!Unitity.CalcAttachClipMove(stClipContent, destTime, desTrackId, out int newBeginTime, out desTrackId, out int destTop, out int newTrackIndex, false))
+            // overwritten with the track it picks. It also yields the adjusted begin time and the
+            // left and right trims. A false result means the move is not allowed and no command is
+            // built.
+            if (!Unitity.CalcAttachClipMove(stClipContent, destTime, desTrackId, out int newBeginTime, out desTrackId, out int trimLeft, out int trimRight, false))
             {
                 return null;
             }
-            return new MediaMoveCommand(stClipContent, newBeginTime, desTrackId, destTop, newTrackIndex, afterExecCmd);
+            return new MediaMoveCommand(stClipContent, newBeginTime, desTrackId, trimLeft, trimRight, afterExecCmd);
         }
 
         /// <summary>
