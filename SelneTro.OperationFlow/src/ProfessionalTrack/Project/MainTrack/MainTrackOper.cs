@@ -181,14 +181,14 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
             //在计算关联轨道中删除的主轨道段的其实时间
             var sliceRelational = Unitity.GetSliceRelational();
             // This overwrites desTrackId with the resolved attached track and also returns the
-            // begin time and duration of the main-track segment that is removed.
-            if (!Unitity.CalcAttachClipMove(clipContent, time, desTrackId, out int beginTime, out desTrackId, out int _beginTime, out int _duration, sliceRelational))
+            // left and right trims of the moved clip.
+            if (!Unitity.CalcAttachClipMove(clipContent, time, desTrackId, out int beginTime, out desTrackId, out int trimLeft, out int trimRight, sliceRelational))
                 return null;
 
             if (!CheckMainTrackCanMoveToAttachTrack(clipContent, beginTime, desTrackId, sliceRelational))
                 return null;
 
-            return new MainTrackMediaToAttachTrackCommand(clipContent, beginTime, desTrackId, _beginTime, _duration, sliceRelational, afterExecCmd);
+            return new MainTrackMediaToAttachTrackCommand(clipContent, beginTime, desTrackId, trimLeft, trimRight, sliceRelational, afterExecCmd);
         }
 
         /// <summary>
@@ -204,10 +204,10 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
 
             // This recalculates from the already resolved begin time and track, so it works on the
             // values the move will actually use.
-            if (!Unitity.CalcAttachClipMove(clipContent, beginTime, desTrackId, out beginTime, out desTrackId, out int _beginTime, out int _duration, sliceRelational))
+            if (!Unitity.CalcAttachClipMove(clipContent, beginTime, desTrackId, out beginTime, out desTrackId, out int trimLeft, out int trimRight, sliceRelational))
                 return false;
 
-            var segments = new ClipRelational.MainMoveToAttachRelationalSegments(clipContent, desTrackId, beginTime, _beginTime, _duration);
+            var segments = new ClipRelational.MainMoveToAttachRelationalSegments(clipContent, desTrackId, beginTime, trimLeft, trimRight);
             var isRel = segments.GetSegments(out List<ClipRelational.SegmentCopy> segmentCopys, out List<ClipRelational.SegmentCopy> segmentCutCanpys, out int changeDuration);
             return isRel;
         }
