@@ -113,9 +113,9 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Effect
 
             if (clip == null) return null;
             // desTrackId is replaced by the track the snapping picked.
-            var canMove = Unitity.CalcAttachClipMove(clip, destTime, desTrackId, out var beginTime, out desTrackId, out var rows, out var dragOffset);
+            var canMove = Unitity.CalcAttachClipMove(clip, destTime, desTrackId, out var beginTime, out desTrackId, out var trimLeft, out var trimRight);
             if (!canMove) return null;
-            return new TrackEffectMoveCommand(clip, beginTime, desTrackId, rows, dragOffset, afterExecCmd);
+            return new TrackEffectMoveCommand(clip, beginTime, desTrackId, trimLeft, trimRight, afterExecCmd);
         }
 
         public static SplitTrackEffectCommand TrackEffectSplit(string id, string trackId, int splitTime, Func<SelneTro.Models.OperationFlow.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> afterExecCmd)
