@@ -104,9 +104,9 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter
             if (contentModel == null) return null;
             // May change desTrackId to the track where the filter can land.
             var canMove = Unitity.CalcAttachClipMove(contentModel, destTime, desTrackId, out int curBeginTime,
-                out desTrackId, out var destIn, out var destOut, false);
+                out desTrackId, out var trimLeft, out var trimRight, false);
             if (!canMove) return null;
-            return new TrackFilterMoveCommand(contentModel, curBeginTime, desTrackId, destIn, destOut, afterExecCmd);
+            return new TrackFilterMoveCommand(contentModel, curBeginTime, desTrackId, trimLeft, trimRight, afterExecCmd);
         }
 
         public static SplitTrackFilterCommand TrackFilterSplit(string id, string trackId, int splitTime, Func<ProfessionalTrackEventEntity, System.Threading.Tasks.Task> afterExecCmd)
