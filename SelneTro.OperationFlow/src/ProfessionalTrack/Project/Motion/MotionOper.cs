@@ -154,15 +154,15 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Motion
                 filterContent = logic.FindClip(id, trackId);
             }
 
-            // The trim goes ahead only if the effect exists and the changed edges give an allowed
-            // new begin and end.
+            // The trim goes ahead only if the effect exists and the check allows the changes; it
+            // gives back the left and right changes to apply.
             if (filterContent != null && Unitity.AttachElementCanTrim(filterContent,
                 leftChanged,
                 rightChanged,
-                out var newBegin,
-                out var newEnd))
+                out var newLeftChanged,
+                out var newRightChanged))
             {
-                return new TrackMotionTrimCommand(filterContent, newBegin, newEnd, afterExecCmd);
+                return new TrackMotionTrimCommand(filterContent, newLeftChanged, newRightChanged, afterExecCmd);
             }
             return null;
         }
@@ -189,23 +189,23 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Motion
             }
 
             // The move check may change the destination track and returns the new position and
-            // time range.
+            // the left and right trims.
             if(filterContent == null || !Unitity.CalcAttachClipMove(
                 filterContent,
                 destTime,
                 desTrackId,
                 out var newPos,
                 out desTrackId,
-                out var newBegin,
-                out var newEnd,false))
+                out var trimLeft,
+                out var trimRight,false))
             {
                 return null;
             }
             return new TrackMotionMoveCommand(filterContent,
                 newPos,
                 desTrackId,
-                newBegin,
-                newEnd,
+                trimLeft,
+                trimRight,
                 afterExecCmd);
         }
 
