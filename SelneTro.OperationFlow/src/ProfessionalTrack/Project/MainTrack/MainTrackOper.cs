@@ -208,8 +208,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
                 return false;
 
             var segments = new ClipRelational.MainMoveToAttachRelationalSegments(clipContent, desTrackId, beginTime, trimLeft, trimRight);
-            var isRel = segments.GetSegments(out List<ClipRelational.SegmentCopy> segmentCopys, out List<ClipRelational.SegmentCopy> segmentCutCanpys, out int changeDuration);
-            return isRel;
+            return segments.GetSegments(out List<ClipRelational.SegmentCopy> segmentCopys, out List<ClipRelational.SegmentCopy> segmentCutCanpys, out int changeDuration);
         }
     }
 }
