@@ -200,8 +200,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Edit
             // the image becomes 800x400 at (0,200).
             if (widthRatio > heightRatio)
             {
-                dstRect.Width = (int)Math.Round((double)(srcWidth * heightRatio), 0, MidpointRounding.ToEven);
-                dstRect.Height = (int)Math.Round((double)(srcHeight * heightRatio), 0, MidpointRounding.ToEven);
+                dstRect.Width = (int)Math.Round(srcWidth * heightRatio, 0, MidpointRounding.ToEven);
+                dstRect.Height = (int)Math.Round(srcHeight * heightRatio, 0, MidpointRounding.ToEven);
 
                 //为了和视频宽度匹配
                 if (dstRect.Width % 2 != 0)
@@ -222,8 +222,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Edit
             }
             else
             {
-                dstRect.Width = (int)Math.Round((double)(srcWidth * widthRatio), 0, MidpointRounding.ToEven);
-                dstRect.Height = (int)Math.Round((double)(srcHeight * widthRatio), 0, MidpointRounding.ToEven);
+                dstRect.Width = (int)Math.Round(srcWidth * widthRatio, 0, MidpointRounding.ToEven);
+                dstRect.Height = (int)Math.Round(srcHeight * widthRatio, 0, MidpointRounding.ToEven);
 
                 dstRect.X = (int)Math.Floor((double)((renderWidth - dstRect.Width) / 2));
                 dstRect.Y = (int)Math.Floor((double)((renderHeight - dstRect.Height) / 2));

@@ -98,12 +98,12 @@ namespace SelneTro.OperationFlow.SimpleTrack.Edit
             // The source frame and sizes are worked out on the calling thread; only the grab and
             // filter run in the queue.
             var frame = GetVideoPosition(position, videoClipContent, operationLog);
-            var imageWidth = (int)videoClipContent.RawModel.Width;
-            var imageHeight = (int)videoClipContent.RawModel.Height;
+            var imageWidth = videoClipContent.RawModel.Width;
+            var imageHeight = videoClipContent.RawModel.Height;
             var ratio = _ProjectManager.CurrentProject.AspectRatio;
             // The 800x450 box is fitted to the project ratio, and this size is what the filtered
             // image is scaled to.
-            var displaySize = _ResolutionConverter.ConvertSize((Size)new Size(800, 450), (Size)new Size(ratio.RatioX, ratio.RatioY));
+            var displaySize = _ResolutionConverter.ConvertSize(new Size(800, 450), new Size(ratio.RatioX, ratio.RatioY));
             _TaskQueueManager.EnqueueQueue(() =>
             {
                 // The return value is only logged; the grab runs whether or not anything changed.

@@ -61,8 +61,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Edit
                 hasFile = _ffmpeg.FrameToImage(entity.MaterialModel?.PreviewPath,
                     entity.Position,
                     entity.ImageOutPath,
-                    (int) entity.Width,
-                    (int) entity.Height);
+                    entity.Width,
+                    entity.Height);
             }
             // Only a description for the log; success is carried in the text, not in a return
             // flag.
