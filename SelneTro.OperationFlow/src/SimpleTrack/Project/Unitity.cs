@@ -75,7 +75,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project
             rightChange = 0;
             using (MediaLogic logic_media = new MediaLogic())
             {
-                if (!logic_media.CanTrim((int)clipContent.Index, trimLeft, trimRight, ref leftChange, ref rightChange))
+                if (!logic_media.CanTrim(clipContent.Index, trimLeft, trimRight, ref leftChange, ref rightChange))
                 {
                     return false;
                 }

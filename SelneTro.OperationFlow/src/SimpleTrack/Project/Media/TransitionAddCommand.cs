@@ -112,7 +112,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
         {
             // The duration is passed on as a double, because the inner command takes fractional
             // durations.
-            this._addTransitionCommand = new AddTransitionCommand(this._stClipContentA, this._stClipContentB, this._stMaterial, this._tranType, (double)this._duration, this._index, this._afterExecCmd);
+            this._addTransitionCommand = new AddTransitionCommand(this._stClipContentA, this._stClipContentB, this._stMaterial, this._tranType, this._duration, this._index, this._afterExecCmd);
         }
 
         #endregion
