@@ -124,7 +124,7 @@ namespace SelneTro.OperationFlow.AppStart
             IFFmpeg ffmpegContainer = new FFmpegImpl(logger, pcContainer);
             services.AddSingleton<IFFmpeg>(ffmpegContainer);
             //auto task job service
-            services.AddSingleton<IAutoTaskJobService>((IAutoTaskJobService)new AutoTaskJobService(logger, 10));
+            services.AddSingleton<IAutoTaskJobService>(new AutoTaskJobService(logger, 10));
             //fileopration ops
             IFileOpration fileOpration = new FileOprationImpl(logger, ffmpegContainer, pcContainer);
             // File operations need both the ffmpeg wrapper and the process container, so both must
