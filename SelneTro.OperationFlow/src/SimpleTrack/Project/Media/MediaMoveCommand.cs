@@ -262,8 +262,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
         {
             using(var logicMedia = new MediaLogic())
             {
-                var l = logicMedia.FindByIndex(_toIndex);
-                return l;
+                return logicMedia.FindByIndex(_toIndex);
             }
         }
 

@@ -319,8 +319,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
 
         private int GetSpeedPropertyLength(AddClipContent addClip, double speed = 0)
         {
-            int speedLength = ClipHelper.GetSpeedPropertyLength(addClip, speed);
-            return speedLength;
+            return ClipHelper.GetSpeedPropertyLength(addClip, speed);
         }
 
         private void InitPlaceholderMedia()

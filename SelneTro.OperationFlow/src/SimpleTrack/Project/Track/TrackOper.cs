@@ -20,9 +20,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Track
             {
                 return null;
             }
-            var cmd = new TrackAddCommand(afterExecCmd);
-
-            return cmd;
+            return new TrackAddCommand(afterExecCmd);
         }
 
         /// <summary>
@@ -36,9 +34,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Track
             {
                 return null;
             }
-            var cmd = new TrackDeleteEmptyCommand(afterExecCmd);
-
-            return cmd;
+            return new TrackDeleteEmptyCommand(afterExecCmd);
         }
     }
 }
