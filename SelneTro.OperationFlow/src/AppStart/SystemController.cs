@@ -29,8 +29,7 @@ namespace SelneTro.OperationFlow.AppStart
                 // Blocks for up to 60000 ms waiting for the preview process to answer.
                 var ret= pcContainer.Send(EPort.ppPreviewPort,command,60000);
                 logger.Log(LogType.Info, "check opengl version result:"+ret);
-                var openGlInfo = JsonConvert.DeserializeObject<CheckOpenGlInfoResp>(ret);
-                return openGlInfo;
+                return JsonConvert.DeserializeObject<CheckOpenGlInfoResp>(ret);
             }
             catch(Exception ex)
             {
