@@ -75,7 +75,7 @@ namespace SelneTro.OperationFlow.Material
         /// <summary>
         /// Defaults to "All".
         /// </summary>
-        protected string sr = "All";
+        protected string _currentCategory = "All";
 
         /// <summary>
         /// constructor

@@ -107,7 +107,7 @@ namespace SelneTro.OperationFlow.Material.Animation
         public override async void LoadCategoryItems(string categoryName)
         {
             await LoadSysMaterial();
-            sr = categoryName;
+            _currentCategory = categoryName;
             // Choosing a category clears any search, so the items shown are the whole category.
             _searchContent = string.Empty;
             FilterMaterial();
@@ -133,17 +133,17 @@ namespace SelneTro.OperationFlow.Material.Animation
         {
             List<MaterialModel> lst = _lstQueryBaseMaterial;
 
-            if (!string.IsNullOrWhiteSpace(sr))
+            if (!string.IsNullOrWhiteSpace(_currentCategory))
             {
                 // This is a substring match on CategoryPathName, so a name also matches any path
                 // that contains it.
-                lst = _lstQueryBaseMaterial.FindAll(t => t.CategoryPathName.IndexOf(sr ?? "") >= 0);
+                lst = _lstQueryBaseMaterial.FindAll(t => t.CategoryPathName.IndexOf(_currentCategory ?? "") >= 0);
             }
 
             MaterialEventEntity args = new MaterialEventEntity
             {
                 Status = MaterialEventType.LoadCategoryItems,
-                CategoryName = sr,
+                CategoryName = _currentCategory,
                 Categories = LstSysCategory,
                 Materials = lst,
                 Type = CategoryType

@@ -83,15 +83,15 @@ namespace SelneTro.OperationFlow.Material.BubbleText
             List<MaterialModel> materials = _lstQueryBaseMaterial;
             // A non-blank category name keeps only materials whose category path contains it,
             // case-sensitively; the search result is narrowed by category too.
-            if (!string.IsNullOrWhiteSpace(sr))
+            if (!string.IsNullOrWhiteSpace(_currentCategory))
             {
-                materials = _lstQueryBaseMaterial.FindAll(t => t.CategoryPathName.IndexOf(sr ?? "") >= 0);
+                materials = _lstQueryBaseMaterial.FindAll(t => t.CategoryPathName.IndexOf(_currentCategory ?? "") >= 0);
             }
 
             MaterialEventEntity eventArgs = new MaterialEventEntity
             {
                 Status = MaterialEventType.CategoryItem,
-                CategoryName = sr,
+                CategoryName = _currentCategory,
                 Categories = LstSysCategory,
                 Materials = materials,
                 Type = CategoryType
@@ -129,7 +129,7 @@ namespace SelneTro.OperationFlow.Material.BubbleText
         public override async void LoadCategoryItems(string categoryName)
         {
             await LoadSysMaterial();
-            sr = categoryName;
+            _currentCategory = categoryName;
             _searchContent = string.Empty;
             FilterMaterial();
             NotifyCategoryItems();

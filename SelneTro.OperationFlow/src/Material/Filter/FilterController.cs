@@ -90,7 +90,7 @@ namespace SelneTro.OperationFlow.Material.Filter
         public override async void LoadCategoryItems(string categoryName)
         {
             await LoadSysMaterial();
-            sr = categoryName;
+            _currentCategory = categoryName;
             _searchContent = string.Empty;
             FilterMaterial();
             NotifyCategoryItems();
@@ -101,15 +101,15 @@ namespace SelneTro.OperationFlow.Material.Filter
             List<MaterialModel> materials = _lstQueryBaseMaterial;
             // A blank category name means no category filter; otherwise a material matches when
             // its category path contains the name, case-sensitively.
-            if (!string.IsNullOrWhiteSpace(sr))
+            if (!string.IsNullOrWhiteSpace(_currentCategory))
             {
-                materials = _lstQueryBaseMaterial.FindAll(t => t.CategoryPathName.IndexOf(sr ?? "") >= 0);
+                materials = _lstQueryBaseMaterial.FindAll(t => t.CategoryPathName.IndexOf(_currentCategory ?? "") >= 0);
             }
 
             MaterialEventEntity eventArgs = new MaterialEventEntity
             {
                 Status = MaterialEventType.CategoryItem,
-                CategoryName = sr,
+                CategoryName = _currentCategory,
                 Categories = LstSysCategory,
                 Materials = materials,
                 Type = CategoryType

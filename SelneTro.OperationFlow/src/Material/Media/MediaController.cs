@@ -219,7 +219,7 @@ namespace SelneTro.OperationFlow.Material.Media
             _sortField = sortField;
             _sortWay = sortWay;
             await LoadSysMaterial();
-            sr = categoryName;
+            _currentCategory = categoryName;
             SetQueryBaseMaterial();
             NotifyCategoryItems();
         }
@@ -232,7 +232,7 @@ namespace SelneTro.OperationFlow.Material.Media
         {
             // "My Album" is matched as a literal category name and shows all non-system items
             // instead of filtering by Category.
-            bool isMyAlbum = sr == "My Album";
+            bool isMyAlbum = _currentCategory == "My Album";
             List<MaterialModel> lstMaterials = new List<MaterialModel>();
 
             if (isMyAlbum)
@@ -241,7 +241,7 @@ namespace SelneTro.OperationFlow.Material.Media
             }
             else
             {
-                lstMaterials = _lstQueryBaseMaterial.FindAll(t => t.Category == sr);
+                lstMaterials = _lstQueryBaseMaterial.FindAll(t => t.Category == _currentCategory);
             }
 
             // Sorting is applied after the category filter, so only the shown items are ordered.
@@ -250,7 +250,7 @@ namespace SelneTro.OperationFlow.Material.Media
             MaterialEventEntity args = new MaterialEventEntity
             {
                 Status = MaterialEventType.LoadCategoryItems,
-                CategoryName = sr,
+                CategoryName = _currentCategory,
                 Categories = LstSysCategory,
                 Materials = lstMaterials,
                 Type = CategoryType

@@ -101,7 +101,7 @@ namespace SelneTro.OperationFlow.Material.Motion
         {
             await LoadSysMaterial();
 
-            sr = categoryName;
+            _currentCategory = categoryName;
 
             // Choosing a category clears any earlier search, so the list shows the whole category.
             _searchContent = string.Empty;
@@ -117,15 +117,15 @@ namespace SelneTro.OperationFlow.Material.Motion
 
             // The category name set by the last LoadCategoryItems call still applies here, so a
             // search stays inside that category.
-            if (!string.IsNullOrWhiteSpace(sr))
+            if (!string.IsNullOrWhiteSpace(_currentCategory))
             {
-                lstMaterials = _lstQueryBaseMaterial.FindAll(t => t.CategoryPathName.IndexOf(sr ?? "") >= 0);
+                lstMaterials = _lstQueryBaseMaterial.FindAll(t => t.CategoryPathName.IndexOf(_currentCategory ?? "") >= 0);
             }
 
             var eventEntity = new MaterialEventEntity
             {
                 Status = MaterialEventType.LoadCategroyItem,
-                CategoryName = sr,
+                CategoryName = _currentCategory,
                 Categories = LstSysCategory,
                 Materials = lstMaterials,
                 Type = CategoryType

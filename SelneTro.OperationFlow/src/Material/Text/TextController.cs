@@ -105,7 +105,7 @@ namespace SelneTro.OperationFlow.Material.Text
         {
             await LoadSysMaterial();
 
-            sr = categoryName;
+            _currentCategory = categoryName;
 
             // Choosing a category clears any earlier search, so the list shows the whole category.
             _searchContent = string.Empty;
@@ -121,15 +121,15 @@ namespace SelneTro.OperationFlow.Material.Text
 
             // A blank category name skips the category filter, and the search result is sent
             // unnarrowed.
-            if (!string.IsNullOrWhiteSpace(sr))
+            if (!string.IsNullOrWhiteSpace(_currentCategory))
             {
-                lstMaterials = _lstQueryBaseMaterial.FindAll(t => t.CategoryPathName.IndexOf(sr ?? "") >= 0);
+                lstMaterials = _lstQueryBaseMaterial.FindAll(t => t.CategoryPathName.IndexOf(_currentCategory ?? "") >= 0);
             }
 
             var eventEntity = new MaterialEventEntity
             {
                 Status = MaterialEventType.LoadCategroyItem,
-                CategoryName = sr,
+                CategoryName = _currentCategory,
                 Categories = LstSysCategory,
                 Materials = lstMaterials,
                 Type = CategoryType

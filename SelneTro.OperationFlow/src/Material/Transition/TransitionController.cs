@@ -101,7 +101,7 @@ namespace SelneTro.OperationFlow.Material.Transition
         {
             await LoadSysMaterial();
 
-            sr = categoryName;
+            _currentCategory = categoryName;
 
             // Choosing a category clears any earlier search, so the list shows the whole category.
             _searchContent = string.Empty;
@@ -115,17 +115,17 @@ namespace SelneTro.OperationFlow.Material.Transition
         {
             var lstMaterials = _lstQueryBaseMaterial;
 
-            if (!string.IsNullOrWhiteSpace(sr))
+            if (!string.IsNullOrWhiteSpace(_currentCategory))
             {
                 // The category match is a substring test on CategoryPathName with the current
                 // culture. For example, "Fade" also matches a path such as "Fade In".
-                lstMaterials = _lstQueryBaseMaterial.FindAll(t => t.CategoryPathName.IndexOf(sr ?? "") >= 0);
+                lstMaterials = _lstQueryBaseMaterial.FindAll(t => t.CategoryPathName.IndexOf(_currentCategory ?? "") >= 0);
             }
 
             var eventEntity = new MaterialEventEntity
             {
                 Status = MaterialEventType.LoadCategroyItem,
-                CategoryName = sr,
+                CategoryName = _currentCategory,
                 Categories = LstSysCategory,
                 Materials = lstMaterials,
                 Type = CategoryType
