@@ -51,14 +51,14 @@ namespace SelneTro.OperationFlow.AppStart
         /// </summary>
         public void InitRunEnvironment()
         {
-            ILog s = _DataController.GetService<ILog>();
+            ILog logger = _DataController.GetService<ILog>();
             var enc = new EnvironmentController();
             enc.CheckSoftwareRunStatus();
-            RecordVersion(s);
+            RecordVersion(logger);
             enc.SetCurrentEnvironment();
             enc.SetCurrentCultureInfo();
             enc.CheckSoftwareRunNumber();
-            s.Log(LogFactory.LogType.Debug, "system environment init complete.");
+            logger.Log(LogFactory.LogType.Debug, "system environment init complete.");
 
         }
 
