@@ -79,11 +79,11 @@ namespace SelneTro.OperationFlow.AppStart
         /// <returns></returns>
         private bool CheckRunning(string appName)
         {
-            bool flag;
+            bool createdNew;
             // Mutex named after the process, so a copy of the exe renamed to something else is not
             // detected.
-            _Mutex = new Mutex(true, appName, out flag);
-            return !flag;
+            _Mutex = new Mutex(true, appName, out createdNew);
+            return !createdNew;
         }
 
         /// <summary>
