@@ -498,7 +498,7 @@ namespace SelneTro.OperationFlow.Material.Media
             {
                 type = SortByType.Descending;
             }
-            FileNameSort<MaterialModel> fileSort = new FileNameSort<MaterialModel>(type, (xy, item) =>
+            FileNameSort<MaterialModel> fileSort = new FileNameSort<MaterialModel>(type, (sortType, item) =>
             {
                 return item.FileName;
             });
