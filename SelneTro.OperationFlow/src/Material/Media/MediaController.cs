@@ -230,9 +230,9 @@ namespace SelneTro.OperationFlow.Material.Media
         /// </summary>
         private void NotifyCategoryItems()
         {
-            // "My Album" is matched as a literal category name and shows all non-system items
+            // The "My Album" category (MediaType.My_Album) shows all non-system items
             // instead of filtering by Category.
-            bool isMyAlbum = _currentCategory == "My Album";
+            bool isMyAlbum = _currentCategory == MediaType.My_Album;
             List<MaterialModel> lstMaterials = new List<MaterialModel>();
 
             if (isMyAlbum)
