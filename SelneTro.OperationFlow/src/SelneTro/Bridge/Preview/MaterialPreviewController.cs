@@ -28,7 +28,7 @@ namespace SelneTro.Bridge.Preview
         public void PreviewMaterial(MaterialModel material)
         {
             // Clears the shared player before adding the clip, so the single-clip preview replaces
-            // whatever the player showed. The replay argument is false here.
+            // whatever the player showed. The audio-track argument is false here.
             _previewManager.ClearProject(false, 1, "", "", true);
             string service = "avformat";
             // Only a video material in the Pictures category is read with the "freeimage" service.
