@@ -685,21 +685,19 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project
             this._lstTextAnimationCommands = new List<BaseCommand>();
             // Only text and animation clips produce delete commands; entities of any other type
             // are skipped.
-            textAnimationEntities.ForEach(t =>
+            textAnimationEntities.ForEach(entity =>
             {
-                TextAnimationEntity entity = t;
-
-                if(t.Action == TextAnimationAction.AlterBeginEndTime)
+                if(entity.Action == TextAnimationAction.AlterBeginEndTime)
                 {
                     _lstTextAnimationCommands.Add(new UpdateTextAnimationBeginEndTimeCommand(entity.ClipContent, entity.BeginTime, entity.EndTime, _afterExecCmd));
                 }
-                else if(t.Action == TextAnimationAction.Delete)
+                else if(entity.Action == TextAnimationAction.Delete)
                 {
-                    if(t.ClipContent.RawModel._Type == MaterialType.Text)
+                    if(entity.ClipContent.RawModel._Type == MaterialType.Text)
                     {
                         _lstTextAnimationCommands.Add(new DeleteTextCommand(entity.ClipContent, _afterExecCmd));
                     }
-                    else if(t.ClipContent.RawModel._Type == MaterialType.Animation)
+                    else if(entity.ClipContent.RawModel._Type == MaterialType.Animation)
                     {
                         _lstTextAnimationCommands.Add(new DeleteAnimationCommand(entity.ClipContent, _afterExecCmd));
                     }

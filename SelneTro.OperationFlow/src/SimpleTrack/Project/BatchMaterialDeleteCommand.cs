@@ -614,14 +614,13 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project
             {
                 lstClip = trackLogic.FindTextAnimationByDeleteMediaAudio(_lstMedia, _lstAllAudio);
             }
-            lstClip.ForEach(t =>
+            lstClip.ForEach(stClip =>
             {
-                var stClip = t;
-                if (t.Action == TextAnimationAction.UpdateBeginTimeEndTime)
+                if (stClip.Action == TextAnimationAction.UpdateBeginTimeEndTime)
                 {
                     _lstUpdateTextAnimationCommand.Add(new UpdateTextAnimationBeginEndTimeCommand(stClip.ClipContent, stClip.BeginTime, stClip.EndTime, _afterExecCmd));
                 }
-                else if (t.Action == TextAnimationAction.DeleteTextAnimation)
+                else if (stClip.Action == TextAnimationAction.DeleteTextAnimation)
                 {
                     if (stClip.ClipContent.RawModel._Type == MaterialType.Text)
                     {

@@ -210,9 +210,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Animation
             }
 
             // Each trimmed clip gets its own command carrying its new begin and end times.
-            results.FindAll(t => t.Action == TextAnimationAction.Trim).ForEach(t =>
+            results.FindAll(t => t.Action == TextAnimationAction.Trim).ForEach(item =>
             {
-                TextAnimationEntity item = t;
                 _lstCommand.Add(new UpdateTextAnimationBeginEndTimeCommand(item.ClipContent, item.BeginTime, item.EndTime, _afterExecCmd));
             });
 
@@ -224,9 +223,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Animation
                 _lstCommand.Add(new TextDeleteCommand(lstText, _afterExecCmd));
             }
 
-            results.FindAll(t => t.ClipContent.RawModel._Type == MaterialType.Animation && t.Action == TextAnimationAction.Delete).ForEach(t =>
+            results.FindAll(t => t.ClipContent.RawModel._Type == MaterialType.Animation && t.Action == TextAnimationAction.Delete).ForEach(item =>
             {
-                TextAnimationEntity item = t;
                 _lstCommand.Add(new DeleteAnimationCommand(item.ClipContent, _afterExecCmd));
             });
         }

@@ -177,9 +177,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Animation
                 results = logic.FindTrimAndDeleteClipByMove(clipContent, destTime, trackId);
             }
 
-            results.FindAll(t => t.Action == TextAnimationAction.Trim).ForEach(t =>
+            results.FindAll(t => t.Action == TextAnimationAction.Trim).ForEach(item =>
             {
-                TextAnimationEntity item = t;
                 _lstCommand.Add(new UpdateTextAnimationBeginEndTimeCommand(item.ClipContent, item.BeginTime, item.EndTime, _afterExecCmd));
             });
 
@@ -189,9 +188,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Animation
                 _lstCommand.Add(new TextDeleteCommand(lstText, _afterExecCmd));
             }
 
-            results.FindAll(t => t.ClipContent.RawModel._Type == MaterialType.Animation && t.Action == TextAnimationAction.Delete).ForEach(t =>
+            results.FindAll(t => t.ClipContent.RawModel._Type == MaterialType.Animation && t.Action == TextAnimationAction.Delete).ForEach(item =>
             {
-                TextAnimationEntity item = t;
                 _lstCommand.Add(new DeleteAnimationCommand(item.ClipContent, _afterExecCmd));
             });
         }

@@ -260,9 +260,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
             // Only Move entries, and Delete entries for combinationText or Animation materials,
             // produce commands; any other pairing is skipped. IsBatchUpdate marks each one as part
             // of this batch.
-            textAnimations.ForEach(t =>
+            textAnimations.ForEach(entity =>
             {
-                var entity = t;
                 //if text or animation time length below 0, delete it
 
                 if (entity.Action == TextAnimationAction.Move)

@@ -219,10 +219,9 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
 
 
 
-            trimAndDeleteAudios.ForEach(item =>
+            trimAndDeleteAudios.ForEach(entity =>
             {
-                var entity = item;
-                if (item.Action == AudioOperAction.Delete)
+                if (entity.Action == AudioOperAction.Delete)
                 {
                     _lstTrimAndDeleteCommand.Add(new DeleteAudioCommand(entity.ClipContent, _afterExecCmd));
                 }
@@ -232,12 +231,12 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
                     int arc = 0;
                     if (entity.Action ==AudioOperAction.Trim)
                     {
-                        trim = item.Change;
+                        trim = entity.Change;
 
                     }
                     else if (entity.Action == AudioOperAction.Arch)
                     {
-                        arc = item.Change;
+                        arc = entity.Change;
                     }
 
                     if (trim != 0 || arc != 0)
@@ -264,9 +263,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
 
             // Only Move entries, and Delete entries for combinationText or Animation materials,
             // produce commands; other combinations are ignored.
-            textAnimations.ForEach(t =>
+            textAnimations.ForEach(entity =>
             {
-                var entity = t;
                 //if text or animation time length below 0, delete it
 
                 if (entity.Action == TextAnimationAction.Move)

@@ -239,20 +239,19 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
                 // Shrink its right edge, Delete removes it.
                 audioOperEntities = audioLogic.FindTrimDeleteClipByTrim(_audioClipContent, _leftChanged, _rightChanged);
             }
-            audioOperEntities.ForEach(item =>
+            audioOperEntities.ForEach(operEntity =>
             {
-                var operEntity = item;
                 if (operEntity.Action == AudioOperAction.Trim || operEntity.Action == AudioOperAction.Shrink)
                 {
                     var lChanged = 0;
                     var rChanged = 0;
                     if (operEntity.Action == AudioOperAction.Trim)
                     {
-                        lChanged = item.Change;
+                        lChanged = operEntity.Change;
                     }
                     if (operEntity.Action == AudioOperAction.Shrink)
                     {
-                        rChanged = item.Change;
+                        rChanged = operEntity.Change;
                     }
                     // Zero-change entries are dropped so no empty trim command is queued.
                     if (lChanged != 0 || rChanged != 0)
@@ -289,9 +288,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
             {
                 TextAnimationEntities = trackLogic.FindTextAnimationByTrimAudio(_audioClipContent, changeValue);
             }
-            TextAnimationEntities.ForEach(t =>
+            TextAnimationEntities.ForEach(item =>
            {
-               var item = t;
                if (item.Action == TextAnimationAction.Trim)
                {
                    // Batch updates let the parent command issue one refresh instead of one per

@@ -220,22 +220,21 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
             // Each overlay affected by the trim is either retimed or deleted, depending on its
             // Action. Delete is handled only for Text and Animation materials; other types are
             // skipped.
-            list.ForEach((TextAnimationEntity t) =>
+            list.ForEach((TextAnimationEntity item) =>
             {
-                TextAnimationEntity item = t;
-                if (t.Action == TextAnimationAction.Update)
+                if (item.Action == TextAnimationAction.Update)
                 {
                     _lstTextAnimationCommand.Add(new UpdateTextAnimationBeginEndTimeCommand(item.ClipContent, item.BeginTime, item.EndTime, _afterExecCmd));
                     return;
                 }
-                if (t.Action == TextAnimationAction.Delete)
+                if (item.Action == TextAnimationAction.Delete)
                 {
-                    if (t.ClipContent.RawModel._Type == MaterialType.Text)
+                    if (item.ClipContent.RawModel._Type == MaterialType.Text)
                     {
                         _lstTextAnimationCommand.Add(new DeleteTextCommand(item.ClipContent, this._afterExecCmd));
                         return;
                     }
-                    if (t.ClipContent.RawModel._Type == MaterialType.Animation)
+                    if (item.ClipContent.RawModel._Type == MaterialType.Animation)
                     {
                         _lstTextAnimationCommand.Add(new DeleteAnimationCommand(item.ClipContent, this._afterExecCmd));
                         return;

@@ -230,9 +230,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Text
                     );
                 //文字需要更新的效果动画个数
                 lstEntity.FindAll(t => t.Action == TextAnimationAction.UPDATE)
-                    .ForEach(t =>
+                    .ForEach(entity =>
                     {
-                        TextAnimationEntity entity = t;
                         // Overlapping effect animations are shortened to the new begin and end
                         // times rather than removed.
                         _lstCommand.Add(new UpdateTextAnimationBeginEndTimeCommand(
@@ -262,9 +261,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Text
                     .ToList();
 
                 // Each overlapping animation gets its own delete command.
-                lstDeleteAnimation.ForEach(t =>
+                lstDeleteAnimation.ForEach(content =>
                 {
-                    AddClipContent content = t;
                     _lstCommand.Add(new DeleteAnimationCommand(content, _afterExecCmd));
                 });
             }

@@ -158,9 +158,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Text
 
                 //文字需要更新的效果动画个数
                 lstEntity.FindAll(t => t.Action == TextAnimationAction.UPDATE)
-                    .ForEach(t =>
+                    .ForEach(entity =>
                     {
-                        TextAnimationEntity entity = t;
                         _lstCommand.Add(new UpdateTextAnimationBeginEndTimeCommand(
                             entity.ClipContent,
                             entity.BeginTime, entity.EndTime, _afterExecCmd
@@ -183,9 +182,8 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Text
                     item.Action == TextAnimationAction.DELETE)
                     .Select(item => item.ClipContent)
                     .ToList();
-                lstDeleteAnimation.ForEach(t =>
+                lstDeleteAnimation.ForEach(clipContent =>
                 {
-                    AddClipContent clipContent = t;
                     _lstCommand.Add(new DeleteAnimationCommand(clipContent, _afterExecCmd));
                 });
             }
