@@ -117,8 +117,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Animation
                 cmdResult.Combine(temp);
             }
 
-            CommandModel temp2 = this._moveAnimationCommand.Execute();
-            cmdResult.Combine(temp2);
+            cmdResult.Combine(this._moveAnimationCommand.Execute());
 
             foreach (var item in this._lstCommand)
             {
@@ -135,8 +134,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Animation
             CommandModel cmdResult = new CommandModel();
 
             // The move is undone before the track it may have created is removed.
-            CommandModel temp2 = this._moveAnimationCommand.UnExecute();
-            cmdResult.Combine(temp2);
+            cmdResult.Combine(this._moveAnimationCommand.UnExecute());
 
             if (this._addTrackCommand != null)
             {
@@ -289,8 +287,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Animation
         {
             using (SelneTro.ProjectService.TrackOper.Logic.Animation.AnimationLogic logic = new SelneTro.ProjectService.TrackOper.Logic.Animation.AnimationLogic())
             {
-                CommandModel te = logic.AddClip(_clipContent);
-                stCmd.Combine(te);
+                stCmd.Combine(logic.AddClip(_clipContent));
             }
             
         }
@@ -299,8 +296,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Animation
         {
             using (SelneTro.ProjectService.TrackOper.Logic.Animation.AnimationLogic logic = new SelneTro.ProjectService.TrackOper.Logic.Animation.AnimationLogic())
             {
-                CommandModel te = logic.DeleteClip(_clipContent);
-                stCmd.Combine(te);
+                stCmd.Combine(logic.DeleteClip(_clipContent));
             }
         }
     }

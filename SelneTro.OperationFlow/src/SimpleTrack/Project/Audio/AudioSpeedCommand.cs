@@ -126,8 +126,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
 
             if (_speedAudioCommand != null)
             {
-                Communication.CommandModel mad = _speedAudioCommand.Execute();
-                cmdMdl.Combine(mad);
+                cmdMdl.Combine(_speedAudioCommand.Execute());
             }
 
             // Overlaps are found only after the speed change has run, because the clip's new
@@ -136,21 +135,18 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
             InitAudioTrimDeleteCommand();
             foreach (var item in _lstTrimAndDeleteCommand)
             {
-                var mad = item.Execute();
-                cmdMdl.Combine(mad);
+                cmdMdl.Combine(item.Execute());
             }
             foreach (var item in _TextAnimationCommandList)
             {
-                var mad = item.Execute();
-                cmdMdl.Combine(mad);
+                cmdMdl.Combine(item.Execute());
             }
 
             InitPlaceholderMedia();
 
             if (_placeholderMediaCommand != null)
             {
-                var mad = _placeholderMediaCommand.Execute();
-                cmdMdl.Combine(mad);
+                cmdMdl.Combine(_placeholderMediaCommand.Execute());
             }
 
             return cmdMdl;
@@ -167,27 +163,23 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
 
             if (_speedAudioCommand != null)
             {
-                Communication.CommandModel mad = _speedAudioCommand.UnExecute();
-                cmdMdl.Combine(mad);
+                cmdMdl.Combine(_speedAudioCommand.UnExecute());
             }
             // Overlap trims are reverted before placeholder media and captions, which differs from
             // the order used in Execute.
             foreach (var item in _lstTrimAndDeleteCommand)
             {
-                var mad = item.UnExecute();
-                cmdMdl.Combine(mad);
+                cmdMdl.Combine(item.UnExecute());
             }
 
             if (_placeholderMediaCommand != null)
             {
-                var mad = _placeholderMediaCommand.UnExecute();
-                cmdMdl.Combine(mad);
+                cmdMdl.Combine(_placeholderMediaCommand.UnExecute());
             }
 
             foreach (var item in _TextAnimationCommandList)
             {
-                var mad = item.UnExecute();
-                cmdMdl.Combine(mad);
+                cmdMdl.Combine(item.UnExecute());
             }
 
             return cmdMdl;

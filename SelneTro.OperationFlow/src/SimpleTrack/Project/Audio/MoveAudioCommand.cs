@@ -90,8 +90,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
         {
             using (AudioLogic audioLogic = new AudioLogic())
             {
-                var cm = audioLogic.MoveClip(_audioClipContent, beginTime, _endTime);
-                stCmd.Combine(cm);
+                stCmd.Combine(audioLogic.MoveClip(_audioClipContent, beginTime, _endTime));
             }
         }
 
@@ -100,8 +99,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Audio
         {
             using (AudioLogic audioLogic = new AudioLogic())
             {
-                var cm = audioLogic.MoveClip(_audioClipContent, beginTime, newIn, newOut);
-                stCmd.Combine(cm);
+                stCmd.Combine(audioLogic.MoveClip(_audioClipContent, beginTime, newIn, newOut));
             }
         }
 

@@ -129,14 +129,12 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
             //变速
             if (_speedMedisCommand != null)
             {
-                var spcpp = _speedMedisCommand.Execute();
-                cpp.Combine(spcpp);
+                cpp.Combine(_speedMedisCommand.Execute());
             }
             //音频处理
             if (_medisAudioEditCommand != null)
             {
-                var macpp = _medisAudioEditCommand.Execute();
-                cpp.Combine(macpp);
+                cpp.Combine(_medisAudioEditCommand.Execute());
             }
 
 
@@ -151,8 +149,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
             //文字动画操作
             foreach (var command in _lstTextAnimationCommand)
             {
-                var mgcpp = command.Execute();
-                cpp.Combine(mgcpp);
+                cpp.Combine(command.Execute());
             }
 
             //更新所有转场（存在同时变速和新增转场会导致转场动态模式显示异常）
@@ -168,14 +165,12 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
             //变速
             if (_speedMedisCommand != null)
             {
-                var spcpp = _speedMedisCommand.UnExecute();
-                cpp.Combine(spcpp);
+                cpp.Combine(_speedMedisCommand.UnExecute());
             }
             //音频处理
             if (_medisAudioEditCommand != null)
             {
-                var macpp = _medisAudioEditCommand.UnExecute();
-                cpp.Combine(macpp);
+                cpp.Combine(_medisAudioEditCommand.UnExecute());
             }
 
             //特殊素材新增占位素材
@@ -188,8 +183,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
             //文字动画操作
             foreach (var command in _lstTextAnimationCommand)
             {
-                var mgcpp = command.UnExecute();
-                cpp.Combine(mgcpp);
+                cpp.Combine(command.UnExecute());
             }
 
             //更新所有转场（存在同时变速和新增转场会导致转场动态模式显示异常）

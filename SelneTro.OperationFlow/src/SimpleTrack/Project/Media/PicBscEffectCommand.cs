@@ -206,8 +206,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
 
             // Brightness, saturation and contrast are applied before the child commands, and undo
             // restores them in the same leading position.
-            var c= ChangeEffect();
-            cmdModel.Combine(c);
+            cmdModel.Combine(ChangeEffect());
             // 1.trim
             if (_medisTrimCommand != null)
             {
@@ -268,8 +267,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
             _executeType = "UnExecute";
             CommandModel cmdModel = new CommandModel();
 
-            var c = RecoveryEffect();
-            cmdModel.Combine(c);
+            cmdModel.Combine(RecoveryEffect());
 
             // 1.trim
             if (_medisTrimCommand != null)

@@ -112,8 +112,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
             InitPlaceholderMedia();
             if (_placeholderMediaCommand != null)
             {
-                CommandModel st1 = this._placeholderMediaCommand.Execute();
-                stCmd.Combine(st1, true);
+                stCmd.Combine(this._placeholderMediaCommand.Execute(), true);
             }
             foreach (BaseCommand cmd in this._lstTextAnimationCommand)
             {
@@ -139,8 +138,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
             // there.
             if (_placeholderMediaCommand != null)
             {
-                CommandModel st1 = this._placeholderMediaCommand.UnExecute();
-                stCmd.Combine(st1, true);
+                stCmd.Combine(this._placeholderMediaCommand.UnExecute(), true);
             }
             foreach (BaseCommand cmd in this._lstTextAnimationCommand)
             {

@@ -114,8 +114,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
             InitPlaceholderMedia();
             if (_placeholderMediaCommand != null)
             {
-                CommandModel st1 = this._placeholderMediaCommand.Execute();
-                stCmd.Combine(st1, true);
+                stCmd.Combine(this._placeholderMediaCommand.Execute(), true);
             }
             foreach (BaseCommand cmd in this._lstTextAnimationCommand)
             {
@@ -136,8 +135,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
             }
             if (_placeholderMediaCommand != null)
             {
-                CommandModel st1 = this._placeholderMediaCommand.UnExecute();
-                stCmd.Combine(st1, true);
+                stCmd.Combine(this._placeholderMediaCommand.UnExecute(), true);
             }
             foreach (BaseCommand cmd in this._lstTextAnimationCommand)
             {
