@@ -619,21 +619,21 @@ namespace SelneTro.StoryTimelinePT.Views
                 if (SingletonBase<ServiceFactory>.Instance.PlayerService.GetPlayerStatus() == PlayStatus.Paused)
                 {
                     //暂停状态下
-                    double num = this.MainTrackTick.ParseFrameIndexToCanvasLeft(currentPlayFrameIndex);
-                    this.HorizontalScrollViewer.ScrollToHorizontalOffset(num);
+                    double playLineLeft = this.MainTrackTick.ParseFrameIndexToCanvasLeft(currentPlayFrameIndex);
+                    this.HorizontalScrollViewer.ScrollToHorizontalOffset(playLineLeft);
                     return;
                 }
                 // During playback the view scrolls so the playhead sits one frame inside the right
                 // edge. Example: with 100 frames visible and the playhead at frame 300, the view
                 // starts at frame 201.
-                double num2 = this.MainTrackTick.ParseFrameIndexToCanvasLeft(currentPlayFrameIndex + 1 - this.MainTrackTick.ParseCanvasLeftToFrameIndex(displayWidth));
-                this.HorizontalScrollViewer.ScrollToHorizontalOffset(num2);
+                double viewLeft = this.MainTrackTick.ParseFrameIndexToCanvasLeft(currentPlayFrameIndex + 1 - this.MainTrackTick.ParseCanvasLeftToFrameIndex(displayWidth));
+                this.HorizontalScrollViewer.ScrollToHorizontalOffset(viewLeft);
                 return;
             }
             else if (currentPlayFrameIndex < beginIndex)
             {
-                double  num = this.MainTrackTick.ParseFrameIndexToCanvasLeft(currentPlayFrameIndex);
-                this.HorizontalScrollViewer.ScrollToHorizontalOffset(num);
+                double  playLineLeft = this.MainTrackTick.ParseFrameIndexToCanvasLeft(currentPlayFrameIndex);
+                this.HorizontalScrollViewer.ScrollToHorizontalOffset(playLineLeft);
             }
         }
 
