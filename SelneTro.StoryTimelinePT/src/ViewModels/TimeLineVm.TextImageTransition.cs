@@ -253,7 +253,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         private void DoAddImageClip(AddClipContent clipContent)
         {
             var pictureTrack = GetTracksExcludePlaceholderTrack()
-                .FirstOrDefault(s => s.Id == (clipContent as ContentBase).TrackID);
+                .FirstOrDefault(s => s.Id == clipContent.TrackID);
 
             if (pictureTrack == null)
             {
@@ -273,10 +273,10 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         private void DoDeleteImageClip(AddClipContent clipContent)
         {
             var pictureTrack = GetTracksExcludePlaceholderTrack()
-                .FirstOrDefault(s => s.Id == (clipContent as ContentBase).TrackID);
+                .FirstOrDefault(s => s.Id == clipContent.TrackID);
 
             var imageTrackItemModel =
-                pictureTrack?.TrackItems.FirstOrDefault(s => s.Id == (clipContent as ContentBase).ID);
+                pictureTrack?.TrackItems.FirstOrDefault(s => s.Id == clipContent.ID);
             if (imageTrackItemModel == null)
             {
                 return;
