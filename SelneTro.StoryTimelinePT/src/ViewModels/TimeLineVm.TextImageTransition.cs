@@ -117,8 +117,8 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         private void OnPrepareTextAddAction(List<MaterialModel> list)
         {
             // Only Text materials are kept; if none are left, nothing is added.
-            var pictures = list.Where(data => data._Type == MaterialType.Text).ToList();
-            if (pictures.Count == 0)
+            var texts = list.Where(data => data._Type == MaterialType.Text).ToList();
+            if (texts.Count == 0)
             {
                 return;
             }
@@ -126,7 +126,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
             string targetTrackId = string.Empty;
 
             //有视频文本模板素材时，添加到主轨视频轨的进度条指针所到的位置
-            if (pictures.Any(t => t.IsVideoText()))
+            if (texts.Any(t => t.IsVideoText()))
             {
                 var mainVideoTrackModel = GetTracksExcludePlaceholderTrack().FirstOrDefault(s =>
                     s.IsMain && s.TrackType == TrackType.Video && !s.IsLocked);
@@ -143,7 +143,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
             BatchAddTextTrackItemDto dto = new BatchAddTextTrackItemDto
             {
                 TrackId = targetTrackId,
-                Materials = pictures,
+                Materials = texts,
                 BeginTime = beginTime,
                 SelectedTrackItemsIds = GetSelectedTrackItemsIds(TrackItemType.Empty)
             };
