@@ -436,8 +436,8 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         {
             TrackAutoAdsorptionModel model = null;
             // The end point tested is start + duration, the first frame past the dragged clip.
-            var newStartFrameIndex = startFrameIndex + duration;
-            var result = CalcTimeTickAutoAdsorptionModel(newStartFrameIndex, targetTrackItemId, minAdsorbFrames);
+            var endFrameIndex = startFrameIndex + duration;
+            var result = CalcTimeTickAutoAdsorptionModel(endFrameIndex, targetTrackItemId, minAdsorbFrames);
             if (result != null)
             {
                 var trackStartFrameIndex = result.TrackStartFrameIndex;
