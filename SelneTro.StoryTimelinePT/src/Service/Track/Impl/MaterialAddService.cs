@@ -322,12 +322,13 @@ namespace SelneTro.StoryTimelinePT.Service.Track.Impl
             };
             // Distances are taken to the inclusive start and end frames of the clip under the drop
             // point.
-            int value1 = Math.Abs(currentTrackItem.TrackStartFrameIndex - currentFrameIndex);
-            int value2 = Math.Abs(currentTrackItem.TrackEndFrameIndex - currentFrameIndex);
+            int startDistance = Math.Abs(currentTrackItem.TrackStartFrameIndex - currentFrameIndex);
+            int endDistance = Math.Abs(currentTrackItem.TrackEndFrameIndex - currentFrameIndex);
             // The drop snaps to whichever edge of the clip under the cursor is nearer, and a tie
-            // goes to the start edge. For a clip spanning frames 100..199 dropped at 130, value1 =
-            // 30 and value2 = 69, so the transition goes between this clip and the one before it.
-            if (value1 <= value2)
+            // goes to the start edge. For a clip spanning frames 100..199 dropped at 130,
+            // startDistance = 30 and endDistance = 69, so the transition goes between this clip
+            // and the one before it.
+            if (startDistance <= endDistance)
             {
                 if (!AddPreviousTransitionClip(trackItems, currentTrackItem,
                         dragAddTransitionTrackItemDto)) return;
