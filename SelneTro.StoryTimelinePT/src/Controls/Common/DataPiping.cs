@@ -36,7 +36,7 @@ namespace SelneTro.StoryTimelinePT.Controls.Common
                 DependencyProperty.Register("Target", typeof(object), typeof(DataPipe), new FrameworkPropertyMetadata());
         public object Source
         {
-            get { return (object)GetValue(SourceProperty); }
+            get { return GetValue(SourceProperty); }
             set { SetValue(SourceProperty, value); }
         }
 
@@ -54,7 +54,7 @@ namespace SelneTro.StoryTimelinePT.Controls.Common
 
         public object Target
         {
-            get { return (object)GetValue(TargetProperty); }
+            get { return GetValue(TargetProperty); }
             set { SetValue(TargetProperty, value); }
         }
         /// <summary>
