@@ -176,7 +176,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Transition
 
                 if (startTrackItemModel != null)
                 {
-                    return new Tuple<string, string>((startTrackItemModel as TrackItemBaseModel).Id, destTrackItemBaseModel.Id);
+                    return new Tuple<string, string>(startTrackItemModel.Id, destTrackItemBaseModel.Id);
                 }
 
                 return null;
@@ -191,7 +191,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Transition
 
                 if (endTrackItemModel != null)
                 {
-                    return new Tuple<string, string>(destTrackItemBaseModel.Id, (endTrackItemModel as TrackItemBaseModel).Id);
+                    return new Tuple<string, string>(destTrackItemBaseModel.Id, endTrackItemModel.Id);
                 }
 
                 return null;
