@@ -35,7 +35,7 @@ namespace SelneTro.StoryTimelinePT.Converters
                     double itemIconWidth = itemIconCount * 24; //icon width + margin
                     double playtimeW = 17;
                     // Never below 0.
-                    var width = Math.Max(0, (double)itemWidthDouble - itemIconWidth - playtimeW);
+                    var width = Math.Max(0, itemWidthDouble - itemIconWidth - playtimeW);
 
                     return width;
                 }

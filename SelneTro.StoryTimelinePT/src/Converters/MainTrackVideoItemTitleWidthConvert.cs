@@ -36,7 +36,7 @@ namespace SelneTro.StoryTimelinePT.Converters
                     double itemIconWidth = itemIconCount * 24; //icon width + margin
                     double playtimeW = 17;
                     // Clamped at 0 so a narrow item never gets a negative width.
-                    var width = Math.Max(0, (double)itemWidthDouble - itemIconWidth - playtimeW);
+                    var width = Math.Max(0, itemWidthDouble - itemIconWidth - playtimeW);
                     
                     return width;
                 }
