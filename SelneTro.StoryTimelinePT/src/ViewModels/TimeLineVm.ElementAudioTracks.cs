@@ -292,8 +292,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
             int all = 0;
             foreach (var item in GetTracksExcludePlaceholderTrack())
             {
-                var num = item.TrackItems.Count();
-                all += num;
+                all += item.TrackItems.Count();
             }
             if (all == 0)
             {
@@ -316,8 +315,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
                 int all = 0;
                 foreach (var item in GetTracksExcludePlaceholderTrack())
                 {
-                    var num = item.TrackItems.Count();
-                    all += num;
+                    all += item.TrackItems.Count();
                 }
                 return all;
 
