@@ -35,8 +35,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         /// </summary>
         private void DoDeleteClipEffect(ProfessionalTrackEventEntity entity)
         {
-            var jsonContent = entity.EventData;
-            if (!(jsonContent is AddFilterContent filterContent))
+            if (!(entity.EventData is AddFilterContent filterContent))
             {
                 return;
             }
@@ -59,8 +58,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         /// </summary>
         private void DoDeleteTrackEffect(ProfessionalTrackEventEntity entity)
         {
-            var jsonContent = entity.EventData;
-            if (!(jsonContent is AddFilterContent filterContent))
+            if (!(entity.EventData is AddFilterContent filterContent))
             {
                 return;
             }
@@ -84,8 +82,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         /// </summary>
         private void DoLockTrackEffect(ProfessionalTrackEventEntity trackEventEntity)
         {
-            var jsonContent = trackEventEntity.EventData;
-            if (!(jsonContent is LockTrackEntity lockTrackEntity))
+            if (!(trackEventEntity.EventData is LockTrackEntity lockTrackEntity))
             {
                 return;
             }

@@ -68,8 +68,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
 
         private void DoAnimationAdd(ProfessionalTrackEventEntity entity)
         {
-            var jsonData = entity.EventData;
-            var clipContent = jsonData as AddClipContent;
+            var clipContent = entity.EventData as AddClipContent;
             if (clipContent == null)
             {
                 return;
@@ -87,8 +86,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         #region 删除素材
         private void DoAnimationDelete(ProfessionalTrackEventEntity entity)
         {
-            var jsonData = entity.EventData;
-            var clipContent = jsonData as AddClipContent;
+            var clipContent = entity.EventData as AddClipContent;
             if (clipContent == null)
             {
                 return;
@@ -140,8 +138,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         }
         private void UpdateAudioTrackItemBeginEndTime(UpdateBeginEndTimeEntity updateBeginEndTimeEntity)
         {
-            var jsondata = updateBeginEndTimeEntity.Element;
-            var clipContent = jsondata as AddClipContent;
+            var clipContent = updateBeginEndTimeEntity.Element as AddClipContent;
             if (clipContent == null) return;
             UpdateTrackItemBeginEndTime(clipContent.TrackID, clipContent.ID, clipContent.BeginTime, clipContent.EndTime, clipContent.In, clipContent.Out);
             var track = GetTracksExcludePlaceholderTrack().FirstOrDefault(s => s.Id == clipContent.TrackID);
@@ -180,8 +177,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
 
         private void DoAddAudioClip(ProfessionalTrackEventEntity entity)
         {
-            var jsonData = entity.EventData;
-            var clipContent = jsonData as AddClipContent;
+            var clipContent = entity.EventData as AddClipContent;
             if (clipContent == null)
             {
                 return;
@@ -208,8 +204,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
 
         private void DoAudioDelete(ProfessionalTrackEventEntity entity)
         {
-            var jsonData = entity.EventData;
-            var clipContent = jsonData as AddClipContent;
+            var clipContent = entity.EventData as AddClipContent;
             if (clipContent == null)
             {
                 return;
@@ -486,8 +481,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
 
         private void DoTrackDelete(ProfessionalTrackEventEntity entity)
         {
-            var jsonData = entity.EventData;
-            var trackContent = jsonData as TrackContent;
+            var trackContent = entity.EventData as TrackContent;
             if (trackContent == null)
             {
                 return;

@@ -70,8 +70,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         /// </summary>
         private void DoAddTrackFilter(ProfessionalTrackEventEntity entity)
         {
-            var eventData = entity.EventData;
-            if (!(eventData is AddFilterContent filterContent))
+            if (!(entity.EventData is AddFilterContent filterContent))
             {
                 return;
             }
@@ -85,8 +84,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         }
         private void DoAddClipFilter(ProfessionalTrackEventEntity entity)
         {
-            var eventData = entity.EventData;
-            if (!(eventData is AddFilterContent filterContent))
+            if (!(entity.EventData is AddFilterContent filterContent))
             {
                 return;
             }
@@ -133,8 +131,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         }
         private void DoDeleteTrackFilter(ProfessionalTrackEventEntity entity)
         {
-            var eventData = entity.EventData;
-            if (!(eventData is AddFilterContent filterContent))
+            if (!(entity.EventData is AddFilterContent filterContent))
             {
                 return;
             }
@@ -157,8 +154,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         }
         private void DoDeleteClipFilter(ProfessionalTrackEventEntity entity)
         {
-            var eventData = entity.EventData;
-            if (!(eventData is AddFilterContent filterContent))
+            if (!(entity.EventData is AddFilterContent filterContent))
             {
                 return;
             }
@@ -264,8 +260,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         /// </summary>
         private void DoAddTrackMotion(ProfessionalTrackEventEntity entity)
         {
-            var eventData = entity.EventData;
-            if (!(eventData is AddFilterContent filterContent))
+            if (!(entity.EventData is AddFilterContent filterContent))
             {
                 return;
             }
@@ -277,8 +272,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         }
         private void DoAddClipMotion(ProfessionalTrackEventEntity entity)
         {
-            var eventData = entity.EventData;
-            if (!(eventData is AddFilterContent filterContent))
+            if (!(entity.EventData is AddFilterContent filterContent))
             {
                 return;
             }
@@ -317,8 +311,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         }
         private void DoDeleteTrackMotion(ProfessionalTrackEventEntity entity)
         {
-            var eventData = entity.EventData;
-            if (!(eventData is AddFilterContent filterContent))
+            if (!(entity.EventData is AddFilterContent filterContent))
             {
                 return;
             }
@@ -336,8 +329,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         }
         private void DoDeleteClipMotion(ProfessionalTrackEventEntity entity)
         {
-            var eventData = entity.EventData;
-            if (!(eventData is AddFilterContent filterContent))
+            if (!(entity.EventData is AddFilterContent filterContent))
             {
                 return;
             }

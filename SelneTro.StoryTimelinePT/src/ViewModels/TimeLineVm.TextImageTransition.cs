@@ -163,8 +163,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
 
         private void DoTextAdd(ProfessionalTrackEventEntity entity)
         {
-            object eventData = entity.EventData;
-            if (!(eventData is TextAddEntity textAddEntity))
+            if (!(entity.EventData is TextAddEntity textAddEntity))
             {
                 return;
             }
@@ -185,8 +184,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
 
         private void DoTextDelete(ProfessionalTrackEventEntity entity)
         {
-            object eventData = entity.EventData;
-            if (!(eventData is TextAddEntity textAddEntity))
+            if (!(entity.EventData is TextAddEntity textAddEntity))
             {
                 return;
             }
@@ -415,8 +413,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
 
         private void DoTransitionAdd(ProfessionalTrackEventEntity entity)
         {
-            object eventData = entity.EventData;
-            if (!(eventData is TransitionChangeEntity transitionChangeEntity))
+            if (!(entity.EventData is TransitionChangeEntity transitionChangeEntity))
             {
                 return;
             }
@@ -432,8 +429,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
 
         private void DoTransitionDelete(ProfessionalTrackEventEntity entity)
         {
-            object eventData = entity.EventData;
-            if (!(eventData is TransitionChangeEntity transitionChangeEntity))
+            if (!(entity.EventData is TransitionChangeEntity transitionChangeEntity))
             {
                 return;
             }

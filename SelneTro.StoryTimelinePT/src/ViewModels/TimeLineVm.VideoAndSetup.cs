@@ -171,8 +171,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
 
         private void UpdateVideoTrackItemBeginEndTime(UpdateBeginEndTimeEntity updateBeginEndTimeEntity)
         {
-            var element = updateBeginEndTimeEntity.Element;
-            if (!(element is AddClipContent clipContent))
+            if (!(updateBeginEndTimeEntity.Element is AddClipContent clipContent))
             {
                 return;
             }
