@@ -652,8 +652,8 @@ namespace SelneTro.StoryTimelinePT.Views
             // Centres the playhead by starting the view half a viewport of frames before it.
             // Example: with 80 frames visible and the playhead at 200, the view starts at frame
             // 160. A negative frame near the start depends on how the tick control converts it.
-            double num = this.MainTrackTick.ParseFrameIndexToCanvasLeft(currentPlayFrameIndex - canvasLeftToFrameIndex / 2);
-            this.HorizontalScrollViewer.ScrollToHorizontalOffset(num);
+            double viewLeft = this.MainTrackTick.ParseFrameIndexToCanvasLeft(currentPlayFrameIndex - canvasLeftToFrameIndex / 2);
+            this.HorizontalScrollViewer.ScrollToHorizontalOffset(viewLeft);
         }
 
         public void DragTrackItemAutoScroll(int frameIndex)
@@ -877,16 +877,16 @@ namespace SelneTro.StoryTimelinePT.Views
             // becomes the left edge.
             if ((frameIndex >= endIndex) & leftToRight)
             {
-                double num = this.MainTrackTick.ParseFrameIndexToCanvasLeft(frameIndex - this.MainTrackTick.ParseCanvasLeftToFrameIndex(displayWidth));
-                this.HorizontalScrollViewer.ScrollToHorizontalOffset(num);
+                double viewLeft = this.MainTrackTick.ParseFrameIndexToCanvasLeft(frameIndex - this.MainTrackTick.ParseCanvasLeftToFrameIndex(displayWidth));
+                this.HorizontalScrollViewer.ScrollToHorizontalOffset(viewLeft);
                 return;
             }
             else
             {
                 if (frameIndex < beginIndex && !leftToRight)
                 {
-                    double num = this.MainTrackTick.ParseFrameIndexToCanvasLeft(frameIndex);
-                    this.HorizontalScrollViewer.ScrollToHorizontalOffset(num);
+                    double playLineLeft = this.MainTrackTick.ParseFrameIndexToCanvasLeft(frameIndex);
+                    this.HorizontalScrollViewer.ScrollToHorizontalOffset(playLineLeft);
                 }
             }
         }
