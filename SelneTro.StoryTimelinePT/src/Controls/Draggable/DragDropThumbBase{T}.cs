@@ -62,7 +62,7 @@ namespace SelneTro.StoryTimelinePT.Controls.Draggable
             get
             {
                 if (_timeLineVm == null)
-                    GetDestTrackId(out _timeLineVm);
+                    GetDestTrack(out _timeLineVm);
 
                 return _timeLineVm;
             }
@@ -209,7 +209,7 @@ namespace SelneTro.StoryTimelinePT.Controls.Draggable
             // auto-scroll.
             _mouseFrameIndex = 0;
             _dragDropThumbAdorner = null;
-            var track = GetDestTrackId(out TimeLineVm timeLinVm);
+            var track = GetDestTrack(out TimeLineVm timeLinVm);
             if (track != null && track.IsLocked)
                 return;
 
@@ -281,7 +281,7 @@ namespace SelneTro.StoryTimelinePT.Controls.Draggable
         /// Hit-tests the track panel at the mouse position and returns the model of the track
         /// control under it, or null when the mouse is not over a track.
         /// </summary>
-        protected TrackBaseModel GetDestTrackId(out TimeLineVm timeLineVm)
+        protected TrackBaseModel GetDestTrack(out TimeLineVm timeLineVm)
         {
             timeLineVm = null;
             var scrollCanvas = VisualHelper.FindVisualParent<TrackPanel>(TargetElement);
@@ -309,7 +309,7 @@ namespace SelneTro.StoryTimelinePT.Controls.Draggable
         protected TrackBaseModel GetDestMaterialTrack(DragCompletedEventArgs e, out string trackId)
         {
             trackId = string.Empty;
-            var destTrackInfo = GetDestTrackId(out TimeLineVm timeVm);
+            var destTrackInfo = GetDestTrack(out TimeLineVm timeVm);
 
             if (destTrackInfo != null)
                 trackId = destTrackInfo.Id;
@@ -344,7 +344,7 @@ namespace SelneTro.StoryTimelinePT.Controls.Draggable
 
         protected override void OnPreviewMouseClick(MouseButtonEventArgs e)
         {
-            var track = GetDestTrackId(out TimeLineVm timeLinVm);
+            var track = GetDestTrack(out TimeLineVm timeLinVm);
             if (track != null && track.IsLocked)
                 return;
 

@@ -91,7 +91,7 @@ namespace SelneTro.StoryTimelinePT.Controls.Resizeable
         private void HorizontalResizeAdorner_PreviewMouseMove(object sender, MouseEventArgs e)
         {
             // 获取目标轨道类型
-            var mouseUpTrackItem = GetDestTrackId(AdornedElement); //获取鼠标所在的轨道位置
+            var mouseUpTrackItem = GetDestTrack(AdornedElement); //获取鼠标所在的轨道位置
             var dragStartTrackModel = mouseUpTrackItem; //鼠标起始的轨道信息
             // With no track found, trimming stays allowed; only a track that is found and locked
             // disables it.
@@ -355,7 +355,7 @@ namespace SelneTro.StoryTimelinePT.Controls.Resizeable
         }
 
         //查找dependencyObject所在轨道的DataContext
-        public TrackBaseModel GetDestTrackId(DependencyObject dependencyObject)
+        public TrackBaseModel GetDestTrack(DependencyObject dependencyObject)
         {
             // The first track that is found stays cached for this adorner's lifetime, so later
             // mouse moves skip the visual-tree search and hit test.

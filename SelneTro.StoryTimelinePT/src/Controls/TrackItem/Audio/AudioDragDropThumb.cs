@@ -39,7 +39,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Audio
                 DestTrackId = model.TrackId,
             };
 
-            var destTrack = GetDestTrackId(out _);
+            var destTrack = GetDestTrack(out _);
             // Dropping over a track that is missing or not an audio track cancels the move.
             if (destTrack == null || destTrack.TrackType != TrackType.Audio)
             {

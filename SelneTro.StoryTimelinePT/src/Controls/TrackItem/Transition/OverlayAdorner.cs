@@ -97,7 +97,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Transition
         /// </summary>
         private void OverlayAdorner_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
-            TrackBaseModel destTrack = this.GetDestTrackId(this._transitionTrackItem);
+            TrackBaseModel destTrack = this.GetDestTrack(this._transitionTrackItem);
             if (destTrack != null && destTrack.IsLocked)
             {
                 e.Handled = true;
@@ -130,7 +130,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Transition
         /// Returns the track under the mouse pointer, or null when no track panel or track is
         /// found.
         /// </summary>
-        private TrackBaseModel GetDestTrackId(DependencyObject dependencyObject)
+        private TrackBaseModel GetDestTrack(DependencyObject dependencyObject)
         {
             TrackPanel trackPanel = VisualHelper.FindVisualParent<TrackPanel>(dependencyObject);
             if (trackPanel == null)

@@ -96,7 +96,7 @@ namespace SelneTro.StoryTimelinePT.Controls.TrackItem.Transition
             }
 
             TimeLineVm destTimeLineVm;
-            TrackBaseModel destTrack = this.GetDestTrackId(out destTimeLineVm);
+            TrackBaseModel destTrack = this.GetDestTrack(out destTimeLineVm);
             // A transition can only sit on a custom track, and it needs a known track, since its
             // id is used below.
             if (destTrack == null || destTrack.TrackType != SelneTro.Models.Model.ProfessionalTrack.Enum.TrackType.Custom)
