@@ -263,16 +263,16 @@ namespace SelneTro.StoryTimelinePT.ViewModels
                 else
                 {
                     var trackItems = new List<ISelectable>();
-                    foreach (var temp in selectedOperEntities)
+                    foreach (var selectedOperEntity in selectedOperEntities)
                     {
                         // Entries whose track or item is no longer present are skipped, so the
                         // selected list can be shorter than the request.
-                        var trackBaseModel = GetTracksExcludePlaceholderTrack().FirstOrDefault(s => s.Id == temp.Element.TrackID);
+                        var trackBaseModel = GetTracksExcludePlaceholderTrack().FirstOrDefault(s => s.Id == selectedOperEntity.Element.TrackID);
                         if (trackBaseModel == null)
                         {
                             continue;
                         }
-                        var trackItemBaseModel = trackBaseModel.TrackItems.FirstOrDefault(s => s.Id == temp.Element.ID);
+                        var trackItemBaseModel = trackBaseModel.TrackItems.FirstOrDefault(s => s.Id == selectedOperEntity.Element.ID);
                         if (trackItemBaseModel != null)
                         {
                             trackItems.Add(trackItemBaseModel);
