@@ -203,7 +203,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
         /// spans 10 frames, clips snap within 4 frames.
         /// </summary>
         public double MinAdsorbFrames =>
-            Math.Max(TrackTimeTickModel.ParseCanvasLeftToFrameIndex(TrackTimeTickModel.WidthPerTimeTick) * 0.4,
+            Math.Max(TrackTimeTickModel.ParseCanvasLeftToFrameIndex(TrackTimeTickModel.WidthPerTimeTick) * AdsorptionPercent,
                 1.0d);
 
         public ICommand ChangeAdsorptionCmd => new RelayCommand<double>(ChangeAdsorptionCmdHandler, CanChangeAdsorptionCmdHandler);
