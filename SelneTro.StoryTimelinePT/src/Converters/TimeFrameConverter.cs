@@ -155,7 +155,7 @@ namespace SelneTro.StoryTimelinePT.Converters
         public static string ParseFramesToString(int frames)
         {
             // Always uses 25 fps. Minutes are not wrapped at 60, so 61 minutes shows as "61:00".
-            var timeSpan = ParseFramesToTimeSpan(frames, 25);
+            var timeSpan = ParseFramesToTimeSpan(frames, Fps);
             int minutes = (int)Math.Floor(timeSpan.TotalMinutes);
             int seconds = timeSpan.Seconds;
             return $"{minutes:00}:{seconds:00}";
