@@ -627,9 +627,8 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit
                     }
                 }
             }
-            // The returned success flag is ignored by every caller shown.
-            bool result = ApiClient.Screenshot(screenshot);
-            return result;
+            // Every caller ignores the returned success flag.
+            return ApiClient.Screenshot(screenshot);
 
         }
 
