@@ -91,8 +91,7 @@ namespace SelneTro.BusinessControls.ClipContentViews.MediaEdit
         public override object GetProperty(ContentBase contentBase)
         {
             AddClipContent content = contentBase as AddClipContent;
-            var property = ElementHelper.GetProperty(content);
-            return property;
+            return ElementHelper.GetProperty(content);
         }
 
         /// <summary>
