@@ -212,14 +212,14 @@ namespace SelneTro.PropertyEditModulePT
         /// </summary>
         public static void SetClipAudioProperties(AddClipContent clipContent, AbstractPropertiesModel orginValue, AbstractPropertiesModel newValue)
         {
-            var request = "PTProject.SetClipAudioProperties";
+            var path = "PTProject.SetClipAudioProperties";
             if (clipContent.RawModel._Type == MaterialType.SoundEffect)
             {
-                request = "PTProject.AudioEdit";
+                path = "PTProject.AudioEdit";
             }
             SelneTro.Bridge.Entry.Instance.CallApi(new RequestEntity()
             {
-                Path = request,
+                Path = path,
                 Data = new ClipAudioEditEntity
                 {
                     ClipContent = clipContent,
