@@ -273,7 +273,7 @@ namespace SelneTro.PropertyEditModulePT
         }
 
         /// <summary>
-        /// Sends both text states to the reset path; no caller of it is shown here.
+        /// Sends both text states to the reset path; nothing calls it.
         /// </summary>
         private static void ResetTextProperties(AddClipContent clipContent, TextEditPropertiesModel orginValue, TextEditPropertiesModel newValue)
         {

@@ -16,8 +16,7 @@ namespace SelneTro.PropertyEditModulePT.Views
         private EmptyPropertyEditVM _ViewModel;
 
         /// <summary>
-        /// Read-only to callers in this assembly; nothing shown here assigns the field, so it stays
-        /// null.
+        /// Read-only to callers in this assembly; nothing assigns the field, so it stays null.
         /// </summary>
         internal EmptyPropertyEditVM ViewModel => _ViewModel;
 
