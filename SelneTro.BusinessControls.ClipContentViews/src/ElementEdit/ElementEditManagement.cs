@@ -129,13 +129,13 @@ namespace SelneTro.BusinessControls.ClipContentViews.ElementEdit
         /// </summary>
         public override object GetProperty(CanvasItem canvasItem = null)
         {
-            var val = 360.0;
+            var max = 360.0;
             var rotate = elementCanvasItem.Rotate;
-            if (rotate > val)
+            if (rotate > max)
             {
-                rotate -= val;
+                rotate -= max;
             }
-            var tmpVal = (rotate < 0 ? val : 0) + rotate;
+            var newRotate = (rotate < 0 ? max : 0) + rotate;
             return new ResizeEditPropertiesModel()
             {
                 Flip_H = elementCanvasItem.Flip_H,
@@ -144,7 +144,7 @@ namespace SelneTro.BusinessControls.ClipContentViews.ElementEdit
                 Scale_Y = elementCanvasItem.ScaleY,
                 Transform_X = elementCanvasItem.TransformX,
                 Transform_Y = elementCanvasItem.TransformY,
-                Rotate = (int)tmpVal,
+                Rotate = (int)newRotate,
             };
         }
 
