@@ -214,31 +214,31 @@ namespace SelneTro.PropertyEditModulePT.Service
             model.MarginTop = ParseDimension(marginTop);
 
             // 8. Apply the alignment attribute of the textBox and the inner div style overrides
-            string sessionAlign = textBox.GetAttributeValue("alignment", "");
+            string textBoxAlign = textBox.GetAttributeValue("alignment", "");
             // When the textBox carries an alignment attribute, the first inner div may override
             // alignment, font, colour, background and font style. Without the attribute, only its
             // text-align is taken.
-            if (!string.IsNullOrEmpty(sessionAlign))
+            if (!string.IsNullOrEmpty(textBoxAlign))
             {
-                model.TextAlign = sessionAlign.ToLowerInvariant();
+                model.TextAlign = textBoxAlign.ToLowerInvariant();
                 // Also check inner .text div for text-align style as a secondary source
                 HtmlNode innerDiv = textNode.SelectSingleNode(".//div");
                 if (innerDiv != null)
                 {
                     string innerDivStyle = innerDiv.GetAttributeValue("style", "");
-                    Dictionary<string, string> innerStyles2 = ParseStyle(innerDivStyle);
-                    string innerTextAlign = innerStyles2.GetValueOrDefault("text-align", model.TextAlign);
+                    Dictionary<string, string> innerStyles = ParseStyle(innerDivStyle);
+                    string innerTextAlign = innerStyles.GetValueOrDefault("text-align", model.TextAlign);
                     model.TextAlign = innerTextAlign.ToLowerInvariant();
-                    string innerFont = CollectionExtensions.EncodeFontFamily(innerStyles2.GetValueOrDefault("font-family", model.FontFamily));
+                    string innerFont = CollectionExtensions.EncodeFontFamily(innerStyles.GetValueOrDefault("font-family", model.FontFamily));
                     model.FontFamily = innerFont;
-                    string innerBg = innerStyles2.GetValueOrDefault("background-color", model.BackgroundColor);
+                    string innerBg = innerStyles.GetValueOrDefault("background-color", model.BackgroundColor);
                     // A background or colour that IsTransparentColor rejects is skipped, so a
                     // wrapper with "rgba(255,255,255,0)", as written by the update methods, never
                     // clears the parsed colour.
                     if (!IsTransparentColor(innerBg)) model.BackgroundColor = innerBg;
-                    string innerColor = innerStyles2.GetValueOrDefault("color", model.Color);
+                    string innerColor = innerStyles.GetValueOrDefault("color", model.Color);
                     if (!IsTransparentColor(innerColor)) model.Color = innerColor;
-                    if (innerStyles2.TryGetValue("font-style", out string innerStyle))
+                    if (innerStyles.TryGetValue("font-style", out string innerStyle))
                     {
                         model.FontStyle = innerStyle;
                     }
@@ -250,8 +250,8 @@ namespace SelneTro.PropertyEditModulePT.Service
                 if (innerDiv != null)
                 {
                     string innerDivStyle = innerDiv.GetAttributeValue("style", "");
-                    Dictionary<string, string> innerStyles2 = ParseStyle(innerDivStyle);
-                    string innerTextAlign = innerStyles2.GetValueOrDefault("text-align", model.TextAlign);
+                    Dictionary<string, string> innerStyles = ParseStyle(innerDivStyle);
+                    string innerTextAlign = innerStyles.GetValueOrDefault("text-align", model.TextAlign);
                     model.TextAlign = innerTextAlign.ToLowerInvariant();
                 }
             }
