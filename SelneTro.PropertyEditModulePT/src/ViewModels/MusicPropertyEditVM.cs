@@ -276,7 +276,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
 
             // Seconds are turned back into frames, e.g. 2 s -> 50. Any frames below one second in
             // the loaded value are lost. Volume 75 -> "0.75", formatted with the invariant culture.
-            NewValue = new AudioEditPropertiesModel((int)(FadeIn * 25), (int)(FadeOut * 25), (Volume / 100.0).ToString(CultureInfo.InvariantCulture));
+            NewValue = new AudioEditPropertiesModel(FadeIn * 25, FadeOut * 25, (Volume / 100.0).ToString(CultureInfo.InvariantCulture));
             base.SavePropertyEdit();
         }
         #endregion

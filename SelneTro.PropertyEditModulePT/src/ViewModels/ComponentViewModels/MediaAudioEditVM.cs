@@ -257,7 +257,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
         {
             // Seconds go back to frames at 25 fps, and the percentage goes back to a gain factor
             // as a string: 80 becomes "0.8".
-            NewValue = new AudioEditPropertiesModel((int)(FadeIn * 25), (int)(FadeOut * 25), (Volume / 100.0).ToString(CultureInfo.InvariantCulture));
+            NewValue = new AudioEditPropertiesModel(FadeIn * 25, FadeOut * 25, (Volume / 100.0).ToString(CultureInfo.InvariantCulture));
             base.SavePropertyEdit();
         }
     }
