@@ -1,4 +1,5 @@
 using SelneTro.Common.Base;
+using SelneTro.Common.Utls;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.PropertyEditModel;
@@ -226,14 +227,14 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
                 // Throws if they are not integers.
                 fadeInFrames = int.Parse(fadeInEffect.Out) - int.Parse(fadeInEffect.In) + 1;
             }
-            SetProperty(ref _fadeIn, (int)Math.Floor(fadeInFrames / 25D), nameof(FadeIn));
+            SetProperty(ref _fadeIn, (int)Math.Floor(fadeInFrames / (double)FrameUtil.DefaultFps), nameof(FadeIn));
 
             var fadeOutEffect = _audioClipData.EffectIds.FirstOrDefault(a => a.Title.Equals("volumefadeout", StringComparison.OrdinalIgnoreCase));
             if (fadeOutEffect != null)
             {
                 fadeOutFrames = int.Parse(fadeOutEffect.Out) - int.Parse(fadeOutEffect.In) + 1;
             }
-            SetProperty(ref _fadeOut, (int)Math.Floor(fadeOutFrames / 25D), nameof(FadeOut));
+            SetProperty(ref _fadeOut, (int)Math.Floor(fadeOutFrames / (double)FrameUtil.DefaultFps), nameof(FadeOut));
 
             var volumeEffect = _audioClipData.EffectIds.FirstOrDefault(a => a.Title.Equals("volume", StringComparison.OrdinalIgnoreCase));
             // With no volume effect, gain defaults to 1, i.e. 100 %.
@@ -249,8 +250,8 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
             SetProperty(ref _VolumeEnable, Volume != 0, nameof(VolumeEnable));
 
             // Clip length in whole seconds, e.g. In 0, Out 260 -> 261 frames -> 10 s.
-            SetProperty(ref _fadeOutMax, (int)Math.Floor((double.Parse(_audioClipData.Out) - double.Parse(_audioClipData.In) + 1) / 25D), nameof(FadeOutMax));
-            SetProperty(ref _fadeInMax, (int)Math.Floor((double.Parse(_audioClipData.Out) - double.Parse(_audioClipData.In) + 1) / 25D), nameof(FadeInMax));
+            SetProperty(ref _fadeOutMax, (int)Math.Floor((double.Parse(_audioClipData.Out) - double.Parse(_audioClipData.In) + 1) / FrameUtil.DefaultFps), nameof(FadeOutMax));
+            SetProperty(ref _fadeInMax, (int)Math.Floor((double.Parse(_audioClipData.Out) - double.Parse(_audioClipData.In) + 1) / FrameUtil.DefaultFps), nameof(FadeInMax));
 
             // OldValue keeps the exact frame counts and gain text, not the rounded seconds.
             OldValue = new AudioEditPropertiesModel(fadeInFrames, fadeOutFrames, volumeValue);
@@ -276,7 +277,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels
 
             // Seconds are turned back into frames, e.g. 2 s -> 50. Any frames below one second in
             // the loaded value are lost. Volume 75 -> "0.75", formatted with the invariant culture.
-            NewValue = new AudioEditPropertiesModel(FadeIn * 25, FadeOut * 25, (Volume / 100.0).ToString(CultureInfo.InvariantCulture));
+            NewValue = new AudioEditPropertiesModel(FadeIn * FrameUtil.DefaultFps, FadeOut * FrameUtil.DefaultFps, (Volume / 100.0).ToString(CultureInfo.InvariantCulture));
             base.SavePropertyEdit();
         }
         #endregion

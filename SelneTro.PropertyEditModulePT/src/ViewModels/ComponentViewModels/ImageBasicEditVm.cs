@@ -14,6 +14,7 @@ using System.Linq;
 using System.Windows.Input;
 using SelneTro.Models.Model.PropertyEditModel.Image;
 using SelneTro.Common.Base;
+using SelneTro.Common.Utls;
 
 namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
 {
@@ -258,7 +259,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
 
             // Duration is counted in frames at 25 per second and shown in seconds rounded to one
             // decimal: 137 frames gives 5.48 s, shown as 5.5.
-            var durationSeconds = Math.Round(TimeSpan.FromSeconds(clipContent.Duration / 25.0).TotalSeconds, 1);
+            var durationSeconds = Math.Round(TimeSpan.FromSeconds(clipContent.Duration / (double)FrameUtil.DefaultFps).TotalSeconds, 1);
             SetProperty(ref _durationSeconds, durationSeconds, nameof(DurationSeconds));
         }
 
@@ -283,7 +284,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
             // Seconds are converted back to frames at 25 fps: 5.5 s gives 137.5, which rounds to
             // 138 frames (banker's rounding). A shown value therefore may not reproduce the
             // original frame count exactly.
-            var duration = (int)Math.Round(DurationSeconds * 25.0, 0);
+            var duration = (int)Math.Round(DurationSeconds * FrameUtil.DefaultFps, 0);
 
             NewPropertyValue = ImageBasicPropertiesModel.CreateImageBasicPropertiesModel(EditClipContent, IsApplyAll);
             NewPropertyValue.Duration = duration;

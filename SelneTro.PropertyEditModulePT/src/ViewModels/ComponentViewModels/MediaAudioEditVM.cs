@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using SelneTro.Common.Utls;
 using System.Windows.Input;
 using SelneTro.Models;
 using SelneTro.Models.Base;
@@ -56,7 +57,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
 
             // Frames are floored to whole seconds: 50 frames gives 2 s, and 74 frames also gives
             // 2.
-            SetProperty(ref _fadeIn,(int)Math.Floor(fadeInDelt / 25.0) , nameof(FadeIn));
+            SetProperty(ref _fadeIn,(int)Math.Floor(fadeInDelt / (double)FrameUtil.DefaultFps) , nameof(FadeIn));
 
             var fadeOutFilter = clipContent.EffectIds.FirstOrDefault(a => a.Title.Equals("volumefadeOut", StringComparison.OrdinalIgnoreCase));
             if (fadeOutFilter != null)
@@ -64,7 +65,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
                 fadeOutDelt = (int.Parse(fadeOutFilter.Out) - int.Parse(fadeOutFilter.In)) + 1;
             }
 
-            SetProperty(ref _fadeOut, (int)Math.Floor(fadeOutDelt / 25.0), nameof(FadeOut));
+            SetProperty(ref _fadeOut, (int)Math.Floor(fadeOutDelt / (double)FrameUtil.DefaultFps), nameof(FadeOut));
 
             // Clips of type VideoAudio always load as muted with volume 0, whatever filters they
             // carry.
@@ -89,8 +90,8 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
 
             // Both maximums are the clip length in whole seconds. 124 inclusive frames gives 4, so
             // the two fades together cannot exceed the clip length.
-            SetProperty(ref _fadeOutMax, (int)Math.Floor(((double.Parse(clipContent.Out) - double.Parse(clipContent.In)) + 1) / 25), nameof(FadeOutMax));
-            SetProperty(ref _fadeInMax, (int)Math.Floor(((double.Parse(clipContent.Out) - double.Parse(clipContent.In)) + 1) / 25), nameof(FadeInMax));
+            SetProperty(ref _fadeOutMax, (int)Math.Floor(((double.Parse(clipContent.Out) - double.Parse(clipContent.In)) + 1) / FrameUtil.DefaultFps), nameof(FadeOutMax));
+            SetProperty(ref _fadeInMax, (int)Math.Floor(((double.Parse(clipContent.Out) - double.Parse(clipContent.In)) + 1) / FrameUtil.DefaultFps), nameof(FadeInMax));
 
             // The snapshot keeps the raw frame counts, not the rounded seconds, as the "before"
             // value of the edit.
@@ -257,7 +258,7 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
         {
             // Seconds go back to frames at 25 fps, and the percentage goes back to a gain factor
             // as a string: 80 becomes "0.8".
-            NewValue = new AudioEditPropertiesModel(FadeIn * 25, FadeOut * 25, (Volume / 100.0).ToString(CultureInfo.InvariantCulture));
+            NewValue = new AudioEditPropertiesModel(FadeIn * FrameUtil.DefaultFps, FadeOut * FrameUtil.DefaultFps, (Volume / 100.0).ToString(CultureInfo.InvariantCulture));
             base.SavePropertyEdit();
         }
     }
