@@ -1130,7 +1130,7 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit
 
             // The mainId is read from the raw token as well, because the model's own Id may be a
             // generated text id.
-            var newValue = (JToken)jData["newValue"];
+            var newValue = jData["newValue"];
             var newModel = newValue.ToObject<TextObjectDataModel>();
             //文本的id是随时新生成的,应以主属性ID为准
             var id1 = newValue["mainId"]?.ToString();
