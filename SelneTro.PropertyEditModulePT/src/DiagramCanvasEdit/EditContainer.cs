@@ -1133,9 +1133,9 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit
             var newValue = jData["newValue"];
             var newModel = newValue.ToObject<TextObjectDataModel>();
             //文本的id是随时新生成的,应以主属性ID为准
-            var id1 = newValue["mainId"]?.ToString();
+            var mainId = newValue["mainId"]?.ToString();
             // Falls back to the object's own id when mainId is absent.
-            clipContent = ApiClient.GetClipContentById(id1 ?? newModel.Id) as AddClipContent;
+            clipContent = ApiClient.GetClipContentById(mainId ?? newModel.Id) as AddClipContent;
             if (clipContent == null) return;
 
             var oldHtml = File.ReadAllText(clipContent.Resource, Encoding.UTF8);
