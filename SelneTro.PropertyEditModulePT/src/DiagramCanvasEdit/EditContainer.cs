@@ -1403,7 +1403,7 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit
                 //第一个html背景图片父元素
                 if (clipContent.RawModel.IsVideoText())
                 {
-                    var property1 = ElementHelper.GetProperty(clipContent);
+                    var property = ElementHelper.GetProperty(clipContent);
                     // The display size of the preview video sets the background's original size,
                     // which differs from RawModel.
                     var vi = _ffmpeg.GetVideoInfo(resource);
@@ -1413,13 +1413,13 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit
                     {
                         Id = clipContent.ID,
                         mainId = clipContent.ID,
-                        OffsetXPercent = property1.Transform_X,
-                        OffsetYPercent = property1.Transform_Y,
-                        ScaleX = property1.Scale_X,
-                        ScaleY = property1.Scale_Y,
-                        Rotation = property1.Rotate,
-                        FlipX = property1.Flip_H,
-                        FlipY = property1.Flip_V,
+                        OffsetXPercent = property.Transform_X,
+                        OffsetYPercent = property.Transform_Y,
+                        ScaleX = property.Scale_X,
+                        ScaleY = property.Scale_Y,
+                        Rotation = property.Rotate,
+                        FlipX = property.Flip_H,
+                        FlipY = property.Flip_V,
                         OriginalImageWidth = vi.DispWidth,
                         OriginalImageHeight = vi.DispHeight,
                         zIndex = trackId,
