@@ -810,11 +810,11 @@ namespace SelneTro.PropertyEditModulePT.ViewModels.ComponentViewModels
 
         internal void SaveFontForeground()
         {
-            var oldColor0 = _fontForeground;
+            var oldColor = _fontForeground;
         }
         internal void SaveFontBackground()
         {
-            var oldColor0 = (Color)ColorConverter.ConvertFromString(_fontBackground.ToString());
+            var oldColor = (Color)ColorConverter.ConvertFromString(_fontBackground.ToString());
         }
         #endregion
 
