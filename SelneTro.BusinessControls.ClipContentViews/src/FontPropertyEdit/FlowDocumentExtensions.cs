@@ -248,13 +248,13 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
                 if (paragraph != null)
                 {
                     FontFamily fontFamily;
-                    double fontSize1 = 0;
-                    GetFont(paragraph, out fontFamily, out fontSize1);
+                    double paragraphFontSize = 0;
+                    GetFont(paragraph, out fontFamily, out paragraphFontSize);
 
                     // The line height is the font's own line spacing times the paragraph's largest
                     // font size.
-                    var baseLineHeight = fontFamily.LineSpacing * fontSize1;
-                    double baseOffsetY = (fontFamily.LineSpacing - fontFamily.Baseline) * fontSize1;
+                    var baseLineHeight = fontFamily.LineSpacing * paragraphFontSize;
+                    double baseOffsetY = (fontFamily.LineSpacing - fontFamily.Baseline) * paragraphFontSize;
                     // Half the extra space goes above the line and half below, and it is never
                     // negative. For example, multiplier 1.5, largest size 20 and base height 26
                     // give (30-26)/2 = 2.
@@ -265,7 +265,7 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
                     // A paragraph smaller than the document's largest font moves padding from the
                     // bottom to the top, by the gap between line spacing and baseline, so the
                     // lines stay lined up.
-                    if (padding > 0 && fontSize1 < fontSize)
+                    if (padding > 0 && paragraphFontSize < fontSize)
                     {
                         paddingTop = padding + baseOffsetY;
                         paddingBottom = Math.Max(padding - baseOffsetY, 0);
@@ -296,12 +296,12 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
                 if (paragraph != null)
                 {
                     FontFamily fontFamily;
-                    double fontSize1 = 0;
-                    GetFont(paragraph, out fontFamily, out fontSize1);
+                    double paragraphFontSize = 0;
+                    GetFont(paragraph, out fontFamily, out paragraphFontSize);
 
-                    if (maxFontSize < fontSize1)
+                    if (maxFontSize < paragraphFontSize)
                     {
-                        maxFontSize = fontSize1;
+                        maxFontSize = paragraphFontSize;
                     }
                 }
             }
