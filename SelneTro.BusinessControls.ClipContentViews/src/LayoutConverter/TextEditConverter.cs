@@ -57,17 +57,17 @@ namespace SelneTro.BusinessControls.ClipContentViews.LayoutConverter
         {
             var scalePoint = GetScalePoint(canvasSize);
 
-            var basicXPercent = BasicWidth * offsetPercentPoint.X / 100;
-            var basicYPercent = BasicHeight * offsetPercentPoint.Y / 100;
+            var basicLeft = BasicWidth * offsetPercentPoint.X / 100;
+            var basicTop = BasicHeight * offsetPercentPoint.Y / 100;
 
             // metaSize here is already in base units, unlike ConverterToOffsetPercent which takes
             // displayed pixels.
-            var basicXSetter = basicXPercent + metaSize.Width / 2;
-            var basicYSetter = basicYPercent + metaSize.Height / 2;
+            var basicCenterX = basicLeft + metaSize.Width / 2;
+            var basicCenterY = basicTop + metaSize.Height / 2;
 
             //基础比例得到舞台比例下文字占比
-            var pW = basicXSetter / BasicWidth;
-            var pH = basicYSetter / BasicHeight;
+            var pW = basicCenterX / BasicWidth;
+            var pH = basicCenterY / BasicHeight;
             //获取占舞台的具体坐标
             var x = pW * canvasSize.Width;
             var y = pH * canvasSize.Height;
