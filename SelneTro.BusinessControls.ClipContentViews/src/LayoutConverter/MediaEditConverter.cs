@@ -80,11 +80,8 @@ namespace SelneTro.BusinessControls.ClipContentViews.LayoutConverter
 
             // Moves the top-left back by the base point's position inside the scaled view, leaving
             // the margin relative to the view's own origin.
-            var x = leftTop.X - left * w;
-            var y = leftTop.Y - top * h;
-
-            var marginX = x;
-            var marginY = y;
+            var marginX = leftTop.X - left * w;
+            var marginY = leftTop.Y - top * h;
 
             var xPercent = ConverterRound(marginX / viewSize.Width);
             var yPercent = ConverterRound(marginY / viewSize.Height);
