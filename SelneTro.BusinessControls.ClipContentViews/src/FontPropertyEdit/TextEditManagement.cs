@@ -175,9 +175,9 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
                     var selected = diagramCanvas.SelectedItem as CanvasItem;
                     var selectedOffset = selected != null ? canvasItemList.IndexOf(selected) : -1;
 
-                    foreach (var rr in canvasItemList)
+                    foreach (var canvasItem in canvasItemList)
                     {
-                        diagramCanvas.Remove(rr);
+                        diagramCanvas.Remove(canvasItem);
                     }
                     canvasItemList.Clear();
                     canvasItemList.AddRange(insertItemList);
