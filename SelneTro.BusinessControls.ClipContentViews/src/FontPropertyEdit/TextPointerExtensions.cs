@@ -58,8 +58,8 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
                 }
                 else if (!string.IsNullOrEmpty(value))
                 {
-                    var tempValue = value.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
-                    if (tempValue.Length == 1)
+                    var lines = value.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+                    if (lines.Length == 1)
                     {
                         current.InsertTextInRun(value);
                     }
@@ -70,12 +70,12 @@ namespace SelneTro.BusinessControls.ClipContentViews.FontPropertyEdit
                         // resets to 0 on the new next line. For example, "ab\r\ncd" at line 2,
                         // char 3 inserts "ab" at line 2, char 3, a break at char 5, then "cd" at
                         // line 3, char 0.
-                        for (int i = 0; i < tempValue.Length; i++)
+                        for (int i = 0; i < lines.Length; i++)
                         {
-                            AddText(flowDocument, startLineIndex + i, caretPointAtLine, tempValue[i]);
-                            if (i < tempValue.Length - 1)
+                            AddText(flowDocument, startLineIndex + i, caretPointAtLine, lines[i]);
+                            if (i < lines.Length - 1)
                             {
-                                caretPointAtLine = caretPointAtLine + tempValue[i].Length;
+                                caretPointAtLine = caretPointAtLine + lines[i].Length;
                                 AddText(flowDocument, startLineIndex + i, caretPointAtLine, Environment.NewLine);
                                 caretPointAtLine = 0;
                             }
