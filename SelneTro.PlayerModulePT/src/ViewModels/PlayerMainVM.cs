@@ -375,8 +375,7 @@ namespace SelneTro.PlayerModulePT.ViewModels
         /// </summary>
         private bool CanExportExecute_EventHandler(object obj)
         {
-            bool result = _totalFrameNo > 1 && ApiClient.IsCommandComplete(_playerId);
-            return result;
+            return _totalFrameNo > 1 && ApiClient.IsCommandComplete(_playerId);
         }
 
         /// <summary>
