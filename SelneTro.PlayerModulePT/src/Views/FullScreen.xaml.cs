@@ -159,10 +159,10 @@ namespace SelneTro.PlayerModulePT.Views
 
             // Fits the project aspect ratio into the available area, so the play area is centered
             // with black bars on the spare side.
-            Size t = ApiClient.ConverterRect(currentSize, sourceSize);
+            Size fittedSize = ApiClient.ConverterRect(currentSize, sourceSize);
 
-            this.playAreaGrid.Width = (int)t.Width;
-            this.playAreaGrid.Height = (int)t.Height;
+            this.playAreaGrid.Width = (int)fittedSize.Width;
+            this.playAreaGrid.Height = (int)fittedSize.Height;
         }
 
         /// <summary>
