@@ -205,7 +205,7 @@ namespace WelteTra
 
             var responseEntity = Entry.Instance.CallApi(requestEntity);
             // Code 1 is treated as success; any other code keeps the empty list.
-            if (responseEntity.Code == 1)
+            if (responseEntity.Code == (int)ResponseCode.Sucess)
             {
                 // Becomes null if Data is not exactly a List<AspectRatioModel>.
                 list = responseEntity.Data as List<AspectRatioModel>;
@@ -227,7 +227,7 @@ namespace WelteTra
                 Data = ratioSize
             };
             var responseEntity = Entry.Instance.CallApi(requestEntity);
-            if (responseEntity.Code == 1)
+            if (responseEntity.Code == (int)ResponseCode.Sucess)
             {
                 // Becomes null if Data is not an AspectRatioModel.
                 model = responseEntity.Data as AspectRatioModel;
