@@ -28,7 +28,7 @@ namespace SelneTro.ProfessionalTrack
             // Code 1 marks success; on any other code the empty list is returned, never null. A
             // successful response whose Data is not a List<AspectRatioModel> yields null through
             // the as cast.
-            if (response.Code == 1)
+            if (response.Code == (int)ResponseCode.Sucess)
                 models = response.Data as List<AspectRatioModel>;
             return models;
         }
