@@ -184,7 +184,7 @@ namespace SelneTro.PlayerModulePT.Views
             // The switch carries f_realTime, so the new surface resumes at the last known frame.
             // Code 1 with a Playing status means playback is restarted on the new surface.
             var resp = ApiClient.SwitchFullScreen(this._playerID, handle, playWidth, playHeight, this.f_realTime);
-            if (resp.Code == 1 && this._status == PlayStatus.Playing)
+            if (resp.Code == (int)SelneTro.Bridge.ResponseCode.Sucess && this._status == PlayStatus.Playing)
             {
                 ApiClient.Play(_playerID);
             }
