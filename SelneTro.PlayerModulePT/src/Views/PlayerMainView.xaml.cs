@@ -590,16 +590,16 @@ namespace SelneTro.PlayerModulePT.Views
     {
         // Control.SetStyle and UpdateStyles are protected, so they are reached through reflection;
         // if they are not found, the ?. calls make this do nothing.
-        var flagSetStyle = GetPrivateMethod(control, "SetStyle");
+        var setStyleMethod = GetPrivateMethod(control, "SetStyle");
 
-        flagSetStyle?.Invoke(control, new object[] { System.Windows.Forms.ControlStyles.UserPaint, isUsePaint });
-        flagSetStyle?.Invoke(control, new object[] { System.Windows.Forms.ControlStyles.ResizeRedraw, true });
-        flagSetStyle?.Invoke(control, new object[] { System.Windows.Forms.ControlStyles.AllPaintingInWmPaint, true });
-        flagSetStyle?.Invoke(control, new object[] { System.Windows.Forms.ControlStyles.Opaque, true });
-        flagSetStyle?.Invoke(control, new object[] { System.Windows.Forms.ControlStyles.OptimizedDoubleBuffer, true });
+        setStyleMethod?.Invoke(control, new object[] { System.Windows.Forms.ControlStyles.UserPaint, isUsePaint });
+        setStyleMethod?.Invoke(control, new object[] { System.Windows.Forms.ControlStyles.ResizeRedraw, true });
+        setStyleMethod?.Invoke(control, new object[] { System.Windows.Forms.ControlStyles.AllPaintingInWmPaint, true });
+        setStyleMethod?.Invoke(control, new object[] { System.Windows.Forms.ControlStyles.Opaque, true });
+        setStyleMethod?.Invoke(control, new object[] { System.Windows.Forms.ControlStyles.OptimizedDoubleBuffer, true });
 
-        var flagUpdateStyles = GetPrivateMethod(control, "UpdateStyles");
-        flagUpdateStyles?.Invoke(control, null);
+        var updateStylesMethod = GetPrivateMethod(control, "UpdateStyles");
+        updateStylesMethod?.Invoke(control, null);
     }
 
     /// <summary>
