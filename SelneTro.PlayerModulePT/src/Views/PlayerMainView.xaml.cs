@@ -674,8 +674,8 @@ namespace SelneTro.PlayerModulePT.Views
     private void pBarPro_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
     {
         // Every drag step seeks to the slider's whole-frame value, so scrubbing shows frames live.
-        var p = (int)pBarPro.Value;
-        _viewModel.Seek(p, "PreviewPlayerMain");
+        var frame = (int)pBarPro.Value;
+        _viewModel.Seek(frame, "PreviewPlayerMain");
     }
 
     /// <summary>
