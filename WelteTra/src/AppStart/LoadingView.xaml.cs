@@ -83,8 +83,7 @@ namespace WelteTra.AppStart
                 {
                     var value = this.Dispatcher.Invoke(() =>
                     {
-                        var v = progressBar.Value;
-                        return v;
+                        return progressBar.Value;
                     });
                     
                     
