@@ -78,16 +78,16 @@ namespace WelteTra.AppStart
             await Task.Run(() =>
             {
                 // Threshold is 0 to 9; for example, 7 waits until the bar reaches at least 7.
-                var val = new Random().Next(0, 10);
+                var threshold = new Random().Next(0, 10);
                 while (true)
                 {
-                    var value = this.Dispatcher.Invoke(() =>
+                    var progress = this.Dispatcher.Invoke(() =>
                     {
                         return progressBar.Value;
                     });
                     
                     
-                    if (gifComplete && value >= val)
+                    if (gifComplete && progress >= threshold)
                         break;
                     System.Threading.Thread.Sleep(100);
                 }
