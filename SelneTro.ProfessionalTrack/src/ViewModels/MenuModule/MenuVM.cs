@@ -711,7 +711,7 @@ namespace SelneTro.ProfessionalTrack.ViewModels.MenuModule
             // The project process is stopped while the template editor is open and restarted when
             // the editor closes, so the two cannot run at the same time.
             ProjectProcess.Instance.Stop();//模板可能会调用工程计算时长，停止计算
-            IShowModalBox showCodecFormatErrorModal = App.Current.GetService<IShowModalBox>();
+            IShowModalBox showModalBox = App.Current.GetService<IShowModalBox>();
             var view = new TemplateModulePT.Views.TemplateEditView(templateFileList[0]);
             // The editor is disposed and the process restarted on Closing rather than after the
             // await, so both happen however the modal is closed.
@@ -720,7 +720,7 @@ namespace SelneTro.ProfessionalTrack.ViewModels.MenuModule
                 view.Dispose();
                 ProjectProcess.Instance.Start();
             };
-            await showCodecFormatErrorModal.ShowModalBoxAsync(view);
+            await showModalBox.ShowModalBoxAsync(view);
         }
 
         private void DoCmdCheckForUpdate(object obj)
