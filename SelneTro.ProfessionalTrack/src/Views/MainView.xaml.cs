@@ -152,8 +152,8 @@ namespace SelneTro.ProfessionalTrack.Views
         /// <summary>
         /// 视频比例修改 + 新建
         /// </summary>
-        /// <param name="shadow"></param>
-        private void NewProjectCmd(AspectRatioModel shadow)
+        /// <param name="ratioModel"></param>
+        private void NewProjectCmd(AspectRatioModel ratioModel)
         {
             // The guide starts at most once per window lifetime, and only when the guide service
             // reports that guidance applies. Later new-project or ratio messages do nothing.
