@@ -517,7 +517,7 @@ namespace SelneTro.ProfessionalTrack.Views
 
                 if (model != null)
                 {
-                    if ((model as MaterialModelProxy).CategoryName == "Videos")
+                    if (model.CategoryName == "Videos")
                     {
                         ImportGuidImage2.Visibility = Visibility.Visible;
                         ImportGuidImage2.Source = null;
@@ -596,7 +596,7 @@ namespace SelneTro.ProfessionalTrack.Views
             var listBox = MaterialView.FindVisualChild<ListView>().FirstOrDefault(t => t.Name == "listView");
             if (listBox != null)
             {
-                var gridItem = (listBox.ItemContainerGenerator.ContainerFromIndex(0) as DependencyObject);
+                var gridItem = listBox.ItemContainerGenerator.ContainerFromIndex(0);
                 if (gridItem != null)
                 {
                     var grid = gridItem.FindVisualChild<Grid>().FirstOrDefault();
