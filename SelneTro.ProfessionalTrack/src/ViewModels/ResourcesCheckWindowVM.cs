@@ -165,13 +165,13 @@ namespace SelneTro.ProfessionalTrack.ViewModels
             }, (ID, isDownload, totalSize, progress) =>
                {
                    // Progress for an ID that is not in the list is ignored.
-                   var dm = DataSources.FirstOrDefault(d => d.Id == ID);
-                   if (dm == null)
+                   var item = DataSources.FirstOrDefault(d => d.Id == ID);
+                   if (item == null)
                        return;
 
-                   dm.ProgressValue = progress;
+                   item.ProgressValue = progress;
                    // Progress is shown rounded with no decimals, so 42.6 displays as "43%".
-                   dm.ProgressText = dm.ProgressValue.ToString("F0") + "%";
+                   item.ProgressText = item.ProgressValue.ToString("F0") + "%";
                }, () =>
                {
                    // 全部下载完成
