@@ -496,8 +496,8 @@ namespace SelneTro.PlayerModule.PlayerMainModel
         {
             ScreenUtil.GetSystemDPI(out var horDPI, out var verDPI);
 
-            var xRatio = (double)horDPI / 96;
-            var yRatio = (double)verDPI / 96;
+            var xRatio = horDPI / 96;
+            var yRatio = verDPI / 96;
             var width = Convert.ToInt32((int)srcSize.Width * xRatio);
             var height = Convert.ToInt32((int)srcSize.Height * yRatio);
 
