@@ -136,8 +136,7 @@ namespace SelneTro.PlayerModulePT.PreviewModule.MaterialPreview.PreivewCommand
                 }
             }
 
-            AddClipContent content = CreateClipContent(trackID, title, _in, _out, index, mltService, resourceFile, null);
-            return content;
+            return CreateClipContent(trackID, title, _in, _out, index, mltService, resourceFile, null);
         }
 
         private TransitionContent CreateTransitionContent(AddClipContent startClip, AddClipContent endClip, MaterialModel materialModel)
