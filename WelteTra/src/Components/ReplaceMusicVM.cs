@@ -150,12 +150,12 @@ namespace WelteTra.Components
                     {
                         loadRawData.SetMaxnum(files.Count);
                         StringBuilder errorFiles = new StringBuilder();
-                        loadRawData.DoWork((ss, ee) =>
+                        loadRawData.DoWork((sender, args) =>
                         {
                             try
                             {
                                 ThumbManager thumbManager = new ThumbManager(m_logger, PathUtils.ThumbCachePath);
-                                BackgroundWorker worker = ss as BackgroundWorker;
+                                BackgroundWorker worker = sender as BackgroundWorker;
                                 for (int i = 0; i < files.Count; i++)
                                 {
                                     if (worker.CancellationPending)
