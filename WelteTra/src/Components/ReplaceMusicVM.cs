@@ -387,7 +387,7 @@ namespace WelteTra.Components
                     // few frames of the project have no music.
                     if (repeat > 0 && surplusNum >= 3)
                     {
-                        AddClipContent audioClip1 = new AddClipContent()
+                        AddClipContent surplusClip = new AddClipContent()
                         {
                             In = 0.ToString(),
                             Out = (surplusNum - 1).ToString(),
@@ -400,12 +400,12 @@ namespace WelteTra.Components
                             Index = 1,
                             RawModel = model,
                         };
-                        listAc.Add(audioClip1);
+                        listAc.Add(surplusClip);
                         // 创建转场
-                        Dictionary<object, object> properties1 = new Dictionary<object, object>();
-                        properties1.Add("start", "0.5");
-                        properties1.Add("end", "0.5");
-                        AddTransitionContent addTransition1 = new AddTransitionContent
+                        Dictionary<object, object> surplusProperties = new Dictionary<object, object>();
+                        surplusProperties.Add("start", "0.5");
+                        surplusProperties.Add("end", "0.5");
+                        AddTransitionContent surplusTransition = new AddTransitionContent
                         {
                             Index_A = 0,
                             Index_B = 0,
@@ -415,15 +415,15 @@ namespace WelteTra.Components
                             In = (model.FpsLength * repeat + 1).ToString(),
                             Out = (totalProgress + 1).ToString(),
                             TrackType = TransitionCategory.AudioCrossfadeProperty,
-                            Property = properties1,
+                            Property = surplusProperties,
                             Title = "mix"
                         };
-                        listAc.Add(addTransition1);
+                        listAc.Add(surplusTransition);
 
                         list.Add(new AudioClipContent
                         {
-                            ClipData = audioClip1,
-                            TranContent = addTransition1
+                            ClipData = surplusClip,
+                            TranContent = surplusTransition
                         });
                     }
                 }
