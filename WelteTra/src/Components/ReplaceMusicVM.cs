@@ -562,11 +562,11 @@ namespace WelteTra.Components
                 var vdCommand = m_ipcContainer.BuildCommand(MovieCommand.MovieGetCurrent);
                 m_logger.Log(LogType.Info, string.Format("{0} -- UpdatePro {1}", nameof(ReplaceMusicVM), vdCommand));
                 // get return current progress number frome project
-                int num = m_ipcContainer.Send(EPort.PlayerPort, vdCommand).ToInt();
-                model.CurrentFrameNo = num;
-                m_logger.Log(LogType.Info, string.Format("{0} -- UpdatePro  CurrentFrameNo:{1}", nameof(ReplaceMusicVM), num));
+                int currentFrame = m_ipcContainer.Send(EPort.PlayerPort, vdCommand).ToInt();
+                model.CurrentFrameNo = currentFrame;
+                m_logger.Log(LogType.Info, string.Format("{0} -- UpdatePro  CurrentFrameNo:{1}", nameof(ReplaceMusicVM), currentFrame));
                 // Playback is paused once the reported frame reaches the end.
-                if (model.TotalFrameNo == num && model.IsPlaying)
+                if (model.TotalFrameNo == currentFrame && model.IsPlaying)
                 {
                     PauseMusic(model);
                 }
