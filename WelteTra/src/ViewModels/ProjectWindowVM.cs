@@ -433,19 +433,19 @@ namespace WelteTra.ViewModels
 
                 if (isTrue.GetValueOrDefault())
                 {
-                    string dic = Path.GetDirectoryName(recentProjectModel.CppSavePath);
+                    string projectDirectory = Path.GetDirectoryName(recentProjectModel.CppSavePath);
 
                     ItemDatas.Remove(recentProjectModel);
 
-                    if (Directory.Exists(dic))
+                    if (Directory.Exists(projectDirectory))
                     {
                         try
                         {
-                            Directory.Delete(dic, true);
+                            Directory.Delete(projectDirectory, true);
                         }
                         catch (Exception e)
                         {
-                            _Logger.Log(LogType.Error, $"delete recent project[{recentProjectModel.SavePath}] directory[{dic}] fail", e);
+                            _Logger.Log(LogType.Error, $"delete recent project[{recentProjectModel.SavePath}] directory[{projectDirectory}] fail", e);
                         }
                     }
                 }
