@@ -34,15 +34,15 @@ namespace SelneTro.TemplateService.Convert.FileToModel
         {
             foreach (var track in _templateModel.ProjectModel.AudioTracks)
             {
-                foreach (var automicSegment in track.Segments.Where(t => t.Type == MaterialType.AudioRecord || t.Type == MaterialType.Music).Select(s => s.Content as AddClipContent))
+                foreach (var audioSegment in track.Segments.Where(t => t.Type == MaterialType.AudioRecord || t.Type == MaterialType.Music).Select(s => s.Content as AddClipContent))
                 {
-                    if (automicSegment == null)
+                    if (audioSegment == null)
                     {
                         _logger.Log(LogType.Error, "RestoreAudioResource error. Has null segment");
                         return false;
                     }
-                    ReplaceMaterialModel(automicSegment.RawModel);
-                    ReplaceClipContent(automicSegment);
+                    ReplaceMaterialModel(audioSegment.RawModel);
+                    ReplaceClipContent(audioSegment);
                 }
             }
             return true;
@@ -52,14 +52,14 @@ namespace SelneTro.TemplateService.Convert.FileToModel
         {
             if (material != null)
             {
-                var sa = material.SourceFileAddress;
-                var fileName = Path.GetFileName(sa);
+                var sourceFile = material.SourceFileAddress;
+                var fileName = Path.GetFileName(sourceFile);
                 if (_dicAudio.TryGetValue(fileName, out string path))
                 {
-                    sa = path;
+                    sourceFile = path;
                 }
-                material.PreviewPath = sa;
-                material.SourceFileAddress = sa;
+                material.PreviewPath = sourceFile;
+                material.SourceFileAddress = sourceFile;
             }
             base.ReplaceMaterialModel(material);
         }
