@@ -39,7 +39,6 @@ namespace SelneTro.StorageService.Helper
 
         public static string GetClipResource(this AddClipContent clipContent)
         {
-            var resource = clipContent.Resource;
             return GetResourceSpeed(clipContent, out var speed);
         }
 
@@ -65,7 +64,6 @@ namespace SelneTro.StorageService.Helper
 
         public static void ReplaceClipResource(this AddClipContent clipContent, string newVal)
         {
-            var resource = clipContent.Resource;
             GetResourceSpeed(clipContent, out var speed);
             // A speed of 1 is written with no prefix, so "1:clip.mp4" becomes just the new value.
             if (speed != 1)
