@@ -14,11 +14,11 @@ namespace SelneTro.StorageService.Services.ResourceRepair.LocalCacheResource
         /// <summary>
         /// Used for filter content whose raw model type is Animation.
         /// </summary>
-        private AddFilterContent _clipContent;
+        private AddFilterContent _filterContent;
 
-        public CacheEffectResource(AddFilterContent clipContent)
+        public CacheEffectResource(AddFilterContent filterContent)
         {
-            _clipContent = clipContent;
+            _filterContent = filterContent;
         }
 
         public void Repair()
@@ -29,7 +29,7 @@ namespace SelneTro.StorageService.Services.ResourceRepair.LocalCacheResource
 
         private void RepairFilterContent()
         {
-            var data = _clipContent.Property;
+            var data = _filterContent.Property;
             // The keys are copied with ToArray, so values can be assigned while the loop runs
             // without breaking the enumeration.
             foreach (var key in data.Keys.ToArray())
@@ -42,10 +42,10 @@ namespace SelneTro.StorageService.Services.ResourceRepair.LocalCacheResource
                 // when the helper finds a value.
                 if (key.ToString().ToLower() == "resource")
                 {
-                    if (ClipContentHelper.GetEffectResource(_clipContent, out string resource))
+                    if (ClipContentHelper.GetEffectResource(_filterContent, out string resource))
                     {
                         resource = ClipContentHelper.ReplaceCachePath(resource);
-                        ClipContentHelper.SetEffectResource(_clipContent, resource);
+                        ClipContentHelper.SetEffectResource(_filterContent, resource);
                     }
                 }
                 else
@@ -59,7 +59,7 @@ namespace SelneTro.StorageService.Services.ResourceRepair.LocalCacheResource
 
         private void RepairRawModel()
         {
-            var RawModel = _clipContent.RawModel;
+            var RawModel = _filterContent.RawModel;
             if (RawModel != null)
             {
                 // Effect JSON values and the four path fields are rewritten only for cache
@@ -99,7 +99,7 @@ namespace SelneTro.StorageService.Services.ResourceRepair.LocalCacheResource
         /// </summary>
         private void RepairEffectDistort()
         {
-            var RawModel = _clipContent.RawModel;
+            var RawModel = _filterContent.RawModel;
             if (RawModel != null)
             {
                 RawModel.SetOverlayEffectsDistort("0");

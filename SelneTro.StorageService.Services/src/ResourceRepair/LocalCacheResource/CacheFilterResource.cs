@@ -9,11 +9,11 @@ namespace SelneTro.StorageService.Services.ResourceRepair.LocalCacheResource
     /// </summary>
     internal class CacheFilterResource
     {
-        private AddFilterContent _clipContent;
+        private AddFilterContent _filterContent;
 
-        public CacheFilterResource(AddFilterContent clipContent)
+        public CacheFilterResource(AddFilterContent filterContent)
         {
-            _clipContent = clipContent;
+            _filterContent = filterContent;
         }
 
         public void Repair()
@@ -28,7 +28,7 @@ namespace SelneTro.StorageService.Services.ResourceRepair.LocalCacheResource
         /// </summary>
         private void RepairFilterContent()
         {
-            var data = _clipContent.Property;
+            var data = _filterContent.Property;
             // Keys are copied so the dictionary can be assigned to during the loop.
             foreach (var key in data.Keys.ToArray())
             {
@@ -41,7 +41,7 @@ namespace SelneTro.StorageService.Services.ResourceRepair.LocalCacheResource
 
         private void RepairRawModel()
         {
-            var RawModel = _clipContent.RawModel;
+            var RawModel = _filterContent.RawModel;
             if (RawModel != null)
             {
                 // Effect JSON and the path fields change only when the raw model is a cache

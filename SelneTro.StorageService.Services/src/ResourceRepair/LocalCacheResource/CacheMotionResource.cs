@@ -9,11 +9,11 @@ namespace SelneTro.StorageService.Services.ResourceRepair.LocalCacheResource
     /// </summary>
     internal class CacheMotionResource
     {
-        private AddFilterContent _clipContent;
+        private AddFilterContent _filterContent;
 
-        public CacheMotionResource(AddFilterContent clipContent)
+        public CacheMotionResource(AddFilterContent filterContent)
         {
-            _clipContent = clipContent;
+            _filterContent = filterContent;
         }
 
         public void Repair()
@@ -28,7 +28,7 @@ namespace SelneTro.StorageService.Services.ResourceRepair.LocalCacheResource
         /// </summary>
         private void RepairFilterContent()
         {
-            var data = _clipContent.Property;
+            var data = _filterContent.Property;
             // A snapshot of the keys lets values be written inside the loop.
             foreach (var key in data.Keys.ToArray())
             {
@@ -41,7 +41,7 @@ namespace SelneTro.StorageService.Services.ResourceRepair.LocalCacheResource
 
         private void RepairRawModel()
         {
-            var RawModel = _clipContent.RawModel;
+            var RawModel = _filterContent.RawModel;
             if (RawModel != null)
             {
                 // Nothing in the raw model changes unless it is a local cache resource.

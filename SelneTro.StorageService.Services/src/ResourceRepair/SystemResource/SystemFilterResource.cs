@@ -9,10 +9,10 @@ namespace SelneTro.StorageService.Services.ResourceRepair.SystemResource
     /// </summary>
     class SystemFilterResource
     {
-        private AddFilterContent _clipContent;
-        public SystemFilterResource(AddFilterContent clipContent)
+        private AddFilterContent _filterContent;
+        public SystemFilterResource(AddFilterContent filterContent)
         {
-            _clipContent = clipContent;
+            _filterContent = filterContent;
         }
         /// <summary>
         /// For filters, only the raw model paths are repaired.
@@ -31,9 +31,9 @@ namespace SelneTro.StorageService.Services.ResourceRepair.SystemResource
         private void RepairRawModel()
         {
             // A filter without a raw model is left unchanged.
-            if (_clipContent.RawModel != null)
+            if (_filterContent.RawModel != null)
             {
-                var rawModel = _clipContent.RawModel;
+                var rawModel = _filterContent.RawModel;
                 // The flag is set again by each call, so every path is decided separately.
                 var materialPath = ClipContentHelper.ReplaceSystemResourcePath(rawModel.MaterialPath, out var isRepair);
                 if (isRepair)

@@ -9,10 +9,10 @@ namespace SelneTro.StorageService.Services.ResourceRepair.SystemResource
     /// </summary>
     class SystemMotionResource
     {
-        private AddFilterContent _clipContent;
-        public SystemMotionResource(AddFilterContent clipContent)
+        private AddFilterContent _filterContent;
+        public SystemMotionResource(AddFilterContent filterContent)
         {
-            _clipContent = clipContent;
+            _filterContent = filterContent;
         }
         /// <summary>
         /// For motion effects, only the raw model paths are repaired.
@@ -31,9 +31,9 @@ namespace SelneTro.StorageService.Services.ResourceRepair.SystemResource
         private void RepairRawModel()
         {
             // A motion effect without a raw model is left unchanged.
-            if (_clipContent.RawModel != null)
+            if (_filterContent.RawModel != null)
             {
-                var rawModel = _clipContent.RawModel;
+                var rawModel = _filterContent.RawModel;
                 // Each of the four paths is replaced only when it matched a built-in path.
                 var materialPath = ClipContentHelper.ReplaceSystemResourcePath(rawModel.MaterialPath, out var isRepair);
                 if (isRepair)
