@@ -15,13 +15,13 @@ namespace SelneTro.StorageService.Services.ResourceRepair.LocalCacheResource
         private AddTransitionContent _addTransitionContent;
         private TransitionContent _transitionContent;
 
-        public CacheTransitionResource(AddTransitionContent clipContent)
+        public CacheTransitionResource(AddTransitionContent addTransitionContent)
         {
-            _addTransitionContent = clipContent;
+            _addTransitionContent = addTransitionContent;
         }
-        public CacheTransitionResource(TransitionContent clipContent)
+        public CacheTransitionResource(TransitionContent transitionContent)
         {
-            _transitionContent = clipContent;
+            _transitionContent = transitionContent;
         }
 
         public void Repair()
