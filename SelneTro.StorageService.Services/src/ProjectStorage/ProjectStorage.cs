@@ -197,8 +197,7 @@ namespace SelneTro.StorageService.Services.ProjectStorage
 
         public ProjectVersionManage()
         {
-            Version appFileVersion = new Version(FileVersionInfo.GetVersionInfo(Application.ResourceAssembly.Location).ProductVersion);
-            _currentVersion = appFileVersion;
+            _currentVersion = new Version(FileVersionInfo.GetVersionInfo(Application.ResourceAssembly.Location).ProductVersion);
         }
 
         public string GetCurrentVersion()
