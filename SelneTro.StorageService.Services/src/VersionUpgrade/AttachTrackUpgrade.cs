@@ -48,8 +48,7 @@ namespace SelneTro.StorageService.Services.VersionUpgrade {
                     }
                     else {
                         // Any other material type aborts the whole upgrade.
-                        var excep = new Exception($"ConvertAttachTrack fail.Can`t find material _Type:[{rawData._Type}]");
-                        throw excep;
+                        throw new Exception($"ConvertAttachTrack fail.Can`t find material _Type:[{rawData._Type}]");
                     }
                 }
             }
