@@ -1,3 +1,4 @@
+using SelneTro.Common.Utls;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.ProjectManagementModel;
 using SelneTro.Models.Model.ProjectManagementModel.ProfessionalTrack;
@@ -70,7 +71,7 @@ namespace SelneTro.StorageService.Services.VersionUpgrade.TrackItem
                 case Models.Model.EnumType.TransitionType.DoubleTransition:
                     // Duration is in seconds at 25 frames per second. Example: 1.0 s gives 25
                     // frames, split into 12 before the cut and 13 after.
-                    int inAndOut = (int)(tranTime * 25);
+                    int inAndOut = (int)(tranTime * FrameUtil.DefaultFps);
                     inVal = inAndOut / 2;
                     // In and Out are inclusive frame numbers stored as strings; a value that does
                     // not parse as an int throws here.
@@ -95,7 +96,7 @@ namespace SelneTro.StorageService.Services.VersionUpgrade.TrackItem
                 case Models.Model.EnumType.TransitionType.PrepositionTransition:
                     // The whole transition lies before the cut. The value is truncated, while the
                     // follow type below rounds.
-                    inVal = (int)(tranTime * 25);
+                    inVal = (int)(tranTime * FrameUtil.DefaultFps);
                     int maxTranCount_P = int.Parse(preClipContent.Out) - int.Parse(preClipContent.In) + 1;
                     if (inVal > maxTranCount_P)
                     {
@@ -104,7 +105,7 @@ namespace SelneTro.StorageService.Services.VersionUpgrade.TrackItem
                     break;
                 case Models.Model.EnumType.TransitionType.FollowTransition:
                     // Rounding away from zero turns 0.5 s, which is 12.5 frames, into 13.
-                    outVal = (int)Math.Round(tranTime * 25, MidpointRounding.AwayFromZero);
+                    outVal = (int)Math.Round(tranTime * FrameUtil.DefaultFps, MidpointRounding.AwayFromZero);
 
                     int maxTranCount_N = int.Parse(nextClipContent.Out) - int.Parse(nextClipContent.In) + 1;
                     if (outVal > maxTranCount_N)
