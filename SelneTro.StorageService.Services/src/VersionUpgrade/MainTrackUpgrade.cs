@@ -461,9 +461,9 @@ namespace SelneTro.StorageService.Services.VersionUpgrade
             }
 
             //设置淡入淡出
-            if (fadeIn < 25)
+            if (fadeIn < FrameUtil.DefaultFps)
                 fadeIn = 0;
-            if (fadeOut < 25)
+            if (fadeOut < FrameUtil.DefaultFps)
                 fadeOut = 0;
         }
 
