@@ -566,9 +566,9 @@ namespace SelneTro.StorageService.Services.VersionUpgrade
             // Resource is expected as "speed:...:file". If the first field is not a number, the
             // speed is 1. Negative speeds become positive, so reverse playback still divides by
             // the magnitude.
-            var scriptProperty = resource.Split(':');
-            if (scriptProperty.Length != 0 &&
-                double.TryParse(scriptProperty[0], out var parseSpeed) && parseSpeed != 1)
+            var fields = resource.Split(':');
+            if (fields.Length != 0 &&
+                double.TryParse(fields[0], out var parseSpeed) && parseSpeed != 1)
                 speed = Math.Abs(parseSpeed);
             return speed;
         }
@@ -584,19 +584,19 @@ namespace SelneTro.StorageService.Services.VersionUpgrade
             var fileOpration = ApplicationServiceExtensions.GetService<IFileOpration>(Application.Current);
             // For a speed other than 1, the file is probed through a "timewarp:speed:path"
             // resource. All callers here pass 1, so they probe the raw file length.
-            var resourceFrompt = $"{"timewarp"}:{speed}:{resourceFile}";
+            var probeResource = $"{"timewarp"}:{speed}:{resourceFile}";
             if (speed == 1)
-                resourceFrompt = resourceFile;
-            var propertyUse = fileOpration.GetProperties(Communication.EPort.Ffmpeg, resourceFrompt, "");
+                probeResource = resourceFile;
+            var properties = fileOpration.GetProperties(Communication.EPort.Ffmpeg, probeResource, "");
             switch (materialType)
             {
                 case MaterialType.Video:
-                    return propertyUse.Video.Length;
+                    return properties.Video.Length;
                 case MaterialType.Audio:
-                    return propertyUse.Audio.Length;
+                    return properties.Audio.Length;
                 // Form materials are measured by their audio stream length.
                 case MaterialType.Form:
-                    return propertyUse.Audio.Length;
+                    return properties.Audio.Length;
                 default:
                     // Any other material type throws. The callers only pass Video, Audio or Form,
                     // or the RawModel type of a clip that passed the extension filters.
