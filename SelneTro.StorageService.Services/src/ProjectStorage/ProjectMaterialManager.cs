@@ -17,14 +17,14 @@ namespace SelneTro.StorageService.Services.ProjectStorage
 
             var list = new List<MaterialModel>();
 
-            var orMaterialModels = materials
+            var onlineMaterials = materials
                        .Where(material =>
                                   !string.IsNullOrEmpty(material.MaterialDownLoadUrl) &&
                                   (material.MaterialDownLoadUrl.StartsWith("http://") ||
                                    material.MaterialDownLoadUrl.StartsWith("https://"))
                              )
                        .ToList();
-            list.AddRange(orMaterialModels);
+            list.AddRange(onlineMaterials);
 
             var materialModels = materials.Where(
                             material =>
