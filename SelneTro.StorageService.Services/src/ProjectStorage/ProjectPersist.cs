@@ -305,20 +305,20 @@ namespace SelneTro.StorageService.Services.ProjectStorage
 
         }
 
-        private void MoveTextFromTempFile(ContentBase obj, string projectTempDirectory)
+        private void MoveTextFromTempFile(ContentBase content, string projectTempDirectory)
         {
-            if (obj.RawModel == null || obj.RawModel._Type != MaterialType.Webvtt)
+            if (content.RawModel == null || content.RawModel._Type != MaterialType.Webvtt)
             {
                 return;
             }
 
-            string sourceHTMLPath = Path.Combine(PathUtils.TempFilesCachPath, obj.ID + ".HTML");
-            string sourceFullscreenHTMLPath = Path.Combine(PathUtils.TempFilesCachPath, obj.ID + "_fullscreen.HTML");
-            string sourceSvgPngPath = Path.Combine(PathUtils.TempFilesCachPath, obj.ID + "_svg.png");
+            string sourceHTMLPath = Path.Combine(PathUtils.TempFilesCachPath, content.ID + ".HTML");
+            string sourceFullscreenHTMLPath = Path.Combine(PathUtils.TempFilesCachPath, content.ID + "_fullscreen.HTML");
+            string sourceSvgPngPath = Path.Combine(PathUtils.TempFilesCachPath, content.ID + "_svg.png");
 
             if (File.Exists(sourceHTMLPath))
             {
-                string destHTMLPath = Path.Combine(projectTempDirectory, obj.ID + ".HTML");
+                string destHTMLPath = Path.Combine(projectTempDirectory, content.ID + ".HTML");
                 try
                 {
                     File.Copy(sourceHTMLPath, destHTMLPath, true);
@@ -332,7 +332,7 @@ namespace SelneTro.StorageService.Services.ProjectStorage
 
             if (File.Exists(sourceFullscreenHTMLPath))
             {
-                string destFullscreenHTMLPath = Path.Combine(projectTempDirectory, obj.ID + "_fullscreen.HTML");
+                string destFullscreenHTMLPath = Path.Combine(projectTempDirectory, content.ID + "_fullscreen.HTML");
                 try
                 {
                     File.Copy(sourceFullscreenHTMLPath, destFullscreenHTMLPath, true);
