@@ -120,20 +120,20 @@ namespace SelneTro.TemplateModulePT.ViewModels.PropertyEdit
         private TextEditPropertiesModel GetProperty(string id)
         {
             string file = Path.Combine(PathUtils.TempFilesCachPath, id + ".HTML");
-            string edFile = Path.Combine(PathUtils.TempFilesCachPath, id + "_fullscreen.HTML");
-            string inPoint = string.Empty;
-            string outPoint = string.Empty;
+            string fullScreenFile = Path.Combine(PathUtils.TempFilesCachPath, id + "_fullscreen.HTML");
+            string htmlContent = string.Empty;
+            string fullScreenHtmlContent = string.Empty;
             if (File.Exists(file))
             {
-                inPoint = File.ReadAllText(file);
+                htmlContent = File.ReadAllText(file);
             }
 
-            if (File.Exists(edFile))
+            if (File.Exists(fullScreenFile))
             {
-                outPoint = File.ReadAllText(edFile);
+                fullScreenHtmlContent = File.ReadAllText(fullScreenFile);
             }
 
-            return new TextEditPropertiesModel(inPoint, outPoint);
+            return new TextEditPropertiesModel(htmlContent, fullScreenHtmlContent);
         }
     }
 }
