@@ -102,10 +102,10 @@ namespace SelneTro.TemplateModulePT.ViewModels.PropertyEdit
         private void DoTrimButtonCommand(object obj)
         {
             // The command parameter is the bound item; any other object is ignored.
-            var obj1 = obj as MediaItemModel;
-            if (obj1 != null)
+            var mediaItem = obj as MediaItemModel;
+            if (mediaItem != null)
             {
-                var trimView = new TrimMaterialView(ClipContentModel.From(obj1.ClipContent));
+                var trimView = new TrimMaterialView(ClipContentModel.From(mediaItem.ClipContent));
                 var ret = trimView.ShowDialog();
                 if (ret == true)
                 {
@@ -119,8 +119,8 @@ namespace SelneTro.TemplateModulePT.ViewModels.PropertyEdit
 
         private void DoReplaceButtonCommand(object obj)
         {
-            var obj1 = obj as MediaItemModel;
-            if (obj1 == null)
+            var mediaItem = obj as MediaItemModel;
+            if (mediaItem == null)
             {
                 return;
             }
@@ -137,12 +137,12 @@ namespace SelneTro.TemplateModulePT.ViewModels.PropertyEdit
             var newMaterial = _fileOpration.GetModelByFileImport(path, _thumbManager);
             // A file that cannot be imported, or a video shorter than the slot, leaves the clip as
             // it was.
-            if (newMaterial == null || !CheckCanReplace(obj1.Duration, newMaterial))
+            if (newMaterial == null || !CheckCanReplace(mediaItem.Duration, newMaterial))
             {
                 return;
             }
 
-            SingletonBase<ServiceFactory>.Instance.TemplateService.ReplaceMedia(obj1.Id, newMaterial, 0, 0);
+            SingletonBase<ServiceFactory>.Instance.TemplateService.ReplaceMedia(mediaItem.Id, newMaterial, 0, 0);
         }
 
         /// <summary>
