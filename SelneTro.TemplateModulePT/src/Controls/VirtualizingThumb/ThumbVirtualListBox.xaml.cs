@@ -29,7 +29,7 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
         private Thumb _sliderThumb;
 
         private Point _dragStartPoint;
-        private int _beginTime;
+        private int _sliderStart;
         private double _scrollOffset;
         private int _totalWidth;
 
@@ -201,21 +201,21 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
         }
 
         /// <summary>
-        /// Clamps _beginTime to 0..(_totalWidth - SliderWidth) so the slider stays inside the
+        /// Clamps _sliderStart to 0..(_totalWidth - SliderWidth) so the slider stays inside the
         /// strip.
         /// </summary>
         private void ScrollOverlay(int offset)
         {
-            _beginTime += offset;
+            _sliderStart += offset;
 
-            if (_beginTime < 0)
+            if (_sliderStart < 0)
             {
-                _beginTime = 0;
+                _sliderStart = 0;
             }
 
-            if (_beginTime + SliderWidth > _totalWidth)
+            if (_sliderStart + SliderWidth > _totalWidth)
             {
-                _beginTime = _totalWidth - SliderWidth;
+                _sliderStart = _totalWidth - SliderWidth;
             }
 
             NotifyOnFrameChange();
@@ -226,7 +226,7 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
         private void NotifyOnFrameChange()
         {
             // Pixel start mapped onto 0..FpsLength-1, e.g. 900/3600 * 999 = 249.
-            Frame = (int) ((_beginTime / (_totalWidth * 1.0)) * (ClipContent.RawModel.FpsLength - 1));
+            Frame = (int) ((_sliderStart / (_totalWidth * 1.0)) * (ClipContent.RawModel.FpsLength - 1));
 
             OnFrameChange?.Invoke(Frame);
         }
@@ -238,7 +238,7 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
             // The slider is centred once it has moved half of the remaining view width.
             int per = (valBoard - SliderWidth) / 2;
 
-            int perWidth = _beginTime - 1;
+            int perWidth = _sliderStart - 1;
 
             if (perWidth >= per)
             {
@@ -247,7 +247,7 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
 
             int totalWidth = _totalWidth;
 
-            int frontWidth = _beginTime - 1 - perWidth + valBoard;
+            int frontWidth = _sliderStart - 1 - perWidth + valBoard;
 
             int nextWidth = 0;
 
@@ -257,7 +257,7 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
             {
                 totalWidth = frontWidth;
 
-                nextWidth = totalWidth - (_beginTime + SliderWidth);
+                nextWidth = totalWidth - (_sliderStart + SliderWidth);
 
                 perWidth = valBoard - nextWidth - SliderWidth;
             }
