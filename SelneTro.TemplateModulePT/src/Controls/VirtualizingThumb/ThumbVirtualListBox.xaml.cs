@@ -170,11 +170,11 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
             SliderWidth = (int) (perUnitWidth * ClipContent.Duration);
 
             // ActualWidth is 0 before layout, so the right overlay width is kept at zero or more.
-            var valBoard = (int) _scrollViewer.ActualWidth;
+            var viewWidth = (int) _scrollViewer.ActualWidth;
 
             _perOverlay.Width = 0;
             _sliderThumb.Width = SliderWidth;
-            _nextOverlay.Width = Math.Max(0, valBoard - SliderWidth);
+            _nextOverlay.Width = Math.Max(0, viewWidth - SliderWidth);
 
             NotifyOnFrameChange();
         }
@@ -233,10 +233,10 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
 
         private void SetOverlayWidth()
         {
-            int valBoard = (int) _scrollViewer.ActualWidth;
+            int viewWidth = (int) _scrollViewer.ActualWidth;
 
             // The slider is centred once it has moved half of the remaining view width.
-            int per = (valBoard - SliderWidth) / 2;
+            int per = (viewWidth - SliderWidth) / 2;
 
             int perWidth = _sliderStart - 1;
 
@@ -247,7 +247,7 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
 
             int totalWidth = _totalWidth;
 
-            int frontWidth = _sliderStart - 1 - perWidth + valBoard;
+            int frontWidth = _sliderStart - 1 - perWidth + viewWidth;
 
             int nextWidth = 0;
 
@@ -259,7 +259,7 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
 
                 nextWidth = totalWidth - (_sliderStart + SliderWidth);
 
-                perWidth = valBoard - nextWidth - SliderWidth;
+                perWidth = viewWidth - nextWidth - SliderWidth;
             }
 
             if (perWidth < 0)
@@ -268,7 +268,7 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
             }
 
             // The overlays and the slider always add up to the view width.
-            nextWidth = valBoard - perWidth - SliderWidth;
+            nextWidth = viewWidth - perWidth - SliderWidth;
 
             _perOverlay.Width = perWidth;
 
@@ -291,14 +291,14 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb
                 _scrollOffset = maxOffset - _sliderThumb.Width;
             }
 
-            var height = _scrollOffset;
+            var scrollStart = _scrollOffset;
 
-            if (height < _scrollViewer.ActualWidth - _sliderThumb.Width)
+            if (scrollStart < _scrollViewer.ActualWidth - _sliderThumb.Width)
             {
-                height = 0;
+                scrollStart = 0;
             }
 
-            var back = height - _sliderThumb.Width;
+            var back = scrollStart - _sliderThumb.Width;
 
             if (back < 0)
             {
