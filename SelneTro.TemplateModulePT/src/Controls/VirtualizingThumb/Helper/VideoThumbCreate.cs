@@ -58,15 +58,15 @@ namespace SelneTro.TemplateModulePT.Controls.VirtualizingThumb.Helper
             {
                 model = new ThumbVirtualModel();
 
-                int index0 = begin + (int) Math.Floor(index);
+                int frame = begin + (int) Math.Floor(index);
 
-                model.Frame = index0;
+                model.Frame = frame;
 
                 model.SourceFile = _videoFile;
 
                 // Named by frame, so a later run finds thumbnails already cached for the same
                 // file.
-                model.ThumbImagePath = Path.Combine(_outputDir, $"{index0}.png");
+                model.ThumbImagePath = Path.Combine(_outputDir, $"{frame}.png");
 
                 models.Add(model);
             }
