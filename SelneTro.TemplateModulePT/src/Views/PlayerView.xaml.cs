@@ -241,8 +241,8 @@ public partial class PlayerView: MVVM.View
     {
         ScreenUtil.GetSystemDPI(out double dpiHorizontal, out double dpiVertical);
 
-        int w = Convert.ToInt32(((double)(int)srcSize.Width) * ((double)dpiHorizontal / 96));
-        int h = Convert.ToInt32(((double)(int)srcSize.Height) * ((double)dpiVertical / 96));
+        int w = Convert.ToInt32(((int)srcSize.Width) * (dpiHorizontal / 96));
+        int h = Convert.ToInt32(((int)srcSize.Height) * (dpiVertical / 96));
 
         return new Size(w, h);
     }
