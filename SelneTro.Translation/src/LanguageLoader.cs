@@ -261,15 +261,15 @@ namespace SelneTro.Translation
 
         public static string ConvertToUrlLanguage(string url)
         {
-            string convertPath = _currentLocale?.Alias;
+            string alias = _currentLocale?.Alias;
             string langUrl = string.Empty;
-            switch (convertPath)
+            switch (alias)
             {
                 case "ja":
                     langUrl = "jp";
                     break;
                 case "de":
-                    langUrl = convertPath;
+                    langUrl = alias;
                     break;
             }
 
