@@ -305,12 +305,12 @@ namespace SelneTro.Translation
         }
 
         /// <summary>
-        /// defaultLang is passed as the path of the file that stores the chosen language, not as a
+        /// currentLanguagePath is the path of the file that stores the chosen language, not a
         /// language name.
         /// </summary>
-        public static void InitLanguageEnv(this System.Windows.Application application,ILog logger,string defaultLang="")
+        public static void InitLanguageEnv(this System.Windows.Application application,ILog logger,string currentLanguagePath="")
         {
-            LanguageLoader.Load(logger,defaultLang);
+            LanguageLoader.Load(logger,currentLanguagePath);
         }
 
         public static List<Language> GetInstallLanguage(this System.Windows.Application application)
