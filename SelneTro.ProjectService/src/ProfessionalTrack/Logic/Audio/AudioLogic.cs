@@ -66,13 +66,13 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Audio
         public bool CanTrim(AddClipContent clip, int leftChanged, int rightChanged, out int newLeftChanged, out int newRightChanged)
         {
             var others = Contents(clip.TrackID).Where(c => c.ID != clip.ID).ToList();
-            int prevEnd = others.Where(c => c.EndTime < clip.BeginTime).Select(c => c.EndTime + 1).DefaultIfEmpty(0).Max();
-            int nextBegin = others.Where(c => c.BeginTime > clip.EndTime).Select(c => c.BeginTime - 1).DefaultIfEmpty(int.MaxValue).Min();
+            int minBegin = others.Where(c => c.EndTime < clip.BeginTime).Select(c => c.EndTime + 1).DefaultIfEmpty(0).Max();
+            int maxEnd = others.Where(c => c.BeginTime > clip.EndTime).Select(c => c.BeginTime - 1).DefaultIfEmpty(int.MaxValue).Min();
             int inFrame = int.TryParse(clip.In, out var i) ? i : 0;
             int maxOut = ClipHelper.GetSpeedPropertyLength(clip, 0.0, true) - 1;
-            newLeftChanged = Math.Max(Math.Max(leftChanged, prevEnd - clip.BeginTime), -inFrame);
+            newLeftChanged = Math.Max(Math.Max(leftChanged, minBegin - clip.BeginTime), -inFrame);
             int outFrame = int.TryParse(clip.Out, out var o) ? o : 0;
-            newRightChanged = Math.Min(Math.Min(rightChanged, nextBegin - clip.EndTime), maxOut - outFrame);
+            newRightChanged = Math.Min(Math.Min(rightChanged, maxEnd - clip.EndTime), maxOut - outFrame);
             return Duration(clip) - newLeftChanged + newRightChanged >= TimeConverter.GetMinFPS();
         }
 
