@@ -322,10 +322,10 @@ namespace SelneTro.MaterialModule
                 data.IsSelected = false;
             }
 
-            var data1 = obj as IListBoxItemData;
-            if (data1 != null)
+            var item = obj as IListBoxItemData;
+            if (item != null)
             {
-                data1.IsSelected = true;
+                item.IsSelected = true;
             }
         }
 
