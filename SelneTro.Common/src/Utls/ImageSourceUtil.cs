@@ -45,14 +45,13 @@ namespace SelneTro.Common.Utls
         /// </summary>
         public static ImageSource GetImageSource(string imgPath)
         {
-            var imagePath = imgPath;
             byte[] imageBuffer = null;
 
             // A null, empty or missing path leaves the buffer null, and both decoders then return
             // an image with no content or null rather than throwing.
-            if (!string.IsNullOrEmpty(imagePath) && File.Exists(imagePath))
+            if (!string.IsNullOrEmpty(imgPath) && File.Exists(imgPath))
             {
-                imageBuffer = GetImageBytes(imagePath);
+                imageBuffer = GetImageBytes(imgPath);
             }
 
             BitmapSource imgSource;
@@ -75,12 +74,11 @@ namespace SelneTro.Common.Utls
         /// </summary>
         public static ImageSource GetImageSource(string imgPath, int width, int height)
         {
-            var imagePath = imgPath;
             byte[] imageBuffer = null;
 
-            if (!string.IsNullOrEmpty(imagePath) && File.Exists(imagePath))
+            if (!string.IsNullOrEmpty(imgPath) && File.Exists(imgPath))
             {
-                imageBuffer = GetImageBytes(imagePath);
+                imageBuffer = GetImageBytes(imgPath);
             }
 
             BitmapSource imgSource = null;
@@ -213,17 +211,15 @@ namespace SelneTro.Common.Utls
             var imageSource = new BitmapImage();
             try
             {
-                var buffer = imgBuffer;
-
-                if (buffer == null || buffer.Length == 0)
+                if (imgBuffer == null || imgBuffer.Length == 0)
                     return null;
 
                 imageSource.BeginInit();
 
                 // An empty buffer returns null above, before BeginInit is called.
-                if (buffer != null && buffer.Length > 0)
+                if (imgBuffer != null && imgBuffer.Length > 0)
                 {
-                    using (var ms = new MemoryStream(buffer))
+                    using (var ms = new MemoryStream(imgBuffer))
                     {
                         imageSource.CacheOption = BitmapCacheOption.OnLoad;
                         imageSource.StreamSource = ms;
