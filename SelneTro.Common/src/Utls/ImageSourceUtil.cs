@@ -149,7 +149,6 @@ namespace SelneTro.Common.Utls
             if (!File.Exists(imgPath))
                 return string.Empty;
 
-            var imgFile = Path.GetFileName(imgPath);
             var extName = Path.GetExtension(imgPath);
 
             var thumbDic = Path.Combine(PathUtils.ThumbCachePath, "MaterialThumb");
