@@ -117,7 +117,7 @@ namespace SelneTro.MaterialModule
         }
 
         /// <summary>
-        /// 控制自定义导入按钮是否能展示，背景分类的时候不展示，步骤1.19需求
+        /// 控制自定义导入按钮是否能展示，背景分类的时候不展示
         /// </summary>
         public bool CanShowImport => _currentSelected == null || !(_currentSelected.Count > 0);
 
