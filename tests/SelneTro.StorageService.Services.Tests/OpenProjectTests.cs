@@ -1,9 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
+using Newtonsoft.Json;
+using SelneTro.Common.Factory;
+using SelneTro.Common.Model;
+using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.StorageService.Services.ResourceRepair.SystemResource;
 using SelneTro.StorageService.Services.VersionUpgrade;
@@ -48,6 +53,22 @@ namespace SelneTro.StorageService.Services.Tests
             var error = Record.Exception(() => repair.Repair(clips, new List<AddFilterContent>(), new List<TransitionContent>()));
 
             Assert.Null(error);
+        }
+
+        [Fact]
+        public void AProjectFileNamingATypeTheProgramDoesNotWriteIsNotRead()
+        {
+            // A saved project whose clip keeps its LUT list as a StringBuilder instead of a List<object>.
+            var projectFile = Path.GetTempFileName();
+            File.WriteAllText(projectFile, "{\"ProfessionalTrack\":{\"Tracks\":[{\"Segments\":[{\"Content\":{\"$type\":\"SelneTro.Models.JsonModels.AddClipContent, SelneTro.Models\","
+                + "\"AttributeInfo\":{\"LUTS\":{\"$type\":\"System.Text.StringBuilder, mscorlib\"}}}}]}]}}");
+
+            // The project archive's file is read with the serializer that ProjectPersist.DeSerializeProject takes.
+            var serializer = SerializerFactory.GetSerilizer(SerializerProviderType.BinaryFormatter, null);
+            var error = Record.Exception(() => serializer.DeSerialize<ProjectManagementModel>(projectFile));
+            File.Delete(projectFile);
+
+            Assert.IsType<JsonSerializationException>(error);
         }
     }
 }
