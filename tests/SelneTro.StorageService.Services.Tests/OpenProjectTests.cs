@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
@@ -10,6 +11,9 @@ using SelneTro.Common.Factory;
 using SelneTro.Common.Model;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
+using SelneTro.Models.Model.ProfessionalTrack.Enum;
+using SelneTro.Models.Model.ProjectManagementModel.ProfessionalTrack;
+using SelneTro.Models.PropertyEffects;
 using SelneTro.StorageService.Services.ResourceRepair.SystemResource;
 using SelneTro.StorageService.Services.VersionUpgrade;
 using Xunit;
@@ -69,6 +73,20 @@ namespace SelneTro.StorageService.Services.Tests
             File.Delete(projectFile);
 
             Assert.IsType<JsonSerializationException>(error);
+        }
+
+        [Fact]
+        public void AnOldColorFilterIsAddedToTheClipAsAFilter()
+        {
+            var clip = new AddClipContent { ID = "clip1", RawModel = new MaterialModel { _Type = MaterialType.Video }, AttributeInfo = new EffectAttributeModel { FilterBsc = new AddFilterContent { ID = "bsc1" } } };
+            var track = new TrackContent(TrackType.Main, "Track1", false);
+            track.Segments.Add(new Segment { Type = MaterialType.Video, Content = clip });
+            var project = new ProjectManagementModel(null) { ProfessionalTrack = new ProfessionalTrackModel() };
+            project.ProfessionalTrack.Tracks.Add(track);
+
+            new FilterOrderUpgrade().Upgrade(project);
+
+            Assert.Equal(MaterialType.Filter, clip.EffectIds.Single(t => t.ID == "bsc1").RawModel._Type);
         }
     }
 }

@@ -43,7 +43,7 @@ namespace SelneTro.StorageService.Services.VersionUpgrade {
             if (colorFilter != null &&
                 !clipContent.EffectIds.Any(t => t.ID == colorFilter.ID)) {
                 colorFilter.RawModel = new MaterialModel {
-                    _Type = MaterialType.LUT3D
+                    _Type = MaterialType.FILTER
                 };
                 clipContent.EffectIds.Add(colorFilter);
             }
