@@ -121,14 +121,14 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
             CurrentCmdExecuteType = CmdExecuteType.UnExecute;
             ClearSelection();
             CommandModel stCmd = new CommandModel();
-            // Undo first moves the later clips back, then removes the added clips newest first,
+            // Undo first removes the added clips newest first, then moves the later clips back,
             // and finally restores the transition, mirroring Execute.
-            _lstUpdatePositionCommand.ForEach(t => stCmd.Combine(t.UnExecute(), t.SendToCpp));
             for (int i = _lstMediaCommand.Count - 1; i >= 0; i--)
             {
                 var cmd = _lstMediaCommand[i];
                 stCmd.Combine(cmd.UnExecute(), cmd.SendToCpp);
             }
+            _lstUpdatePositionCommand.ForEach(t => stCmd.Combine(t.UnExecute(), t.SendToCpp));
             stCmd.Combine(_deleteTransitionCommand?.UnExecute(), _deleteTransitionCommand?.SendToCpp);
             return stCmd;
         }
