@@ -95,14 +95,14 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
             var stCmd = new CommandModel();
 
             stCmd.Combine(_copyPasteRelationalCommand?.UnExecute());
-            _lstCommand.ForEach(t => stCmd.Combine(t.UnExecute(), t.SendToCpp));
-            // Undo removes the pasted clips in reverse order of addition, after the moved clips
-            // have been put back and before the deleted transition is restored.
+            // Undo removes the pasted clips in reverse order of addition, before the moved clips
+            // are put back and the deleted transition is restored.
             for (var i = _lstMediaCommand.Count - 1; i >= 0; i--)
             {
                 var item = _lstMediaCommand[i];
                 stCmd.Combine(item.UnExecute(), item.SendToCpp);
             }
+            _lstCommand.ForEach(t => stCmd.Combine(t.UnExecute(), t.SendToCpp));
 
 
             stCmd.Combine(_deleteTransitionCommand?.UnExecute(), _deleteTransitionCommand?.SendToCpp);
