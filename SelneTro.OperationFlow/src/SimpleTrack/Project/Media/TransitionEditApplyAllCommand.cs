@@ -202,7 +202,7 @@ namespace SelneTro.OperationFlow.SimpleTrack.Project.Media
             this._selectionEneity.AddTransitions.Add(this._clipContent);
             this._afterExecCmd?.Invoke(new ProjectOperEntity
             {
-                Status = ProjectOperStatus.DESELECT,
+                Status = ProjectOperStatus.Select,
                 Selection = _selectionEneity,
             });
         }
