@@ -116,12 +116,10 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.FontPropertyEdit
                 }
             }
             builder.Append('>');
-            // Text takes precedence over Childs. The escaped value is written back into Text, so
-            // calling ToString twice escapes it twice; for example, "&" becomes "&amp;amp;".
+            // Text takes precedence over Childs.
             if (!string.IsNullOrEmpty(Text))
             {
-                Text = EscapeXml(Text);
-                builder.Append(Text);
+                builder.Append(EscapeXml(Text));
             }
             else if (Childs != null && Childs.Count > 0)
             {
