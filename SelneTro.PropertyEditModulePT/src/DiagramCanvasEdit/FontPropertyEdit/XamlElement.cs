@@ -2,6 +2,7 @@ using SelneTro.DependencyInjection;
 using SelneTro.HtmlService;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Windows;
 using System.Windows.Media;
@@ -100,8 +101,8 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.FontPropertyEdit
             {
                 builder.Append("Foreground=\"").Append(HtmlForeground).Append("\" ");
             }
-            // Numbers are formatted with the current culture, as in the HTML output.
-            builder.Append("FontSize=\"").Append(FontSize).Append("\" ");
+            // Numbers are formatted with the invariant culture, as in the HTML output.
+            builder.Append("FontSize=\"").Append(FontSize.ToString(CultureInfo.InvariantCulture)).Append("\" ");
             if (Name != "Run")
             {
                 builder.Append("TextAlignment=\"").Append(TextAlignment).Append("\" ");
@@ -112,7 +113,7 @@ namespace SelneTro.PropertyEditModulePT.DiagramCanvasEdit.FontPropertyEdit
             {
                 if (Name != "Run")
                 {
-                    builder.Append(" LineHeight=\"").Append(LineHeight).Append("\"");
+                    builder.Append(" LineHeight=\"").Append(LineHeight.ToString(CultureInfo.InvariantCulture)).Append("\"");
                 }
             }
             builder.Append('>');
