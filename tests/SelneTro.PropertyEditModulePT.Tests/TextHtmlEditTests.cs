@@ -86,6 +86,24 @@ namespace SelneTro.PropertyEditModulePT.Tests
         }
 
         [Fact]
+        public void StickerConversion_KeepsItalicOnEveryLine()
+        {
+            var sticker = new StickerObjectDataModel
+            {
+                Id = "clip1",
+                MainId = "clip1",
+                SegmentIndex = 0,
+                TextContent = "Hello\nWorld",
+                TextAlign = "center",
+                FontStyle = "italic"
+            };
+            var bubbleHtml = new StickerHtmlService().ConvertToStickerHtml(TwoSegments, sticker);
+
+            Assert.DoesNotContain("font-style : normal", bubbleHtml);
+            Assert.Equal("italic", new StickerHtmlService().ParseHtml(bubbleHtml, "clip1").FontStyle);
+        }
+
+        [Fact]
         public void CommaDecimalCulture_WritesPointDecimalsAndReadsThemBack()
         {
             var culture = Thread.CurrentThread.CurrentCulture;

@@ -397,7 +397,7 @@ namespace SelneTro.PropertyEditModulePT.Service
             UpdateTextBoxStyle(targetTextBox, stickerData);
             UpdateTextContentAndStyle(targetTextBox, stickerData);
             // This must run after UpdateTextContentAndStyle. It overrides the first paragraph
-            // div's style afterwards, which forces font-style back to normal and a fixed
+            // div's style afterwards, with the model's font style (normal when unset) and a fixed
             // transparent background.
             ApplyStickerTextStyle(targetTextBox, stickerData);
             // The three document-level steps below leave an already-processed page unchanged, so
@@ -459,7 +459,7 @@ namespace SelneTro.PropertyEditModulePT.Service
                 if (!string.IsNullOrEmpty(data.Color)) innerStyles["color"] = data.Color;
                 if (!string.IsNullOrEmpty(data.FontSize)) innerStyles["font-size"] = data.FontSize;
                 if (!string.IsNullOrEmpty(data.FontWeight)) innerStyles["font-weight"] = data.FontWeight;
-                innerStyles["font-style"] = "normal";
+                innerStyles["font-style"] = string.IsNullOrEmpty(data.FontStyle) ? "normal" : data.FontStyle;
 
                 // Alignment is written capitalised ("Left", "Right", "Center"). The comparison
                 // here ignores case, and anything unrecognised falls back to Center.
