@@ -137,5 +137,47 @@ namespace SelneTro.PropertyEditModulePT.Tests
                 Thread.CurrentThread.CurrentCulture = culture;
             }
         }
+
+        [Fact]
+        public void CommaDecimalCulture_KeepsScalesAndOffsets()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var service = new TextHtmlService();
+                var edited = service.ParseHtmlMultiple(TwoSegments, "clip1")[1];
+                edited.TextLayers[0].ScaleX = 1.5;
+                edited.TextLayers[0].ScaleY = 1.5;
+                edited.TextLayers[0].HasShadow = true;
+                edited.TextLayers[0].ShadowDist = 2.5;
+                var html = service.UpdateHtmlContent(TwoSegments, edited);
+                Assert.Contains("scale(1.5000, 1.5000)", html);
+                Assert.Contains("--shadow-dist : 2.50", html);
+                var saved = service.ParseHtmlMultiple(html, "clip1")[1].TextLayers[0];
+                Assert.Equal(1.5, saved.ScaleY);
+                Assert.Equal(2.5, saved.ShadowDist);
+
+                var sticker = new StickerObjectDataModel
+                {
+                    Id = "clip1",
+                    MainId = "clip1",
+                    SegmentIndex = 0,
+                    TextContent = "Hello",
+                    ScaleX = 0.5,
+                    TextScaleX = 0.5,
+                    TextScaleY = 0.5,
+                    TransformX = 0.25
+                };
+                var read = new StickerHtmlService().ParseHtml(new StickerHtmlService().ConvertToStickerHtml(TwoSegments, sticker), "clip1");
+                Assert.Equal(0.5, read.ScaleX);
+                Assert.Equal(0.5, read.TextScaleY);
+                Assert.Equal(0.25, read.TransformX, 6);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }

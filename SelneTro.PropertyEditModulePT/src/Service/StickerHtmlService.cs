@@ -568,10 +568,10 @@ namespace SelneTro.PropertyEditModulePT.Service
             styles["opacity"] = updateData.Opacity;
 
             textBox.SetAttributeValue("style", BuildStyleString(styles));
-            // F4 uses the current culture here, while transform_x and transform_y below are
-            // written with F17 in the invariant culture to keep full precision.
-            textBox.SetAttributeValue("scale_x", updateData.ScaleX.ToString("F4"));
-            textBox.SetAttributeValue("scale_y", updateData.ScaleY.ToString("F4"));
+            // F4 is written in the invariant culture here, while transform_x and transform_y below
+            // are written with F17 to keep full precision.
+            textBox.SetAttributeValue("scale_x", updateData.ScaleX.ToString("F4", CultureInfo.InvariantCulture));
+            textBox.SetAttributeValue("scale_y", updateData.ScaleY.ToString("F4", CultureInfo.InvariantCulture));
             if (!string.IsNullOrEmpty(updateData.TextAlign))
             {
                 textBox.SetAttributeValue("alignment", updateData.TextAlign);
@@ -625,8 +625,8 @@ namespace SelneTro.PropertyEditModulePT.Service
             if (styles.ContainsKey("width")) styles.Remove("width");
             if (styles.ContainsKey("height")) styles.Remove("height");
 
-            string scaleX = updateData.TextScaleX.ToString("F4");
-            string scaleY = updateData.TextScaleY.ToString("F4");
+            string scaleX = updateData.TextScaleX.ToString("F4", CultureInfo.InvariantCulture);
+            string scaleY = updateData.TextScaleY.ToString("F4", CultureInfo.InvariantCulture);
             // Scales that differ by less than 0.0001 are treated as uniform and written with X
             // twice. For example, 1.00004 and 1.00001 become "scale(1.0000, 1.0000)".
             if (Math.Abs(updateData.TextScaleX - updateData.TextScaleY) < 0.0001)
@@ -906,12 +906,12 @@ namespace SelneTro.PropertyEditModulePT.Service
                 string scaleValues = scaleMatch.Groups[1].Value.Trim();
                 string[] scaleParts = scaleValues.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
-                if (scaleParts.Length >= 1 && double.TryParse(scaleParts[0].Trim(), out double x))
+                if (scaleParts.Length >= 1 && double.TryParse(scaleParts[0].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out double x))
                 {
                     scaleX = x;
                 }
 
-                if (scaleParts.Length >= 2 && double.TryParse(scaleParts[1].Trim(), out double y))
+                if (scaleParts.Length >= 2 && double.TryParse(scaleParts[1].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out double y))
                 {
                     scaleY = y;
                 }
@@ -924,7 +924,7 @@ namespace SelneTro.PropertyEditModulePT.Service
 
         private double ParseDouble(string value)
         {
-            return double.TryParse(value, out double result) ? result : 0;
+            return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double result) ? result : 0;
         }
 
         /// <summary>

@@ -297,9 +297,9 @@ namespace SelneTro.PropertyEditModulePT.Service
                 }
             }
 
-            // TryParse uses the current culture, so "1.5" may fail where the comma is the decimal
-            // separator and give 0. Only the first matching suffix is removed, in list order.
-            if (double.TryParse(value, out double result))
+            // TryParse uses the invariant culture, as the writers do. Only the first matching
+            // suffix is removed, in list order.
+            if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double result))
                 return result;
 
             return 0;
@@ -587,8 +587,8 @@ namespace SelneTro.PropertyEditModulePT.Service
             styles["text-align"] = layerData.TextAlign;
 
             // 스케일
-            string scaleXStr = layerData.ScaleX.ToString("F4");
-            string scaleYStr = layerData.ScaleY.ToString("F4");
+            string scaleXStr = layerData.ScaleX.ToString("F4", CultureInfo.InvariantCulture);
+            string scaleYStr = layerData.ScaleY.ToString("F4", CultureInfo.InvariantCulture);
             // Values within 0.0001 of each other are written as a uniform scale using ScaleX for
             // both axes. For example, 1.00004 and 1.0 both give "scale(1.0000, 1.0000)".
             if (Math.Abs(layerData.ScaleX - layerData.ScaleY) < 0.0001)
@@ -649,8 +649,8 @@ namespace SelneTro.PropertyEditModulePT.Service
                 // CSS 변수 설정
                 SetCssVariable(textLayer, "--shadow-color", layerData.ShadowColor ?? "rgba(0,0,0,1)");
                 SetCssVariable(textLayer, "--shadow-blur", layerData.ShadowBlur ?? "0px");
-                SetCssVariable(textLayer, "--shadow-dist", layerData.ShadowDist.ToString("F2"));
-                SetCssVariable(textLayer, "--shadow-angle", layerData.ShadowAngle.ToString("F2"));
+                SetCssVariable(textLayer, "--shadow-dist", layerData.ShadowDist.ToString("F2", CultureInfo.InvariantCulture));
+                SetCssVariable(textLayer, "--shadow-angle", layerData.ShadowAngle.ToString("F2", CultureInfo.InvariantCulture));
             }
             else
             {
@@ -663,8 +663,8 @@ namespace SelneTro.PropertyEditModulePT.Service
                 // CSS 변수 설정
                 SetCssVariable(textLayer, "--glow-color", layerData.GlowColor ?? "rgba(255,255,255,1)");
                 SetCssVariable(textLayer, "--glow-blur", layerData.GlowBlur ?? "0px");
-                SetCssVariable(textLayer, "--glow-dist", layerData.GlowDist.ToString("F2"));
-                SetCssVariable(textLayer, "--glow-angle", layerData.GlowAngle.ToString("F2"));
+                SetCssVariable(textLayer, "--glow-dist", layerData.GlowDist.ToString("F2", CultureInfo.InvariantCulture));
+                SetCssVariable(textLayer, "--glow-angle", layerData.GlowAngle.ToString("F2", CultureInfo.InvariantCulture));
             }
             else
             {
@@ -1085,9 +1085,9 @@ namespace SelneTro.PropertyEditModulePT.Service
                 var scales = scaleStr.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 // A single value "scale(2)" gives scaleY = scaleX = 2. An unparsable Y also copies
                 // X, and an unparsable X stays at 1.
-                if (scales.Length >= 1 && double.TryParse(scales[0].Trim(), out double sx))
+                if (scales.Length >= 1 && double.TryParse(scales[0].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out double sx))
                     scaleX = sx;
-                if (scales.Length >= 2 && double.TryParse(scales[1].Trim(), out double sy))
+                if (scales.Length >= 2 && double.TryParse(scales[1].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out double sy))
                     scaleY = sy;
                 else
                     scaleY = scaleX;
