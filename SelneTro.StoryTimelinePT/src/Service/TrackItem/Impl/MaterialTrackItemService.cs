@@ -77,8 +77,8 @@ namespace SelneTro.StoryTimelinePT.Service.TrackItem.Impl
         }
 
         /// <summary>
-        /// Builds the same request as BatchAdd from the drag DTO; DragAdd is not set here, unlike
-        /// the single-track drag adds.
+        /// Builds the same request as BatchAdd from the drag DTO, with DragAdd set as in the
+        /// single-track drag adds.
         /// </summary>
         public void DragAdd(Dtos.TrackItem.Material.DragAddMaterialTrackItemDto dragAddMaterialTrackItemDto)
         {
@@ -105,11 +105,12 @@ namespace SelneTro.StoryTimelinePT.Service.TrackItem.Impl
                 //pt规则：批量添加媒体素材
                 var materialAddEntity = new MaterialsAddEntity()
                 {
+                    DragAdd = true,
                     Media = batchAddMediaTrackItemDto.ConvertToMaterialAddEntity(),
                     Audio = batchAddAudioTrackItemDto.ConvertToMaterialAddEntity()
                 };
                 // The path matches BatchAdd, so the engine tells batch and drag apart only by the
-                // payload contents.
+                // payload's DragAdd flag.
                 var request = new RequestEntity()
                 {
                     Path = "PTProject.MaterialAddFromMaterial",
