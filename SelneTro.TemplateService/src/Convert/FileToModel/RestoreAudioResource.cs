@@ -1,3 +1,4 @@
+using SelneTro.Common.Utls;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
@@ -54,7 +55,7 @@ namespace SelneTro.TemplateService.Convert.FileToModel
             {
                 var sourceFile = material.SourceFileAddress;
                 var fileName = Path.GetFileName(sourceFile);
-                if (_dicAudio.TryGetValue(fileName, out string path))
+                if (_dicAudio.TryGetValue($"{sourceFile.GetMD5String()}_{fileName}", out string path) || _dicAudio.TryGetValue(fileName, out path))
                 {
                     sourceFile = path;
                 }
@@ -68,7 +69,7 @@ namespace SelneTro.TemplateService.Convert.FileToModel
         {
             GetResourceHeader(segment.Resource, out string head, out string resource);
             var name = Path.GetFileName(resource);
-            if (_dicAudio.TryGetValue(name, out string path))
+            if (_dicAudio.TryGetValue($"{resource.GetMD5String()}_{name}", out string path) || _dicAudio.TryGetValue(name, out path))
                 resource = path;
             resource = head + resource;
             segment.Resource = ReplaceResourcePath(resource);

@@ -1,3 +1,4 @@
+using SelneTro.Common.Utls;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
@@ -30,8 +31,8 @@ namespace SelneTro.TemplateService.Convert.FileToModel
             _dicVideo = new Dictionary<string, string>();
             foreach (var video in videos)
             {
-                // The map is keyed by bare file name, so two bundled files with the same name in
-                // different places cannot both be kept. The later entry wins.
+                // The map is keyed by bundled file name. A file whose name another took was bundled
+                // under the MD5 of its source path before the name.
                 _dicVideo[Path.GetFileName(video)] = video;
             }
         }
@@ -63,10 +64,10 @@ namespace SelneTro.TemplateService.Convert.FileToModel
             {
                 string sourceFile = material.SourceFileAddress;
                 string fileName = Path.GetFileName(sourceFile);
-                // Matching is by file name only. For example, a saved "D:\\a\\clip.mp4" maps to
-                // "<template>\\<MediaFolder>\\clip.mp4" if that file is bundled. Otherwise the
-                // original path is kept.
-                if (_dicVideo.TryGetValue(fileName, out var resoucePath))
+                // Matching is by the path's MD5 and file name, then by file name alone. For example, a
+                // saved "D:\\a\\clip.mp4" maps to "<template>\\<MediaFolder>\\clip.mp4" if that file
+                // is bundled. Otherwise the original path is kept.
+                if (_dicVideo.TryGetValue($"{sourceFile.GetMD5String()}_{fileName}", out var resoucePath) || _dicVideo.TryGetValue(fileName, out resoucePath))
                 {
                     sourceFile = resoucePath;
                 }
@@ -81,11 +82,11 @@ namespace SelneTro.TemplateService.Convert.FileToModel
         }
         private void ReplaceClipContent(AddClipContent segment)
         {
-            // The protocol prefix is split off so the lookup uses the bare file name, and it is
+            // The protocol prefix is split off so the lookup uses the bare path, and it is
             // then put back in front of the remapped path.
             GetResourceHeader(segment.Resource, out var fileProtocol, out var filePath);
             string fileName = Path.GetFileName(filePath);
-            if (_dicVideo.TryGetValue(fileName, out var resoucePath))
+            if (_dicVideo.TryGetValue($"{filePath.GetMD5String()}_{fileName}", out var resoucePath) || _dicVideo.TryGetValue(fileName, out resoucePath))
             {
                 filePath = resoucePath;
             }

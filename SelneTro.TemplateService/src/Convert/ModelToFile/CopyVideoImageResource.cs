@@ -1,9 +1,11 @@
+using SelneTro.Common.Utls;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.ProfessionalTrack.Templates;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -11,6 +13,8 @@ namespace SelneTro.TemplateService.Convert.ModelToFile
 {
     class CopyVideoImageResource : CopyResource
     {
+        private readonly HashSet<string> _copiedFiles = new HashSet<string>();
+
         public CopyVideoImageResource(string saveDir, TemplateModel template, ILog logger) : base(saveDir, template, logger)
         {
 
@@ -24,6 +28,12 @@ namespace SelneTro.TemplateService.Convert.ModelToFile
                 {
                     var sourceFile = videoSegment.RawModel.SourceFileAddress;
                     var templateFile = Path.Combine(_saveDir, Path.GetFileName(sourceFile));
+                    if (File.Exists(templateFile) && !_copiedFiles.Contains(sourceFile))
+                    {
+                        // Another file has this name: this one is named after its path, as the restore looks it up.
+                        templateFile = Path.Combine(_saveDir, $"{sourceFile.GetMD5String()}_{Path.GetFileName(sourceFile)}");
+                    }
+                    _copiedFiles.Add(sourceFile);
                     if (!File.Exists(templateFile))
                     {
                         if (!File.Exists(sourceFile))
