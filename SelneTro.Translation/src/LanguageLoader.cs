@@ -98,7 +98,7 @@ namespace SelneTro.Translation
         }
 
         /// <summary>
-        /// Each subfolder must hold a Language.ini; the folder name is the Key unless the [Info]
+        /// A subfolder without a Language.ini is skipped; the folder name is the Key unless the [Info]
         /// section sets Language=. Lines starting with ";;" are comments, and the section markers
         /// themselves fall through both readers.
         /// </summary>
@@ -107,6 +107,7 @@ namespace SelneTro.Translation
             foreach (var localeFolder in Directory.EnumerateDirectories(pathLocales))
             {
                 string pathLanguageIni = System.IO.Path.Combine(localeFolder, "Language.ini");
+                if (!File.Exists(pathLanguageIni)) continue;
                 Dictionary<string, string> dicCurr = new Dictionary<string, string>();
                 var langConfig = new Language()
                 {

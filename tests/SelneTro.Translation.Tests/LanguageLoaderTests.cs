@@ -32,5 +32,15 @@ namespace SelneTro.Translation.Tests
             Assert.Equal("english", LanguageLoader.GetCurrentLanguage().Key);
             Assert.Equal("Save As", "SaveAs"._English());
         }
+
+        [Fact]
+        public void LocaleFolderWithoutLanguageIniIsSkipped()
+        {
+            var languages = LanguageLoader.Load(null, "");
+
+            Assert.DoesNotContain(languages, l => l.Key == "noini");
+            Assert.Contains(languages, l => l.Key == "english");
+            Assert.Contains(languages, l => l.Key == "noalias");
+        }
     }
 }
