@@ -34,7 +34,7 @@ namespace SelneTro.PlayerModule.PreviewModule
             string trackID = "Track0";
             string title = materialModel.DisplayName;
             string mltService = GetVideoMLTService();
-            var clipContent = CreateClipContent(trackID, title, begin, end, layer, mltService, _ResourceFilePath);
+            var clipContent = CreateClipContent(trackID, title, begin, end, layer, mltService, _ResourceFilePath, null);
             var filterContent = CreateFilterContent(clipContent, materialModel);
             // The filter is added to the clip's EffectIds and also sent as its own command, with
             // the clip command first.

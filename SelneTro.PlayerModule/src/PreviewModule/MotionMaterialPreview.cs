@@ -44,7 +44,7 @@ namespace SelneTro.PlayerModule.PreviewModule
                     end = info.Video.Length;
                 }
             }
-            var clipContent = CreateClipContent(trackID, title, begin, end, layer, mltService, _ResourceFilePath);
+            var clipContent = CreateClipContent(trackID, title, begin, end, layer, mltService, _ResourceFilePath, null);
             var filterContent = CreateFilterContent(clipContent, materialModel);
             // The filter is added to the clip's EffectIds as well as sent as its own AddFilter
             // command, and the clip is added first so the filter has a clip to attach to.

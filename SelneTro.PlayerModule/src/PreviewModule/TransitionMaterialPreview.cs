@@ -133,7 +133,7 @@ namespace SelneTro.PlayerModule.PreviewModule
                     }
                 }
             }
-            return CreateClipContent(trackID, title, begin, end, index, mltService, resourceFile);
+            return CreateClipContent(trackID, title, begin, end, index, mltService, resourceFile, null);
         }
 
         /// <summary>
