@@ -55,8 +55,9 @@ namespace SelneTro.StoryTimelinePT.ViewModels
 
             var playStatus = ServiceFactory.Instance.PlayerService.GetPlayerStatus();
 
-            // Only a player that is not paused gets the seek-with-preview-edit path; a paused
-            // player is handled after the selection update further down.
+            // Only a player that is not playing (Pause is the same state as Play) gets the
+            // seek-with-preview-edit path; a playing player is handled after the selection update
+            // further down.
             if (playStatus != PlayStatus.Pause)
             {
                 // Caption, blank caption, transition and custom effect clips keep the edit view
@@ -71,7 +72,7 @@ namespace SelneTro.StoryTimelinePT.ViewModels
                 {
                     isShowEditView = false;
                 }
-                // Marks that this path has already seeked, so the later paused-player seek block
+                // Marks that this path has already seeked, so the later playing-player seek block
                 // is skipped.
                 isNeedResume = true;
                 if (!isShowEditView)
@@ -97,7 +98,8 @@ namespace SelneTro.StoryTimelinePT.ViewModels
             // preview update are done.
             ServiceFactory.Instance.SelectionService.NotifyProperty(true);
 
-            // This block runs only when the player was paused at the start of the handler.
+            // This block runs only when the player was playing at the start of the handler: it is
+            // paused, seeked and played again.
             if (!isNeedResume)
             {
                 if (playStatus == PlayStatus.Pause)
