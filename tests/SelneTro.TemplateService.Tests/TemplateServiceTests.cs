@@ -74,11 +74,11 @@ namespace SelneTro.TemplateService.Tests
         }
 
         [Fact]
-        public void TemplateKeepsTwoMediaFilesOfTheSameNameApart()
+        public void TemplateKeepsTwoMediaOrAudioFilesOfTheSameNameApart()
         {
             Directory.CreateDirectory(Path.Combine(_workDir, "a"));
             Directory.CreateDirectory(Path.Combine(_workDir, "b"));
-            var template = CreateTemplate(WriteFile("a/clip.mp4"), WriteFile("song.mp3"), WriteFile("title.html"));
+            var template = CreateTemplate(WriteFile("a/clip.mp4"), WriteFile("a/song.mp3"), WriteFile("title.html"));
             var otherFile = WriteFile("b/clip.mp4");
             var other = new AddClipContent
             {
@@ -89,38 +89,29 @@ namespace SelneTro.TemplateService.Tests
                 EffectIds = new List<AddFilterContent>()
             };
             template.ProjectModel.Tracks[0].Segments.Add(new Segment { Type = MaterialType.Video, Content = other });
+            var otherSong = WriteFile("b/song.mp3");
+            template.ProjectModel.AudioTracks[0].Segments.Add(new Segment
+            {
+                Type = MaterialType.Audio,
+                Content = new AddClipContent
+                {
+                    ID = "music2",
+                    TrackID = "Track0",
+                    Resource = otherSong,
+                    RawModel = new MaterialModel { ID = "music2", _Type = MaterialType.AudioResource, SourceFileAddress = otherSong }
+                }
+            });
             var templateFile = Path.Combine(_workDir, "demo.tpl");
             var service = new TemplateServiceImpl(_log);
 
             Assert.True(service.SaveTemplate(templateFile, template));
-            var videos = service.OpenTemplate(templateFile).ProjectModel.Tracks[0].Segments.Where(s => s.Type == MaterialType.Video).Select(s => (AddClipContent)s.Content).ToList();
+            var project = service.OpenTemplate(templateFile).ProjectModel;
+            var videos = project.Tracks[0].Segments.Where(s => s.Type == MaterialType.Video).Select(s => (AddClipContent)s.Content).ToList();
+            var music = project.AudioTracks[0].Segments.Select(s => (AddClipContent)s.Content).ToList();
 
             Assert.Equal(new[] { "a/clip.mp4", "b/clip.mp4" }, videos.Select(v => File.ReadAllText(v.RawModel.SourceFileAddress)).ToArray());
             Assert.Equal(new[] { "a/clip.mp4", "b/clip.mp4" }, videos.Select(v => File.ReadAllText(v.Resource)).ToArray());
             Assert.Equal(otherFile, other.RawModel.SourceFileAddress);
-        }
-
-        [Fact]
-        public void TemplateKeepsTwoAudioFilesOfTheSameNameApart()
-        {
-            Directory.CreateDirectory(Path.Combine(_workDir, "a"));
-            Directory.CreateDirectory(Path.Combine(_workDir, "b"));
-            var template = CreateTemplate(WriteFile("clip.mp4"), WriteFile("a/song.mp3"), WriteFile("title.html"));
-            var otherFile = WriteFile("b/song.mp3");
-            var other = new AddClipContent
-            {
-                ID = "music2",
-                TrackID = "Track0",
-                Resource = otherFile,
-                RawModel = new MaterialModel { ID = "music2", _Type = MaterialType.AudioResource, SourceFileAddress = otherFile }
-            };
-            template.ProjectModel.AudioTracks[0].Segments.Add(new Segment { Type = MaterialType.Audio, Content = other });
-            var templateFile = Path.Combine(_workDir, "demo.tpl");
-            var service = new TemplateServiceImpl(_log);
-
-            Assert.True(service.SaveTemplate(templateFile, template));
-            var music = service.OpenTemplate(templateFile).ProjectModel.AudioTracks[0].Segments.Select(s => (AddClipContent)s.Content).ToList();
-
             Assert.Equal(new[] { "a/song.mp3", "b/song.mp3" }, music.Select(m => File.ReadAllText(m.RawModel.SourceFileAddress)).ToArray());
             Assert.Equal(new[] { "a/song.mp3", "b/song.mp3" }, music.Select(m => File.ReadAllText(m.Resource)).ToArray());
         }
